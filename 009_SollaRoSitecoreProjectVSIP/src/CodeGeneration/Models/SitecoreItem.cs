@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+
+namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
+{
+    [Serializable]
+    public class SitecoreItem
+    {
+        public Guid ID { get; set; }
+        public string Name { get; set; }
+        public string Path { get; set; }
+        public string Data { get; set; }
+        public SitecoreItem Parent { get; set; }
+        public string TemplateName { get; set; }
+        public Guid TemplateId { get; set; }
+        public string Namespace { get; set; }
+        public Dictionary<string, string> SitecoreFields;
+
+        public SitecoreItem()
+        {
+            SitecoreFields = new Dictionary<string, string>();
+        }
+    }
+
+    [Serializable]
+    public class SitecoreField : SitecoreItem
+    {
+        public string Type { get; set; }
+    }
+
+    [Serializable]
+    public class SitecoreTemplate : SitecoreItem
+    {
+        public List<SitecoreTemplate> BaseTemplates { get; set; }
+        public List<SitecoreField> Fields { get; set; }
+
+        public SitecoreTemplate()
+        {
+            Fields = new List<SitecoreField>();
+            BaseTemplates = new List<SitecoreTemplate>();
+        }
+    }
+}

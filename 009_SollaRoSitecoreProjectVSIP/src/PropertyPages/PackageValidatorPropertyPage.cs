@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.InteropServices;
+using SollaRo.SitecoreProject.VSIP.PropertyPages.Controls;
+using Microsoft.Build.Construction;
+using Microsoft.Build.Evaluation;
+using Microsoft.VisualStudio;
+
+namespace SollaRo.SitecoreProject.VSIP.PropertyPages
+{
+    [ComVisible(true), Guid("A2B4C9BC-A9FE-40E4-A43E-F1B32832A3C0")]
+    public class PackageValidatorPropertyPage : TDSPropertyPageBase
+    {
+        List<string> _packagesToValidate = new List<string>();
+        List<string> _eligibleConfigurations = new List<string>();
+        List<string> _installPackageConfigurations = new List<string>();
+
+        public PackageValidatorPropertyPage()
+        {
+            this.Control = new PackageValidatorProperties(this);
+            Name = "Package Validation";
+        }
+
+        public ICollection<string> PackagesToValidate { get { return _packagesToValidate; } }
+        public ICollection<string> EligibleConfigurations { get { return _eligibleConfigurations; } }
+        public ICollection<string> InstallPackageConfigurations { get { return _installPackageConfigurations; } }
+
+        protected override bool EditingPerUserFile { get { return false; } }
+
+        /// <summary>
+        /// Package items load before the control reloads, because ReloadProperties reads both lists
+        /// from this page.
+        /// </summary>
+        protected override void BindProperties()
+        {
+            try
+            {
+                this.LoadPackagesToValidate();
+                this.LoadEligibleConfigurations();
+
+                ((PackageValidatorProperties)this.Control).ReloadProperties();
+            }
+            catch (System.SystemException)
+            {
+                // Any system error while reading the project becomes one general message; the
+                // first exception is not kept.
+                throw new ApplicationException("There was an error getting the properties for the project.");
+            }
+        }
+
+        private void LoadEligibleConfigurations()
+        {
+            // Both lists are rebuilt together, so a configuration is only in
+            // InstallPackageConfigurations when it is also eligible.
+            _eligibleConfigurations.Clear();
+            _installPackageConfigurations.Clear();
+
+            foreach (string configName in ((SitecoreProjectNode)this.ProjectMgr).GetProjectConfigNames())
+            {
+                // SetConfiguration changes which configuration GetProjectProperty reads, so every
+                // lookup below applies to configName.
+                ProjectMgr.SetConfiguration(configName);
+                // A configuration is eligible only when both SitecoreDeployFolder and
+                // SitecoreWebUrl are set.
+                if (!string.IsNullOrEmpty(this.ProjectMgr.GetProjectProperty("SitecoreDeployFolder", false)) &&
+                    !string.IsNullOrEmpty(ProjectMgr.GetProjectProperty("SitecoreWebUrl", false)))
+                {
+                    _eligibleConfigurations.Add(configName);
+
+                    // Any non-empty value counts as checked here, but saving treats only the exact
+                    // value "true" as already set.
+                    if (!string.IsNullOrEmpty(ProjectMgr.GetProjectProperty("InstallPackageIfMissing", false)))
+                    {
+                        _installPackageConfigurations.Add(configName);
+                    }
+                }
+            }
+        }
+
+        private void LoadPackagesToValidate()
+        {
+            _packagesToValidate.Clear();
+            // EvaluatedInclude stores paths with properties expanded, so a path written with
+            // $(...) comes back expanded when saved.
+            this._packagesToValidate.AddRange(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i.EvaluatedInclude));
+        }
+
+        protected override int ApplyChanges()
+        {
+            ReplacePackagesToValidate();
+            ReplaceOnlyValidatePackageProperties();
+
+            IsDirty = false;
+            return VSConstants.S_OK;
+        }
+
+        /// <summary>
+        /// Only eligible configurations are touched; an InstallPackageIfMissing property in any
+        /// other configuration stays as it is.
+        /// </summary>
+        private void ReplaceOnlyValidatePackageProperties()
+        {
+            foreach (string configuration in this.EligibleConfigurations)
+            {
+                Action op = null;
+                Action undo = null;
+
+                this.ProjectMgr.SetConfiguration(configuration);
+
+                // GetProperty returns the value seen for the current configuration, which may come
+                // from a group with no condition that other configurations share.
+                var property = ProjectMgr.BuildProject.GetProperty("InstallPackageIfMissing");
+
+                if (this.InstallPackageConfigurations.Contains(configuration))
+                {
+                    // make sure the property exists and is set to true
+                    if (property == null || property.EvaluatedValue != "true")
+                    {
+                        if (op == null)
+                        {
+                            op = () =>
+                            {
+                                // When a property already exists it is set in place, wherever it
+                                // is defined, and no new conditioned group is added.
+                                if (property != null)
+                                {
+                                    property.UnevaluatedValue = "true";
+                                    return;
+                                }
+
+                                var xml = ProjectMgr.BuildProject.Xml;
+                                // The condition has to match the spacing exactly as written, with
+                                // the spaces inside the quotes, or an existing group is not found
+                                // and a new one is added.
+                                var condition = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", configuration);
+                                ProjectPropertyGroupElement propGroup = null;
+
+                                // PropertyGroupsReversed searches from the end of the file, so the
+                                // last matching group is used.
+                                foreach (var group in xml.PropertyGroupsReversed)
+                                {
+                                    if (group.Condition == condition)
+                                    {
+                                        propGroup = group;
+                                        break;
+                                    }
+                                }
+
+                                if (propGroup == null)
+                                {
+                                    propGroup = xml.CreatePropertyGroupElement();
+                                    propGroup.Condition = condition;
+                                    xml.AppendChild(propGroup);
+                                }
+
+                                propGroup.AddProperty("InstallPackageIfMissing", "true");
+                            };
+                        }
+
+                        this.UpdateProjectFile(op);
+                    }
+                }
+                else
+                {
+                    // make sure the property doesn't exist
+                    if (property != null)
+                    {
+                        if (undo == null)
+                        {
+                            undo = () =>
+                            {
+                                // Removing the property deletes its element, which may also remove
+                                // the setting from every configuration that shares it.
+                                ProjectMgr.BuildProject.RemoveProperty(property);
+                            };
+                        }
+
+                        UpdateProjectFile(undo);
+                    }
+                }
+            }
+        }
+
+        private void UpdateProjectFile(Action op)
+        {
+            // If the project file cannot be checked out or edited, the save stops with a
+            // cancelled-save HRESULT before any change is made.
+            if (!this.ProjectMgr.QueryEditProjectFile(false))
+            {
+                throw Marshal.GetExceptionForHR(VSConstants.OLE_E_PROMPTSAVECANCELLED);
+            }
+
+            op.Invoke();
+
+            this.ProjectMgr.SetProjectFileDirty(true);
+
+            var prop = ProjectMgr.GetProjectProperty("InstallPackageIfMissing");
+        }
+
+        private void ReplacePackagesToValidate()
+        {
+            // ToList takes a copy first so items are not removed from the same collection that is
+            // being read.
+            ProjectMgr.BuildProject.RemoveItems(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i).ToList());
+
+            foreach (var package in _packagesToValidate)
+            {
+                ProjectMgr.BuildProject.AddItem("SitecorePackage", package);
+            }
+        }
+
+        internal void MakeDirty()
+        {
+            this.IsDirty = true;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.VisualStudio.Project;
+using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.TemplateWizard;
+
+using System;
+
+namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
+{
+    internal class GlobalUpdateSolutionEventListener : UpdateSolutionEventsListener
+    {
+        public GlobalUpdateSolutionEventListener(IServiceProvider serviceProvider)
+          : base(serviceProvider)
+        {
+        }
+
+        internal event EventHandler<ActiveConfigurationChangedEventArgs> ActiveConfigurationChanged;
+
+        public override int OnActiveProjectCfgChange(IVsHierarchy hierarchy)
+        {
+            this.RaiseActiveConfigurationChanged(hierarchy);
+            return 0;
+        }
+
+        private void RaiseActiveConfigurationChanged(IVsHierarchy hierarchy)
+        {
+            EventHandler<ActiveConfigurationChangedEventArgs> configurationChanged = this.ActiveConfigurationChanged;
+            if (configurationChanged == null)
+                return;
+            configurationChanged(this, new ActiveConfigurationChangedEventArgs(hierarchy));
+        }
+    }
+}

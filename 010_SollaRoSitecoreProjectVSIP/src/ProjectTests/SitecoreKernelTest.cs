@@ -1,0 +1,42 @@
+using System.IO;
+using SollaRo.SitecoreProject.VSIP.Utils;
+
+namespace SollaRo.SitecoreProject.VSIP.ProjectTests
+{
+    public class SitecoreKernelTest : ProjectTestBase
+    {
+        public SitecoreKernelTest(ProjectContext projectContext)
+          : base(projectContext)
+        {
+        }
+
+        public override string Caption
+        {
+            get { return Resources.BuildTestSitecoreKernel; }
+        }
+
+        public override bool Execute()
+        {
+            string sitecoreDeployFolder = this.ProjectContext.SitecoreDeployFolder;
+            if (sitecoreDeployFolder.StartsWith("."))
+                sitecoreDeployFolder = Path.Combine(this.ProjectContext.Project.ProjectFolder, sitecoreDeployFolder);
+
+            string str1 = Path.Combine(sitecoreDeployFolder, TDSConstants.DEPLOYFOLDER_SITECORE_KERNAL_PATH);
+            string str2 = Path.Combine(sitecoreDeployFolder, TDSConstants.DEPLOYFOLDER_WEB_CONFIG_PATH);
+            if (!File.Exists(str1))
+            {
+                ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestSitecoreKernelFailureKernel, str1));
+                return false;
+            }
+
+            if (!File.Exists(str2))
+            {
+                ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestSitecoreKernelFailureWebConfig, str2));
+                return false;
+            }
+
+            ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestSitecoreKernelPass, sitecoreDeployFolder));
+            return true;
+        }
+    }
+}

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Runtime.Versioning;
+using SollaRo.SitecoreProject.Nodes;
+using SollaRo.SitecoreProject.VSIP.PropertyPages.Controls;
+using Microsoft.Build.Construction;
+using Microsoft.VisualStudio;
+
+namespace SollaRo.SitecoreProject.VSIP.PropertyPages
+{
+    [ComVisible(true), Guid("A2B4C9BC-A9FE-40E4-A43E-F1B32832A3C0")]
+    public class EnvironmentValidatorPropertyPage : TDSPropertyPageBase
+    {
+        private bool _enableAssemblyValidation;
+        private string _assembliesExcludedFromValidation;
+        private bool _enablePackageValidation;
+        private List<string> _packagesToValidate = new List<string>();
+        private List<string> _eligibleConfigurations = new List<string>();
+        private List<string> _installPackageConfigurations = new List<string>();
+        private bool _updatePackageValidatorProperties;
+
+        public EnvironmentValidatorPropertyPage()
+        {
+            ld = new EnvironmentValidatorProperties(this);
+            Name = @"Environment Validation";
+        }
+
+        [Category("Environment Validation"), DisplayName("Enable assembly validation"), Description("If true, TDS will check assemblies in the target instance to make sure they are the same version before deploying.")]
+        public bool EnableAssemblyValidation
+        {
+            get { return _enableAssemblyValidation; }
+            set { _enableAssemblyValidation = value; IsDirty = true; }
+        }
+
+        [Category("Environment Validation"), DisplayName("Assemblies excluded from validation"), Description("List of assemblies to exclude from version checks.")]
+        public string AssembliesExcludedFromValidation
+        {
+            get { return _assembliesExcludedFromValidation; }
+            set { _assembliesExcludedFromValidation = value; IsDirty = true; }
+        }
+
+        [Category("Environment Validation"), DisplayName("Assemblies excluded from validation"), Description("If true, TDS will check packages in the target instance to make sure they are correct version before deploying.")]
+        public bool EnablePackageValadation
+        {
+            get { return _enablePackageValidation; }
+            set { _enablePackageValidation = value; IsDirty = true; }
+        }
+
+        public ICollection<string> PackagesToValidate { get { return _packagesToValidate; } }
+        public ICollection<string> EligibleConfigurations { get { return _eligibleConfigurations; } }
+        public ICollection<string> InstallPackageConfigurations { get { return _installPackageConfigurations; } }
+
+        protected override bool EditingPerUserFile { get { return false; } }
+
+        protected override void BindProperties()
+        {
+            try
+            {
+                LoadPackagesToValidate();
+                LoadEligibleConfigurations();
+
+                _enableAssemblyValidation = GetBoolean(ProjectMgr.GetProjectProperty("EnableAssemblyValidation"), false);
+                _assembliesExcludedFromValidation = ProjectMgr.GetProjectProperty("AssembliesExcludedFromValidation");
+
+                var enablePackageValidationProperty = ProjectMgr.GetProjectProperty("EnablePackageValidation");
+                if (enablePackageValidationProperty == null)
+                    _enablePackageValidation = PackagesToValidate.Any();
+                else
+                    _enablePackageValidation = GetBoolean(enablePackageValidationProperty, false);
+
+                ((EnvironmentValidatorProperties)ld).ReloadProperties();
+            }
+            catch (SystemException)
+            {
+                throw new ApplicationException("There was an error getting the properties for the project.");
+            }
+        }
+
+        private void LoadEligibleConfigurations()
+        {
+            _eligibleConfigurations.Clear();
+            _installPackageConfigurations.Clear();
+
+            var currentConfig = ProjectMgr.GetProjectProperty("Configuration");
+            foreach (var config in ((SitecoreProjectNode)ProjectMgr).GetProjectConfigNames())
+            {
+                ProjectMgr.SetConfiguration(config);
+
+                if (!string.IsNullOrEmpty(ProjectMgr.GetProjectProperty("SitecoreDeployFolder", false)) && !string.IsNullOrEmpty(ProjectMgr.GetProjectProperty("SitecoreWebUrl", false)))
+                {
+                    _eligibleConfigurations.Add(config);
+
+                    if (!string.IsNullOrEmpty(ProjectMgr.GetProjectProperty("InstallPackageIfMissing", false)))
+                        _installPackageConfigurations.Add(config);
+                }
+            }
+            ProjectMgr.SetConfiguration(currentConfig);
+        }
+
+        private void LoadPackagesToValidate()
+        {
+            _packagesToValidate.Clear();
+            _packagesToValidate.AddRange(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i.EvaluatedInclude));
+        }
+
+        protected override int ApplyChanges()
+        {
+            if (_updatePackageValidatorProperties)
+            {
+                ReplacePackagesToValidate();
+                ReplaceOnlyValidatePackageProperties();
+            }
+
+            ProjectMgr.SetProjectProperty("EnableAssemblyValidation", _enableAssemblyValidation.ToString());
+            ProjectMgr.SetProjectProperty("AssembliesExcludedFromValidation", _assembliesExcludedFromValidation);
+            ProjectMgr.SetProjectProperty("EnablePackageValidation", _enablePackageValidation.ToString());
+
+            IsDirty = false;
+            return VSConstants.S_OK;
+        }
+
+        private void ReplaceOnlyValidatePackageProperties()
+        {
+            var currentConfig = ProjectMgr.GetProjectProperty("Configuration");
+            foreach (var configuration in EligibleConfigurations)
+            {
+                ProjectMgr.SetConfiguration(configuration);
+                var onlyValidateProperty = ProjectMgr.BuildProject.GetProperty("InstallPackageIfMissing");
+                if (InstallPackageConfigurations.Contains(configuration))
+                {
+                    if (onlyValidateProperty == null || onlyValidateProperty.EvaluatedValue != "true")
+                        UpdateProjectFile(() =>
+                        {
+                            if (onlyValidateProperty != null)
+                            {
+                                onlyValidateProperty.UnevaluatedValue = "true";
+                                return;
+                            }
+
+                            var xml = ProjectMgr.BuildProject.Xml;
+                            var conditionString = string.Format(System.Globalization.CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", configuration);
+
+                            ProjectPropertyGroupElement propertyGroup = null;
+                            foreach (var group in xml.PropertyGroupsReversed)
+                            {
+                                if (group.Condition == conditionString)
+                                {
+                                    propertyGroup = group;
+                                    break;
+                                }
+                            }
+
+                            if (propertyGroup == null)
+                            {
+                                propertyGroup = xml.CreatePropertyGroupElement();
+                                propertyGroup.Condition = conditionString;
+                                xml.AppendChild(propertyGroup);
+                            }
+
+                            propertyGroup.AddProperty("InstallPackageIfMissing", "true");
+                        });
+                }
+                else if (onlyValidateProperty != null)
+                {
+                    UpdateProjectFile(() => ProjectMgr.BuildProject.RemoveProperty(onlyValidateProperty));
+                }
+            }
+            ProjectMgr.SetConfiguration(currentConfig);
+        }
+
+        private void UpdateProjectFile(Action op)
+        {
+            if (!ProjectMgr.QueryEditProjectFile(false))
+            {
+                throw Marshal.GetExceptionForHR(VSConstants.OLE_E_PROMPTSAVECANCELLED);
+            }
+            op();
+
+            ProjectMgr.SetProjectFileDirty(true);
+            var value = ProjectMgr.GetProjectProperty("InstallPackageIfMissing");
+        }
+
+        private void ReplacePackagesToValidate()
+        {
+            ProjectMgr.BuildProject.RemoveItems(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i).ToList());
+
+            foreach (var package in _packagesToValidate)
+                ProjectMgr.BuildProject.AddItem("SitecorePackage", package);
+        }
+
+        internal void MakeDirty()
+        {
+            _updatePackageValidatorProperties = true;
+            IsDirty = true;
+        }
+    }
+}

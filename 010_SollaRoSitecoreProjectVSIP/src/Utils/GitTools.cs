@@ -1,0 +1,80 @@
+/*
+ * Locates a project's Git working tree and manages the .item rule in its .gitattributes. Every
+ * method starts from GetGitRoot, and an empty root means the project is not under Git.
+ */
+using System.IO;
+using System.Linq;
+using System;
+
+namespace SollaRo.SitecoreProject.VSIP.Utils
+{
+	static class GitTools
+	{
+		public static bool IsGitProject(string projectFilePath)
+		{
+			return !string.IsNullOrEmpty(GetGitRoot(projectFilePath));
+		}
+
+		private static string GetGitRoot(string projectFilePath)
+		{
+			var ProjectFileFolder = Path.GetDirectoryName(projectFilePath);
+
+			string d = ProjectFileFolder;
+			// Climbs parent folders until one holds a .git directory: for C:\src\app\web.csproj it
+			// checks C:\src\app, then C:\src, then C:\, and GetDirectoryName of the drive root
+			// returns null, ending the loop.
+			while (!string.IsNullOrEmpty(d))
+			{
+				if (Directory.Exists(Path.Combine(d, ".git")))
+				{
+					return d;
+				}
+				d = Path.GetDirectoryName(d);
+			}
+
+			return "";
+		}
+
+		internal static bool IsGitAttributesCorrect(string projectFilePath)
+		{
+			string GitRoot = GetGitRoot(projectFilePath);
+			if (File.Exists(Path.Combine(GitRoot, ".gitattributes")))
+			{
+				string[] dx = File.ReadAllLines(Path.Combine(GitRoot, ".gitattributes"));
+				// Matches any line starting with "*.item -text", ignoring case, so "*.item -text
+				// eol=lf" also counts, but an indented line does not.
+				return dx.Where(x => x.ToLower().StartsWith("*.item -text")).Any();
+			}
+			return false;
+		}
+
+		internal static void UpdateGitAttributes(string projectFilePath)
+		{
+			string GitRoot = GetGitRoot(projectFilePath);
+			// Appends without checking for an existing rule, so callers check
+			// IsGitAttributesCorrect first to avoid duplicates; the file is created if it is
+			// absent.
+			File.AppendAllLines(Path.Combine(GitRoot, ".gitattributes"), new string[] { "", "", "",
+				"# Do not adjust line endings on Sitecore .item files",
+				"*.item -text" });
+		}
+
+		internal static bool ShowMergeToolConfigurationDialog(string projectFilePath)
+		{
+			if (GitTools.IsGitProject(projectFilePath))
+			{
+				if (SitecoreProjectPackage.TDSSolutionOptions.DontShowItemMergeConfig || Utils.UserSettings.Default.DisableGitWarnings)
+				{
+					return false;
+				}
+				return true;
+			}
+			return false;
+		}
+
+		internal static string GetGitFolder(string projectFilePath)
+		{
+			return Path.Combine(GetGitRoot(projectFilePath), ".git");
+		}
+	}
+}

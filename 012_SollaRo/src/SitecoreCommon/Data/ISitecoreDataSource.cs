@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using SollaRo.SitecoreCommon.Data.Items;
+
+namespace SollaRo.SitecoreCommon.Data
+{
+    internal interface ISitecoreDataSource
+    {
+        string Description { get; }
+        IList<IItem> Items { get; }
+        IEnumerable<TemplateItem> Templates { get; }
+        IItem GetItem(Guid g);
+    }
+}

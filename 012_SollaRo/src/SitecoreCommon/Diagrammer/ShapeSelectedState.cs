@@ -1,0 +1,10 @@
+namespace SollaRo.SitecoreCommon.Diagrammer
+{
+    internal enum ShapeSelectedState
+    {
+        Default,
+        Selected,
+        Base,
+        Derived
+    }
+}

@@ -1,0 +1,11 @@
+namespace SollaRo.SitecoreProject.VSIP.Utils
+{
+	/// <summary>
+	/// Serialization formats.
+	/// </summary>
+	public enum SerializationFormats
+	{
+		Item,
+		YML
+	}
+}

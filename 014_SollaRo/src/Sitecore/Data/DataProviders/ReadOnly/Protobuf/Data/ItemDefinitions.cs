@@ -1,0 +1,8 @@
+using System;
+using System.Collections.Generic;
+namespace Sitecore.Data.DataProviders.ReadOnly.Protobuf.Data
+{
+    public class ItemDefinitions : Dictionary<Guid, ItemRecord>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Sitecore.Data.DataProviders.ReadOnly.Protobuf.Data
+{
+    public class ItemLanguagesData : Dictionary<string, VersionsData>
+    {
+    }
+}

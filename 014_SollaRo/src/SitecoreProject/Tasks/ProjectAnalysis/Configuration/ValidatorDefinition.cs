@@ -1,0 +1,24 @@
+using System.Xml.Linq;
+
+namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis.Configuration
+{
+    public class ValidatorDefinition
+    {
+        public ValidatorDefinition(XElement definition)
+        {
+            this.Definition = definition;
+            this.TypeName = definition.Attribute("type").Value;
+        }
+
+        internal XElement Definition { get; private set; }
+
+        public string TypeName { get; set; }
+        public string ClassName
+        {
+            get
+            {
+                return TypeName.Substring(0, TypeName.IndexOf(','));
+            }
+        }
+    }
+}

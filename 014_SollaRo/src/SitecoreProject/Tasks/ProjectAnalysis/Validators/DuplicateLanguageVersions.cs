@@ -1,0 +1,6 @@
+namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis.Validators
+{
+    public partial class DuplicateLanguageVersions : SystemValidator
+    {
+    }
+}

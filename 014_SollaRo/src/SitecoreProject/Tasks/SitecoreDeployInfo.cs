@@ -1,0 +1,10 @@
+using SollaRo.SitecoreCommon.Data.Items;
+
+namespace SollaRo.SitecoreProject.Tasks
+{
+    public class SitecoreDeployInfo
+    {
+        public IItem ParsedItem;
+        public SitecoreItem Item;
+    }
+}

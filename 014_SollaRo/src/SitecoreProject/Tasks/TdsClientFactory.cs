@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Build.Framework;
+using Microsoft.Build.Utilities;
+using System.ServiceModel;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Reflection;
+using System.Xml.Serialization;
+using ICSharpCode.SharpZipLib.Zip;
+using System.Xml;
+using System.Xml.Schema;
+using SollaRo.SitecoreProject.Tasks.SitecoreConnector;
+using SollaRo.SitecoreProject.VSIP.Utils;
+
+namespace SollaRo.SitecoreProject.Tasks
+{
+    static class TdsClientFactory
+    {
+        internal static FileVersionInfo cachedVersionInfo;
+
+        internal static TdsServiceSoapClient CreateClient(string url, string timeout, TaskLoggingHelper log, SerializationFormats? expectedFormat)
+        {
+            string myAssembly = System.Reflection.Assembly.GetExecutingAssembly().Location;
+
+            Connector<TdsServiceSoapChannel> connector = new Connector<TdsServiceSoapChannel>(
+                string.Format("TDS Deploy v{0}", myAssembly),
+                new Uri(string.Format("{0}/TDS/TdsService.asmx", url)));
+
+            if (url.StartsWith("https://"))
+                ((BasicHttpBinding)connector.Endpoint.Binding).Security.Mode = BasicHttpSecurityMode.Transport;
+
+            int seconds;
+            if (int.TryParse(timeout, out seconds))
+            {
+                connector.Endpoint.Binding.SendTimeout = new TimeSpan(0, 0, seconds);
+                connector.Endpoint.Binding.OpenTimeout = new TimeSpan(0, 0, seconds);
+            }
+
+            TdsServiceSoapClient serviceClient = new TdsServiceSoapClient(connector.Endpoint.Binding, connector.Endpoint.Address);
+
+            FileVersionInfo info = cachedVersionInfo = GetExecutingVersionInfo();
+            VersionInfo versionInfo;
+            try
+            {
+                versionInfo = serviceClient.Version();
+            }
+            catch (EndpointNotFoundException)
+            {
+                throw new Exception(string.Format(ResourceStrings.EndpointNotFoundMessage, connector.Endpoint.Address.Uri));
+            }
+            catch (ProtocolException ex)
+            {
+                if (ex.InnerException != null)
+                    log.LogError(ResourceStrings.ProtocolErrorTitle, ex.InnerException.Message);
+                else
+                    log.LogError(ResourceStrings.ProtocolErrorTitle, ex.Message);
+
+                throw new Exception(ResourceStrings.ProtocolErrorMessage);
+            }
+            catch (FaultException fex)
+            {
+                if (!CheckMaximumFaultExceptions(fex, serviceClient, log, out versionInfo, 5))
+                {
+                    throw;
+                }
+            }
+
+            if (versionInfo.MajorVersion != info.FileMajorPart || versionInfo.MinorVersion != info.FileMinorPart || versionInfo.FileBuild != info.FileBuildPart)
+            {
+                throw new Exception(ResourceStrings.VersionMismatchMessage);
+            }
+
+            if (versionInfo.MajorVersion == 5 && versionInfo.MinorVersion == 8 && versionInfo.FileRevision < 7)
+            {
+                if (expectedFormat != null && expectedFormat.Value == SerializationFormats.YML)
+                {
+                    throw new Exception(ResourceStrings.YmlNotSupportedMessage);
+                }
+
+            }
+            else if (expectedFormat != null)
+            {
+                string serialization = serviceClient.GetSerializationSetting().ToLower();
+                if (expectedFormat.Value == SerializationFormats.YML && serialization != "yml")
+                {
+                    throw new Exception(ResourceStrings.SerializationYmlMismatchMessage);
+
+                }
+                else if (expectedFormat.Value != SerializationFormats.YML && serialization == "yml")
+                {
+                    throw new Exception(ResourceStrings.SerializationMismatchMessage);
+                }
+            }
+
+            return serviceClient;
+        }
+
+        private static bool CheckMaximumFaultExceptions(FaultException fex, TdsServiceSoapClient serviceClient, TaskLoggingHelper log, out VersionInfo versionInfo, int remainingAttempts)
+        {
+            System.ServiceModel.Channels.MessageFault messageFault = fex.CreateMessageFault();
+            if (messageFault != null
+                && messageFault.HasDetail)
+            {
+                var exceptions = MessageFaultDetails(messageFault);
+
+                if (exceptions.ContainsKey(Resources2.StringLookup.Lookup.Invoke(289)))
+                {
+                    var reason = exceptions[Resources2.StringLookup.Lookup.Invoke(289)];
+
+                    try
+                    {
+                        versionInfo = serviceClient.Version();
+                        return true;
+                    }
+                    catch (FaultException innerException)
+                    {
+                        log.LogMessage(MessageImportance.High, $"Too many faults. attempt #{remainingAttempts}");
+                        if (remainingAttempts == 0)
+                        {
+                            versionInfo = null;
+                            return false;
+                        }
+                        else
+                        {
+                            if (!CheckMaximumFaultExceptions(innerException, serviceClient, log, out versionInfo, remainingAttempts - 1))
+                            {
+                                throw;
+                            }
+                            return true;
+                        }
+                    }
+                }
+                else
+                {
+                    versionInfo = null;
+                    return false;
+                }
+            }
+            else
+            {
+                versionInfo = null;
+                return false;
+            }
+        }
+
+        internal static FileVersionInfo GetExecutingVersionInfo()
+        {
+            if (cachedVersionInfo == null)
+                cachedVersionInfo = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            return cachedVersionInfo;
+        }
+
+
+        internal static void InvokeWithLogging(TdsServiceSoapClient serviceClient, Action<string> success)
+        {
+            InvokeWithRetry<string>(serviceClient, (server) =>
+            {
+                success(server);
+
+                return null;
+            });
+        }
+
+        
+
+        private static Dictionary<string, string> MessageFaultDetails(System.ServiceModel.Channels.MessageFault messageFault)
+        {
+            Dictionary<string, string> rtn = new Dictionary<string, string>();
+            using (var reader = messageFault.GetReaderAtDetailContents())
+            {
+                while (!reader.EOF)
+                {
+                    if (reader.NodeType == XmlNodeType.EndElement)
+                    {
+                        reader.ReadEndElement();
+                        continue;
+                    }
+
+                    rtn.Add(reader.LocalName, reader.ReadElementString());
+                }
+            }
+            return rtn;
+        }
+
+
+        internal static Type InvokeWithRetry<Type>(TdsServiceSoapClient serviceClient, Func<string, Type> operation)
+        {
+            try
+            {
+                return operation("");
+            }
+            catch (FaultException fex)
+            {
+                System.ServiceModel.Channels.MessageFault messageFault = fex.CreateMessageFault();
+                if (messageFault != null
+                    && messageFault.HasDetail)
+                {
+                    var exceptions = MessageFaultDetails(messageFault);
+
+                    if (exceptions.ContainsKey(Resources2.StringLookup.Lookup.Invoke(289)))
+                    {
+                        return operation("");
+                    }
+                    else
+                    {
+                        throw;
+                    }
+                }
+                else
+                {
+                    throw;
+                }
+            }
+        }
+
+        internal static DateTime ParseSitecoreDate(string dateTime, DateTime defaultDateTime)
+        {
+            if (dateTime != null)
+            {
+                dateTime = dateTime.Replace(".000", "");
+
+                try
+                {
+                    if (dateTime.Length > 15)
+                    {
+                        if (dateTime[15] == ':')
+                        {
+                            var rest = dateTime.Substring(16);
+                            if (rest.Length > 0)
+                            {
+                                return new DateTime(Calculate_Long(rest));
+                            }
+                        }
+                    }
+
+                    var dateArray = Calculate_DateOnly(dateTime);
+                    if (dateArray == null)
+                        return defaultDateTime;
+                    else if (dateArray.Length >= 6)
+                    {
+                        return new DateTime(
+                            dateArray[0],
+                            dateArray[1],
+                            dateArray[2],
+                            dateArray[3],
+                            dateArray[4],
+                            dateArray[5]);
+                    }
+                    else if (dateArray.Length >= 3)
+                    {
+                        return new DateTime(
+                            dateArray[0],
+                            dateArray[1],
+                            dateArray[2]);
+                    }
+                    else
+                        return defaultDateTime;
+                }
+                catch
+                {
+                }
+            }
+            return defaultDateTime;
+        }
+
+        private static int[] Calculate_DateOnly(string src)
+        {
+            if (src.Length != 8 && src.Length != 15)
+            {
+                return null;
+            }
+            int[] array = new int[6];
+            array[0] = Calculate_Integer(src.Substring(0, 4));
+            array[1] = Calculate_Integer(src.Substring(4, 2));
+            array[2] = Calculate_Integer(src.Substring(6, 2));
+            if (src.Length > 8 && src[8] == 'T')
+            {
+                array[3] = Calculate_Integer(src.Substring(9, 2));
+                array[4] = Calculate_Integer(src.Substring(11, 2));
+                array[5] = Calculate_Integer(src.Substring(13, 2));
+            }
+            return array;
+        }
+
+        private static int Calculate_Integer(string src)
+        {
+            int result;
+            if (int.TryParse(src, out result))
+                return result;
+            return 0;
+        }
+
+        private static long Calculate_Long(object src)
+        {
+            if (src != null)
+            {
+                try
+                {
+                    return Convert.ToInt64(src);
+                }
+                catch
+                {
+                }
+            }
+            return 0;
+        }
+    }
+}

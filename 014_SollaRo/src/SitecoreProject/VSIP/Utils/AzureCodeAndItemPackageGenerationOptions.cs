@@ -1,0 +1,13 @@
+namespace SollaRo.SitecoreProject.VSIP.Utils
+{
+    enum AzureCodeAndItemPackageGenerationOptions
+    {
+        CodeAndItems,
+
+        CodeOnly,
+
+        ItemOnly,
+
+        CMCDPackages,
+    }
+}

@@ -1,0 +1,13 @@
+namespace SollaRo.SitecoreProject.VSIP.Utils
+{
+    internal enum AzureCodeAndItemPackageGenerationOptions
+    {
+        CodeAndItems,
+
+        CodeOnly,
+
+        ItemOnly,
+
+        CMCDPackages
+    }
+}

@@ -1,0 +1,9 @@
+namespace SollaRo.SitecoreProject.VSIP.Utils
+{
+    public enum SerializationFormats
+    {
+        Item,
+
+        YML,
+    }
+}

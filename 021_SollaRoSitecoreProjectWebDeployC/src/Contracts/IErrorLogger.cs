@@ -1,0 +1,7 @@
+namespace SollaRo.SitecoreProject.WebDeployClient.Contracts
+{
+    internal interface IErrorLogger
+  {
+    void LogError(string message);
+  }
+}

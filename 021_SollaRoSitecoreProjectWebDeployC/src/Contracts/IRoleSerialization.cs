@@ -1,0 +1,7 @@
+namespace SollaRo.SitecoreProject.WebDeployClient.Contracts
+{
+  internal interface IRoleSerialization
+  {
+    void LoadRole(string roleText);
+  }
+}

@@ -1,0 +1,9 @@
+namespace SollaRo.SitecoreProject.WebDeployClient.Contracts
+{
+  public enum ItemDeploymentOptions
+  {
+    DeployOnce,
+    AlwaysUpdate,
+    NeverDeploy
+  }
+}

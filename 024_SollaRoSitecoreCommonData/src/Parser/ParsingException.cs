@@ -1,0 +1,12 @@
+using System;
+
+namespace SollaRo.SitecoreCommon.Data.Parser
+{
+    public class ParsingException : ApplicationException
+    {        
+        public ParsingException(string message)
+            : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,637 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SollaRo.SitecoreCommon.Data.Items;
+using SollaRo.SitecoreItemMerge.ViewModel.Contracts;
+using SollaRo.SitecoreItemMerge.ViewModel;
+using SollaRo.SitecoreItemMerge.Comparer;
+using SG = SollaRo.SitecoreItemMerge.Resources.Strings;
+
+namespace SollaRo.SitecoreItemMerge.DataLayer
+{
+    public class CompareAndMergeEngine
+    {
+        public void LoadItems(IItem baseItem, IItem sourceItem, IItem targetItem)
+        {
+            _comparedItems = new List<ISplittableTreeItem>();
+            _resolvedItems = new List<IResolvedTreeItem>();
+            _fieldXref = new Dictionary<FieldKey, ResolvedValueView>();
+            _propertyXref = new Dictionary<string, ResolvedPropertyView>();
+            _fieldUndo = new Dictionary<FieldKey, ResolvedValueView>();
+            _propertyUndo = new Dictionary<string, ResolvedPropertyView>();
+
+            _baseItem = baseItem;
+            CompareProperties(baseItem, sourceItem, targetItem);
+            CompareFields(baseItem, sourceItem, targetItem);
+        }
+
+        private static ComparePropertyView CompareProperty(string propertyName, string baseValue, string sourceValue, string targetValue)
+        {
+            ComparePropertyView ret = new ComparePropertyView();
+            ret.CompareState = CompareStrings(baseValue, sourceValue, targetValue);
+            ret.Name = propertyName;
+            ret.SourceValue = sourceValue;
+            ret.TargetValue = targetValue;
+            return ret;
+        }
+
+        private static FieldCompareState CompareStrings(string baseValue, string sourceValue, string targetValue)
+        {
+            //Base == Source, Base == Target, Source == Target
+            if (baseValue != null)
+            {
+                if (baseValue == sourceValue)
+                {
+                    //source value equals base value
+                    if (baseValue == targetValue)
+                    {
+                        //target value equals base value
+                        return FieldCompareState.Same;
+                    }
+                    else
+                    {
+                        if (targetValue != null)
+                        {
+                            //target value is not null and it is not the same as base
+                            return FieldCompareState.TargetDifferent;
+                        }
+                        else
+                        {
+                            //null target value is not the same as non-null base value.
+                            return FieldCompareState.TargetRemove;
+                        }
+                    }
+                }
+                else
+                {
+                    if (sourceValue != null)
+                    {
+                        //base value does not equal source value and source value is not null
+                        if (baseValue == targetValue)
+                        {
+                            //source value is different from base value.  Target value is the same as base value.
+                            return FieldCompareState.SourceDifferent;
+                        }
+                        else
+                        {
+                            if (targetValue != null)
+                            {
+                                //base does not equal target, source does not equal base, target is not null
+                                if (sourceValue != targetValue)
+                                {
+                                    //base, source, and target are all different from each other
+                                    return FieldCompareState.BothDifferentFromEachOther;
+                                }
+                                else
+                                {
+                                    //base, source, and target are all different from base
+                                    return FieldCompareState.BothDifferentFromBase;
+                                }
+                            }
+                            else
+                            {
+                                //target is null
+                                return FieldCompareState.ChangeSourceRemoveTarget;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        //source is null
+                        if (targetValue != null)
+                        {
+                            if (targetValue == baseValue)
+                            {
+                                //source is null
+                                return FieldCompareState.SourceRemove;
+                            }
+                            else
+                            {
+                                //source is null and is not the same as base.
+                                return FieldCompareState.RemoveSourceChangeTarget;
+                            }
+                        }
+                        else
+                        {
+                            //source and target are null
+                            return FieldCompareState.RemoveBoth;
+                        }
+                    }
+                }
+            }
+            else
+            {
+                //base value is not present
+                if (sourceValue != null)
+                {
+                    //base value is not present but source value is.
+                    if (targetValue != null)
+                    {
+                        //base value is not present but source value and target values are.
+                        if (sourceValue == targetValue)
+                        {
+                            //base value is not present but source value equals target value.
+                            return FieldCompareState.AddBothSame;
+                        }
+                        else
+                        {
+                            //base value is not present but source value differs from target value.
+                            return FieldCompareState.AddBothDifferent;
+                        }
+                    }
+                    else
+                    {
+                        //base value is not present, source value is present, target value is not present.
+                        return FieldCompareState.SourceAdd;
+                    }
+                }
+                else
+                {
+                    //base value is not present.  source is not present.  
+                    return FieldCompareState.TargetAdd;
+                }
+            }
+        }
+
+        public IEnumerable<ISplittableTreeItem> GetCompareResult()
+        {
+            return _comparedItems;
+        }
+
+        public IEnumerable<IResolvedTreeItem> GetResolvedResult()
+        {
+            return _resolvedItems;
+        }
+
+        private void CompareFields(IItem baseItem, IItem sourceItem, IItem targetItem)
+        {
+            //fields may be
+            //not in any of the 3 items is not possible - not represented in data as they don't exist
+            //only in base item
+            //not in source but in target
+            //in source not in target
+            //in all same value
+            //in all with different source
+            //in all with different target
+            //in all with both different which is a merge conflict
+
+            //key value pair
+            //base is one member of the pair of dictionaries
+            var baseFields = baseItem.Fields.GroupBy(
+                                    f => new { Language = f.Language, Version = f.Version }
+                                    )
+                                    .ToDictionary(grp => grp.Key);
+
+            var sourceFields = sourceItem.Fields.GroupBy(
+                                    f => new { Language = f.Language, Version = f.Version }
+                                    )
+                                    .ToDictionary(grp => grp.Key);
+
+            var targetFields = targetItem.Fields.GroupBy(
+                                    f => new { Language = f.Language, Version = f.Version }
+                                    )
+                                    .ToDictionary(grp => grp.Key);
+
+            //now union them all
+            var languageVersionKeys = baseFields.Keys.Union(sourceFields.Keys).Union(targetFields.Keys)
+                                                     .Select(k => k).Distinct()
+                                                     .OrderBy(o => o.Language + (o.Version.HasValue ? o.Version.Value.ToString() : "0"));
+
+            //loop through each key
+            CompareFolderView comparedLanguageFolder = null;
+            ResolvedFolderView resolvedLanguageFolder = null;
+            foreach (var k in languageVersionKeys)
+            {
+                var baseField = baseFields.ContainsKey(k) ? baseFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
+                var sourceField = sourceFields.ContainsKey(k) ? sourceFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
+                var targetField = targetFields.ContainsKey(k) ? targetFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
+                //now union the field ids and see what we get.
+                var fieldIDs = baseField.Keys.Union(sourceField.Keys).Union(targetField.Keys).Select(id => id).Distinct();
+                
+
+                //loop for create view items
+                List<CompareFieldView> compareFieldViews = new List<CompareFieldView>();
+                List<ResolvedValueView> resolvedValueViews = new List<ResolvedValueView>();
+
+                foreach (var f in fieldIDs)
+                {
+                    var sjf = sourceField.ContainsKey(f) ? sourceField[f] : null;
+                    var tjf = targetField.ContainsKey(f) ? targetField[f] : null;
+                    var bjf = baseField.ContainsKey(f) ? baseField[f] : null;
+
+                    var bjv = baseField.ContainsKey(f) ? baseField[f].Value : null;
+                    var sjv = sjf != null ? sjf.Value : null;
+                    var tjv = tjf != null ? tjf.Value : null;
+
+                    CompareFieldView fieldView = new CompareFieldView();
+                    fieldView.CompareState = CompareStrings(bjv, sjv, tjv);
+                    fieldView.Id = f.ToString("B");
+                    fieldView.SourceName = sjf != null ? sjf.Name : GetFieldName(sjf, tjf, bjf);
+                    fieldView.SourceValue = sjv;
+                    fieldView.TargetName = tjf != null ? tjf.Name : GetFieldName(sjf, tjf, bjf);
+                    fieldView.TargetValue = tjv;
+                    fieldView.Language = k.Language;
+                    fieldView.Version = k.Version;
+                    fieldView.BaseValue = bjv;
+
+                    compareFieldViews.Add(fieldView);
+
+                    string fieldName;
+                    string fieldValue = null;
+                    if (bjf == null)
+                    {
+                        if (sjf == null)
+                        {
+                            fieldName = tjf.Name;
+                        }
+                        else
+                        {
+                            fieldName = sjf.Name;
+                        }
+                    }
+                    else
+                    {
+                        fieldName = bjf.Name;
+                        fieldValue = bjf.Value;
+                    }
+
+                    //now add the resolved item
+                    FieldKey kf = new FieldKey();
+                    kf.Id = f;
+                    kf.Language = k.Language;
+                    kf.Version = k.Version;
+
+                    if (_fieldXref.ContainsKey(kf))
+                    {
+                        throw new InvalidOperationException(
+                            string.Format(SG.DuplicateKey, kf.Id, kf.Language, kf.Version, baseItem.Path)
+                            );
+                    }
+
+                    var rf = new ResolvedValueView();
+                    rf.Id = f.ToString("B");
+                    rf.MergeState = fieldView.CompareState == FieldCompareState.Same ? MergeState.Same : (bjf == null ? MergeState.ResolvedMissing : MergeState.Unresolved);
+                    rf.Name = fieldName;
+                    rf.Value = fieldValue;
+                    rf.Field = bjf;
+
+                    fieldView.ResolvedTreeItem = rf;
+
+                    _fieldXref.Add(kf, rf);
+
+                    resolvedValueViews.Add(rf);
+                }
+
+                CreateFoldersForItems(ref comparedLanguageFolder, ref resolvedLanguageFolder, k.Language, k.Version, compareFieldViews, resolvedValueViews);
+            }
+
+        }
+
+        private string GetFieldName(SollaRo.SitecoreCommon.Data.Fields.Field sourceField, SollaRo.SitecoreCommon.Data.Fields.Field targetField, SollaRo.SitecoreCommon.Data.Fields.Field baseField)
+        {
+            if (sourceField == null)
+            {
+                if (targetField == null)
+                {
+                    if (baseField == null)
+                    {
+                        return null;
+                    }
+                    else
+                    {
+                        return baseField.Name;
+                    }
+                }
+                else
+                {
+                    return targetField.Name;
+                }
+            }
+            else
+            {
+                return sourceField.Name;
+            }
+        }
+
+        private void CreateFoldersForItems(ref CompareFolderView comparedLanguageFolder, ref ResolvedFolderView resolvedLanguageFolder, string language, int? version, List<CompareFieldView> comparedFields, List<ResolvedValueView> resolvedFields)
+        {
+            //items are the merge language / merge version / merge name now been set.  
+            //add them to their own special folder.  
+
+            CompareFolderView comparedVersionFolder;
+            ResolvedFolderView resolvedVersionFolder;
+
+            if (language == null && version == null)
+            {
+                //shared folder
+                comparedVersionFolder = new CompareFolderView();
+                comparedVersionFolder.Name = SG.SharedFolderName;
+
+                resolvedVersionFolder = new ResolvedFolderView();
+                resolvedVersionFolder.MergeState = MergeState.Same;
+                resolvedVersionFolder.Name = SG.SharedFolderName;
+
+                //hook resolved item to its compared item for easy update later
+                comparedVersionFolder.ResolvedTreeItem = resolvedVersionFolder;
+
+                //add to collections
+                _comparedItems.Add(comparedVersionFolder);
+                _resolvedItems.Add(resolvedVersionFolder);
+            }
+            else
+            {
+                if (comparedLanguageFolder == null || comparedLanguageFolder.FolderValue != language)
+                {
+                    //new language folder
+                    comparedLanguageFolder = new CompareFolderView();
+                    comparedLanguageFolder.FolderValue = language;
+                    comparedLanguageFolder.Name = SG.LanguageFolderName;
+
+                    resolvedLanguageFolder = new ResolvedFolderView();
+                    resolvedLanguageFolder.MergeState = MergeState.Same;
+                    resolvedLanguageFolder.Name = SG.LanguageFolderName;
+                    resolvedLanguageFolder.Value = language;
+
+                    //hook resolved item to its compared item for easy update later
+                    comparedLanguageFolder.ResolvedTreeItem = resolvedLanguageFolder;
+
+                    //add to collections
+                    _comparedItems.Add(comparedLanguageFolder);
+                    _resolvedItems.Add(resolvedLanguageFolder);
+                }
+                
+                //add the version folder to language folder
+                comparedVersionFolder = new CompareFolderView();
+                comparedVersionFolder.Name = SG.VersionedFieldsFolderName;
+                comparedVersionFolder.FolderValue = version.Value.ToString();
+
+                resolvedVersionFolder = new ResolvedFolderView();
+                resolvedVersionFolder.MergeState = MergeState.Same;
+                resolvedVersionFolder.Name = SG.VersionedFieldsFolderName;
+                resolvedVersionFolder.Value = version.Value.ToString();
+
+                //hook resolved item to its compared item for easy update later
+                comparedVersionFolder.ResolvedTreeItem = resolvedVersionFolder;
+                
+                //add to collections
+                comparedLanguageFolder.Items.Add(comparedVersionFolder);
+                resolvedLanguageFolder.Items.Add(resolvedVersionFolder);
+            }
+
+            foreach (var f in comparedFields.OrderBy(f => f.SourceName + f.TargetName))
+            {
+                comparedVersionFolder.Items.Add(f);
+            }
+
+            foreach (var f in resolvedFields.OrderBy(f => f.Name))
+            {
+                resolvedVersionFolder.Items.Add(f);
+            }
+        }
+        private void CompareProperties(IItem baseItem, IItem sourceItem, IItem targetItem)
+        {
+            CompareFolderView propertyFolder = new CompareFolderView();
+            propertyFolder.Name = Resources.Strings.PropertiesFolderName;
+
+            ResolvedFolderView resolvedPropertiesFolder = new ResolvedFolderView();
+            resolvedPropertiesFolder.Name = Resources.Strings.PropertiesFolderName;
+            resolvedPropertiesFolder.MergeState = MergeState.Same;
+            //link to resolved item
+            propertyFolder.ResolvedTreeItem = resolvedPropertiesFolder;
+
+            //add compare result and editable set
+            _comparedItems.Add(propertyFolder);
+            _resolvedItems.Add(resolvedPropertiesFolder);
+
+            foreach (var n in baseItem.Properties.Keys.Union(sourceItem.Properties.Keys)
+                                                      .Union(targetItem.Properties.Keys)
+                                                      .Select(n => n).Distinct()
+                                                      )
+            {
+
+                var baseValue = baseItem.Properties.ContainsKey(n) ? baseItem.Properties[n] : null;
+                var sourceValue = sourceItem.Properties.ContainsKey(n) ? sourceItem.Properties[n] : null;
+                var targetValue = targetItem.Properties.ContainsKey(n) ? targetItem.Properties[n] : null;
+
+                var compareProp = CompareProperty(n, baseValue, sourceValue, targetValue);
+                propertyFolder.Items.Add(compareProp);
+
+                ResolvedPropertyView resolvedPropsView = new ResolvedPropertyView();
+                resolvedPropsView.Name = n;
+                resolvedPropsView.Value = baseValue;
+                resolvedPropsView.MergeState = compareProp.CompareState == FieldCompareState.Same ? MergeState.Same : MergeState.Unresolved;
+
+                //set xref and add folder
+                compareProp.ResolvedTreeItem = resolvedPropsView;
+                resolvedPropertiesFolder.Items.Add(resolvedPropsView);
+
+                if (_propertyXref.ContainsKey(n))
+                {
+                    throw new Exception("Duplicate property name '" + n + "' found.");
+                }
+
+                _propertyXref.Add(n, resolvedPropsView);
+            }
+        }
+
+        public void SelectPropertyValue(string propertyName, string newValue)
+        {
+            if(!_propertyXref.ContainsKey(propertyName))
+            {
+                throw new Exception("Unknown property name");
+            }
+
+            var rpv = _propertyXref[propertyName];
+            //save the undo information
+            if (!_propertyUndo.ContainsKey(propertyName))
+            {
+                _propertyUndo.Add(propertyName, new ResolvedPropertyView() { MergeState = rpv.MergeState, Name = rpv.Name, Value = rpv.Value });
+            }
+
+            rpv.Value = newValue;
+            rpv.MergeState = MergeState.Resolved;
+
+            //set the value in the base item
+            _baseItem.Properties[rpv.Name] = newValue;
+        }
+
+        public void UnselectPropertyValue(string propertyName)
+        {
+            if (!_propertyXref.ContainsKey(propertyName))
+            {
+                throw new Exception("Unknown property name");
+            }
+            else if (!_propertyUndo.ContainsKey(propertyName))
+            {
+                throw new Exception("No undo information found");
+            }
+
+            var rpv = _propertyXref[propertyName];
+            //get the undo information
+            var rpv_Undo = _propertyUndo[propertyName];
+
+            rpv.MergeState = rpv_Undo.MergeState;
+            rpv.Value = rpv_Undo.Value;
+
+            //set the base item value
+            _baseItem.Properties[rpv.Name] = rpv_Undo.Value;
+        }
+
+        private class FieldKey : IEquatable<FieldKey>
+        {
+            public Guid Id { get; set; }
+            public int? Version { get; set; }
+            public string Language { get; set; }
+
+            public bool Equals(FieldKey other)
+            {
+                //test for equality every individual property
+                return Id == other.Id && Version == other.Version && Language == other.Language;
+            }
+
+            public override int GetHashCode()
+            {
+                //do we have a language field ??
+                if (Version.HasValue)
+                {
+                    if (Language != null)
+                    {
+                        return Id.GetHashCode() ^ Version.GetHashCode() ^ Language.GetHashCode();
+                    }
+                    else
+                    {
+                        //no language field but version contained.
+                        return Id.GetHashCode() ^ Version.GetHashCode();
+                    }
+                }
+                else
+                {
+                    //no version
+                    if (Language != null)
+                    {
+                        return Id.GetHashCode() ^ Language.GetHashCode();
+                    }
+                    else
+                    {
+                        //no language or version
+                        return Id.GetHashCode();
+                    }
+                }
+            }
+        }
+
+        public ResolvedValueView SelectFieldValue(Guid id, string fieldName, string language, int? version, string newValue)
+        {
+            FieldKey key = new FieldKey();
+            key.Id = id;
+            key.Language = language;
+            key.Version = version;
+
+            if (!_fieldXref.ContainsKey(key))
+            {
+                throw new Exception("Field not found in engine");
+            }
+
+            var rv = _fieldXref[key];
+
+            if (!_fieldUndo.ContainsKey(key))
+            {
+                //save the undo
+                _fieldUndo.Add(key, new ResolvedValueView()
+                {
+                    Id = rv.Id,
+                    MergeState = rv.MergeState,
+                    Name = rv.Name,
+                    Value = rv.Value,
+                    Field = rv.Field
+                });
+            }
+
+            rv.Value = newValue;
+            rv.Name = fieldName;
+            if (newValue == null)
+            {
+                //remove the field
+                _baseItem.Fields.Remove(rv.Field);
+                rv.Field = null;
+                rv.MergeState = MergeState.ResolvedMissing;
+            }
+            else
+            {
+                //set it to resolved
+                rv.MergeState = MergeState.Resolved;
+
+                //does the base item contain this field
+                if (rv.Field != null)
+                {
+                    rv.Field.Value = newValue;
+                    rv.Field.Name = fieldName;
+                }
+                else
+                {
+                    //add it
+                    var baseField = new SollaRo.SitecoreCommon.Data.Fields.Field()
+                    {
+                        Name = fieldName, Language = language, Version = version, ID = id, Value = newValue
+                    };
+
+                    rv.Field = baseField;
+                    _baseItem.Fields.Add(baseField);
+                }
+            }
+
+            return rv;
+        }
+
+        public ResolvedValueView UnselectFieldValue(Guid id, string language, int? version)
+        {
+            FieldKey key = new FieldKey();
+            key.Id = id;
+            key.Language = language;
+            key.Version = version;
+
+            if (!_fieldXref.ContainsKey(key))
+            {
+                throw new Exception("Field not found in engine");
+            }
+            else if(!_fieldUndo.ContainsKey(key))
+            {
+                throw new Exception("Undo info not found");
+            }
+
+            var rv = _fieldXref[key];
+            var ru = _fieldUndo[key];
+            rv.Value = ru.Value;
+            rv.Name = ru.Name;
+            rv.MergeState = ru.MergeState;
+
+            var currentf = rv.Field;
+            rv.Field = ru.Field;
+            if (rv.Field != null)
+            {
+                rv.Field.Value = ru.Value;
+                rv.Field.Name = ru.Name;
+            }
+            else
+            {
+                //remove the item in base
+                _baseItem.Fields.Remove(currentf);
+            }
+
+            return rv;
+        }
+
+        private List<ISplittableTreeItem> _comparedItems;
+        private List<IResolvedTreeItem> _resolvedItems;
+        private Dictionary<string, ResolvedPropertyView> _propertyXref;
+        private Dictionary<FieldKey, ResolvedValueView> _fieldXref;
+        
+        //Undo information
+        private Dictionary<FieldKey, ResolvedValueView> _fieldUndo;
+        private Dictionary<string, ResolvedPropertyView> _propertyUndo;
+
+        private IItem _baseItem;
+    }
+
+    
+}

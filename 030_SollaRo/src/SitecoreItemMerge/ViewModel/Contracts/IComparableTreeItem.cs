@@ -1,0 +1,9 @@
+namespace SollaRo.SitecoreItemMerge.ViewModel.Contracts
+{
+	interface IComparableTreeItem
+	{
+		FieldCompareState CompareState { get; set; }
+		string SourceTooltip { get; set; }
+		string TargetTooltip { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace SollaRo.SitecoreItemMerge.ViewModel.Contracts
+{
+    public enum MergeState
+    {
+        Same,
+        UnResolved,
+        UnResolvedMissing,
+        Resolved,
+        ResolvedMissing
+    }
+}
