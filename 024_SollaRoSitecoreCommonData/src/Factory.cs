@@ -21,6 +21,16 @@ namespace SollaRo.SitecoreCommon.Data
 		/// </returns>
 		public static Role GetRole(string content)
 		{
+			if (content.StartsWith("----role----"))
+			{
+				return Parser.Parsers.ItemFileParser.ParseRole(content);
+			}
+
+			if (content.StartsWith("---"))
+			{
+				return Parser.Parsers.YmlFileParser.ParseRole(content);
+			}
+
 			using (StringReader sr = new StringReader(content))
 			{
 				var role = new Role { RawText = content };

@@ -58,7 +58,7 @@ namespace SollaRo.SitecoreCommon.Data
         private void parseDirectory(string currentDirectory, IItem parent)
         {
             DirectoryInfo di = new DirectoryInfo(currentDirectory);
-            FileInfo[] files = di.GetFiles(Extensions.ITEM_FILE_EXTENSION);
+            FileInfo[] files = di.GetFiles("*" + Extensions.ITEM_FILE_EXTENSION);
 
             // parse each item file
             foreach (FileInfo fileInfo in files)
@@ -80,7 +80,7 @@ namespace SollaRo.SitecoreCommon.Data
                 }
 
                 // keep track of directories already parsed
-                string subDirectoryName = fileInfo.DirectoryName + @"\" + fileInfo.Name.Replace(Extensions.ITEM_FILE_EXTENSION, "");
+                string subDirectoryName = Path.Combine(fileInfo.DirectoryName, fileInfo.Name.Replace(Extensions.ITEM_FILE_EXTENSION, ""));
                 if (Directory.Exists(subDirectoryName))
                 {
                     parseDirectory(subDirectoryName, item);

@@ -3,8 +3,10 @@ namespace SollaRo.SitecoreCommon.Data
     using System;
     using System.Collections.Generic;
 
-    internal static class Extensions
+    public static class Extensions
     {
+        public const string ITEM_FILE_EXTENSION = ".item";
+
         public static IEnumerable<TSource> SelectRecursive<TSource>(this IEnumerable<TSource> source, Func<TSource, IEnumerable<TSource>> recursiveSelector)
         {
             var stack = new Stack<IEnumerator<TSource>>();

@@ -4,7 +4,7 @@ using SollaRo.SitecoreCommon.Data.Items;
 
 namespace SollaRo.SitecoreCommon.Data
 {
-    internal interface ISitecoreDataSource
+    public interface ISitecoreDataSource
     {
         string Description { get; }
         IList<IItem> Items { get; }

@@ -5,7 +5,7 @@ namespace SollaRo.SitecoreCommon.Data.Fields
     using System.Diagnostics;
 
     [DebuggerDisplay("{Name} [{Language}-{Version}]: {Value}")]
-    internal class Field
+    public class Field
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private int? _contentLength;

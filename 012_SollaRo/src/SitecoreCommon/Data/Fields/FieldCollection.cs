@@ -3,7 +3,7 @@ namespace SollaRo.SitecoreCommon.Data.Fields
     using System;
     using System.Collections.Generic;
 
-    internal class FieldCollection : List<Field>
+    public class FieldCollection : List<Field>
     {
 
         public string this[string name]

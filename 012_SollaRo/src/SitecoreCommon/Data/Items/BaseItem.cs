@@ -9,7 +9,7 @@ namespace SollaRo.SitecoreCommon.Data.Items
 
     [DebuggerDisplay("{Name}")]
     [DebuggerStepThrough]
-    internal class BaseItem : IItem
+    public class BaseItem : IItem
     {
         const string REMOVED = @"**** Large content removed ****";
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace SollaRo.SitecoreCommon.Data.Items
 {
-    internal interface IItem
+    public interface IItem
     {
         ISitecoreDataSource DataSource { get; }
         string Name { get; }

@@ -3,7 +3,7 @@ namespace SollaRo.SitecoreCommon.Data.Items
     using System;
     using System.Collections.Generic;
 
-    internal class PropertyCollection : Dictionary<string, string>
+    public class PropertyCollection : Dictionary<string, string>
     {
         /// <summary>
         /// Gets or sets the value of a property, if it exists returns an empty string otherwise

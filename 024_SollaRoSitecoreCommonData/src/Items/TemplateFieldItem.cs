@@ -1,0 +1,10 @@
+namespace SollaRo.SitecoreCommon.Data.Items
+{
+    public class TemplateFieldItem : BaseItem
+    {
+        public TemplateFieldItem(ISitecoreDataSource dataSource)
+            : base(dataSource)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using System.Reflection;
+using SyreVan.Library.LicenseManager;
+
+[assembly: AssemblyTitle("SollaRo.SitecoreCommon.Data")]
+[assembly: AssemblyVersion("1.0.0.0")]
+[assembly: SyreVanProduct("Sitecore Visual Studio Integration 2.0")]
