@@ -8,6 +8,7 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace SollaRo.Controls.Support
 {
@@ -43,7 +44,7 @@ namespace SollaRo.Controls.Support
         /// an unset string reads as null and an unset Guid as Guid.Empty. A name must always be
         /// used with the same T, or the cast throws.
         /// </summary>
-        protected T GetManagedValue<T>(string propertyName)
+        protected T GetManagedValue<T>([CallerMemberName] string propertyName = null)
         {
             if(managedFields == null)
             {
@@ -80,6 +81,14 @@ namespace SollaRo.Controls.Support
             OnPropertyChanged(propertyName);
             OnManagedValueChanged(propertyName);
             return true;
+        }
+
+        /// <summary>
+        /// Stores the value under the name of the calling property.
+        /// </summary>
+        protected bool SetManagedValue<T>(T value, [CallerMemberName] object propertyName = null)
+        {
+            return SetManagedValue((string)propertyName, value);
         }
 
         protected virtual void OnManagedValueChanged(string propertyName) { }

@@ -4,7 +4,6 @@ using System.Linq;
 using SollaRo.SitecoreCommon.Data.Items;
 using SollaRo.SitecoreItemMerge.ViewModel.Contracts;
 using SollaRo.SitecoreItemMerge.ViewModel;
-using SollaRo.SitecoreItemMerge.Comparer;
 using SG = SollaRo.SitecoreItemMerge.Resources.Strings;
 
 namespace SollaRo.SitecoreItemMerge.DataLayer
@@ -270,7 +269,7 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
 
                     var rf = new ResolvedValueView();
                     rf.Id = f.ToString("B");
-                    rf.MergeState = fieldView.CompareState == FieldCompareState.Same ? MergeState.Same : (bjf == null ? MergeState.ResolvedMissing : MergeState.Unresolved);
+                    rf.MergeState = fieldView.CompareState == FieldCompareState.Same ? MergeState.Same : (bjf == null ? MergeState.ResolvedMissing : MergeState.UnResolved);
                     rf.Name = fieldName;
                     rf.Value = fieldValue;
                     rf.Field = bjf;
@@ -419,7 +418,7 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
                 ResolvedPropertyView resolvedPropsView = new ResolvedPropertyView();
                 resolvedPropsView.Name = n;
                 resolvedPropsView.Value = baseValue;
-                resolvedPropsView.MergeState = compareProp.CompareState == FieldCompareState.Same ? MergeState.Same : MergeState.Unresolved;
+                resolvedPropsView.MergeState = compareProp.CompareState == FieldCompareState.Same ? MergeState.Same : MergeState.UnResolved;
 
                 //set xref and add folder
                 compareProp.ResolvedTreeItem = resolvedPropsView;

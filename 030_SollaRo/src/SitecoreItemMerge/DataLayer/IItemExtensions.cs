@@ -46,7 +46,7 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
                 }
             }
 
-            foreach (var languageVersion in languageVersions)
+            foreach (var languageVersion in languageVersions.OrderBy(lv => lv.Language != null || lv.Version != null))
             {
                 if (languageVersion.Language != null && languageVersion.Version != null)
                 {

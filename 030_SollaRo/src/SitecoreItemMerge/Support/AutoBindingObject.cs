@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace SollaRo.SitecoreItemMerge.Support
 {
@@ -17,7 +18,7 @@ namespace SollaRo.SitecoreItemMerge.Support
             PropertyChangingEventHandler eventHandler = PropertyChanging;
             if (eventHandler != null) eventHandler(this, new PropertyChangingEventArgs(propertyName));
         }
-        protected T GetManagedValue<T>(string propertyName)
+        protected T GetManagedValue<T>([CallerMemberName] string propertyName = null)
         {
             if (managedFields == null)
             {
@@ -48,6 +49,13 @@ namespace SollaRo.SitecoreItemMerge.Support
             OnPropertyChanged(propertyName);
             OnManagedValueChanged(propertyName);
             return true;
+        }
+        /// <summary>
+        /// Stores the value under the name of the calling property.
+        /// </summary>
+        protected bool SetManagedValue<T>(T value, [CallerMemberName] object propertyName = null)
+        {
+            return SetManagedValue((string)propertyName, value);
         }
         protected virtual void OnManagedValueChanged(string propertyName)
         {

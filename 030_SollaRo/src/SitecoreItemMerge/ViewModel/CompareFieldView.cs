@@ -1,6 +1,5 @@
 using SollaRo.SitecoreItemMerge.ViewModel.Base;
 using SollaRo.SitecoreItemMerge.ViewModel.Contracts;
-using SollaRo.SitecoreItemMerge.ViewModel.Support;
 using System;
 
 namespace SollaRo.SitecoreItemMerge.ViewModel

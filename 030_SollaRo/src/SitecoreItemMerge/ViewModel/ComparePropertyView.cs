@@ -1,6 +1,5 @@
 using SollaRo.SitecoreItemMerge.ViewModel.Base;
 using SollaRo.SitecoreItemMerge.ViewModel.Contracts;
-using SollaRo.SitecoreItemMerge.ViewModel.Support;
 
 namespace SollaRo.SitecoreItemMerge.ViewModel
 {

@@ -28,6 +28,8 @@ namespace SollaRo.SitecoreProject.VSIP.Telemetry
         VSVersion2017,
         VSVersion2019,
         SyncMergeDialog,
+        RanSitecoreCompareTool,
+        UsedSitecoreCompareToolFieldEditor,
 
         AutoSyncEnabled = 100,
         ContentSyncEnabled,
