@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SollaRo.Razl.Service.RazlService, SollaRo.Razl.Service" %>
