@@ -28,6 +28,7 @@ using Sitecore.Search;
 using Sitecore.Caching;
 using Sitecore.StringExtensions;
 using Sitecore.Links;
+using SollaRo.SitecoreProject.VSIP.Utils;
 using SollaRo.Razl.Service.Data;
 using SollaRo.Razl.Service.Models;
 

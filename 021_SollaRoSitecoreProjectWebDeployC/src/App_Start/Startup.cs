@@ -1,4 +1,3 @@
-using Microsoft.Web.Infrastructure.DynamicModuleHelper;
 using Sitecore.IO;
 using System.Web;
 using System.Web.Http;
@@ -17,7 +16,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.App_Start
 
     private static void InstallStartupHttpModule()
     {
-      DynamicModuleUtility.RegisterModule(typeof(HttpStartupModule));
+      HttpApplication.RegisterModule(typeof(HttpStartupModule));
     }
 
     private static void RegisterWebApi(HttpApplication context)

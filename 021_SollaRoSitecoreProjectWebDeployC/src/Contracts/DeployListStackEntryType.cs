@@ -4,6 +4,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Contracts
   {
     SitecoreParent,
     LocalParent,
+    RemoteParent,
     Child,
     StandardValues,
     BaseTemplate,

@@ -1,7 +1,7 @@
-namespace SollaRo.Razl.Service
+namespace SollaRo.SitecoreProject.VSIP.Utils
 {
     /// <summary>
-    /// Running CRC-32 (IEEE 802.3, reflected polynomial 0xEDB88320) over all data added so far.
+    /// CRC-32 (IEEE 802.3) over data added in pieces; Crc32Value is the checksum of all data added so far.
     /// </summary>
     public class Crc32
     {
@@ -19,22 +19,22 @@ namespace SollaRo.Razl.Service
 
         public uint Crc32Value
         {
-            get { return ~_crc; }
+            get { return _crc ^ 0xFFFFFFFF; }
         }
 
         private static uint[] CreateTable()
         {
-            uint[] table = new uint[256];
+            var result = new uint[256];
             for (uint i = 0; i < 256; i++)
             {
-                uint c = i;
-                for (int k = 0; k < 8; k++)
+                uint value = i;
+                for (int bit = 0; bit < 8; bit++)
                 {
-                    c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+                    value = (value & 1) != 0 ? 0xEDB88320 ^ (value >> 1) : value >> 1;
                 }
-                table[i] = c;
+                result[i] = value;
             }
-            return table;
+            return result;
         }
     }
 }
