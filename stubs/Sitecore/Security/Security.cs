@@ -17,7 +17,7 @@ namespace Sitecore.Security.Accounts
         public bool IsAdministrator { get; set; }
     }
 
-    public class Role
+    public partial class Role
     {
         private static readonly Dictionary<string, Role> Roles = new Dictionary<string, Role>(StringComparer.OrdinalIgnoreCase);
 
