@@ -26,7 +26,7 @@ namespace SollaRo.SitecoreProject.Analysis
 			// - For any item that is Always or SelfAndChildren that ALSO has an ancestor that is a AndChildren, report the errors
 			foreach (var i in items)
 			{
-				if (i.ChildItemSynchronization == ChildItemSynchronizationOptions.IncludeAllChildren)
+				if (i.ChildItemSynchronization == ChildItemSynchronizationOptions.KeepAllChildrenSynchronized)
 					HasAllChildrenWithAll(i, i, problems);
 			}
 
@@ -96,7 +96,7 @@ namespace SollaRo.SitecoreProject.Analysis
 					problems.Add(new Problem(this, location, message));
 					excludedButAncestorIsSyncAll.Add(child);
 				}
-				else if (child.ChildItemSynchronization != ChildItemSynchronizationOptions.IncludeAllChildren)
+				else if (child.ChildItemSynchronization != ChildItemSynchronizationOptions.KeepAllChildrenSynchronized)
 				{
 					string message = string.Format(ValidatorResources.TDSA007_Message3, child.SitecoreItemPath, child.ChildItemSynchronization, root.SitecoreItemPath);
 					ProblemLocation location = new ProblemLocation(child.ItemFile);

@@ -15,7 +15,7 @@ namespace SollaRo.SitecoreProject.Analysis
 			foreach (KeyValuePair<Guid, SitecoreDeployInfo> item in projectItems)
 			{
 				SitecoreItem innerItem = item.Value.Item;
-				if ((!Settings.Properties.Contains(innerItem.SitecoreItemPath, StringComparer.InvariantCultureIgnoreCase) || (innerItem.ChildItemSynchronization != ChildItemSynchronizationOptions.IncludeAllChildren && innerItem.ChildItemSynchronization != ChildItemSynchronizationOptions.IncludeIncludedChildren))) continue;
+				if ((!Settings.Properties.Contains(innerItem.SitecoreItemPath, StringComparer.InvariantCultureIgnoreCase) || (innerItem.ChildItemSynchronization != ChildItemSynchronizationOptions.KeepAllChildrenSynchronized && innerItem.ChildItemSynchronization != ChildItemSynchronizationOptions.KeepDirectDescendantsSynchronized))) continue;
 
 				Problem problem = new Problem(this, GetItemPosition(scprojDocument, innerItem));
 				problem.Message = string.Format(Message, item.Value.ParsedItem.Path, innerItem.ChildItemSynchronization, innerItem.ChildItemSynchronization);

@@ -33,7 +33,7 @@ namespace SollaRo.SitecoreProject.Analysis
 		{
 			foreach (var item in projectItems)
 			{
-				if( item.Value.Item.ItemDeployment == ItemDeploymentOptions.Default && item.Value.ParsedItem.Name.ToLower() == "__standard values")
+				if( item.Value.Item.ItemDeployment == ItemDeploymentOptions.DeployOnce && item.Value.ParsedItem.Name.ToLower() == "__standard values")
 				{
 					var problemLocation = GetItemPosition( scprojDocument, item.Value.Item );
 

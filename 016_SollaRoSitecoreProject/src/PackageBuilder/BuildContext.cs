@@ -59,7 +59,7 @@ namespace SollaRo.SitecoreProject.PackageBuilder
         /// <summary>
         /// Other Tds projects that are included in the package
         /// </summary>
-        public List<BundledProjectInfo> BundledProjects { get; set; }
+        public List<PackageBuilder.BundledProjectInfo> BundledProjects { get; set; }
         /// <summary>
         /// The solution directory, if any
         /// </summary>

@@ -26,10 +26,10 @@ namespace SollaRo.SitecoreProject.PackageBuilder
 
 	using Microsoft.Build.Evaluation;
 
-	using Sitecore.Update;
-	using Sitecore.Update.Commands;
-	using Sitecore.Update.Data.Items;
-	using Sitecore.Update.Engine;
+	using global::Sitecore.Update;
+	using global::Sitecore.Update.Commands;
+	using global::Sitecore.Update.Data.Items;
+	using global::Sitecore.Update.Engine;
 
 	using SollaRo.SitecoreCommon.Data;
 	using SollaRo.SitecoreCommon.Data.Items;

@@ -19,9 +19,6 @@ using Microsoft.Build.Utilities;
 
 using SollaRo.SitecoreProject.VSIP;
 using SollaRo.SitecoreProject.VSIP.Utils;
-using SollaRo.SitecoreProject.VSIP.Configuration;
-using SollaRo.SitecoreProject.VSIP.PkgManifest.Schema13;
-using SollaRo.SitecoreProject.VSIP.VisualStudio;
 
 #endregion
 

@@ -11,8 +11,6 @@ using System.Security.Cryptography;
 using Microsoft.Build.Framework;
 using Microsoft.Build.Utilities;
 
-using SollaRo.SitecoreProject.VSIP.VisualStudio;
-using SollaRo.SitecoreProject.VSIP.Configuration;
 
 #endregion
 

@@ -4,7 +4,6 @@
  */
 using Microsoft.Build.Framework;
 using Microsoft.Build.Utilities;
-using SollaRo.SitecoreProject.Tasks.Parsing;
 using SollaRo.SitecoreProject.Tasks.Extensibility;
 using SollaRo.SitecoreCommon.Data.Items;
 
@@ -21,7 +20,8 @@ namespace SollaRo.SitecoreProject.Tasks
 		/// </summary>
 		DeployOnce,		// Default, can be used on items, standard values, and fields
 		AlwaysUpdate,	// Update items & standard values.
-		NeverDeploy		// Never deploy a field, only valid for fields
+		NeverDeploy,		// Never deploy a field, only valid for fields
+		AlwaysUpdateWithChildren	// Update the item and everything below it
 	}
 
 	/// <summary>

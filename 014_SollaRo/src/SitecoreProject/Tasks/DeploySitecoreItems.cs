@@ -15,12 +15,10 @@ using System.IO;
 using System.ServiceModel;
 using Microsoft.Build.Utilities;
 using Microsoft.Build.Framework;
-using SollaRo.SitecoreProject.VSIP.Enums;
 using SollaRo.SitecoreProject.Tasks.SitecoreConnector;
 using SollaRo.SitecoreCommon.Data;
 using SC = SollaRo.SitecoreCommon.Data;
 using SollaRo.SitecoreProject.VSIP.Utils;
-using Crc32 = SollaRo.SitecoreProject.VSIP.Utils.H;
 
 namespace SollaRo.SitecoreProject.Tasks
 {
@@ -112,28 +110,28 @@ namespace SollaRo.SitecoreProject.Tasks
 		}
 
 		/// <summary>
-		/// Hashes an item from its path plus every __Sortorder field value, sorted by language and
-		/// then version so the same data always gives the same sequence. The path bytes go to Y
-		/// first, then each value's bytes, and a_ is returned. Text is encoded as ASCII, so any
+		/// Hashes an item from its path plus every __Revision field value, sorted by language and
+		/// then version so the same data always gives the same sequence. The path bytes go to AddData
+		/// first, then each value's bytes, and Crc32Value is returned. Text is encoded as ASCII, so any
 		/// non-ASCII character becomes '?' before it is passed on.
 		/// </summary>
 		private UInt32 CalculateCrc(SitecoreDeployInfo deployInfo)
 		{
 			// Build the values needed to calculate a CRC
-			var values = from p in deployInfo.ParsedItem.Fields.Where(f => f.Name == "__Sortorder")
+			var values = from p in deployInfo.ParsedItem.Fields.Where(f => f.Name == "__Revision")
 						 orderby p.Language, p.Version
 						 select p.Value;
 
 			// Do the CRC
 			Crc32 crc = new Crc32();
 			var buffer = ASCIIEncoding.ASCII.GetBytes(deployInfo.ParsedItem.Path);
-			crc.Y(buffer);
+			crc.AddData(buffer);
 			foreach (string value in values)
 			{
 				buffer = ASCIIEncoding.ASCII.GetBytes(value);
-				crc.Y(buffer);
+				crc.AddData(buffer);
 			}
-            return crc.a_;
+            return crc.Crc32Value;
 		}
 
 		/// <summary>
@@ -179,7 +177,7 @@ namespace SollaRo.SitecoreProject.Tasks
 			            return false;
 
 			        Guid childParentId;
-                    if (!Guid.TryParse(CollectSitecoreItems.DeployInfoById[child.ItemId].ParsedItem.Properties["__Parent ID"], out childParentId))
+                    if (!Guid.TryParse(CollectSitecoreItems.DeployInfoById[child.ItemId].ParsedItem.Properties["parent"], out childParentId))
                     {
                         Log.LogError("DeploySitecoreRoles",
                             "SITECORE2",
@@ -254,9 +252,9 @@ namespace SollaRo.SitecoreProject.Tasks
 			}
 
 			// Make sure the template deploys first
-			if (((IDictionary<string, string>)i.ParsedItem.Properties).ContainsKey("__Template") && special)
+			if (((IDictionary<string, string>)i.ParsedItem.Properties).ContainsKey("template") && special)
 			{
-				Guid template = new Guid(i.ParsedItem.Properties["__Template"]);
+				Guid template = new Guid(i.ParsedItem.Properties["template"]);
 				if (deployed.ContainsKey(template))
 				{
 					PushDependency(dependencies, deployed[template], DependencyKind.PropertyReference);

@@ -13,7 +13,6 @@ namespace SollaRo.SitecoreProject.Tasks
     using System.Xml.Linq;
 
     using SollaRo.SitecoreProject.Tasks.SitecoreConnector;
-    using SollaRo.SitecoreProject.Tasks.SitecoreEntities;
     using SollaRo.SitecoreProject.VSIP.Utils;
 
     using ICSharpCode.SharpZipLib.Tar;
@@ -24,7 +23,7 @@ namespace SollaRo.SitecoreProject.Tasks
 
     #endregion
 
-    public class GeneratePackage : Task
+    public partial class GeneratePackage : Task
     {
         /// <summary>
         /// The file name GetWorkFlowPath looks for next to the task assembly.

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Build.Utilities;
 using Microsoft.Build.Framework;
 using SollaRo.SitecoreCommon.Data.Fields;
-using SollaRo.SitecoreCommon.Data.ParsedItems;
-using SollaRo.SitecoreCommon.Data.Options;
-using SollaRo.SitecoreCommon.Data.Constants;
 
 namespace SollaRo.SitecoreProject.Tasks
 {

@@ -26,7 +26,7 @@ namespace SollaRo.SitecoreProject.Tasks
 
             Connector<TdsServiceSoapChannel> connector = new Connector<TdsServiceSoapChannel>(
                 string.Format("TDS Deploy v{0}", myAssembly),
-                new Uri(string.Format("{0}/TDS/TdsService.asmx", url)));
+                new Uri(string.Format("{0}/_DEV/TdsService.asmx", url)));
 
             if (url.StartsWith("https://"))
                 ((BasicHttpBinding)connector.Endpoint.Binding).Security.Mode = BasicHttpSecurityMode.Transport;

@@ -18,7 +18,7 @@ namespace SollaRo.SitecoreProject.Tasks
 		}
 
 		[Required]
-		public string BuildOutputDir { get { return buildOutputDir; } set { buildOutputDir = value; } }
+		public string BuildOutputDir { get { return buildOutputDir; } set { buildOutputDir = value.Replace('/', '\\'); } }
 
 		public override bool Execute()
 		{

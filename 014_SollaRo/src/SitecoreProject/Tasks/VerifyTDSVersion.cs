@@ -27,7 +27,9 @@ namespace SollaRo.SitecoreProject.Tasks
 		{
 			var ourServicePath = System.Reflection.Assembly.GetExecutingAssembly().Location;
 
+#if NETFRAMEWORK
 			var loadedTask = Assembly.ReflectionOnlyLoadFrom(tdsTaskAssemblyPath);
+#endif
 
 			var assemblyInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(tdsTaskAssemblyPath);
 			var bareAssemblyVersionString = String.Format("{0}.{1}.{2}", assemblyInfo.FileMajorPart, assemblyInfo.FileMinorPart, assemblyInfo.FileBuildPart);

@@ -3,7 +3,6 @@
  * file and any parameter text set on the extension, to decide whether that item goes into the
  * build.
  */
-using SollaRo.SitecoreProject.Tasks.Parsing;
 
 namespace SollaRo.SitecoreProject.Tasks.Extensibility
 {

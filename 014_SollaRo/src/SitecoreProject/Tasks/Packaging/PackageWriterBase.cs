@@ -7,7 +7,7 @@ using SollaRo.SitecoreProject.Tasks.SitecoreConnector;
 using SollaRo.SitecoreCommon.Data.Items;
 using SollaRo.SitecoreCommon.Data.Serialization;
 
-namespace SollaRo.SitecoreProject.Tasks.Packaging {
+namespace SollaRo.SitecoreProject.Tasks.PackageWriting {
 	internal interface PackageWriterBase {
 		void WriteItemToPackage(IItem parsedItem, string pathToItem, string deploymentOptionString, Dictionary<NameAndLanguage, string> deployAlwaysFieldDictionary);
 		void WriteFilesToPackage(string pathToFolder);

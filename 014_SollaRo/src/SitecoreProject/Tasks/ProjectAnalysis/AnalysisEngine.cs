@@ -5,7 +5,6 @@
  * validator can't be created are left out of the result. The engine also resolves failed assembly
  * loads from the folder of the executing assembly.
  */
-using SollaRo.SitecoreProject.Tasks.Packaging;
 using SollaRo.SitecoreProject.Tasks.ProjectAnalysis.Rules;
 using System;
 using System.Collections.Generic;

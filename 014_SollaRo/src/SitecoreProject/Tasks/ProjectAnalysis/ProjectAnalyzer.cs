@@ -62,7 +62,7 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
 						result.Problems = validator.Validate(projectItems, scprojDocument).ToList();
 					});
 
-					result.ExecutionTime = executionTime;
+					result.ElapsedTime = executionTime;
 					validatorResults.Add(result);
 				}
 			}

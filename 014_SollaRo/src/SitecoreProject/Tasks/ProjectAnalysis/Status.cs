@@ -1,5 +1,6 @@
 /*
- * Severity levels for project analysis results, numbered Info 0 through Error 2.
+ * Severity levels for project analysis results, numbered Info 0 through Error 2; the levels
+ * the validators and the rule editor name follow from 3.
  */
 namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
 {
@@ -7,6 +8,11 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
 	{
 		Info,
 		Warn,
-		Error
+		Error,
+		Warning,
+		CriticalError,
+		Alpha,
+		ReadyToUse,
+		Stable
 	}
 }

@@ -42,7 +42,7 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
 
 			var itemElement = scprojDocument.Descendants()
 				.Where(e =>
-					e.Name == (this.ProjectNamespace + "ProjectFile")
+					e.Name == (this.ProjectNamespace + "SitecoreItem")
 					&& e.Attribute("Include").Value == item.ItemFile
 				)
 				.FirstOrDefault();

@@ -12,7 +12,7 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector
 
 
     [System.SerializableAttribute()]
-    [System.Runtime.Serialization.CollectionDataContractAttribute(Name="ArrayOfString", ItemName="string", Namespace="http://vendor.example/")]
+    [System.Runtime.Serialization.CollectionDataContractAttribute(Name="ArrayOfString", ItemName="string", Namespace="http://melmeto.com/")]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     public class ArrayOfString : System.Collections.Generic.List<string> {

@@ -9,7 +9,7 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class UnlockResponse {
         
-        [System.ServiceModel.MessageBodyMemberAttribute(Order=0, Name="UnlockResponse", Namespace="http://connector.example/")]
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0, Name="UnlockResponse", Namespace="http://melmeto.com/")]
         public SollaRo.SitecoreProject.Tasks.SitecoreConnector.UnlockResponseBody Body;
         
         public UnlockResponse() {
@@ -23,7 +23,7 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://connector.example/", Name="VersionInfo")]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/", Name="VersionInfo")]
     public partial class VersionInfo : object, System.ComponentModel.INotifyPropertyChanged, System.Runtime.Serialization.IExtensibleDataObject {
         
         [System.NonSerializedAttribute()]
@@ -136,7 +136,7 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://connector.example/")]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
     public partial class VersionResponseBody {
         
         [System.Runtime.Serialization.DataMemberAttribute(Order=0, EmitDefaultValue=false)]

@@ -5,7 +5,7 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class GetFieldListRequestBody
     {
         [DataMember(EmitDefaultValue=false, Order=0)]
@@ -30,7 +30,7 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class CheckIfInstalledResponseBody
     {
         [DataMember(Order=0)]

@@ -7,7 +7,7 @@ using System;
 
 namespace SollaRo.SitecoreProject.Service.Packaging {
     [Serializable]
-    public class PackageInfo {
+    public partial class PackageInfo {
         private string xu;
         private string xv;
         private string xw;

@@ -6,7 +6,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
         YML
     }
 
-    enum AzureCodeAndItemPackageGenerationOptions
+    public enum AzureCodeAndItemPackageGenerationOptions
     {
         CodeAndItems,
         CodeOnly,

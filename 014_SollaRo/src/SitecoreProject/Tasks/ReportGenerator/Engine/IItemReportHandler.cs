@@ -6,8 +6,6 @@
  */
 using SollaRo.SitecoreCommon.Data.Items;
 using System.IO;
-using SollaRo.SitecoreProject.Tasks.EntityFramework;
-using SollaRo.SitecoreProject.Tasks.TreeComparer;
 
 namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
 {

@@ -6,11 +6,7 @@ using System;
 using System.Collections.Generic;
 using SollaRo.SitecoreProject.Tasks.SitecoreConnector;
 using Microsoft.Build.Utilities;
-using SollaRo.SitecoreProject.Tasks.Parsing;
 using sd = SollaRo.SitecoreCommon.Data.Serialization;
-using SollaRo.SitecoreProject.Tasks.Yml;
-using SollaRo.SitecoreProject.Tasks.EntityFramework;
-using SollaRo.SitecoreProject.Tasks.TreeComparer;
 
 namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
 {

@@ -15,7 +15,7 @@ using SollaRo.SitecoreProject.Tasks.ReportGenerator.Support;
 
 namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
 {
-    public static class ReportGeneratorUtilities
+    public static partial class ReportGeneratorUtilities
     {
 
         internal static Dictionary<Guid, string> PathCache = new Dictionary<Guid, string>();

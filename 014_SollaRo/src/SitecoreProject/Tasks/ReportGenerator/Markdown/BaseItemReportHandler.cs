@@ -7,7 +7,6 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
     using System.IO;
     using System.Linq;
 
-    using Schema;
 
     using SitecoreCommon.Data.Fields;
     using SitecoreCommon.Data.Items;

@@ -5,7 +5,6 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 
     using Engine;
 
-    using Schema;
 
     public class ContentItemReportHandler : BaseItemReportHandler
     {

@@ -24,7 +24,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 
     public override bool CanHandleItem(SitecoreDeployInfo parsedItem)
     {
-      if (parsedItem.Item.TemplateId == new Guid("{86C2D326-5FB1-4E51-A633-3428CA867E91}"))
+      if (string.Equals(parsedItem.Item.TemplateId, "{86C2D326-5FB1-4E51-A633-3428CA867E91}", StringComparison.OrdinalIgnoreCase))
         return true;
 
       return false;

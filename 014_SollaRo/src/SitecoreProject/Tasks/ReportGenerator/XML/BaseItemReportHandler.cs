@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine;
 using SollaRo.SitecoreCommon.Data.Items;
-using SollaRo.SitecoreProject.Tasks.ReportGenerator.Common;
 using SollaRo.SitecoreCommon.Data.Fields;
 using System.Xml.Linq;
 using System.Security;

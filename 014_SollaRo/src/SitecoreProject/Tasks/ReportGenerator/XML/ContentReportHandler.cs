@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine;
-using SollaRo.SitecoreProject.Tasks.ReportGenerator.Common;
 
 namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 {

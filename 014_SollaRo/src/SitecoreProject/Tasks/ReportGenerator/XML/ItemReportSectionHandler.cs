@@ -14,7 +14,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 		{
 		}
 
-		public string ReportType => nameof(XML);
+		public string ReportType => "xml";
 
 		public void WriteSectionHeader(IReportGeneratorSupport support, string sectionName, string sectionDescription, TextWriter writer)
 		{
@@ -32,7 +32,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 			{
 				using (System.IO.Stream input = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("SollaRo.SitecoreProject.Tasks.ReportGenerator.XML.Styles.xml"))
 				{
-					using (System.IO.FileStream output = System.IO.File.Create(outputFolder))
+					using (System.IO.FileStream output = System.IO.File.Create(Path.Combine(Directory.CreateDirectory(outputFolder).FullName, "Styles.xsl")))
 					{
 						input.CopyTo(output);
 					}

@@ -5,6 +5,6 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 {
 	public class NullOutputItems : Markdown.NullOutputItems
 	{
-		public override string ReportType => nameof(XML);
+		public override string ReportType => "xml";
 	}
 }

@@ -6,7 +6,7 @@ using System.IO;
 
 namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 {
-    public class TemplateReportHandler : BaseItemReportHandler
+    public partial class TemplateReportHandler : BaseItemReportHandler
     {
         protected const string TEMPLATE_TEMPLATE_ID = "{AB86861A-6030-46C5-B394-E8F99E8B87DB}";
         internal static string[] StandardFieldNames = new string[]

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SollaRo.SitecoreProject.Service.TdsService, SollaRo.SitecoreProject.Service" %>
