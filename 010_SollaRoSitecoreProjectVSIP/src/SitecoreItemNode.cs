@@ -375,7 +375,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             return VSConstants.S_OK;
                         }
                         else
-                            return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+                            return OleConstants.OLECMDERR_E_NOTSUPPORTED;
 
                     case VSConstants.VSStd2KCmdID.EXCLUDEFROMPROJECT:
                         if (!this.IsNonMemberItem)
@@ -384,9 +384,9 @@ namespace SollaRo.SitecoreProject.VSIP
                             return VSConstants.S_OK;
                         }
                         else
-                            return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+                            return OleConstants.OLECMDERR_E_NOTSUPPORTED;
 
-                    case VSConstants.VSStd2KCmdID.OPENFOLDERINEXPLORER:
+                    case (VSConstants.VSStd2KCmdID)VsCommands2K.OPENFOLDERINEXPLORER:
                         result |= QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED;
                         return VSConstants.S_OK;
 
@@ -418,7 +418,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             result |= QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED;
                             return VSConstants.S_OK;
                     }
-                    return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+                    return OleConstants.OLECMDERR_E_NOTSUPPORTED;
                 }
                 switch ((PkgCmdIDList)cmd)
                 {
@@ -436,7 +436,7 @@ namespace SollaRo.SitecoreProject.VSIP
                     case PkgCmdIDList.cmdidDoCodeGen:
                         if (!((SitecoreProjectNode)this.ProjectMgr).Cache.IsCacheLoading() && IsItemTemplate())
                         {
-                            if (Utils.Solution.AllProjectsLoaded() && !ExtensibilitySupport.IsDebuggingProgram())
+                            if (Solution.AllProjectsLoaded() && !ExtensibilitySupport.IsDebuggingProgram())
                                 result |= QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED;
                             else
                                 result |= QueryStatusResult.SUPPORTED;
@@ -468,7 +468,7 @@ namespace SollaRo.SitecoreProject.VSIP
                     default:
                         break;
                 }
-                return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+                return OleConstants.OLECMDERR_E_NOTSUPPORTED;
             }
             else
             {
@@ -478,7 +478,7 @@ namespace SollaRo.SitecoreProject.VSIP
                     return VSConstants.S_OK;
                 }
             }
-            return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+            return OleConstants.OLECMDERR_E_NOTSUPPORTED;
         }
 
         protected override bool CanDeleteItem(__VSDELETEITEMOPERATION deleteOperation)
@@ -1031,7 +1031,7 @@ namespace SollaRo.SitecoreProject.VSIP
 
                         return VSConstants.S_OK;
 
-                    case VSConstants.VSStd2KCmdID.OPENFOLDERINEXPLORER:
+                    case (VSConstants.VSStd2KCmdID)VsCommands2K.OPENFOLDERINEXPLORER:
                         Support.OpenWindowsExplorer(this);
                         return VSConstants.S_OK;
                 }

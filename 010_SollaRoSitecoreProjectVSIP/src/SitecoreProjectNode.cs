@@ -32,6 +32,7 @@ using IOleDataObject = Microsoft.VisualStudio.OLE.Interop.IDataObject;
 using IOleServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 using ThreadHelper = Microsoft.VisualStudio.Shell.ThreadHelper;
 using VSConstants = Microsoft.VisualStudio.VSConstants;
+using VsMenus = Microsoft.VisualStudio.Project.VsMenus;
 
 namespace SollaRo.SitecoreProject.VSIP
 {
@@ -842,7 +843,7 @@ namespace SollaRo.SitecoreProject.VSIP
                         case PkgCmdIDList.cmdidExportCodeGenFile:
                             if (EnableCodeGeneration)
                             {
-                                if (IsCodeGenTargetProjectLoaded() && Utils.Solution.CheckIfDependentProjectsLoaded(CodeGenReferencedProjects) && !ExtensibilitySupport.IsDebuggingProgram())
+                                if (IsCodeGenTargetProjectLoaded() && Solution.CheckIfDependentProjectsLoaded(CodeGenReferencedProjects) && !ExtensibilitySupport.IsDebuggingProgram())
                                 {
                                     result |= QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED;
                                 }
@@ -904,7 +905,7 @@ namespace SollaRo.SitecoreProject.VSIP
             {
                 ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
             }
-            return (int)VSConstants.OLECMDERR_E_NOTSUPPORTED;
+            return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
         }
         #endregion
         #region Public Methods

@@ -22,6 +22,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Project.Automation;
 using Microsoft.Win32;
+using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 using EnvDTE;
 using EnvDTE80;
 using SyreVan.Library.LicenseManager;
@@ -37,7 +38,7 @@ using SollaRo.SitecoreProject.VSIP.SitecoreConnector;
 using SollaRo.SitecoreProject.VSIP.Telemetry;
 using SollaRo.SitecoreProject.VSIP.ToolWindows;
 using SollaRo.SitecoreProject.VSIP.Utils;
-using SollaRo.SitecoreProject.VSIP.Utils.GlobalPropertyFileManager;
+using static SollaRo.SitecoreProject.VSIP.Utils.GlobalPropertyFileManager;
 using System.ServiceModel;
 using System.Xml.Linq;
 using System.ServiceModel.Channels;
@@ -256,7 +257,7 @@ namespace SollaRo.SitecoreProject.VSIP
             {
                 if (projects != null && projects.Any())
                 {
-                    Int32 dteWindowHandle = ExtensibilitySupport.GetDTE2().MainWindow.HWnd;
+                    Int32 dteWindowHandle = (int)ExtensibilitySupport.GetDTE2().MainWindow.HWnd;
                     using (var dlg = new QuickPush(projects, selectedItem))
                     {
                         dlg.ShowDialog(new HWndWrapper(dteWindowHandle));
@@ -1414,7 +1415,7 @@ namespace SollaRo.SitecoreProject.VSIP
                         currentPath = System.Web.HttpUtility.UrlDecode(selectedItem.SitecorePath);
                     }
 
-                    int dteWindowHandle = ExtensibilitySupport.GetDTE2().MainWindow.HWnd;
+                    int dteWindowHandle = (int)ExtensibilitySupport.GetDTE2().MainWindow.HWnd;
                     using (GetSitecoreItems dlg = new GetSitecoreItems(project, selectedItem, Support.MakeSitecorePath(currentPath),
                         sitecoreGuid, includeRoot))
                     {
@@ -2012,7 +2013,7 @@ namespace SollaRo.SitecoreProject.VSIP
             Control ctl = window.Window as Control;
 
             VSSETFRAMEPOS[] pos = new VSSETFRAMEPOS[1];
-            pos[0] = VSSETFRAMEPOS.SFP_fMinimize;
+            pos[0] = VSSETFRAMEPOS.SFP_fSize;
 
             Guid rclsidTool;
             int x;
@@ -2039,7 +2040,7 @@ namespace SollaRo.SitecoreProject.VSIP
 
                 if (sizeExceeded)
                 {
-                    frame.SetFramePos(VSSETFRAMEPOS.SFP_fMinimize, ref rclsidTool, x, y, width, height);
+                    frame.SetFramePos(VSSETFRAMEPOS.SFP_fSize, ref rclsidTool, x, y, width, height);
                 }
             }
         }

@@ -1,6 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using SollaRo.SitecoreProject.SitecoreConnectionData;
-using SollaRo.SitecoreProject.SitecoreService;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Shell;

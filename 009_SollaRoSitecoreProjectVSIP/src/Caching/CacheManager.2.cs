@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
-using Microsoft.VisualStudio.Package;
+using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Shell.Interop;
 
 namespace SollaRo.SitecoreProject.VSIP.Caching
@@ -15,7 +15,7 @@ namespace SollaRo.SitecoreProject.VSIP.Caching
     //this is primarily used to cache items as they move to a new place in the hierarchy
     internal partial class CacheManager
     {
-        public void AddItemToCaches(SitecoreItemNode node)
+        public bool AddItemToCaches(SitecoreItemNode node)
         {
             //first add to our internal cache
             SitecoreCache.Add(node);
@@ -28,6 +28,7 @@ namespace SollaRo.SitecoreProject.VSIP.Caching
                 // The identifier comes from the cache entry, not from the node itself.
                 Utils.ItemUriManager.AddItem(node, cacheEntry.Id);
             }
+            return cacheEntry != null;
         }
 
         //removes the node id from the remembered move cache.

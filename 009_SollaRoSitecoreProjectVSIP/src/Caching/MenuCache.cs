@@ -4,7 +4,7 @@
  */
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Microsoft.VisualStudio.Package;
+using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;

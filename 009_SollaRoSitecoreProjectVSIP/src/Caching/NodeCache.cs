@@ -5,7 +5,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using System.Windows.Forms;
-using Microsoft.VisualStudio.Package;
+using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -31,6 +31,11 @@ namespace SollaRo.SitecoreProject.VSIP.Caching
             List<string> keys = _itemNodeCache.Where(entry => entry.Value == node).Select(entry => entry.Key).ToList();
             foreach (string key in keys)
                 _itemNodeCache.Remove(key);
+        }
+
+        public void Remove(string childPath)
+        {
+            _itemNodeCache.Remove(childPath);
         }
 
         public void Clear()

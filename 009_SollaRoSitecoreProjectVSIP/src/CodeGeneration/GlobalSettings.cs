@@ -22,6 +22,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 		public string TDSProjectName { get; set; }
 		public string TDSProjectPath { get; set; }
 		public string TargetProjectPath { get; set; }
+		public string ProjectFolder { get; set; }
 
 		public HashSet<string> FieldsForCodeGen { get; set; }
 	}

@@ -21,6 +21,8 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 		private ICodeWriter _writer;
 
 		private GlobalSettings _settings;
+		private ICodeGenStatus _status;
+		private IProjectResourceProvider _resourceProvider;
 
 		// these two values cannot be computed except through visual studio
 		private string _defaultNamespace;
@@ -29,26 +31,28 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 
 		#endregion
 
-		public SingleFileCodeGenService(DTE2 dte, ILogger logger,
-			GlobalSettings globalSettings)
+		public SingleFileCodeGenService(ILogger logger, GlobalSettings globalSettings,
+			ICodeGenStatus status, IProjectResourceProvider resourceProvider)
 		{
-			_dte = dte;
+			_dte = (DTE2)Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(DTE));
 			_logger = logger;
-			_modelBuilder = new ModelBuilder();
-			_engine = new CodeGenerationEngine(_logger);
+			_status = status;
+			_resourceProvider = resourceProvider;
+			_modelBuilder = new ModelBuilder(resourceProvider.GetAdditionalProperties(), globalSettings);
+			_engine = new CodeGenerationEngine(_logger, resourceProvider);
 
-			_writer = new CodeWriter(dte, _logger);
+			_writer = new CodeWriter(_dte, _logger);
 			_settings = globalSettings;
 
 			// now pull out the default namespace
-			_targetProject = _dte.GetProject(_settings.TargetProjectName);
+			_targetProject = VSIP.Solution.GetProject(_settings.TargetProjectName);
 			if (_targetProject == null)
 				throw new InvalidOperationException(string.Format(Resources.ExceptionTargetProjectNotFound, _settings.TargetProjectName));
 
-			_defaultNamespace = _targetProject.Properties.Item("DefaultNamespace").Value as string;
+			_defaultNamespace = resourceProvider.GetProjectDefaultNamespace(_settings.TargetProjectName);
 
 			// and get the target file
-			string targetProjectPath = Path.GetDirectoryName(_targetProject.FileName);
+			string targetProjectPath = Path.GetDirectoryName(_settings.TargetProjectPath);
 			_targetFile = Path.Combine(targetProjectPath, globalSettings.TargetFileName);
 		}
 
@@ -85,8 +89,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 				var cgDefinition = new CodeGenerationArgs()
 				{
 					T4TemplateFullFileName = t4File,
-					DefaultNamespace = _defaultNamespace,
-					DestinationProject = _targetProject
+					DefaultNamespace = _defaultNamespace
 				};
 
 				string code = _engine.Create(model, cgDefinition);
@@ -144,6 +147,56 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 			return !_engine.Errors.Any();
 		}
 
+		/// <summary>
+		/// The project's item nodes with a code generation template whose generated code is not in the
+		/// render cache, or is older than the item file.
+		/// </summary>
+		public IEnumerable<SitecoreItemNode> FindAllChangedCodeGenFiles(SitecoreProjectNode project)
+		{
+			var changed = new List<SitecoreItemNode>();
+			foreach (var node in project.Cache.SitecoreCache.GetItemNodes())
+			{
+				if (string.IsNullOrEmpty(node.CodeGenTemplate))
+					continue;
+
+				var entry = project.Cache.SitecoreCache.GetCacheEntry(node);
+				if (entry == null)
+					continue;
+
+				var cacheFile = GetCachedFilePath(entry.Id);
+				if (!File.Exists(cacheFile) || File.GetLastWriteTimeUtc(cacheFile) < File.GetLastWriteTimeUtc(node.ItemFilePath))
+					changed.Add(node);
+			}
+			return changed;
+		}
+
+		/// <summary>
+		/// Writes the models of the data source's templates to a file other projects can reference for
+		/// their code generation (CodeGenReferenceFile).
+		/// </summary>
+		public bool ExportCodeGenFile(CodeGenDataSource datasource, string fileName)
+		{
+			var templates = new List<SitecoreTemplate>();
+			foreach (var itemId in datasource.ItemIds)
+			{
+				var template = datasource.GetReferencedItem(itemId) as TemplateItem;
+				if (template == null)
+					continue;
+
+				_status.SetProgress(template.Path, datasource.ItemIds.Count(), templates.Count);
+				templates.Add(_modelBuilder.BuildTemplate(template, datasource, _settings.FieldsForCodeGen));
+			}
+			_status.ClearProgress();
+
+			using (var stream = new FileStream(fileName, FileMode.Create))
+			{
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, templates.ToArray());
+			}
+
+			_logger.Write("Exported {0} templates to {1}", templates.Count, fileName);
+			return !_engine.Errors.Any();
+		}
+
 		private string GetT4File(ActionableNode node)
 		{
 			try
@@ -152,8 +205,8 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 					throw new InvalidOperationException(string.Format(
 						Resources.ExceptionNoT4Template, node.SitecoreItemFilePath));
 
-				string t4File = System.IO.Path.Combine(_settings.TemplateBaseFolder,
-					node.CodeGenTemplate);
+				string t4File = System.IO.Path.Combine(_settings.ProjectFolder,
+					_resourceProvider.GetT4TemplatePath(node.CodeGenTemplate));
 
 				if (!System.IO.File.Exists(t4File))
 					throw new InvalidOperationException(string.Format(

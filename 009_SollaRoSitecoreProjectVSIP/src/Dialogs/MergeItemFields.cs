@@ -233,7 +233,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                         catch (Exception ex)
                         {
                             Support.ShowMessage(String.Format(Resources.ExceptionMergingItem, ex.Message, field.Label), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            Support.WriteExceptionToOutputWindow(ex);
+                            ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
                             _mergeResults = MergeResults.CancelSync;
                             Close();
                             return;
@@ -250,7 +250,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
             catch (Exception ex)
             {
                 Support.ShowMessage(String.Format(Resources.ExceptionSyncWithSitecoreDetails, ex.Message, ex.GetType().Name, ex.StackTrace), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Support.WriteExceptionToOutputWindow(ex);
+                ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
             }
 
             _mergeResults = MergeResults.Merge;

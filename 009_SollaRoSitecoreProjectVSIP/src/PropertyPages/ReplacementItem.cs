@@ -10,6 +10,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         public string Target;
         public bool IsFolder;
         public bool IsPerUser;
+        public Microsoft.Build.Construction.ProjectItemElement CurrentElement;
         public class Compare : System.Collections.Generic.IEqualityComparer<ReplacementItem>
         {
             public bool Equals(ReplacementItem x, ReplacementItem y)

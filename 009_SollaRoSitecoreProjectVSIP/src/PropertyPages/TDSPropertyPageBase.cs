@@ -15,14 +15,14 @@ using System.Security.Permissions;
 
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
-using Microsoft.VisualStudio.Package;
+using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
 namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 {
     [ComVisible(true)]
-    public abstract class TDSPropertyPageBase : Microsoft.VisualStudio.Package.SettingsPage
+    public abstract class TDSPropertyPageBase : SettingsPage
     {
         /// <summary>
         /// Entry returned by GetProjects, pairing the project's unique name with the solution's
@@ -44,7 +44,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         /// Set by the subclass constructor before Activate, which adds it to the holder panel;
         /// Activate, Move and the resize handler assume it is not null.
         /// </summary>
-        protected Control _propertiesControl = null;
+        protected Control ld = null;
 
         public override void Activate(IntPtr parent, RECT[] pRect, int bModal)
         {
@@ -55,7 +55,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             _controlHolder.Size = new System.Drawing.Size(pRect[0].right - pRect[0].left, pRect[0].bottom - pRect[0].top);
             _controlHolder.CreateControl();
             _controlHolder.AutoScroll = true;
-            _controlHolder.Controls.Add(_propertiesControl);
+            _controlHolder.Controls.Add(ld);
             // Re-parents the panel's native window into the host's window so the managed control
             // appears inside the IDE's dialog.
             NativeMethods.SetParent(_controlHolder.Handle, parent);
@@ -69,7 +69,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         private void ControlHolder_Resize(object sender, EventArgs e)
         {
-            _propertiesControl.Refresh();
+            ld.Refresh();
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         public override void Move(RECT[] pRect)
         {
             _controlHolder.Size = new System.Drawing.Size(pRect[0].right - pRect[0].left, pRect[0].bottom - pRect[0].top);
-            _propertiesControl.Refresh();
+            ld.Refresh();
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                         {
                             // Any failure for one project is written to the output window, and
                             // enumeration continues with the next project.
-                            Utils.Support.WriteMessageToOutputWindow(string.Format("Exception {0}({1}) getting project list.", ex.Message, ex.GetType().Name));
+                            Utils.ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Exception {0}({1}) getting project list.", ex.Message, ex.GetType().Name));
                         }
                     }
                 }

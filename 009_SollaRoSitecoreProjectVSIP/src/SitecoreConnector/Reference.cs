@@ -22,6 +22,7 @@ namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
     }
 }
 
+#if !VSIP2019
 namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
     using System.Runtime.Serialization;
     using System;
@@ -52,6 +53,7 @@ namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
         }
     }
 }
+#endif
 
 namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -166,6 +168,7 @@ namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
     }
 }
 
+#if !VSIP2019
 namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -374,3 +377,4 @@ namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
         }
     }
 }
+#endif

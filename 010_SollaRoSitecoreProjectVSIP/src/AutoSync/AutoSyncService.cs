@@ -346,7 +346,7 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                         {
                             // perform child item synchronization if applicable
                             var itemNode = project.Cache.SitecoreCache.GetItemNode(parsedItem.ItemId);
-                            if (itemNode != null && itemNode.ChildItemSynchronization != ChildItemSynchronizationOptions.None)
+                            if (itemNode != null && itemNode.ChildItemSynchronization != ChildItemSynchronizationOptions.NoChildSynchronization)
                             {
                                 foreach (var parsedChildItem in FindChildItemsInSitecore(client, parsedItem.ItemId, project, itemNode.ChildItemSynchronization))
                                 {

@@ -11,6 +11,7 @@ namespace SollaRo.SitecoreProject.VSIP.Caching {
 		void InitializeCache(SitecoreProjectNode project);
 		IEnumerable<Guid> FilterUnknownItems(IEnumerable<Guid> items);
 		void AddItemsToKnownList(IEnumerable<KnownItemCacheInfo> items);
+		void AddItemsToKnownList(KnownItemCacheInfo item);
 		void ResetKnownItems();
 		void ChangeConfiguration(string newConfiguration);
 		void RemoveItemFromKnownCache(Guid itemId);

@@ -7,7 +7,6 @@ using SollaRo.SitecoreCommon.Data;
 using SollaRo.SitecoreCommon.Data.Items;
 using SollaRo.SitecoreProject.VSIP.CodeGeneration.Models;
 using SollaRo.SitecoreProject.VSIP.Utils;
-using SollaRo.SitecoreProject.VSIP2019;
 using Microsoft.Win32;
 
 namespace SollaRo.SitecoreProject.VSIP.CodeGeneration

@@ -12,7 +12,6 @@ using Microsoft.VisualStudio.Shell;
 using Constants = EnvDTE.Constants;
 using Window = EnvDTE.Window;
 using System.Diagnostics;
-using SollaRo.SitecoreProject.VSIP2019;
 using MicrosoftConstants = Microsoft.VisualStudio.Shell.Interop.Constants;
 
 namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
@@ -191,7 +190,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
             return generatedTemplate;
         }
 
-        public string ApplyGlobalTransformation(CodeGeneration.Models.GlobalSettings settings, string defaultNamespace)
+        public string ApplyGlobalTransformation(CodeGeneration.GlobalSettings settings, string defaultNamespace)
         {
             if (!File.Exists(settings.GlobalTemplateFullName))
             {

@@ -299,7 +299,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
             globalSettings.FieldsForCodeGen = proj.FieldsForCodeGen;
 
             EnvDTE.Project targetProject = null;
-            Utils.Support.DispatchToUIThread(() => targetProject = Utils.Solution.GetProject(globalSettings.TargetProjectName));
+            Utils.Support.DispatchToUIThread(() => targetProject = Solution.GetProject(globalSettings.TargetProjectName));
             if (targetProject == null)
                 throw new InvalidOperationException(Resources.ErrorCodeGenProjectNotFound);
 

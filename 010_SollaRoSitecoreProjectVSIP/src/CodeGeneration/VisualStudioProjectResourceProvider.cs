@@ -32,7 +32,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 
             Support.DispatchToUIThread(() =>
             {
-                project = Solution.GetProject(projectName);
+                project = VSIP.Solution.GetProject(projectName);
             });
 
             if (project == null)
@@ -48,7 +48,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 
             Support.DispatchToUIThread(() =>
             {
-                project = Solution.GetProject(projectName);
+                project = VSIP.Solution.GetProject(projectName);
             });
 
             if (project == null)
@@ -86,7 +86,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 
         public void AddItemtoProjectFromFile(string projectName, string file)
         {
-            Project project = Solution.GetProject(projectName);
+            Project project = VSIP.Solution.GetProject(projectName);
             if (project == null)
             {
                 throw new InvalidOperationException(string.Format(Resources.ExceptionTargetProjectNotFound, projectName));

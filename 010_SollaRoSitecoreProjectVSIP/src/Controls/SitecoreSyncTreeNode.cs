@@ -1176,7 +1176,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 throw new Exception(Resources.ExceptionCheckingOutItem);
             }
             string serializationText = File.ReadAllText(fullPath);
-            if (_project.SerializationFormat == SitecoreSerializationFormat.v4_7)
+            if (_project.SerializationFormat == SerializationFormats.Item)
             {
                 serializationText = Regex.Replace(serializationText,
                     @"^parent: {[0123456789abcdefABCDEF-]+}\r$",

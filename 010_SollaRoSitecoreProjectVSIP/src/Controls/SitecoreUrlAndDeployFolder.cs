@@ -26,5 +26,21 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 return this.SitecoreDeployFolder;
             }
         }
+
+        /// <summary>
+        /// With container deployment the deploy folder is not used, so it cannot be edited.
+        /// </summary>
+        public bool EnableContainerDeployment
+        {
+            get
+            {
+                return !this.SitecoreDeployFolder.Enabled;
+            }
+            set
+            {
+                this.SitecoreDeployFolder.Enabled = !value;
+                this.DeployFolderInfo.Enabled = !value;
+            }
+        }
     }
 }

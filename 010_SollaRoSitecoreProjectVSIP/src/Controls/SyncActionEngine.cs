@@ -89,7 +89,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
 				var result = dialog.OpenDialog(parsedItem.Project, parsedItem.ItemId, ownerWindow, syncableFields, differentFields, item1);
 				if (result == MergeItemFields.MergeResults.SkipMerge) return false;
-				else if (result == MergeItemFields.MergeResults.Abort)
+				else if (result == MergeItemFields.MergeResults.CancelSync)
 				{
 					abortSync = true;
 					return false;
@@ -318,7 +318,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 		private void FindDeletedSitecoreNodes(TdsServiceSoapClient client, SitecoreItemNode parentItemNode, HashSet<SitecoreItemNode> deletedNodes)
 		{
 			var parentProject = (SitecoreProjectNode)(parentItemNode.ProjectMgr);
-			foreach (var itemNode in parentItemNode.GetChildNodes())
+			foreach (SitecoreItemNode itemNode in parentItemNode.GetChildNodes())
 			{
 				var cacheEntry = parentProject.Cache.SitecoreCache.GetCacheEntry(itemNode);
 				if (!client.ItemExists(parentProject.SitecoreDatabase, parentProject.SitecoreAccessGuid, cacheEntry.Id.ToString())) deletedNodes.Add(itemNode);
@@ -384,7 +384,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 				itemNode = project.Cache.SitecoreCache.GetItemNode(itemPathSearch);
 				if (itemNode != null)
 				{
-					if (itemNode.ChildItemSynchronization == ChildItemSynchronizationOptions.NeverSynchronized) return false;
+					if (itemNode.ChildItemSynchronization == ChildItemSynchronizationOptions.NoChildSynchronization) return false;
 					if (itemNode.ChildItemSynchronization == ChildItemSynchronizationOptions.KeepDirectDescendantsSynchronized) return lastItem;
 					return true;
 				}
@@ -426,7 +426,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 				if (grandparentItemNode != null) return AddSitecoreItemToProject(client, grandparentItemNode, path);
 				else return null;
 			}
-			if (parentItemNode.ChildItemSynchronization == ChildItemSynchronizationOptions.NeverSynchronized) return null;
+			if (parentItemNode.ChildItemSynchronization == ChildItemSynchronizationOptions.NoChildSynchronization) return null;
 			return parentItemNode;
 		}
 

@@ -30,7 +30,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			this.components = new System.ComponentModel.Container();
 			this.Splitter = new System.Windows.Forms.SplitContainer();
 			this.SyncActionSelector = new System.Windows.Forms.ComboBox();
-			this.RoleList = new SollaRo.SitecoreProject.VSIP.DoubleBufferedListView();
+			this.RoleList = new SollaRo.SitecoreProject.VSIP.Controls.DoubleBufferedListView();
 			this.RoleName = ((System.Windows.Forms.ColumnHeader)(new System.Windows.Forms.ColumnHeader()));
 			this.Status = ((System.Windows.Forms.ColumnHeader)(new System.Windows.Forms.ColumnHeader()));
 			this.Action = ((System.Windows.Forms.ColumnHeader)(new System.Windows.Forms.ColumnHeader()));
@@ -220,7 +220,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 		#endregion
 
 		private System.Windows.Forms.SplitContainer Splitter;
-		private SollaRo.SitecoreProject.VSIP.DoubleBufferedListView RoleList;
+		private SollaRo.SitecoreProject.VSIP.Controls.DoubleBufferedListView RoleList;
 		private System.Windows.Forms.ListView GroupMembership;
 		private System.Windows.Forms.ColumnHeader ProjectMember;
 		private System.Windows.Forms.ColumnHeader SitecoreMember;

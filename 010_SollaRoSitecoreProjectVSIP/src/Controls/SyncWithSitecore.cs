@@ -684,7 +684,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             }
 
             Dictionary<string, ChildItem> sitecoreChildItems = null;
-            if (node.NodeSynchronizationOption != SitecoreSyncTreeNode.NodeSynchronizationOptions.None && _syncChildren)
+            if (node.NodeSynchronizationOption != ChildItemSynchronizationOptions.NoChildSynchronization && _syncChildren)
             {
                 try
                 {
@@ -1073,7 +1073,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                             {
                                 continue;
                             }
-                            if (mergeResult == MergeItemFields.MergeResults.Cancel)
+                            if (mergeResult == MergeItemFields.MergeResults.CancelSync)
                             {
                                 abortSync = true;
                                 break;

@@ -207,7 +207,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
 
         protected override bool CanDeleteItem(__VSDELETEITEMOPERATION deleteOperation)
         {
-            if (deleteOperation == __VSDELETEITEMOPERATION.DELETEITEM_DeleteFromStorage)
+            if (deleteOperation == __VSDELETEITEMOPERATION.DELITEMOP_DeleteFromStorage)
             {
                 return true;
             }

@@ -79,7 +79,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
         /// <returns></returns>
         protected override bool CanDeleteItem(__VSDELETEITEMOPERATION deleteOperation)
         {
-            if (deleteOperation == __VSDELETEITEMOPERATION.DELETEITEM_DeleteFromStorage)
+            if (deleteOperation == __VSDELETEITEMOPERATION.DELITEMOP_DeleteFromStorage)
             {
                 if (this.Parent is SitecoreRolesFolderNode)
                 {
@@ -144,7 +144,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
                         result |= (QueryStatusResult.SUPPORTED | QueryStatusResult.INVISIBLE);
                         return VSConstants.S_OK;
 
-                    case VSConstants.VSStd2KCmdID.OPENFOLDERINEXPLORER:
+                    case (VSConstants.VSStd2KCmdID)VsCommands2K.OPENFOLDERINEXPLORER:
                         result |= (QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED);
                         return VSConstants.S_OK;
                 }
@@ -190,7 +190,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
             {
                 switch ((VSConstants.VSStd2KCmdID)cmd)
                 {
-                    case VSConstants.VSStd2KCmdID.OPENFOLDERINEXPLORER:
+                    case (VSConstants.VSStd2KCmdID)VsCommands2K.OPENFOLDERINEXPLORER:
                         Support.OpenWindowsExplorer(this);
                         return VSConstants.S_OK;
                 }

@@ -2,7 +2,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
 {
     public class ProjectContext
     {
-        public ProjectContext(SitecoreProjectNode project, string sitecoreDeployFolder, string sitecoreAccessGuid, string sitecoreWebUrl, bool installConnector, string config)
+        public ProjectContext(SitecoreProjectNode project, string sitecoreDeployFolder, string sitecoreAccessGuid, string sitecoreWebUrl, bool installConnector, string config, bool enableContainerDeployment = false)
         {
             this.Project = project;
             this.SitecoreDeployFolder = sitecoreDeployFolder;
@@ -10,6 +10,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
             this.SitecoreWebUrl = sitecoreWebUrl;
             this.InstallConnector = installConnector;
             this.Config = config;
+            this.EnableContainerDeployment = enableContainerDeployment;
         }
 
         public SitecoreProjectNode Project { get; private set; }
@@ -32,5 +33,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
         public bool InstallConnector { get; private set; }
 
         public string Config { get; private set; }
+
+        public bool EnableContainerDeployment { get; private set; }
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Build.Evaluation;
 using Microsoft.VisualStudio;
-using SollaRo.SitecoreProject.Nodes;
 using SollaRo.SitecoreProject.VSIP.PropertyPages.Controls;
 using SollaRo.SitecoreProject;
 
@@ -160,7 +159,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             var sitecoreProjectNode = (SitecoreProjectNode) ProjectMgr;
             sitecoreProjectNode.RefreshTemplateContainer();
             sitecoreProjectNode.RunCodeGenOnSave =
-                ShouldRunCodeGen() ? SitecoreProjectNode.CodeGenOnSave.Yes : SitecoreProjectNode.CodeGenOnSave.No;
+                ShouldRunCodeGen() ? SitecoreProjectNode.CodeGenOnSave.All : SitecoreProjectNode.CodeGenOnSave.DontRun;
 
             return VSConstants.S_OK;
         }

@@ -9,6 +9,7 @@
  */
 using System;
 using System.Runtime.InteropServices;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;
 using System.Globalization;
 using Microsoft.Build.Construction;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
-using SollaRo.SitecoreProject.Nodes;
 using SollaRo.SitecoreProject.VSIP.PropertyPages.Controls;
 using Microsoft.Build.Construction;
 using Microsoft.VisualStudio;
@@ -15,6 +14,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
     public class EnvironmentValidatorPropertyPage : TDSPropertyPageBase
     {
         private bool _enableAssemblyValidation;
+        private bool _sitecoreAssemblyValidationEnabled;
         private string _assembliesExcludedFromValidation;
         private bool _enablePackageValidation;
         private List<string> _packagesToValidate = new List<string>();
@@ -29,6 +29,16 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         }
 
         [Category("Environment Validation"), DisplayName("Enable assembly validation"), Description("If true, TDS will check assemblies in the target instance to make sure they are the same version before deploying.")]
+        /// <summary>
+        /// True when the project checks the source web projects' assemblies against the Sitecore
+        /// assembly NuGet package (set in the project file, shown as a note on the page).
+        /// </summary>
+        [Browsable(false)]
+        public bool SitecoreAssemblyValidationEnabled
+        {
+            get { return _sitecoreAssemblyValidationEnabled; }
+        }
+
         public bool EnableAssemblyValidation
         {
             get { return _enableAssemblyValidation; }
@@ -63,6 +73,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 LoadEligibleConfigurations();
 
                 _enableAssemblyValidation = GetBoolean(ProjectMgr.GetProjectProperty("EnableAssemblyValidation"), false);
+                _sitecoreAssemblyValidationEnabled = GetBoolean(ProjectMgr.GetProjectProperty("SitecoreAssemblyValidationEnabled"), false);
                 _assembliesExcludedFromValidation = ProjectMgr.GetProjectProperty("AssembliesExcludedFromValidation");
 
                 var enablePackageValidationProperty = ProjectMgr.GetProjectProperty("EnablePackageValidation");

@@ -17,6 +17,7 @@ using System.Runtime.InteropServices;
 using SollaRo.SitecoreProject.VSIP.PropertyPages.Controls;
 using SollaRo.SitecoreProject.VSIP.Utils;
 using Microsoft.Build.Evaluation;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;

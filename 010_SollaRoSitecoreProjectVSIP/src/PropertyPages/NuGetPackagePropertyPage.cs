@@ -8,6 +8,7 @@
  */
 using System;
 using System.Runtime.InteropServices;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;
 using SollaRo.SitecoreProject.VSIP.PropertyPages.Controls;
 using System.ComponentModel;

@@ -26,6 +26,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         private bool _installSitecoreConnector;
         private bool _disableFileDeployment;
         private bool _lightningDeployMode;
+        private bool _enableContainerDeployment;
         private SitecoreBuildProperties _propertiesControl;
         public enum RecursiveDeployActions
         {
@@ -154,6 +155,21 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 IsDirty = true;
             }
         }
+        [Category("Sitecore")]
+        [DisplayName("EnableContainerDeployment")]
+        [Description("If true, files and items are deployed to a Sitecore instance running in a container, so the deploy folder is not checked")]
+        public bool EnableContainerDeployment
+        {
+            get
+            {
+                return _enableContainerDeployment;
+            }
+            set
+            {
+                _enableContainerDeployment = value;
+                IsDirty = true;
+            }
+        }
         private bool _active;
         private Panel _controlHolder;
         private System.Xml.Linq.XDocument _perUserFile;
@@ -209,6 +225,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         {
             get { return IsPropertyImported("ConnectorTimeoutSeconds"); }
         }
+        internal bool IsEnableContainerDeploymentPerUser
+        {
+            get { return IsPropertyImported("EnableContainerDeployment"); }
+        }
         protected override void BindProperties()
         {
             try
@@ -235,6 +255,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 bool.TryParse(GetConfigProperty("DisableFileDeployment"), out _disableFileDeployment);
 
                 bool.TryParse(GetConfigProperty("LightningDeployMode"), out _lightningDeployMode);
+                bool.TryParse(GetConfigProperty("EnableContainerDeployment"), out _enableContainerDeployment);
 
 
                 if (!int.TryParse(GetConfigProperty("ConnectorTimeoutSeconds"), out  _connectorTimeoutSeconds))
@@ -277,6 +298,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 SetPerUserConfigProperty("DisableFileDeployment", DisableFileDeployment.ToString(), IsDisableFileDeploymentPerUser, isSavingPerUserFile, activeProjectConfig);
                 SetPerUserConfigProperty("LightningDeployMode", LightningDeployMode.ToString(), IsLightningDeployModePerUser, isSavingPerUserFile, activeProjectConfig);
                 SetPerUserConfigProperty("ConnectorTimeoutSeconds", ConnectorTimeoutSeconds.ToString(), IsConnectorTimeOutPerUser, isSavingPerUserFile, activeProjectConfig);
+                SetPerUserConfigProperty("EnableContainerDeployment", EnableContainerDeployment.ToString(), IsEnableContainerDeploymentPerUser, isSavingPerUserFile, activeProjectConfig);
             }   
 
             if (isSavingPerUserFile)

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using EnvDTE;
-using SollaRo.SitecoreProject.Nodes;
 using SollaRo.SitecoreProject.VSIP.PropertyPages.Controls;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;

@@ -5,12 +5,12 @@ using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;
 using MSBuild = Microsoft.Build.Evaluation;
 using SollaRo.SitecoreProject.VSIP.Controls;
 using SollaRo.SitecoreProject.VSIP.Utils;
 using System.Collections.Generic;
-using SollaRo.SitecoreProject.Tasks.RoleSerialization;
 using SollaRo.SitecoreProject.VSIP.Controls.Contracts;
 
 namespace SollaRo.SitecoreProject.VSIP.ToolWindows {

@@ -12,6 +12,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Threading;
+using Thread = System.Threading.Thread;
 using System.Windows.Forms;
 using EnvDTE;
 using EnvDTE80;
@@ -21,7 +22,7 @@ using Microsoft.VisualStudio.Project.Automation;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using SollaRo.SitecoreProject.VSIP.Automation;
-using CommonSupport = SollaRo.SitecoreProject.VSIP.Support;
+using CommonSupport = SollaRo.SitecoreProject.VSIP.Utils.Support;
 
 namespace SollaRo.SitecoreProject.VSIP.Utils
 {
@@ -50,6 +51,8 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 		     [MarshalAs(UnmanagedType.LPTStr)] string parameters,
 		     [MarshalAs(UnmanagedType.LPTStr)] string directory,
 		     int showCmd); 
+
+        internal const int SW_SHOWNORMAL = 1;
 
         // This method is used to eliminate repeated creation of DTE2
 
@@ -555,7 +558,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             {
                 // A maximized window reports the bounds of the screen that holds its handle;
                 // otherwise the window's own position and size are used.
-                return Screen.FromHandle(new IntPtr(window.HWnd)).Bounds;
+                return Screen.FromHandle(window.HWnd).Bounds;
             }
             return new Rectangle(window.Left, window.Top, window.Width, window.Height);
         }
@@ -586,7 +589,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 
             // Wraps the main window handle so Windows Forms dialogs can take the IDE window as
             // owner; null when there is no main window.
-            return new WindowWrapper(new IntPtr(window.HWnd));
+            return new WindowWrapper(window.HWnd);
         }
 
 		/// <summary>

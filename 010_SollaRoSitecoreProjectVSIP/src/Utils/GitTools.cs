@@ -63,7 +63,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 		{
 			if (GitTools.IsGitProject(projectFilePath))
 			{
-				if (SitecoreProjectPackage.TDSSolutionOptions.DontShowItemMergeConfig || Utils.UserSettings.Default.DisableGitWarnings)
+				if (SitecoreProjectPackage.TDSSolutionOptions.DontShowItemMergeConfig || UserSettings.Default.DisableGitWarnings)
 				{
 					return false;
 				}

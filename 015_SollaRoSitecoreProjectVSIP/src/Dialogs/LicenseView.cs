@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using SyreVan.Library.LicenseManager;
 using SollaRo.SitecoreProject.VSIP.Licensing;
 using SollaRo.SitecoreProject.VSIP.Utils;
+using Hedgehog.LicensingV3.Client;
 
 #endregion
 

@@ -133,6 +133,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo
         }
     }
 
+#if !VSIP2019
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -155,6 +156,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo
             this.messages = messages;
         }
     }
+#endif
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -254,6 +256,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo
         }
     }
 
+#if !VSIP2019
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class ProductInfoSoapClient : System.ServiceModel.ClientBase<ProductInfoSoap>, ProductInfoSoap
@@ -357,4 +360,5 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo
             ((SollaRo.SitecoreProject.VSIP.ProductInfo.ProductInfoSoap)(this)).StoreProductTelemetry(inValue);
         }
     }
+#endif
 }

@@ -24,7 +24,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 		public SitecoreConfigurationReplacementPropertyPage()
 			: base()
 		{
-			this._ControlView = new SitecoreReplacements(this);
+			this.ld = new SitecoreReplacements(this);
 			this.Name = "File Replacement";
 		}
 
@@ -90,7 +90,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 				_replacementItems.AddRange(items);
 			}
 
-			((SitecoreReplacements)this._ControlView).LoadReplacementItems(this._replacementItems);
+			((SitecoreReplacements)this.ld).LoadReplacementItems(this._replacementItems);
 		}
 
 		private static List<ReplacementItem> GetReplacementItemsForConfig(ProjectItemGroupElement items)
@@ -128,7 +128,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 		protected override int ApplyChanges()
 		{
 			ProjectItemGroupElement elementGroup = null;
-			var rItems = ((SitecoreReplacements)this._ControlView).GetReplacementItems().ToList();
+			var rItems = ((SitecoreReplacements)this.ld).GetReplacementItems().ToList();
 
 			foreach (ProjectConfig config in this.GetProjectConfigurations())
 			{

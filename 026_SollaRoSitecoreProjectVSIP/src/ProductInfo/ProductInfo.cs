@@ -98,6 +98,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo {
         }
     }
     
+#if !VSIP2019
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.Runtime.Serialization.DataContractAttribute(Namespace="http://www.vendor.example/Services")]
@@ -150,6 +151,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo {
             }
         }
     }
+#endif
 }
 
 
@@ -188,6 +190,7 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo {
         }
     }
     
+#if !VSIP2019
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class ValidateLicenseResponse {
@@ -218,9 +221,11 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo {
             this.ValidateLicenseResult = ValidateLicenseResult;
         }
     }
+#endif
 }
 
 
+#if !VSIP2019
 namespace SollaRo.SitecoreProject.VSIP.ProductInfo {
     using System.Runtime.Serialization;
     
@@ -256,3 +261,4 @@ namespace SollaRo.SitecoreProject.VSIP.ProductInfo {
         }
     }
 }
+#endif

@@ -8,6 +8,7 @@ using SollaRo.SitecoreCommon.Data.Fields;
 using SollaRo.SitecoreProject.VSIP.Dialogs;
 using SollaRo.SitecoreProject.VSIP.Hierarchy;
 using SollaRo.SitecoreProject.VSIP.SitecoreConnector;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Project.Automation;
 using Microsoft.VisualStudio.Shell;
@@ -26,6 +27,8 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Text;
 using System.Threading;
+using Process = System.Diagnostics.Process;
+using Thread = System.Threading.Thread;
 using System.Web;
 using System.Windows;
 using System.Windows.Forms;
@@ -75,7 +78,7 @@ internal static class Support
         _correctVersionUrl.Clear();
     }
 
-    internal static TdsServiceSoapClient GetTdsServiceSoapClient(SitecoreProjectNode project, bool checkVersion = true)
+    internal static TdsServiceSoapClient GetTdsServiceSoapClient(this SitecoreProjectNode project, bool checkVersion = true)
     {
         return GetTdsServiceSoapClient(project.SitecoreWebUrl, project.SitecoreAccessGuid, project, checkVersion);
     }
@@ -619,7 +622,7 @@ internal static class Support
         }
     }
 
-    internal static String GetParentPath(String itemPath)
+    internal static String GetParentPath(this String itemPath)
     {
         int index = Math.Max(itemPath.LastIndexOf("\\"), itemPath.LastIndexOf("/"));
 
@@ -682,7 +685,7 @@ internal static class Support
         }
     }
 
-    internal static string BuildProjectPath(HierarchyNode parentNode, string itemName)
+    internal static string BuildProjectPath(this HierarchyNode parentNode, string itemName)
     {
         if (parentNode is SitecoreItemNode)
         {
@@ -720,7 +723,7 @@ internal static class Support
         return null;
     }
 
-    internal static string MakeSitecorePath(string path)
+    internal static string MakeSitecorePath(this string path)
     {
         path = path.Replace(@"\", "/");
         path = HttpUtility.UrlDecode(path);
@@ -748,7 +751,7 @@ internal static class Support
         return itemName;
     }
 
-    internal static string MakeBuildEncodedPath(string itemName)
+    internal static string MakeBuildEncodedPath(this string itemName)
     {
         itemName = itemName.Replace("*", "#Asterisk");
         itemName = itemName.Replace("$", "%24");
@@ -756,18 +759,18 @@ internal static class Support
         return itemName;
     }
 
-    internal static string MakeProjectFolderName(string itemName)
+    internal static string MakeProjectFolderName(this string itemName)
     {
         itemName = itemName.Replace("*", "#Asterisk");
         itemName = itemName.Replace("$", "%24");
         return itemName;
     }
 
-    internal static string MakeProjectItemPath(string sitecoreItemPath)
+    internal static string MakeProjectItemPath(this string sitecoreItemPath, string fileExtension = ".item")
     {
-        if (!sitecoreItemPath.EndsWith(".item"))
+        if (!sitecoreItemPath.EndsWith(fileExtension))
         {
-            sitecoreItemPath += ".item";
+            sitecoreItemPath += fileExtension;
         }
 
         sitecoreItemPath = sitecoreItemPath.Replace("/", "\\");
@@ -1027,7 +1030,7 @@ internal static class Support
         return true;
     }
 
-    internal static DialogResult ShowQuestionMessage(string message, MessageBoxButtons buttons, int errorCode = -1)
+    internal static DialogResult ShowQuestionMessage(string message, MessageBoxButtons buttons = MessageBoxButtons.YesNo, int errorCode = -1)
     {
         string helpUri = null;
 
@@ -1041,7 +1044,7 @@ internal static class Support
         return result;
     }
 
-    internal static DialogResult ShowWarningMessage(string message, MessageBoxButtons buttons, int errorCode = -1)
+    internal static DialogResult ShowWarningMessage(string message, MessageBoxButtons buttons = MessageBoxButtons.OK, int errorCode = -1)
     {
         string helpUri = null;
 
@@ -1068,7 +1071,7 @@ internal static class Support
         return result;
     }
 
-    internal static DialogResult ShowErrorMessage(string message, MessageBoxButtons buttons, int errorCode = -1)
+    internal static DialogResult ShowErrorMessage(string message, MessageBoxButtons buttons = MessageBoxButtons.OK, int errorCode = -1)
     {
         string helpUri = null;
 
@@ -1096,11 +1099,87 @@ internal static class Support
         return result;
     }
 
-    internal static DialogResult ShowMessage(string message, MessageBoxButtons buttons, MessageBoxIcon icon, string helpUrl = null)
+    internal static DialogResult ShowMessage(string message, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.Information, string helpUrl = null)
     {
         // Adds a help button to the standard form.
         DialogResult result = MessageDialog.Show(message, Resources.SollaRoTitle, buttons, helpUrl, icon);
         return result;
+    }
+
+    internal static DialogResult ShowMessage(string message, MessageBoxButtons buttons, MessageBoxIcon icon, string checkBoxCaption, ref bool checkboxResult)
+    {
+        return MessageDialog.Show(message, Resources.SollaRoTitle, buttons, null, icon, checkBoxCaption, ref checkboxResult);
+    }
+
+    internal static DialogResult ShowQuestionMessage(string message, MessageBoxButtons buttons, string checkBoxCaption, ref bool checkboxResult, int errorCode = -1)
+    {
+        string helpUri = null;
+
+        if (errorCode > 0)
+        {
+            helpUri = string.Format(TDSConstants.URL_HELP_ERROR, errorCode);
+        }
+
+        return MessageDialog.Show(message, Resources.SollaRoTitle, buttons, helpUri, MessageBoxIcon.Question, checkBoxCaption, ref checkboxResult);
+    }
+
+    /// <summary>
+    /// Runs the project's validators (MSBuild target RunValidators); the results go to the build output and the Error List.
+    /// </summary>
+    internal static void RunValidators(SitecoreProjectNode project)
+    {
+        DispatchToUIThread(() =>
+        {
+            project.Build("RunValidators", ExtensibilitySupport.GetVsBuildOutputWindow());
+        });
+    }
+
+    /// <summary>
+    /// Converts the project's .item files to .yml (the project's serialization format is YML).
+    /// </summary>
+    internal static void UpgradeProjectToYaml(SitecoreProjectNode project)
+    {
+        DispatchToUIThread(() =>
+        {
+            using (var dialog = new UpgradeSitecoreItemsToYml(project))
+            {
+                dialog.ShowDialog(ExtensibilitySupport.GetVisualStudioWindow());
+            }
+        });
+    }
+
+    /// <summary>
+    /// Removes the .yml files left in a project whose serialization format is .item.
+    /// </summary>
+    internal static void RemoveYmlFiles(SitecoreProjectNode project)
+    {
+        DispatchToUIThread(() =>
+        {
+            using (var dialog = new RemoveYmlFiles(project))
+            {
+                dialog.ShowDialog(ExtensibilitySupport.GetVisualStudioWindow());
+            }
+        });
+    }
+
+    /// <summary>
+    /// The project path of an item file for the Sitecore path: in the folder of its parent's item
+    /// file when the parent is in the project (the parent may carry an alias), else made from the path.
+    /// </summary>
+    internal static string MakeAliasedProjectItemPath(this SitecoreProjectNode project, string sitecorePath)
+    {
+        string extension = project.GetSerializationFileExtension();
+        string parentPath = sitecorePath.GetParentPath();
+        var parentNode = string.IsNullOrEmpty(parentPath) ? null : project.Cache.SitecoreCache.GetItemNode(parentPath.ToLower());
+        if (parentNode == null)
+        {
+            return sitecorePath.MakeProjectItemPath(extension);
+        }
+
+        string parentFile = parentNode.ItemNode.Item.EvaluatedInclude;
+        string parentFolder = parentFile.Substring(0, parentFile.Length - Path.GetExtension(parentFile).Length);
+        string name = sitecorePath.Substring(parentPath.Length + 1);
+        return Path.Combine(parentFolder, name.MakeProjectItemPath(extension));
     }
 
     internal static void SetHelpContext(string helpKey, string helpSubKey)
@@ -1179,14 +1258,14 @@ internal static class Support
         return img;
     }
 
-    internal static string GetGlobalFilePath()
+    internal static string GetGlobalFilePath(bool userFile = false)
     {
         DTE2 env = ExtensibilitySupport.GetDTE2();
         Solution2 sol = env.Solution as Solution2;
         if (sol != null && !string.IsNullOrEmpty(sol.FullName))
         {
             string sd = Path.GetDirectoryName(sol.FullName);
-            return Path.Combine(sd, "TdsGlobal.config");
+            return Path.Combine(sd, userFile ? "TdsGlobal.config.user" : "TdsGlobal.config");
         }
 
         return null;
@@ -1421,7 +1500,7 @@ internal static class Support
         return existingDependencies;
     }
 
-    internal static string NormalizeSitecoreWebUrl(string sitecoreWebUrl)
+    internal static string NormalizeSitecoreWebUrl(this string sitecoreWebUrl)
     {
         if (sitecoreWebUrl.EndsWith("/"))
         {
@@ -1558,7 +1637,7 @@ internal static class Support
         projectList.Add(project);
     }
 
-    public static IEnumerable<SitecoreProjectNode> DisplayProjectMissingConnector(IEnumerable<SitecoreProjectNode> projects)
+    public static IEnumerable<SitecoreProjectNode> DisplayProjectMissingConnector(this IEnumerable<SitecoreProjectNode> projects)
     {
         IEnumerable<SitecoreProjectNode> badProjects = projects.Where(p => !p.InstallSitecoreConnector || string.IsNullOrEmpty(p.SitecoreAccessGuid));
         if (badProjects.Any())

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
 {
+#if !VSIP2019
     [Serializable]
     public class SitecoreItem
     {
@@ -21,6 +22,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
             SitecoreFields = new Dictionary<string, string>();
         }
     }
+#endif
 
     [Serializable]
     public class SitecoreField : SitecoreItem
@@ -28,6 +30,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
         public string Type { get; set; }
     }
 
+#if !VSIP2019
     [Serializable]
     public class SitecoreTemplate : SitecoreItem
     {
@@ -40,4 +43,5 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
             BaseTemplates = new List<SitecoreTemplate>();
         }
     }
+#endif
 }

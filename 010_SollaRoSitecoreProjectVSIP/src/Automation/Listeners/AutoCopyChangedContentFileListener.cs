@@ -15,6 +15,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Thread = System.Threading.Thread;
 
 namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 {

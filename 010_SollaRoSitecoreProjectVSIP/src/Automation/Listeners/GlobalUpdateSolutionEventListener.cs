@@ -1,7 +1,6 @@
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Shell.Interop;
-using Microsoft.VisualStudio.TemplateWizard;
 
 using System;
 
@@ -9,7 +8,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 {
     internal class GlobalUpdateSolutionEventListener : UpdateSolutionEventsListener
     {
-        public GlobalUpdateSolutionEventListener(IServiceProvider serviceProvider)
+        public GlobalUpdateSolutionEventListener(System.IServiceProvider serviceProvider)
           : base(serviceProvider)
         {
         }

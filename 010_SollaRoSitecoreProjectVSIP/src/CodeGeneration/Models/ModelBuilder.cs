@@ -1,6 +1,5 @@
 using SollaRo.SitecoreCommon.Data.Fields;
 using SollaRo.SitecoreCommon.Data.Items;
-using SitecoreIntegration.Package;
 using System;
 using System.Collections.Generic;
 

@@ -16,9 +16,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         }
         private void BuildControlPropertyMap()
         {
-            AddToControlPropertyMap(BuildWebDeployPackage, "BuildWebDeploy", PropertyTypes.ConfigPropertyType.Global);
-            AddToControlPropertyMap(PackageName, "WebDeployPackageName", PropertyTypes.ConfigPropertyType.Global);
-            AddToControlPropertyMap(AppendDateAndTimeToPackageName, "WebDeployAppendDateAndTimeToPackageName", PropertyTypes.ConfigPropertyType.Global);
+            AddToControlPropertyMap(BuildWebDeployPackage, "BuildWebDeploy");
+            AddToControlPropertyMap(PackageName, "WebDeployPackageName");
+            AddToControlPropertyMap(AppendDateAndTimeToPackageName, "WebDeployAppendDateAndTimeToPackageName");
         }
         protected override string HelpKey
         {

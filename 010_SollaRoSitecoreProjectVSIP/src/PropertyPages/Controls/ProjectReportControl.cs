@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading;
+using Thread = System.Threading.Thread;
 using System.Windows.Forms;
 using EnvDTE;
 using SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine;
@@ -58,10 +59,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
         private void BuildControlPropertyMap()
         {
-            AddToControlPropertyMap(ReportType, "ProjectReportType", PreSetProperty.None);
-            AddToControlPropertyMap(ReportName, "ProjectReportReportName", PreSetProperty.None);
-            AddToControlPropertyMap(EnableProjectReport, "EnableProjectReport", PreSetProperty.None);
-            AddToControlPropertyMap(ReportFieldsPanel, "ProjectReportSelectedFields", PreSetProperty.None);
+            AddToControlPropertyMap(ReportType, "ProjectReportType");
+            AddToControlPropertyMap(ReportName, "ProjectReportReportName");
+            AddToControlPropertyMap(EnableProjectReport, "EnableProjectReport");
+            AddToControlPropertyMap(ReportFieldsPanel, "ProjectReportSelectedFields");
         }
 
         internal void ReloadProperties()

@@ -11,7 +11,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
   public class TDSPropertyControlPageBase : System.Windows.Forms.UserControl
   {
     SitecoreProjectNode _project;
-    TDSPropertyPageBase _propertyPage;
+    Microsoft.VisualStudio.Project.SettingsPage _propertyPage;
 
     static Image _worldImage, _worldPersonImage;
 
@@ -21,7 +21,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
       _worldPersonImage = Support.GetImage("SollaRo.SitecoreProject.VSIP.Resources.WorldPerson.png");
     }
 
-    public TDSPropertyControlPageBase(TDSPropertyPageBase propertyPage)
+    public TDSPropertyControlPageBase(Microsoft.VisualStudio.Project.SettingsPage propertyPage)
     {
       _propertyPage = propertyPage;
     }

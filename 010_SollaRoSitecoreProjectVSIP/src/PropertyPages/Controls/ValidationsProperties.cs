@@ -31,10 +31,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
         private void BuildControlPropertyMap()
         {
-            AddToControlPropertyMap(EnableValidations, "EnableValidations",
-                TaskPropertyMetadata.Label);
-            AddToControlPropertyMap(ValidationSettingsFilePath, "ValidationSettingsFilePath",
-                TaskPropertyMetadata.Path);
+            AddToControlPropertyMap(EnableValidations, "EnableValidations");
+            AddToControlPropertyMap(ValidationSettingsFilePath, "ValidationSettingsFilePath");
         }
 
         internal void ReloadProperties()

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Windows.Forms;
 using EnvDTE;
-using SollaRo.SitecoreProject.Utils;
 using SollaRo.SitecoreProject.VSIP.Automation;
 using SollaRo.SitecoreProject.VSIP.Utils;
 using System.IO;

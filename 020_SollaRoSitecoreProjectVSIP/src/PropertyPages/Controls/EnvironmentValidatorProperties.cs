@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 using SollaRo.SitecoreProject.VSIP.PropertyPages;
-using SollaRo.SitecoreProject.Common;
 using System.Web;
 
 namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls

@@ -46,6 +46,14 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             this.AssemblyStatusList.Items.Add(AssemblyStatus.Include);
         }
 
+        /// <summary>
+        /// Shows the page's values again after the page reverted its serialization format.
+        /// </summary>
+        internal void ReloadSerializationProperty()
+        {
+            ReloadProperties();
+        }
+
         internal void ReloadProperties()
         {
             _suppressChanges = true;

@@ -9,7 +9,7 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.Win32;
 
-namespace Microsoft.VisualStudio.Package
+namespace Microsoft.VisualStudio.Project
 {
     [CLSCompliant(false)]
     [ComVisible(true), Guid("9B3DEA40-7F29-4a17-87A4-00EE08E8241E")]
