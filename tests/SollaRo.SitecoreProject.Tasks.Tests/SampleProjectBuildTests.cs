@@ -44,7 +44,13 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
             Assert.Equal(new[] { "/sitecore/content", "/sitecore/content/Home", "/sitecore/content/Home/About", "/sitecore/content/Home/News" }, packaged.Select(i => (string)i.Attribute("itemPath")));
             Assert.Equal("DeployOnce", (string)packaged[1].Attribute("contentType"));
             Assert.Equal("KeepDirectDescendantsSynchronized", (string)packaged[1].Attribute("childSync"));
+            Assert.Equal(new[] { "About", "/sitecore/content/Home/" }, new[] { (string)packaged[2].Attribute("name"), (string)packaged[2].Attribute("ParentPath") });
+            var listed = manifest.Root.Element("items");
+            Assert.Equal("master", (string)listed.Attribute("DatabaseName"));
+            Assert.Equal(new[] { "/sitecore/", "/sitecore/content/", "/sitecore/content/Home/", "/sitecore/content/Home/" }, listed.Elements("item").Select(i => (string)i.Attribute("path")));
+            Assert.Equal(packaged.Select(i => (string)i.Attribute("itemPath")), listed.Elements("item").Select(i => (string)i.Attribute("path_and_name")));
             Assert.Equal(4, Directory.GetFiles(packageFolder, "*.item").Length);
+            Assert.True(File.Exists(Path.Combine(packageFolder, "{110d559f-dea5-42ea-9c1c-8a5df7e70ef9}.Sample Item.item")));
         }
 
         [Fact]
@@ -116,19 +122,22 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
             Assert.Contains("No report section handler found for report type 'Markdown'", result.Log);
         }
 
-        [Fact]
-        public void Build_DuplicateItemNameUnderOneParent_IsWarned()
+        [Theory]
+        [InlineData("/sitecore/content/Home/News", "{110D559F-DEA5-42EA-9C1C-8A5DF7E70EF9}", 1)]
+        [InlineData("/sitecore/content/Home/About/News", "{A1B2C3D4-0000-4000-8000-000000000001}", 0)]
+        public void Build_DuplicateItemName_IsWarnedUnderOneParentOnly(string path, string parentId, int warnings)
         {
             string news = Path.Combine(projectDir, "sitecore", "content", "Home", "News.item");
             File.WriteAllText(Path.Combine(projectDir, "sitecore", "content", "Home", "News2.item"),
-                File.ReadAllText(news).Replace("{A1B2C3D4-0000-4000-8000-000000000002}", "{A1B2C3D4-0000-4000-8000-000000000003}"));
+                File.ReadAllText(news).Replace("{A1B2C3D4-0000-4000-8000-000000000002}", "{A1B2C3D4-0000-4000-8000-000000000003}")
+                    .Replace("path: /sitecore/content/Home/News", "path: " + path).Replace("parent: {110D559F-DEA5-42EA-9C1C-8A5DF7E70EF9}", "parent: " + parentId));
             string scproj = Path.Combine(projectDir, "Sample.scproj");
             File.WriteAllText(scproj, File.ReadAllText(scproj).Replace("<SitecoreItem Include=\"sitecore\\content\\Home\\News.item\" />", "<SitecoreItem Include=\"sitecore\\content\\Home\\News.item\" /><SitecoreItem Include=\"sitecore\\content\\Home\\News2.item\" />"));
 
             var result = Build("-p:EnableProjectReport=false");
 
             Assert.True(result.ExitCode == 0, result.Log);
-            Assert.Contains("1 Warning(s)", result.Log);
+            Assert.Contains(warnings + " Warning(s)", result.Log);
         }
 
         [Fact]

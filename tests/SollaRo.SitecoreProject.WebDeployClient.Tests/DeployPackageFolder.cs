@@ -26,7 +26,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Tests
             Folder = Path.Combine(site.PackageRoot, Name);
             Directory.CreateDirectory(Folder);
             _package = new XElement("package", new XAttribute("NotifyUIBeforeClose", lightningDeployMode), new XAttribute("RecursiveDeployAction", recursiveDeployAction));
-            _items = new XElement("items", new XAttribute("DatabaseName", recursiveDeployAction));
+            _items = new XElement("items", new XAttribute("DatabaseName", "master"));
             _package.Add(_items);
         }
 
@@ -37,7 +37,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Tests
         public DeployPackageFolder AddItem(string itemText, string contentType = "AlwaysUpdate", string childSync = "NoChildSynchronization")
         {
             var id = new Guid(Property(itemText, "id"));
-            File.WriteAllText(Path.Combine(Folder, id.ToString("B") + "..item"), itemText);
+            File.WriteAllText(Path.Combine(Folder, id.ToString("B") + "." + Property(itemText, "templatekey") + ".item"), itemText);
             _package.Add(new XElement("item", new XAttribute("id", id), new XAttribute("contentType", contentType), new XAttribute("childSync", childSync),
                 new XAttribute("itemPath", Property(itemText, "path"))));
             _items.Add(new XElement("item", new XAttribute("id", id), new XAttribute("name", Property(itemText, "name")), new XAttribute("added", false)));

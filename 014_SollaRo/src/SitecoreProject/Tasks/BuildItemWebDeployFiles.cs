@@ -103,10 +103,15 @@ namespace SollaRo.SitecoreProject.Tasks
                 this.RecursiveDeployAction = "Prompt";
             }
 
+            if (string.IsNullOrEmpty(this.SitecoreDatabaseName))
+            {
+                this.SitecoreDatabaseName = "master";
+            }
+
             this.ManifestDocument = new XDocument();
             this.PackageRootElement = new XElement("package", new XAttribute("NotifyUIBeforeClose", this.LightningDeployMode), new XAttribute("RecursiveDeployAction", this.RecursiveDeployAction));
             this.ManifestDocument.Add(this.PackageRootElement);
-            this.ManifestItemsElement = new XElement("items", new XAttribute("DatabaseName", this.RecursiveDeployAction));
+            this.ManifestItemsElement = new XElement("items", new XAttribute("DatabaseName", this.SitecoreDatabaseName));
             this.PackageRootElement.Add(this.ManifestItemsElement);
         }
 
@@ -374,7 +379,8 @@ namespace SollaRo.SitecoreProject.Tasks
             }
 
             IItem item = Factory.GetItem(itemMetadata);
-            string itemNameAndParentPath = item.Properties["ParentPath"].ToLower() + item.Name.ToLower();
+            string parentPath = item.Path.Substring(0, item.Path.LastIndexOf('/') + 1);
+            string itemNameAndParentPath = parentPath.ToLower() + item.Name.ToLower();
             if (this.ItemIdsByKey.ContainsKey(itemNameAndParentPath))
             {
                 if (this.ItemIdsByKey[itemNameAndParentPath] != item.ID)
@@ -416,14 +422,14 @@ namespace SollaRo.SitecoreProject.Tasks
             }
 
             // Print the item info
-            XElement itemElement = new XElement("item", new XAttribute("id", item.ID), new XAttribute("name", item.Name), new XAttribute("path", item.Properties["ParentPath"]), new XAttribute("path_and_name", item.Properties["PathAndName"]), new XAttribute("added", !addItemToPackage));
+            XElement itemElement = new XElement("item", new XAttribute("id", item.ID), new XAttribute("name", item.Name), new XAttribute("path", parentPath), new XAttribute("path_and_name", item.Path), new XAttribute("added", !addItemToPackage));
             this.ManifestItemsElement.Add(itemElement);
 
             foreach (KeyValuePair<NameAndLanguage, string> entry in extraFiles)
             {
                 if (entry.Key.Name == "ItemFile")
                 {
-                    XElement fileElement = new XElement("file", new XAttribute("id", item.ID), new XAttribute("guid", item.Properties["Guid"]), new XAttribute("path_and_name", item.Properties["PathAndName"]));
+                    XElement fileElement = new XElement("file", new XAttribute("id", item.ID), new XAttribute("guid", item.Properties["id"]), new XAttribute("path_and_name", item.Path));
                     this.ManifestItemsElement.Add(fileElement);
                 }
                 else if (entry.Value != null)
@@ -436,7 +442,7 @@ namespace SollaRo.SitecoreProject.Tasks
                         fileElement.Add(new XAttribute("language", entry.Key.Language));
                     }
 
-                    fileElement.Add(new XAttribute("path_and_name", item.Properties["PathAndName"]));
+                    fileElement.Add(new XAttribute("path_and_name", item.Path));
                     fileElement.Value = entry.Value;
                     this.ManifestItemsElement.Add(fileElement);
                 }
@@ -452,7 +458,7 @@ namespace SollaRo.SitecoreProject.Tasks
                 PackageItemKey info = new PackageItemKey()
                 {
                     Id = item.ID,
-                    ItemPath = item.Properties["PathAndName"]
+                    ItemPath = item.Path
                 };
 
                 if (this.uniqueItems.Contains(info))
@@ -475,7 +481,7 @@ namespace SollaRo.SitecoreProject.Tasks
                     childSyncMode = ChildItemSynchronizationOptions.NoChildSynchronization.ToString();
                 }
 
-                XElement itemElement = new XElement("item", new XAttribute("id", item.ID.ToString()), new XAttribute("contentType", contentType), new XAttribute("childSync", childSyncMode), new XAttribute("name", item.Properties["ParentPath"]), new XAttribute("itemPath", item.Path), new XAttribute("ParentPath", item.Properties["PathAndName"]));
+                XElement itemElement = new XElement("item", new XAttribute("id", item.ID.ToString()), new XAttribute("contentType", contentType), new XAttribute("childSync", childSyncMode), new XAttribute("name", item.Name), new XAttribute("itemPath", item.Path), new XAttribute("ParentPath", item.Path.Substring(0, item.Path.LastIndexOf('/') + 1)));
 
                 if (!string.IsNullOrEmpty(options))
                 {

@@ -167,7 +167,7 @@ namespace SollaRo.SitecoreProject.Tasks
 				item.ChildItemSynchronization = ChildItemSynchronizationOptions.NoChildSynchronization;
 
 				item.Parent = parent;
-				item.TemplateId = di.ParsedItem.Properties["Template"];
+				item.TemplateId = di.ParsedItem.Properties["template"];
 				item.TemplateName = di.ParsedItem.TemplateName;
 
 				try

@@ -1,7 +1,7 @@
 /*
- * Makes sure a settings file carries the connector access GUID, generating one when none is
+ * Makes sure the connector's web.config carries the connector access GUID, generating one when none is
  * supplied. If the file already holds the same GUID, the task returns at once without writing or
- * waiting. Otherwise it overwrites the file and blocks for four seconds before reporting success.
+ * waiting. Otherwise it sets the GUID in the file and blocks for four seconds before reporting success.
  * Any error outside the read check fails the task with a logged message.
  */
 #region Using directives
@@ -48,12 +48,12 @@ namespace SollaRo.SitecoreProject.Tasks
                 try
                 {
                     // Any failure in this check, such as a missing file, unparsable XML or a
-                    // missing settings root, is swallowed and treated as a mismatch, which leads
+                    // missing configuration root, is swallowed and treated as a mismatch, which leads
                     // to the rewrite below.
-                    XElement webui = XDocument.Load(WebConfigPath).Element("settings").Element("sitecoreProjectConnectors");
+                    XElement webui = XDocument.Load(WebConfigPath).Element("configuration").Element("hh.SitecoreProject.Services");
                     if (webui != null)
                     {
-                        XAttribute access = webui.Attribute("connectorAccessGuid");
+                        XAttribute access = webui.Attribute("accessGuid");
                         if (access != null)
                         {
                             if (access.Value != null)
@@ -72,14 +72,9 @@ namespace SollaRo.SitecoreProject.Tasks
                 {
                 }
 
-                // File.CreateText truncates an existing file, so all of its previous contents are
-                // replaced.
-                using (StreamWriter outfile = File.CreateText(WebConfigPath))
-                {
-                    outfile.WriteLine("<settings>");
-                    outfile.WriteLine("	<sitecoreProjectConnectors>");
-                    outfile.WriteLine("		<connectorAccessGuid>{0}</connectorAccessGuid>", this.SitecoreConnectorAccessGuid);
-                }
+                XDocument config = XDocument.Load(WebConfigPath);
+                config.Root.Element("hh.SitecoreProject.Services").SetAttributeValue("accessGuid", this.SitecoreConnectorAccessGuid);
+                config.Save(WebConfigPath);
 
                 //throttling...wait 4 seconds for deployment of service
                 Thread.Sleep(4000);
@@ -88,7 +83,7 @@ namespace SollaRo.SitecoreProject.Tasks
             {
                 // Reports the exception type and the target path alongside the message, and the
                 // task returns false.
-                Log.LogError("Unable to access Sitecore's /web/App_Config/Include/User.config.  <{0}>  <{1}>  <{2}>", ex.Message, ex.GetType().Name, WebConfigPath);
+                Log.LogError("Unable to access the Sitecore connector's web.config.  <{0}>  <{1}>  <{2}>", ex.Message, ex.GetType().Name, WebConfigPath);
                 return false;
             }
             return true;

@@ -150,9 +150,9 @@ namespace SollaRo.SitecoreProject.Tasks
                 {
                     var publishItem = new XElement("PublishItem",
                         new XAttribute("ItemId", itemRef.ParsedItem.ID),
-                        new XAttribute("DataBase", itemRef.ParsedItem.Name),
+                        new XAttribute("DataBase", itemRef.ParsedItem.Properties["database"]),
                         new XAttribute("Parent", itemRef.Item.Parent.ItemId),
-                        new XAttribute("Path", itemRef.ParsedItem.Properties["Path"]),
+                        new XAttribute("Path", itemRef.ParsedItem.Properties["path"]),
                         new XAttribute("DeleteOnTarget", !itemRef.Item.IsDeployable));
 
                     root.Add(publishItem);
@@ -163,8 +163,8 @@ namespace SollaRo.SitecoreProject.Tasks
                         {
                             var publishItemSortOrder = new XElement("PublishItemSortOrder",
                                 new XAttribute("ItemId", itemRef.ParsedItem.ID),
-                                new XAttribute("SortOrder", itemRef.ParsedItem.Properties["Sortorder"]),
-                                new XAttribute("Path", itemRef.ParsedItem.Properties["Path"]));
+                                new XAttribute("SortOrder", itemRef.ParsedItem.Fields["__Sortorder"]),
+                                new XAttribute("Path", itemRef.ParsedItem.Properties["path"]));
                             root.Add(publishItemSortOrder);
                         }
                         else if (field.Value != null)
@@ -176,7 +176,7 @@ namespace SollaRo.SitecoreProject.Tasks
                             {
                                 publishField.Add(new XAttribute("FieldLanguage", field.Key.Language));
                             }
-                            publishField.Add(new XAttribute("Path", itemRef.ParsedItem.Properties["Path"]));
+                            publishField.Add(new XAttribute("Path", itemRef.ParsedItem.Properties["path"]));
                             publishField.Value = field.Value;
 
                             root.Add(publishField);

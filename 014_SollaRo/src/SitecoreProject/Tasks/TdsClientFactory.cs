@@ -83,12 +83,12 @@ namespace SollaRo.SitecoreProject.Tasks
             else if (expectedFormat != null)
             {
                 string serialization = serviceClient.GetSerializationSetting().ToLower();
-                if (expectedFormat.Value == SerializationFormats.YML && serialization != "yml")
+                if (expectedFormat.Value == SerializationFormats.YML && serialization != "yaml")
                 {
                     throw new Exception(ResourceStrings.SerializationYmlMismatchMessage);
 
                 }
-                else if (expectedFormat.Value != SerializationFormats.YML && serialization == "yml")
+                else if (expectedFormat.Value != SerializationFormats.YML && serialization == "yaml")
                 {
                     throw new Exception(ResourceStrings.SerializationMismatchMessage);
                 }

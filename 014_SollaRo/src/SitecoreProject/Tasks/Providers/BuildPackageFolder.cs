@@ -23,7 +23,7 @@ namespace SollaRo.SitecoreProject.Tasks.Providers
         /// </summary>
         public void WriteItemToPackage(SitecoreCommon.Data.Items.IItem parsedItem, string pathToItem, string deploymentOptionString, Dictionary<NameAndLanguage, string> deployAlwaysFieldDictionary) {
             string itemExtension = Path.GetExtension(pathToItem);
-            string destFile = string.Concat(Path.Combine(ItemDeploymentRootPath, parsedItem.ID.ToString("B")), ".", parsedItem.Properties["TemplateName"], itemExtension);
+            string destFile = string.Concat(Path.Combine(ItemDeploymentRootPath, parsedItem.ID.ToString("B")), ".", parsedItem.TemplateName, itemExtension);
             
             File.Copy(pathToItem, destFile, true);
             TaskLog.LogMessage(MessageImportance.Low, string.Format("Copied {0} to {1}", pathToItem, destFile));

@@ -41,7 +41,7 @@ namespace SollaRo.SitecoreProject.Tasks.Providers
             Boolean frameworkOption = deployAlwaysFieldDictionary.ContainsKey(new NameAndLanguage{Name = "__Standard Values", Language = null});
 
             Output.WriteLine("9001 {");
-            Output.WriteLine("  0 {0}:{1}:{2}:{3}:{4}:{5}", parsedItem.ID, parsedItem.Name, parsedItem.Properties["TemplateID"], parsedItem.Properties["TemplateName"], parsedItem.Properties["ParentID"], frameworkOption ? 'A' : deploymentOption);
+            Output.WriteLine("  0 {0}:{1}:{2}:{3}:{4}:{5}", parsedItem.ID, parsedItem.Name, parsedItem.Properties["template"], parsedItem.TemplateName, parsedItem.Properties["parent"], frameworkOption ? 'A' : deploymentOption);
             var fields = parsedItem.Fields.Where(f => string.IsNullOrEmpty(f.Language) && !f.Version.HasValue);
             var versionFields = parsedItem.Fields.Where(f => !string.IsNullOrEmpty(f.Language) || f.Version.HasValue);
             foreach(var field in fields) {

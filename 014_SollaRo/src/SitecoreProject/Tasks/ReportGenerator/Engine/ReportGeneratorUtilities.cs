@@ -105,7 +105,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
                     try
                     {
 
-                        string ssPath = parsedItem.ParsedItem.Properties["Path"];
+                        string ssPath = parsedItem.ParsedItem.Properties["database"];
                         byte[] blobItem1 = TdsClientFactory.InvokeWithRetry<byte[]>(support.Client,
                                                               s => support.Client.GetItem(s, ssPath, support.SitecoreConnectorAccessGuid,
                                                               ssGuid.ToString()));

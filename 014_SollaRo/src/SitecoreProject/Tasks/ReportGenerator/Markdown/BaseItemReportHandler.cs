@@ -128,7 +128,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
             foreach (var field in fieldsToDisplay)
             {
                 var fieldLabel = !string.IsNullOrEmpty(field.Language) && field.Version != null ? string.Format("{0} ({1}, {2})", field.Name, field.Language, field.Version.Value) : !string.IsNullOrEmpty(field.Language) ? string.Format("{0} ({1})", field.Name, field.Language) : field.Name;
-                var fieldType = GetFieldType(support, field, parsedItem.ParsedItem.Properties["Database"]);
+                var fieldType = GetFieldType(support, field, parsedItem.ParsedItem.Properties["database"]);
 
                 if (IsFieldType(fieldType, 381, 386, 387, 388, 389, 390, 391, 392, 393, 394, 395, 396, 397, 398))
                 {
@@ -249,7 +249,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
                 {
                     if (Guid.TryParse(field.Value, out id))
                     {
-                        writer.WriteLine(@"{2}> **{1}:** {0}", ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["Database"], id), fieldLabel, outputPrefix);
+                        writer.WriteLine(@"{2}> **{1}:** {0}", ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), fieldLabel, outputPrefix);
                     }
                 }
             }
@@ -276,7 +276,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
                                     Guid id;
                                     if (Guid.TryParse(attribute.Value, out id))
                                     {
-                                        writer.WriteLine("{2}> - **{0}:** {1}", attribute.Name, ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["Database"], id), outputPrefix);
+                                        writer.WriteLine("{2}> - **{0}:** {1}", attribute.Name, ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), outputPrefix);
                                     }
                                 }
                                 else
@@ -311,7 +311,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
                         Guid id;
                         if (y.Length == 2 && Guid.TryParse(y[1].Replace("%7B", "").Replace("%7D", ""), out id))
                         {
-                            writer.WriteLine("{2}> - **{0}:** {1}", y[0], ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["Database"], id), outputPrefix);
+                            writer.WriteLine("{2}> - **{0}:** {1}", y[0], ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), outputPrefix);
                         }
                     }
                     writer.WriteLine(outputPrefix);
@@ -332,7 +332,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
                         Guid id;
                         if (Guid.TryParse(value, out id))
                         {
-                            var path = ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["Database"], id);
+                            var path = ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id);
                             if (string.IsNullOrEmpty(path))
                             {
                                 path = ReportGeneratorUtilities.GetItemPath(support, "core", id);

@@ -27,7 +27,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
         public override void RenderReportEntry(IReportGeneratorSupport support, SitecoreDeployInfo parsedItem, TextWriter writer)
         {
             RenderItemHead(support, parsedItem, writer);
-            writer.WriteLine(@"> **Template:** {0} `{1}`", GetTemplateId(support, parsedItem), parsedItem.ParsedItem.Properties["Template"]);
+            writer.WriteLine(@"> **Template:** {0} `{1}`", GetTemplateId(support, parsedItem), parsedItem.ParsedItem.Properties["template"]);
         }
 
         private string GetTemplateId(IReportGeneratorSupport support, SitecoreDeployInfo parsedItem)
@@ -38,7 +38,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
                 return "UNKNOWN_IDENTIFIER";
             }
 
-            return ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["Database"], id);
+            return ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id);
         }
     }
 }

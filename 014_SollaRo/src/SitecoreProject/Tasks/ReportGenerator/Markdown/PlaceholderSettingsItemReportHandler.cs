@@ -51,7 +51,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 
         foreach (var placeholderPermissionId in placeholderPermissions)
         {
-          writer.WriteLine("    * {0}", ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["File"], placeholderPermissionId));
+          writer.WriteLine("    * {0}", ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], placeholderPermissionId));
         }
 
         writer.WriteLine();

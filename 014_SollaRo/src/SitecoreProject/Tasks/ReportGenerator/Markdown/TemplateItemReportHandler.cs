@@ -71,7 +71,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 		{
 			var baseTemplates = ReportGeneratorUtilities.GetBaseTemplateArray(parsedItem);
 
-			var database = parsedItem.ParsedItem.Properties["Database"];
+			var database = parsedItem.ParsedItem.Properties["database"];
 			if (baseTemplates.Any())
 			{
 				writer.WriteLine("#### Base Templates");
@@ -89,7 +89,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 			{
 				var childReferences = support.BaseTemplateReferences[parsedItem.Item.ItemId];
 
-				var database = parsedItem.ParsedItem.Properties["Database"];
+				var database = parsedItem.ParsedItem.Properties["database"];
 				if (childReferences.Any())
 				{
 					writer.WriteLine("#### Inheriting Templates");
@@ -208,7 +208,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 			if (validators.Any())
 			{
 				writer.WriteLine("|Validators||||");
-				var database = parsedItem.ParsedItem.Properties["Database"];
+				var database = parsedItem.ParsedItem.Properties["database"];
 
 				foreach (var validator in validators)
 				{
@@ -228,7 +228,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 					if (svInfo.ParsedItem.Fields.Where(f => StandardValueFieldNames.Contains(f.Name)).Any())
 					{
 						writer.WriteLine("#### Standard Values");
-						var database = svInfo.ParsedItem.Properties["Database"];
+						var database = svInfo.ParsedItem.Properties["database"];
 
 						this.RenderStandardValuesWorkflow(support, writer, svInfo, database);
 

@@ -128,7 +128,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				{
 					displayFieldName = field.Name;
 				}
-				string fieldType = GetFieldType(support, field, parsedItem.ParsedItem.Properties["databaseName"]);
+				string fieldType = GetFieldType(support, field, parsedItem.ParsedItem.Properties["database"]);
 
 				switch (fieldType)
 				{
@@ -275,7 +275,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				return;
 			}
 			writer.WriteLine(@"<field name=""{1}"" label=""{2}"" type=""{3}"">{0}</field>",
-				ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["databaseName"], id), 
+				ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), 
 				field.Name, fieldLabel, fieldType);
 		}
 
@@ -311,7 +311,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 						if (Guid.TryParse(attr.Value, out id))
 						{
 							writer.WriteLine(@"<valuePair yourKey=""{0}"" sitecoreId=""{2}&lt;/valuePair&gt;", attr.Name, 
-								ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["databaseName"], id), 
+								ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), 
 								id);
 						}
 					}
@@ -359,7 +359,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				}
 				writer.WriteLine(@"<valuePair sitecoreTagName=""{0}"" sitecorePath=""{1}"">{2}&lt;/valuePair&gt;", 
 					XmlSafeValue(parts[0]),
-					ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["databaseName"], id), 
+					ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), 
 					id);
 			}
 
@@ -399,13 +399,13 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 					writer.WriteLine(@"<valuePair key=""{0}"">{1}</valuePair>", XmlSafeValue(fieldProperty[0]), XmlSafeValue(field.Value));
 					continue;
 				}
-				IItem propertyItem = ReportGeneratorUtilities.GetParsedItem(support, id, parsedItem.ParsedItem.Properties["databaseName"]);
+				IItem propertyItem = ReportGeneratorUtilities.GetParsedItem(support, id, parsedItem.ParsedItem.Properties["database"]);
 				if (propertyItem != null)
 				{
 
 					writer.WriteLine(@"<valuePair yourKey=""{0}"" sitecorePath=""{2}&lt;/valuePair&gt;"">", 
 						fieldProperty[0], 
-						ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["databaseName"], id),
+						ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id),
 						id);
 				}
 			}

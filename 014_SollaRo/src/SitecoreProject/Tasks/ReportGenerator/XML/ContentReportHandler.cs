@@ -48,7 +48,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 			this.RenderItemCommon(support, parsedItem, writer);
 			writer.WriteLine(@"<templateInfo templateName=""{0}"" templateId=""{1}"" />",
 				GetTemplatePath(support, parsedItem), 
-				parsedItem.ParsedItem.Properties["templateID"]);
+				parsedItem.ParsedItem.Properties["template"]);
 			this.RenderItemFields("Content Fields", support, parsedItem, writer, null, null);
 			writer.WriteLine(@"</contentItem>");
 		}
@@ -60,7 +60,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 			{
 				return "<INVALID GUID>";
 			}
-			return ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["databaseName"], templateId);
+			return ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], templateId);
 		}
 	}
 }

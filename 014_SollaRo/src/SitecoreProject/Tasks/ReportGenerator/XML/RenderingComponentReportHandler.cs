@@ -1,5 +1,5 @@
 /*
- * Adds the components section to the XML report. It accepts any item whose "ItemTemplate" property
+ * Adds the components section to the XML report. It accepts any item whose "template" property
  * is in a fixed set of template IDs, and sorts the accepted items by path. Each entry opens a
  * Component element and writes the shared item details. It then writes a Rendering block from the
  * controller, view and sublayout helpers, followed by the common fields, a Caching block and a
@@ -124,9 +124,9 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 		/// <returns><c>true</c> if this instance can handle the specified item; otherwise, <c>false</c>.</returns>
 		public override bool CanHandleItem(SitecoreDeployInfo parsedItem)
 		{
-			// The lookup reads the "ItemTemplate" entry from the parsed item's properties and
+			// The lookup reads the "template" entry from the parsed item's properties and
 			// tests it against RenderingTemplateIds in a single hash lookup.
-			if (RenderingTemplateIds.Contains(parsedItem.ParsedItem.Properties["ItemTemplate"]))
+			if (RenderingTemplateIds.Contains(parsedItem.ParsedItem.Properties["template"]))
 				return true;
 
 			return false;
