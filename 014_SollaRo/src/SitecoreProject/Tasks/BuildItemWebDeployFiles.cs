@@ -578,6 +578,12 @@ namespace SollaRo.SitecoreProject.Tasks
                 Guid id = this.itemId;
                 return pathHash ^ id.GetHashCode();
             }
+
+            public override bool Equals(object obj)
+            {
+                PackageItemKey other = obj as PackageItemKey;
+                return other != null && other.itemId == this.itemId && other.itemPath == this.itemPath;
+            }
         }
     }
 }
