@@ -14,6 +14,7 @@ namespace ConnectorService.Tests
     /// <summary>
     /// Runs a copy of the sample site (../site) with the connector installed as the installing target lays it out
     /// (bin/SollaRo.SitecoreProject.Service.dll, _DEV/TdsService.asmx, _DEV/web.config with a fresh access guid),
+    /// with the post-deploy actions' assembly in bin before it starts (a change to bin unloads the running site),
     /// on a free loopback port, and stops it at the end.
     /// </summary>
     public sealed class ConnectorSiteFixture : IDisposable
@@ -30,7 +31,7 @@ namespace ConnectorService.Tests
             CopyFolder(Path.Combine(repository, "017_SollaRo", "_DEV"), Path.Combine(Root, "_DEV"));
             Directory.CreateDirectory(Path.Combine(Root, "bin"));
             Directory.CreateDirectory(Path.Combine(Root, "serialization"));
-            foreach (string assembly in new[] { "SollaRo.SitecoreProject.Service.dll", "Sitecore.Kernel.dll" })
+            foreach (string assembly in new[] { "SollaRo.SitecoreProject.Service.dll", "Sitecore.Kernel.dll", "SollaRo.SitecoreProject.PackageInstallPostProcessor.dll" })
             {
                 File.Copy(Path.Combine(baseDirectory, assembly), Path.Combine(Root, "bin", assembly), true);
             }

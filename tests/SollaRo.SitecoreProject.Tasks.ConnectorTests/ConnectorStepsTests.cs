@@ -73,19 +73,22 @@ namespace SollaRo.SitecoreProject.Tasks.ConnectorTests
         }
 
         /// <summary>
-        /// The site's bin holds no post processor assembly (a change to bin unloads the running site), so every action fails.
+        /// The actions run in turn on the deployed items, with the post processor's logging host writing to the site's log.
         /// </summary>
         [Theory]
         [InlineData("true", 0, "Post-deploy tasks/scripts successful")]
         [InlineData("false", 1, "CommunicationsFault")]
-        public void Deploy_FailingPostDeployAction_FailsTheDeployUnlessItsErrorsAreIgnored(string ignoreErrors, int exitCode, string logged)
+        public void Deploy_RunsPostDeployActionsOnTheDeployedItems_AFailingOneFailsTheDeployUnlessItsErrorsAreIgnored(string ignoreErrors, int exitCode, string logged)
         {
-            EditProject("<ItemGroup><PostDeployAction Include=\"No.Such.Action, No.Such.Assembly\"><IgnoreErrors>" + ignoreErrors + "</IgnoreErrors></PostDeployAction></ItemGroup>");
+            EditProject("<ItemGroup><PostDeployAction Include=\"SollaRo.SitecoreProject.PackageInstallPostProcessor.BuiltIn.UpdateLinkDatabaseForDeployedItems, SollaRo.SitecoreProject.PackageInstallPostProcessor\" />" +
+                "<PostDeployAction Include=\"No.Such.Action, No.Such.Assembly\"><IgnoreErrors>" + ignoreErrors + "</IgnoreErrors></PostDeployAction></ItemGroup>");
+            string siteLog = SiteLog();
 
             var result = Deploy();
 
             Assert.True(result.ExitCode == exitCode, result.Log);
             Assert.Contains(logged, result.Log);
+            Assert.Contains("Updated item /sitecore/content/Home/About in link database", SiteLog().Substring(siteLog.Length));
         }
 
         [Fact]
@@ -143,6 +146,11 @@ namespace SollaRo.SitecoreProject.Tasks.ConnectorTests
         private (int ExitCode, string Log) Deploy(params string[] arguments)
         {
             return Build(new[] { "-t:Deploy", "-p:EnableProjectReport=false", "-p:EnableAssemblyValidation=false", "-p:SitecoreWebUrl=" + _site.SiteUrl, "-p:SitecoreAccessGuid=" + _site.AccessGuid }.Concat(arguments).ToArray());
+        }
+
+        private string SiteLog()
+        {
+            return string.Concat(Directory.GetFiles(_site.Root, "log.*.txt", SearchOption.AllDirectories).OrderBy(f => f).Select(File.ReadAllText));
         }
 
         private void EditProject(string itemGroup)

@@ -389,11 +389,14 @@ namespace SollaRo.SitecoreProject.Service
                 }
 
                 Dictionary<Guid, Database> itemDatabases = new Dictionary<Guid, Database>();
+                XDocument deployedItems = new XDocument(new XElement("DeployedItems"));
                 foreach (XElement publishItem in root.Elements("PublishItem"))
                 {
                     Guid itemId = new Guid(publishItem.Attribute("ItemId").Value);
                     Database database = GetSitecoreDatabase(publishItem.Attribute("DataBase").Value);
                     itemDatabases[itemId] = database;
+                    deployedItems.Root.Add(new XElement("DeployedItem", new XAttribute("Id", itemId), new XAttribute("Database", publishItem.Attribute("DataBase").Value),
+                        new XAttribute("ItemIneligible", publishItem.Attribute("DeleteOnTarget").Value)));
 
                     if ((string)publishItem.Attribute("DeleteOnTarget") == "true")
                     {
@@ -421,7 +424,7 @@ namespace SollaRo.SitecoreProject.Service
                     string typeName = action.Attribute("ScriptPath").Value;
                     try
                     {
-                        RunPostDeployAction(typeName, doc);
+                        RunPostDeployAction(typeName, deployedItems);
                     }
                     catch (Exception ex)
                     {
