@@ -881,7 +881,7 @@ namespace SollaRo.SitecoreProject.VSIP
             // throws an exception if the path is invalid
             Support.CheckName(this.Caption, sitecoreItemPath);
 
-            WindowsIdentity user = WindowsIdentity.GetCurrent(true);
+            WindowsIdentity user = WindowsIdentity.GetCurrent();
 
             // Create a WCF client using our settings information and info about the site
             var client = Support.GetTdsServiceSoapClient((SitecoreProjectNode)ProjectMgr, true);

@@ -70,7 +70,7 @@ namespace Microsoft.VisualStudio.Project.Automation
 
         public virtual object ExtenderNames { get { return new string[0]; } }
 
-        public virtual ConfigurationManager ConfigurationManager { get { return null; } }
+        public virtual ConfigurationManager ConfigurationManager { get { return new OAConfigurationManager(this.project); } }
 
         public virtual Globals Globals { get { return null; } }
 
@@ -355,5 +355,71 @@ namespace Microsoft.VisualStudio.Project.Automation
             HierarchyNode folder = proj.CreateFolderNodes(relative);
             return folder.GetAutomationObject() as EnvDTE.ProjectItem;
         }
+    }
+
+    /// <summary>The project's configurations as the automation model shows them; the active one is the configuration the project is evaluated for.</summary>
+    [ComVisible(true)]
+    public class OAConfigurationManager : EnvDTE.ConfigurationManager
+    {
+        private readonly ProjectNode project;
+
+        public OAConfigurationManager(ProjectNode project)
+        {
+            this.project = project;
+        }
+
+        public virtual Configuration ActiveConfiguration
+        {
+            get
+            {
+                if (this.project.BuildProject == null)
+                    return null;
+                return new OAConfiguration(this, this.project.BuildProject.GetPropertyValue(ProjectFileConstants.Configuration), this.project.BuildProject.GetPropertyValue(ProjectFileConstants.Platform));
+            }
+        }
+
+        public virtual DTE DTE { get { return (DTE)this.project.GetService(typeof(DTE)); } }
+        public virtual object Parent { get { return this.project.GetAutomationObject(); } }
+        public virtual int Count { get { return 1; } }
+        public virtual Configuration Item(object index, string Platform = "") { return this.ActiveConfiguration; }
+        public virtual IEnumerator GetEnumerator() { return new[] { this.ActiveConfiguration }.GetEnumerator(); }
+        public virtual Configurations ConfigurationRow(string Name) { throw new NotImplementedException(); }
+        public virtual Configurations AddConfigurationRow(string NewName, string ExistingName, bool Propagate) { throw new NotImplementedException(); }
+        public virtual void DeleteConfigurationRow(string Name) { throw new NotImplementedException(); }
+        public virtual object ConfigurationRowNames { get { return this.project.ConfigProvider.GetCfgNames(); } }
+        public virtual Configurations Platform(string Name) { throw new NotImplementedException(); }
+        public virtual Configurations AddPlatform(string NewName, string ExistingName, bool Propagate) { throw new NotImplementedException(); }
+        public virtual void DeletePlatform(string Name) { throw new NotImplementedException(); }
+        public virtual object PlatformNames { get { return new object[] { this.ActiveConfiguration.PlatformName }; } }
+        public virtual object SupportedPlatforms { get { return this.PlatformNames; } }
+    }
+
+    [ComVisible(true)]
+    public class OAConfiguration : EnvDTE.Configuration
+    {
+        private readonly OAConfigurationManager manager;
+
+        public OAConfiguration(OAConfigurationManager manager, string configurationName, string platformName)
+        {
+            this.manager = manager;
+            this.ConfigurationName = configurationName;
+            this.PlatformName = platformName;
+        }
+
+        public virtual string ConfigurationName { get; private set; }
+        public virtual string PlatformName { get; private set; }
+        public virtual DTE DTE { get { return this.manager.DTE; } }
+        public virtual ConfigurationManager Collection { get { return this.manager; } }
+        public virtual vsConfigurationType Type { get { return vsConfigurationType.vsConfigurationTypeProject; } }
+        public virtual object Owner { get { return this.manager.Parent; } }
+        public virtual Properties Properties { get { return null; } }
+        public virtual bool IsBuildable { get { return true; } }
+        public virtual bool IsRunable { get { return false; } }
+        public virtual bool IsDeployable { get { return false; } }
+        public virtual object Object { get { return null; } }
+        public virtual object ExtenderNames { get { return new string[0]; } }
+        public virtual object get_Extender(string ExtenderName) { return null; }
+        public virtual string ExtenderCATID { get { return String.Empty; } }
+        public virtual OutputGroups OutputGroups { get { throw new NotImplementedException(); } }
     }
 }

@@ -131,7 +131,7 @@ namespace Microsoft.VisualStudio.Project
 
         public override string Url
         {
-            get { return Path.Combine(Path.GetDirectoryName(this.ProjectMgr.Url), this.VirtualNodeName) + "\\"; }
+            get { return Path.Combine(Path.GetDirectoryName(this.ProjectMgr.Url), this.VirtualNodeName.Replace('\\', Path.DirectorySeparatorChar)) + Path.DirectorySeparatorChar; }
         }
 
         public override string Caption

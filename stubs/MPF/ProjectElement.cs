@@ -37,7 +37,8 @@ namespace Microsoft.VisualStudio.Project
             if (String.IsNullOrEmpty(itemType))
                 throw new ArgumentException("itemType");
             this.itemProject = project;
-            this.item = project.BuildProject.AddItem(itemType, MSBuild.ProjectCollection.Escape(itemPath)).First();
+            // Project files name their items with the Windows separator, as Visual Studio writes them.
+            this.item = project.BuildProject.AddItem(itemType, MSBuild.ProjectCollection.Escape(itemPath.Replace('/', '\\'))).First();
             this.itemProject.SetProjectFileDirty(true);
             this.RefreshProperties();
         }

@@ -135,7 +135,7 @@ namespace Microsoft.VisualStudio.Project
 
         private static void SetConditionalProperty(MSBuild.Project project, string configName, string name, string value)
         {
-            string condition = String.Format(" '$(Configuration)|$(Platform)' == '{0}|AnyCPU' ", configName);
+            string condition = String.Format(" '$(Configuration)' == '{0}' ", configName);
             Microsoft.Build.Construction.ProjectPropertyGroupElement group = project.Xml.PropertyGroups.FirstOrDefault(g => String.Compare(g.Condition.Trim(), condition.Trim(), StringComparison.OrdinalIgnoreCase) == 0);
             if (group == null)
             {

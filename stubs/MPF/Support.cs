@@ -106,8 +106,20 @@ namespace Microsoft.VisualStudio.Project
         public const int MAX_PATH = 260;
         public const int WM_KEYDOWN = 0x0100;
 
-        [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
-        public static extern IntPtr SetParent(IntPtr hWnd, IntPtr hWndParent);
+        [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true, EntryPoint = "SetParent")]
+        private static extern IntPtr SetParentNative(IntPtr hWnd, IntPtr hWndParent);
+
+        /// <summary>Re-parents a window; where both are Windows Forms controls of this process (no user32, as under Mono), through Windows Forms.</summary>
+        public static IntPtr SetParent(IntPtr hWnd, IntPtr hWndParent)
+        {
+            System.Windows.Forms.Control child = System.Windows.Forms.Control.FromHandle(hWnd);
+            System.Windows.Forms.Control parent = System.Windows.Forms.Control.FromHandle(hWndParent);
+            if (child == null || parent == null)
+                return SetParentNative(hWnd, hWndParent);
+            System.Windows.Forms.Control old = child.Parent;
+            parent.Controls.Add(child);
+            return old == null ? IntPtr.Zero : old.Handle;
+        }
 
         public static bool IsSamePath(string file1, string file2)
         {
@@ -134,7 +146,7 @@ namespace Microsoft.VisualStudio.Project
     {
         public static MSBuild.Project ReinitializeMsBuildProject(MSBuild.ProjectCollection buildEngine, string fullProjectPath, MSBuild.Project exitingBuildProject)
         {
-            if (exitingBuildProject != null && exitingBuildProject.ProjectCollection != null)
+            if (exitingBuildProject != null && exitingBuildProject.ProjectCollection != null && buildEngine.LoadedProjects.Contains(exitingBuildProject))
                 buildEngine.UnloadProject(exitingBuildProject);
             return buildEngine.LoadProject(fullProjectPath);
         }

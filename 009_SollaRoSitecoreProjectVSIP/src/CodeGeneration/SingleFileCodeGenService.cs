@@ -148,15 +148,17 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 		}
 
 		/// <summary>
-		/// The project's item nodes with a code generation template whose generated code is not in the
-		/// render cache, or is older than the item file.
+		/// The project's item nodes that get code generated (a code generation template set on them or
+		/// above them, or the project's base transform file) whose generated code is not in the render
+		/// cache, or is older than the item file.
 		/// </summary>
 		public IEnumerable<SitecoreItemNode> FindAllChangedCodeGenFiles(SitecoreProjectNode project)
 		{
 			var changed = new List<SitecoreItemNode>();
 			foreach (var node in project.Cache.SitecoreCache.GetItemNodes())
 			{
-				if (string.IsNullOrEmpty(node.CodeGenTemplate))
+				var templateNode = node.CalculatedCodeGenTemplateNode;
+				if (templateNode == null ? string.IsNullOrEmpty(project.BaseTransformFile) : templateNode.CodeGenTemplate == "<None>")
 					continue;
 
 				var entry = project.Cache.SitecoreCache.GetCacheEntry(node);

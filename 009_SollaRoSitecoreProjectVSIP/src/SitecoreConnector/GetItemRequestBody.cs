@@ -14,7 +14,7 @@ using System.Runtime.Serialization;
     [MessageContractAttribute(IsWrapped=false)]
     public class GetItemIconResponse {
         
-        [MessageBodyMemberAttribute(Name="GetItemIconResponse", Namespace="http://vendor.example/", Order=0)]
+        [MessageBodyMemberAttribute(Name="GetItemIconResponse", Namespace="http://melmeto.com/", Order=0)]
         public GetItemIconResponseBody Body;
         
         public GetItemIconResponse() {
@@ -31,7 +31,7 @@ using System.Runtime.Serialization;
     [MessageContractAttribute(IsWrapped=false)]
     public class LoadItemResponse {
         
-        [MessageBodyMemberAttribute(Name="LoadItemResponse", Namespace="http://vendor.example/", Order=0)]
+        [MessageBodyMemberAttribute(Name="LoadItemResponse", Namespace="http://melmeto.com/", Order=0)]
         public LoadItemResponseBody Body;
         
         public LoadItemResponse() {
@@ -48,7 +48,7 @@ using System.Runtime.Serialization;
     [MessageContractAttribute(IsWrapped=false)]
     public class LoadItemFieldRequest {
         
-        [MessageBodyMemberAttribute(Name="LoadItemField", Namespace="http://vendor.example/", Order=0)]
+        [MessageBodyMemberAttribute(Name="LoadItemField", Namespace="http://melmeto.com/", Order=0)]
         public LoadItemFieldRequestBody Body;
         
         public LoadItemFieldRequest() {
@@ -65,7 +65,7 @@ using System.Runtime.Serialization;
     [MessageContractAttribute(IsWrapped=false)]
     public class LoadItemFieldResponse {
         
-        [MessageBodyMemberAttribute(Name="LoadItemFieldResponse", Namespace="http://vendor.example/", Order=0)]
+        [MessageBodyMemberAttribute(Name="LoadItemFieldResponse", Namespace="http://melmeto.com/", Order=0)]
         public LoadItemFieldResponseBody Body;
         
         public LoadItemFieldResponse() {
@@ -82,7 +82,7 @@ using System.Runtime.Serialization;
     [MessageContractAttribute(IsWrapped=false)]
     public class DeleteItemResponse {
         
-        [MessageBodyMemberAttribute(Name="DeleteItemResponse", Namespace="http://vendor.example/", Order=0)]
+        [MessageBodyMemberAttribute(Name="DeleteItemResponse", Namespace="http://melmeto.com/", Order=0)]
         public DeleteItemResponseBody Body;
         
         public DeleteItemResponse() {
@@ -96,7 +96,7 @@ using System.Runtime.Serialization;
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
     [DebuggerStepThrough()]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class GetItemPathRequestBody {
         
         [DataMember(EmitDefaultValue=false, Order=0)]
@@ -121,7 +121,7 @@ using System.Runtime.Serialization;
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
     [DebuggerStepThrough()]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class GetItemIconRequestBody {
         
         [DataMember(EmitDefaultValue=false, Order=0)]
@@ -146,7 +146,7 @@ using System.Runtime.Serialization;
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
     [DebuggerStepThrough()]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class GetChildrenRequestBody {
         
         [DataMember(EmitDefaultValue=false, Order=0)]
@@ -171,7 +171,7 @@ using System.Runtime.Serialization;
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
     [DebuggerStepThrough()]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class LoadItemRequestBody {
         
         [DataMember(EmitDefaultValue=false, Order=0)]
@@ -204,7 +204,7 @@ using System.Runtime.Serialization;
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
     [DebuggerStepThrough()]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class LoadItemFieldRequestBody {
         
         [DataMember(EmitDefaultValue=false, Order=0)]
@@ -249,7 +249,7 @@ using System.Runtime.Serialization;
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
     [DebuggerStepThrough()]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class LoadItemFieldResponseBody {
         
         [DataMember(Order=0)]
@@ -266,7 +266,7 @@ using System.Runtime.Serialization;
     [GeneratedCode("System.ServiceModel", "4.0.0.0")]
     [DebuggerStepThrough()]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContract(Namespace="http://vendor.example/")]
+    [DataContract(Namespace="http://melmeto.com/")]
     public class DeleteItemRequestBody {
         
         [DataMember(EmitDefaultValue=false, Order=0)]

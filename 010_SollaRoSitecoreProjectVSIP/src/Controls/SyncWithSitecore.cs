@@ -782,7 +782,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             SyncProgress.Maximum = 1;
             SyncItemTree.BeginUpdate();
             ShowSyncStatus();
-            Refresh(); // Form refresh because this synchronous methods locks up the UI update on thread
+            base.Refresh(); // Form refresh because this synchronous methods locks up the UI update on thread
         }
 
         internal void PostExceptionCleanup()

@@ -10,7 +10,7 @@ namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector
     [DebuggerStepThroughAttribute()]
     [GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContractAttribute(Namespace="http://vendor.example/")]
+    [DataContractAttribute(Namespace="http://melmeto.com/")]
     public class HasChildrenRequestBody : object {
         [DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string sitecoreDatabase;
@@ -34,7 +34,7 @@ namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector
     [DebuggerStepThroughAttribute()]
     [GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [EditorBrowsableAttribute(EditorBrowsableState.Advanced)]
-    [DataContractAttribute(Namespace="http://vendor.example/")]
+    [DataContractAttribute(Namespace="http://melmeto.com/")]
     public class ItemExistsRequestBody : object {
         [DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string sitecoreDatabase;

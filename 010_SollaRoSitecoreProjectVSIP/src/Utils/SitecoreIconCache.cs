@@ -367,7 +367,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             }
             if (iconUrl == "?")
             {
-                iconUrl = "MissingIcon";
+                iconUrl = "/MissingIcon";
             }
 
             iconUrl = iconUrl.Trim();

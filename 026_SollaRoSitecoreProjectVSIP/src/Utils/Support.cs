@@ -591,7 +591,9 @@ internal static class Support
             CheckClientVersion(client, project, true);
         }
 
-        string key = _projectKeys[client.Endpoint.Address.Uri.AbsolutePath];
+        // A connector that asked for no unlock (CheckClientVersion stored no key) takes calls without one.
+        string key;
+        _projectKeys.TryGetValue(client.Endpoint.Address.Uri.AbsolutePath, out key);
         try
         {
             return clientCall(key);
@@ -1220,18 +1222,24 @@ internal static class Support
         }
         else
         {
-            Application.Current.Dispatcher.Invoke(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception ex)
-                {
-                    ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
-                }
-            }, DispatcherPriority.Normal, CancellationToken.None, new TimeSpan(0, 0, 10));
+            InvokeOnUIThread(action);
         }
+    }
+
+    // Apart from DispatchToUIThread, which then also runs where WindowsBase lacks this Invoke overload (Mono).
+    private static void InvokeOnUIThread(Action action)
+    {
+        Application.Current.Dispatcher.Invoke(() =>
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+            }
+        }, DispatcherPriority.Normal, CancellationToken.None, new TimeSpan(0, 0, 10));
     }
 
     internal static ImageList GetImageList(Stream imageStream)

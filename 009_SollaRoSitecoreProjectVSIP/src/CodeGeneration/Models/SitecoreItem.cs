@@ -28,6 +28,22 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
     public class SitecoreField : SitecoreItem
     {
         public string Type { get; set; }
+
+        public SitecoreField()
+        {
+        }
+
+        protected SitecoreField(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+            : base(info, context)
+        {
+            Type = info.GetString("Type");
+        }
+
+        public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Type", Type);
+        }
     }
 
 #if !VSIP2019
