@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.VisualStudio.Project;
+using SollaRo.SitecoreProject.VSIP.Automation.Listeners;
+using SollaRo.SitecoreProject.VSIP.Dialogs;
+using SollaRo.SitecoreProject.VSIP.Telemetry;
+using SollaRo.SitecoreProject.VSIP.Utils;
+using Xunit;
+
+namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
+{
+    public class ListenerTests
+    {
+        private const string ContentId = "0DE95AE4-41AB-4D01-9EB0-67441B7C2450";
+
+        private static ScprojHost ItemProject(string properties = ScprojHost.DefaultProperties, string items = "")
+        {
+            return new ScprojHost(properties,
+                "    <SitecoreItem Include=\"sitecore\\content.item\" />\n    <SitecoreItem Include=\"sitecore\\content\\Home.item\" />\n" + items,
+                @"sitecore\content.item", ScprojHost.ItemFile(ContentId, "/sitecore/content", "11111111-1111-1111-1111-111111111111", "Content"),
+                @"sitecore\content\Home.item", ScprojHost.ItemFile("110D559F-DEA5-42EA-9C1C-8A5DF7E70EF9", "/sitecore/content/Home", ContentId, "Home"));
+        }
+
+        /// <summary>
+        /// ItemFileChangeListener: each item node of the loaded project is watched (its path in lower case) through
+        /// the shell's file change service; a change the service reports is passed on to the subscribers with the
+        /// file; a node can be ignored while the project writes it, and unwatched.
+        /// </summary>
+        [Fact]
+        public void ItemFilesAreWatchedThroughTheFileChangeService()
+        {
+            using (var host = ItemProject())
+            {
+                var home = Path.Combine(host.Folder, "sitecore", "content", "Home.item").ToLower();
+                Assert.Equal(new[] { Path.Combine(host.Folder, "sitecore", "content.item").ToLower(), home },
+                    ScprojHost.FileChanges.Advised.Values.Select(a => a.Key).Where(f => f.StartsWith(host.Folder)).OrderBy(f => f));
+
+                var reported = new List<string>();
+                host.Node.Listener.FilesChangedEvent += (s, e) => reported.AddRange(e.Files);
+                ScprojHost.FileChanges.Change(home);
+                Assert.Equal(new[] { home }, reported);
+
+                var node = (SitecoreItemNode)host.Node.FindChild(Path.Combine(host.Folder, "sitecore", "content", "Home.item"));
+                host.Node.Listener.IgnoreChanges(node, true);
+                Assert.Equal(new[] { home }, ScprojHost.FileChanges.Ignored);
+                host.Node.Listener.IgnoreChanges(node, false);
+                host.Node.Listener.UnObserveFileChange(node);
+                Assert.DoesNotContain(home, ScprojHost.FileChanges.Advised.Values.Select(a => a.Key));
+                Assert.Empty(ScprojHost.FileChanges.Ignored);
+            }
+        }
+
+        /// <summary>
+        /// GlobalUpdateSolutionEventListener: the shell's change of a project's active configuration is raised as
+        /// ActiveConfigurationChanged, which the loaded project handles without a message.
+        /// </summary>
+        [Fact]
+        public void ActiveConfigurationChangeIsRaised()
+        {
+            using (var host = new ScprojHost())
+            using (var closer = new PageDriver.DialogCloser())
+            {
+                var raised = new List<object>();
+                host.Node.GlobalSolutionEvents.ActiveConfigurationChanged += (s, e) => raised.Add(e);
+                Assert.Equal(0, host.Node.GlobalSolutionEvents.OnActiveProjectCfgChange(host.Node));
+                Application.DoEvents();
+
+                Assert.Single(raised);
+                Assert.Empty(closer.Shown);
+            }
+        }
+
+        /// <summary>
+        /// After a solution in a Git repository loads (SolutionListenerForSolutionLoad): .gitattributes without the
+        /// rule for .item files is found wrong and gets it; the merge tool dialog is offered until it is configured,
+        /// and "Configure" (GitMergeToolConfig) writes the item merge tool into the repository's config once.
+        /// </summary>
+        [Fact]
+        public void GitRepositoryGetsItemRulesAndMergeTool()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "vsip-pages-git-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, ".git"));
+            Directory.CreateDirectory(Path.Combine(root, "src"));
+            var solution = Path.Combine(root, "src", "Site.sln");
+            File.WriteAllText(Path.Combine(root, ".gitattributes"), "* text=auto\n");
+            SitecoreProjectPackage.TDSSolutionOptions.DontShowItemMergeConfig = false;
+            UserSettings.Default.DisableGitWarnings = false;
+            try
+            {
+                Assert.True(GitTools.IsGitProject(solution));
+                Assert.False(GitTools.IsGitAttributesCorrect(solution));
+                GitTools.UpdateGitAttributes(solution);
+                Assert.True(GitTools.IsGitAttributesCorrect(solution));
+
+                Assert.True(GitTools.ShowMergeToolConfigurationDialog(solution));
+                using (var dialog = new GitMergeToolConfig(solution))
+                {
+                    dialog.Show();
+                    PageDriver.All(dialog).OfType<Button>().Single(b => b.Text == "Configure").PerformClick();
+                    Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                }
+                PageDriver.All(new GitMergeToolConfig(solution)).OfType<Button>().Single(b => b.Text == "Configure").PerformClick();
+                var config = File.ReadAllText(Path.Combine(root, ".git", "config"));
+                Assert.Equal(1, config.Split(new[] { "[mergetool \"tdsitemmerge\"]" }, StringSplitOptions.None).Length - 1);
+                Assert.Contains("MergeToolChooser.exe", config);
+                Assert.False(GitTools.ShowMergeToolConfigurationDialog(solution));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        private static List<EventIDs> Events()
+        {
+            var field = typeof(Event).Assembly.GetType("SollaRo.SitecoreProject.VSIP.Telemetry.EventManager").GetField("_events", BindingFlags.Static | BindingFlags.NonPublic);
+            return ((List<Event>)field.GetValue(null)).Select(e => e.EventID).ToList();
+        }
+
+        /// <summary>
+        /// Telemetry: FeatureManager scans a project for the features it uses (true flags, a database other than
+        /// master, post-deploy actions) and SettingsManager raises an event when a user setting is switched on,
+        /// once; each goes to EventManager.
+        /// </summary>
+        [Fact]
+        public void FeaturesAndSettingsRaiseUsageEvents()
+        {
+            using (var host = new ScprojHost("    <SitecoreDatabase>web</SitecoreDatabase>\n    <EnableValidations>true</EnableValidations>\n    <GeneratePackage>false</GeneratePackage>\n",
+                "    <PostDeployAction Include=\"Publish\" />\n"))
+            {
+                FeatureManager.Initialize();
+                var before = Events().Count;
+                FeatureManager.ScanForFeatures(host.Node.BuildProject);
+                var scanned = Events().Skip(before).ToList();
+                Assert.Contains(EventIDs.ValidatorsEnabled, scanned);
+                Assert.Contains(EventIDs.SitecoreDatabaseOtherThanMaster, scanned);
+                Assert.Contains(EventIDs.PostDeployEvents, scanned);
+                Assert.DoesNotContain(EventIDs.PackageGenerationEnabled, scanned);
+                Assert.DoesNotContain(EventIDs.ReportsEnabled, scanned);
+            }
+
+            SettingsManager.Initialize();
+            UserSettings.Default.LightningSyncMode = false;
+            var start = Events().Count;
+            UserSettings.Default.LightningSyncMode = true;
+            UserSettings.Default.LightningSyncMode = true;
+            UserSettings.Default.LightningSyncMode = false;
+            Assert.Equal(EventIDs.LightningSyncMode, Assert.Single(Events().Skip(start)));
+        }
+    
+        private static EnvDTE.ProjectItem WebItem(string path, params EnvDTE.ProjectItem[] children)
+        {
+            var item = new DteHost(typeof(EnvDTE.ProjectItem), ScprojHost.Dte.Calls);
+            item.Handlers["Name"] = args => Path.GetFileName(path);
+            item.Handlers["FileNames"] = args => path;
+            item.Child("ProjectItems").Handlers["GetEnumerator"] = args => children.GetEnumerator();
+            item.Child("ContainingProject").Child("ConfigurationManager").Child("ActiveConfiguration").Handlers["ConfigurationName"] = args => "Debug";
+            return item.As<EnvDTE.ProjectItem>();
+        }
+
+        /// <summary>
+        /// AutoCopyChangedContentFileListener, for a changed content file of the source web project: a config file
+        /// with a transform for the active configuration is written to the same place under the project's
+        /// SitecoreDeployFolder transformed (ConfigTransformEngineWrapper); other files are copied there.
+        /// (The listener's file watcher hands changes to these through WPF's dispatcher, which Mono has not;
+        /// its constructor finds the web project through the shell's solution.)
+        /// </summary>
+        [Fact]
+        public void ChangedContentFilesAreCopiedAndConfigsTransformed()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties + "    <SitecoreDeployFolder>.\\deploy</SitecoreDeployFolder>\n", "",
+                @"web\web.csproj", "<Project />",
+                @"web\Web.config", "<configuration><appSettings><add key=\"mode\" value=\"dev\" /></appSettings></configuration>",
+                @"web\Web.Debug.config", "<configuration xmlns:xdt=\"http://schemas.microsoft.com/XML-Document-Transform\"><appSettings><add key=\"mode\" value=\"debug\" xdt:Transform=\"SetAttributes\" xdt:Locator=\"Match(key)\" /></appSettings></configuration>",
+                @"web\Views\Home.cshtml", "<h1>Home</h1>"))
+            {
+                var web = Path.Combine(host.Folder, "web");
+                var listener = (AutoCopyChangedContentFileListener)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AutoCopyChangedContentFileListener));
+                var fields = BindingFlags.Instance | BindingFlags.NonPublic;
+                var webProject = new DteHost(typeof(EnvDTE.Project), ScprojHost.Dte.Calls);
+                webProject.Handlers["FileName"] = args => Path.Combine(web, "web.csproj");
+                typeof(AutoCopyChangedContentFileListener).GetField("_sitecoreProject", fields).SetValue(listener, host.Node);
+                typeof(AutoCopyChangedContentFileListener).GetField("_knownContentFiles", fields).SetValue(listener, new HashSet<string>());
+                typeof(AutoCopyChangedContentFileListener).GetField("_knownFolders", fields).SetValue(listener, new HashSet<string>());
+                typeof(AutoCopyChangedContentFileListener).GetField("_watchedProjectInfo", fields).SetValue(listener, new ProjectInfo { Project = webProject.As<EnvDTE.Project>() });
+
+                var config = WebItem(Path.Combine(web, "Web.config"), WebItem(Path.Combine(web, "Web.Debug.config")));
+                typeof(AutoCopyChangedContentFileListener).GetMethod("UpdateConfigWithTransformableConfig", fields).Invoke(listener, new object[] { config });
+                typeof(AutoCopyChangedContentFileListener).GetMethod("UpdateChangedFile", fields).Invoke(listener, new object[] { Path.Combine(web, "Views", "Home.cshtml") });
+
+                var deploy = Path.Combine(host.Folder, "deploy");
+                Assert.Contains("value=\"debug\"", File.ReadAllText(Path.Combine(deploy, "Web.config")));
+                Assert.Equal("<h1>Home</h1>", File.ReadAllText(Path.Combine(deploy, "Views", "Home.cshtml")));
+            }
+        }
+    
+        /// <summary>
+        /// SolutionListenerForProjectNotification, for a project that another TDS project of the solution bundles:
+        /// renaming it rewrites the BundledProject and its ProjectReference to the project's new path; deleting it
+        /// from the solution removes both and the CodeGenReferenceFile naming it.
+        /// </summary>
+        [Fact]
+        public void BundledProjectReferencesFollowRenameAndRemoval()
+        {
+            using (var bundled = new ScprojHost())
+            {
+                bundled.Node.ProjectIDGuid = Guid.NewGuid();
+                var id = bundled.Node.ProjectIDGuid.ToString("B");
+                using (var host = new ScprojHost(ScprojHost.DefaultProperties,
+                    "    <BundledProject Include=\"..\\Old\\Old.scproj\">\n      <ProjectId>" + id + "</ProjectId>\n    </BundledProject>\n" +
+                    "    <ProjectReference Include=\"..\\Old\\Old.scproj\" />\n    <CodeGenReferenceFile Include=\"" + id + "\" />\n"))
+                {
+                    ScprojHost.Services.Solution.AddProject(bundled.Node);
+                    ScprojHost.Dte.Child("Solution").Handlers["FullName"] = args => ScprojHost.Services.Solution.FullName;
+                    var listener = new SolutionListenerForProjectNotification(host.Package);
+
+                    Assert.Equal(0, listener.OnAfterRenameProject(bundled.Node));
+                    var include = Assert.Single(host.Node.BuildProject.GetItems("BundledProject")).UnevaluatedInclude;
+                    Assert.NotEqual(@"..\Old\Old.scproj", include);
+                    Assert.EndsWith("test.scproj", include);
+                    Assert.Equal(include, Assert.Single(host.Node.BuildProject.GetItems("ProjectReference")).UnevaluatedInclude);
+
+                    bundled.Node.DeletingProject = true;
+                    Assert.Equal(0, listener.OnBeforeCloseProject(bundled.Node, 1));
+                    Assert.Empty(host.Node.BuildProject.GetItems("BundledProject"));
+                    Assert.Empty(host.Node.BuildProject.GetItems("ProjectReference"));
+                    Assert.Empty(host.Node.BuildProject.GetItems("CodeGenReferenceFile"));
+                }
+            }
+        }
+    }
+}
