@@ -23,6 +23,8 @@ namespace WebHost
             _context = context;
             _request = context.Request;
             _response = context.Response;
+            // One request a connection: the listener drops idle connections, and a client reusing one would wait forever.
+            _response.KeepAlive = false;
             _appPath = HttpRuntime.AppDomainAppVirtualPath;
             _appPathTranslated = HttpRuntime.AppDomainAppPath;
         }
