@@ -48,7 +48,7 @@ namespace ConnectorService.Tests
 
             // Every call but Version and CheckAccessGuid refuses a wrong guid.
             Assert.Throws<FaultException>(() => _client.GetChildren(Master, Guid.NewGuid().ToString(), "/sitecore/content"));
-            Assert.Throws<FaultException>(() => _client.ClearCache("not a guid"));
+            Assert.Contains("Invalid Access Guid", Assert.Throws<FaultException>(() => _client.ClearCache("not a guid")).Message);
         }
 
         [Fact]
@@ -94,7 +94,8 @@ namespace ConnectorService.Tests
         {
             string text = Encoding.UTF8.GetString(_client.GetItem("", Master, _guid, Home.ToString("B")));
             Assert.Contains("path: /sitecore/content/Home", text);
-            Assert.Null(_client.GetItem("", Master, _guid, Guid.NewGuid().ToString("B")));
+            // The package's windows tell a missing item by the fault's text.
+            Assert.Contains("' not found.", Assert.Throws<FaultException>(() => _client.GetItem("", Master, _guid, Guid.NewGuid().ToString("B"))).Message);
 
             Assert.Equal("/sitecore/content/Home", _client.GetItemPath(Master, _guid, Home));
             ChildItem[] children = _client.GetChildren(Master, _guid, "/sitecore/content");
@@ -164,8 +165,10 @@ namespace ConnectorService.Tests
             HistoryItem saved = _client.GetLatestHistory("", _guid, Master, start).Last(h => h.ID == News);
             Assert.Equal(HistoryAction.Saved, saved.Action);
             Assert.Equal("/sitecore/content/Home/News", saved.ItemPath);
-            Assert.Contains(_client.GetHistory("", _guid, Master, "/sitecore/content", start, 100), h => h.ID == News);
-            Assert.DoesNotContain(_client.GetHistory("", _guid, Master, "/sitecore/templates", start, 100), h => h.ID == News);
+            // GetHistory pages back: the entries up to the time given, newest first.
+            Assert.Equal(News, _client.GetHistory("", _guid, Master, "/sitecore/content", DateTime.Now.AddSeconds(1), 100).First().ID);
+            Assert.DoesNotContain(_client.GetHistory("", _guid, Master, "/sitecore/content", start, 100), h => h.ID == News);
+            Assert.DoesNotContain(_client.GetHistory("", _guid, Master, "/sitecore/templates", DateTime.Now.AddSeconds(1), 100), h => h.ID == News);
 
             Guid missing = Guid.NewGuid();
             Assert.Equal(new[] { missing }, _client.CheckForMissingItems("", _guid, Master, new ArrayOfGuid { Home, missing }).ToArray());

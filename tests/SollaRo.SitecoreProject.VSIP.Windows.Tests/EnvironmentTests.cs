@@ -70,5 +70,19 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 Assert.Contains("The access guid does not match", Host.Output);
             }
         }
+
+        /// <summary>
+        /// A project that leaves SerializationFormat to the targets' default loads without the package's warning
+        /// about a serialization format set under a condition, and serializes as .item files.
+        /// </summary>
+        [Fact]
+        public void ProjectWithoutSerializationFormatLoadsWithoutWarning()
+        {
+            string targets = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SollaRo.SitecoreProject.targets");
+            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid, targets, text => text.Replace("<SerializationFormat>Item</SerializationFormat>", ""));
+
+            Assert.Null(project.BuildProject.GetProperty("SerializationFormat"));
+            Assert.Equal("Item", project.SerializationFormat.ToString());
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -58,6 +59,27 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             Assert.Contains("<p>Latest news</p>", File.ReadAllText(file));
             Assert.NotNull(Host.FindItem(project, "/sitecore/content/Home/News"));
             Assert.Contains(project.BuildProject.GetItems("SitecoreItem"), i => i.EvaluatedInclude == @"sitecore\content\Home\News.item");
+        }
+
+        /// <summary>
+        /// With a wrong access guid the connector refuses the browse and the dialog shows its invalid-guid
+        /// message; declining to reinstall the connector closes it.
+        /// </summary>
+        [Fact]
+        public void WrongAccessGuidIsShown()
+        {
+            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
+            SitecoreItemNode home = Host.FindItem(project, "/sitecore/content/Home");
+
+            var shown = Host.Run(() =>
+            {
+                using (GetSitecoreItems dialog = new GetSitecoreItems(project, home, "/sitecore/content/Home", Guid.NewGuid().ToString()))
+                {
+                    dialog.ShowDialog();
+                }
+            }, form => form is GetSitecoreItems, DialogResult.Cancel);
+
+            Assert.Contains(Resources.WarningInvalidAccessGuid, Assert.Single(shown));
         }
     }
 }

@@ -50,8 +50,11 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             get { return Services.Dte.OutputWindow.TextOf(TDSConstants.LOGGER_OUTPUT_WINDOW); }
         }
 
-        /// <summary>Copies the sample project, sets its Sitecore URL and access guid, and loads it as the project factory does.</summary>
-        public static SitecoreProjectNode OpenProject(string siteUrl, string accessGuid, string targetsFile = null)
+        /// <summary>
+        /// Copies the sample project, sets its Sitecore URL and access guid (and makes the change given to its text),
+        /// and loads it as the project factory does.
+        /// </summary>
+        public static SitecoreProjectNode OpenProject(string siteUrl, string accessGuid, string targetsFile = null, Func<string, string> change = null)
         {
             string folder = Path.Combine(Path.GetTempPath(), "vsip-sample-" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample"), folder);
@@ -60,6 +63,10 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 .Replace("http://127.0.0.1:1", siteUrl)
                 .Replace("00000000-0000-0000-0000-000000000000", accessGuid)
                 .Replace("</Project>", targetsFile == null ? "</Project>" : "  <Import Project=\"" + targetsFile + "\" />\n</Project>"));
+            if (change != null)
+            {
+                File.WriteAllText(file, change(File.ReadAllText(file)));
+            }
 
             SitecoreProjectNode project = new SitecoreProjectNode(Package);
             project.SetSite(Services);

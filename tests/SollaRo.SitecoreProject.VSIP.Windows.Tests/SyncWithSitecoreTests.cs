@@ -32,8 +32,8 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
 
         /// <summary>
         /// The window shows Home (its title changed in the project) and About (its text changed in the project) as
-        /// different, Contact (only in the project) as missing in Sitecore and News (only in Sitecore) as missing in
-        /// the project; pushing Home and Contact and pulling About and News brings both sides together.
+        /// different, Contact (only in the project; the connector answers "Item '...' not found.") as missing in Sitecore
+        /// and News (only in Sitecore) as missing in the project; pushing Home and Contact and pulling About and News brings both sides together.
         /// </summary>
         [Fact]
         public void ShowsDifferencesThenPushesAndPulls()

@@ -71,6 +71,12 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
             _itemId = itemId;
             _localItem = localItem;
 
+            // Each field takes Sitecore's value until the user moves the project's value over it.
+            foreach (var field in onlyDifferentFields.Values.Where(f => f.Id != Guid.Empty && f.Merge == MergeState.None))
+            {
+                field.Merge = MergeState.ToSitecore;
+            }
+
             PopulateFieldList(onlyDifferentFields);
 
             Size = new Size(UserSettings.Default.MergePosWidth, UserSettings.Default.MergePosHeight);
@@ -238,6 +244,12 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                             Close();
                             return;
                         }
+
+                        field.RightValue = field.LeftValue;
+                    }
+                    else if (field.Merge == MergeState.ToSitecore)
+                    {
+                        field.LeftValue = field.RightValue;
                     }
                 }
             }

@@ -111,7 +111,12 @@ namespace SollaRo.SitecoreProject.Service
             return Run(key, accessGuid, () =>
             {
                 Item item = GetSitecoreDatabase(sitecoreDatabase).GetItem(itemIdOrPath);
-                return item == null ? null : GetSerializer().SerializeItem(item);
+                if (item == null)
+                {
+                    throw new SoapException(string.Format("Item '{0}' not found.", itemIdOrPath), SoapException.ServerFaultCode);
+                }
+
+                return GetSerializer().SerializeItem(item);
             });
         }
 
@@ -322,8 +327,10 @@ namespace SollaRo.SitecoreProject.Service
         [WebMethod]
         public HistoryItem[] GetHistory(string key, string accessGuid, string databaseName, string rootPath, DateTime startTime, int itemCount)
         {
-            return Run(key, accessGuid, () => GetHistoryItems(databaseName, startTime)
+            // The client pages back from now: each call asks for the entries up to the oldest one it has seen, newest first.
+            return Run(key, accessGuid, () => GetHistoryItems(databaseName, DateTime.MinValue, startTime)
                 .Where(h => h.ItemPath != null && h.ItemPath.StartsWith(rootPath ?? string.Empty, StringComparison.OrdinalIgnoreCase))
+                .Reverse()
                 .Take(itemCount)
                 .ToArray());
         }
@@ -331,7 +338,7 @@ namespace SollaRo.SitecoreProject.Service
         [WebMethod]
         public HistoryItem[] GetLatestHistory(string key, string accessGuid, string databaseName, DateTime endTime)
         {
-            return Run(key, accessGuid, () => GetHistoryItems(databaseName, endTime).ToArray());
+            return Run(key, accessGuid, () => GetHistoryItems(databaseName, endTime, DateTime.Now).ToArray());
         }
 
         #endregion
@@ -476,7 +483,7 @@ namespace SollaRo.SitecoreProject.Service
         {
             if (!IsAccessGuidValid(accessGuid))
             {
-                throw new UnauthorizedAccessException("The access guid does not match the one of the Sitecore connector.");
+                throw new UnauthorizedAccessException("Invalid Access Guid. The access guid does not match the one of the Sitecore connector.");
             }
 
             return Padlocked(() =>
@@ -541,9 +548,9 @@ namespace SollaRo.SitecoreProject.Service
             return new FileSystemSerializer();
         }
 
-        private static IEnumerable<HistoryItem> GetHistoryItems(string databaseName, DateTime from)
+        private static IEnumerable<HistoryItem> GetHistoryItems(string databaseName, DateTime from, DateTime to)
         {
-            return GetSitecoreDatabase(databaseName).Engines.HistoryEngine.GetHistory(from, DateTime.Now)
+            return GetSitecoreDatabase(databaseName).Engines.HistoryEngine.GetHistory(from, to)
                 .OrderBy(e => e.Created)
                 .Select(e =>
                 {

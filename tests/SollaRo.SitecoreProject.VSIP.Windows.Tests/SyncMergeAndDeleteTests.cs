@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using SollaRo.SitecoreProject.VSIP.Controls;
+using SollaRo.SitecoreProject.VSIP.Dialogs;
+using SollaRo.SitecoreProject.VSIP.SitecoreConnector;
+using SollaRo.SitecoreProject.VSIP.ToolWindows;
+using SollaRo.SitecoreProject.VSIP.Utils;
+using Xunit;
+
+namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
+{
+    /// <summary>Sync with Sitecore: merging an item's fields, and deleting on either side.</summary>
+    [Collection("Connector site")]
+    public class SyncMergeAndDeleteTests : IClassFixture<ConnectorSiteFixture>
+    {
+        private readonly ConnectorSiteFixture _site;
+
+        public SyncMergeAndDeleteTests(ConnectorSiteFixture site)
+        {
+            _site = site;
+        }
+
+        /// <summary>
+        /// Home differs in its title (changed in the project) and its keywords (changed on the site). Merged with the
+        /// project's title moved over Sitecore's, both sides end with the project's title and the site's keywords.
+        /// News (only in Sitecore) is removed from Sitecore and Contact (only in the project) from the project.
+        /// </summary>
+        [Fact]
+        public void MergesFieldsAndDeletesOnEitherSide()
+        {
+            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
+            TdsServiceSoapClient client = project.GetTdsServiceSoapClient();
+            Assert.True(client.LoadItemField("", "master", _site.AccessGuid, "/sitecore/content/Home", "en", null, "Keywords", "changed on the site"));
+
+            SyncWithSitecoreToolWindow window = new SyncWithSitecoreToolWindow();
+            window.SetPackage(Host.Package);
+            window.IsVisible = true;
+            SyncWithSitecore control = (SyncWithSitecore)window.Window;
+            List<string> merged = null;
+            using (Form form = new Form { Text = "Sync with Sitecore", Size = new Size(1000, 640) })
+            {
+                control.Dock = DockStyle.Fill;
+                form.Controls.Add(control);
+                form.Show();
+
+                var shown = Host.Run(() =>
+                {
+                    window.SyncItemsWithSitecore(project, null, true);
+                    Host.WaitFor(() => !control.IsSyncing);
+                });
+                Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
+
+                Dictionary<string, SitecoreSyncTreeNode> nodes = SyncWithSitecoreTests.AllNodes(Host.Find<TreeView>(control, "SyncItemTree").Nodes).ToDictionary(n => n.Text);
+                foreach (SitecoreSyncTreeNode node in nodes.Values)
+                {
+                    node.Checked = node.Text == "Home";
+                }
+                control.SetMerge();
+                foreach (SitecoreSyncTreeNode node in nodes.Values)
+                {
+                    node.Checked = node.Text == "News";
+                }
+                control.SetToWeb();
+                foreach (SitecoreSyncTreeNode node in nodes.Values)
+                {
+                    node.Checked = node.Text == "Contact";
+                }
+                control.SetFromWeb();
+                Assert.Equal(SitecoreSyncTreeNode.SyncActions.Merge, nodes["Home"].SyncAction);
+                Assert.Equal(SitecoreSyncTreeNode.SyncActions.RemoveFromSitecore, nodes["News"].SyncAction);
+                Assert.Equal(SitecoreSyncTreeNode.SyncActions.RemoveFromProject, nodes["Contact"].SyncAction);
+
+                shown = Host.Run(() => control.RunSync(), dialog =>
+                {
+                    if (!(dialog is MergeItemFields))
+                    {
+                        return false;
+                    }
+                    SitecoreDiffList fields = Host.Find<SitecoreDiffList>(dialog, "SitecoreFields");
+                    merged = fields.Items.Cast<SitecoreDiffList.SitecoreDiffField>().Select(f => f.Label).ToList();
+                    fields.SelectedItems.Clear();
+                    fields.SelectedItems.Add(fields.Items.Cast<SitecoreDiffList.SitecoreDiffField>().Single(f => f.Label == "Title"));
+                    Host.Find<Button>(dialog, "MoveSelectedToProject").PerformClick();
+                    Host.Find<Button>(dialog, "Ok").PerformClick();
+                    return true;
+                });
+                Assert.True(shown.All(s => !s.Contains("rror")), string.Join("\n", shown) + Host.Output);
+            }
+
+            Assert.Contains("Title", merged);
+            Assert.Contains("Keywords", merged);
+            string sitecoreHome = Encoding.UTF8.GetString(client.GetItem("", "master", _site.AccessGuid, "/sitecore/content/Home"));
+            string projectHome = File.ReadAllText(Path.Combine(project.ProjectFolder, "sitecore", "content", "Home.item"));
+            foreach (string home in new[] { sitecoreHome, projectHome })
+            {
+                Assert.Contains("Home v3", home);
+                Assert.Contains("changed on the site", home);
+            }
+            Assert.False(client.ItemExists("master", _site.AccessGuid, "/sitecore/content/Home/News"));
+            Assert.False(File.Exists(Path.Combine(project.ProjectFolder, "sitecore", "content", "Home", "Contact.item")));
+            Assert.Null(Host.FindItem(project, "/sitecore/content/Home/Contact"));
+        }
+    }
+}
