@@ -22,7 +22,7 @@ namespace Microsoft.VisualStudio.Project
         Failed
     }
 
-    public abstract class ProjectNode : HierarchyNode, IVsProject
+    public abstract class ProjectNode : HierarchyNode, IVsProject, IVsDependencyProvider
     {
         [Flags]
         public enum EventTriggering
@@ -596,6 +596,12 @@ namespace Microsoft.VisualStudio.Project
         public int EnumDependencies(out IVsEnumDependencies enumDependencies)
         {
             enumDependencies = new EnumDependencies(this.buildDependencyList.ConvertAll(d => d as IVsDependency));
+            return VSConstants.S_OK;
+        }
+
+        public int OpenDependency(string szDependencyCanonicalName, out IVsDependency dependency)
+        {
+            dependency = null;
             return VSConstants.S_OK;
         }
 

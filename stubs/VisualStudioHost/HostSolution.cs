@@ -103,6 +103,29 @@ namespace VisualStudioHost
             return hr;
         }
 
+        public int GetProjectOfGuid(ref Guid rguidProjectID, out IVsHierarchy ppHierarchy)
+        {
+            foreach (IVsHierarchy project in this.projects)
+            {
+                Guid id;
+                if (ErrorHandler.Succeeded(this.GetGuidOfProject(project, out id)) && id == rguidProjectID)
+                {
+                    ppHierarchy = project;
+                    return VSConstants.S_OK;
+                }
+            }
+            ppHierarchy = null;
+            return VSConstants.E_FAIL;
+        }
+
+        public int GetSolutionInfo(out string pbstrSolutionDirectory, out string pbstrSolutionFile, out string pbstrUserOptsFile)
+        {
+            pbstrSolutionDirectory = Path.GetDirectoryName(Path.GetFullPath(this.fileName)) + Path.DirectorySeparatorChar;
+            pbstrSolutionFile = this.fileName;
+            pbstrUserOptsFile = Path.ChangeExtension(this.fileName, ".suo");
+            return VSConstants.S_OK;
+        }
+
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { throw new NotImplementedException(); }
         EnvDTE.DTE EnvDTE._Solution.DTE { get { throw new NotImplementedException(); } }
         EnvDTE.DTE EnvDTE._Solution.Parent { get { throw new NotImplementedException(); } }
@@ -131,8 +154,6 @@ namespace VisualStudioHost
         string EnvDTE._Solution.ProjectItemsTemplatePath(string ProjectKind) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.CreateProject(ref System.Guid rguidProjectType, string lpszMoniker, string lpszLocation, string lpszName, uint grfCreateFlags, ref System.Guid iidProject, out System.IntPtr ppProject) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.GenerateUniqueProjectName(string lpszRoot, out string pbstrProjectName) { throw new NotImplementedException(); }
-        int Microsoft.VisualStudio.Shell.Interop.IVsSolution.GetProjectOfGuid(ref System.Guid rguidProjectID, out Microsoft.VisualStudio.Shell.Interop.IVsHierarchy ppHierarchy) { throw new NotImplementedException(); }
-        int Microsoft.VisualStudio.Shell.Interop.IVsSolution.GetSolutionInfo(out string pbstrSolutionDirectory, out string pbstrSolutionFile, out string pbstrUserOptsFile) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.AdviseSolutionEvents(Microsoft.VisualStudio.Shell.Interop.IVsSolutionEvents pSink, out uint pdwCookie) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.UnadviseSolutionEvents(uint dwCookie) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.SaveSolutionElement(uint grfSaveOpts, Microsoft.VisualStudio.Shell.Interop.IVsHierarchy pHier, uint docCookie) { throw new NotImplementedException(); }

@@ -55,5 +55,43 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
                 Assert.Contains(ScprojHost.Dte.Calls, c => c.EndsWith(".ExecuteCommand(File.OpenFile, \"" + file + "\")"));
             }
         }
+
+        /// <summary>
+        /// "View per-user file" on the project selected in Solution Explorer: the package makes the project's
+        /// .scproj.user from its default per-user file when there is none, and opens it; an existing one is kept.
+        /// </summary>
+        [Fact]
+        public void ViewPerUserFileMakesAndOpensTheUserFile()
+        {
+            using (var host = new ScprojHost())
+            {
+                host.SitePackage();
+                ScprojHost.Selection.Select(host.Node, Microsoft.VisualStudio.VSConstants.VSITEMID_ROOT);
+                var view = typeof(SitecoreProjectPackage).GetMethod("ViewPerUserFileCallback", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                string template;
+                using (var reader = new StreamReader(typeof(SitecoreProjectPackage).Assembly.GetManifestResourceStream("SollaRo.SitecoreProject.VSIP.Resources.Default.scproj.user")))
+                    template = reader.ReadToEnd();
+                try
+                {
+                    var file = host.FileName + ".user";
+                    Assert.False(File.Exists(file));
+                    ScprojHost.Dte.Calls.Clear();
+                    view.Invoke(host.Package, new object[] { null, EventArgs.Empty });
+
+                    Assert.Equal(template, File.ReadAllText(file));
+                    var open = Assert.Single(ScprojHost.Dte.Calls, c => c.Contains(".ExecuteCommand(File.OpenFile, "));
+                    Assert.EndsWith("test.scproj.user\")", open);
+
+                    File.WriteAllText(file, "kept");
+                    view.Invoke(host.Package, new object[] { null, EventArgs.Empty });
+                    Assert.Equal("kept", File.ReadAllText(file));
+                    Assert.Equal(2, ScprojHost.Dte.Calls.Count(c => c.Contains(".ExecuteCommand(File.OpenFile, ")));
+                }
+                finally
+                {
+                    ScprojHost.Selection.Select(null, 0);
+                }
+            }
+        }
     }
 }

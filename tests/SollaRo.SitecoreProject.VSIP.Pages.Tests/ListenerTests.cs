@@ -115,6 +115,71 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
             }
         }
 
+        /// <summary>
+        /// SolutionListenerForSolutionLoad, when a solution holding a TDS project opens in a Git repository: the user
+        /// is asked to correct .gitattributes (Yes: the rule for .item files is added and the user told so), then
+        /// the merge tool dialog is shown ("Configure" writes the item merge tool into the repository's config).
+        /// Once the projects have loaded, the user settings are reloaded (ContentFileSync as saved) and content-file
+        /// autocopy starts for the project's source web project (which is not in this solution, so the autocopy
+        /// listener stops there, telling so in the output window).
+        /// </summary>
+        [Fact]
+        public void SolutionOpenInGitRepositorySetsUpItemRulesMergeToolAndAutocopy()
+        {
+            var root = Path.GetDirectoryName(ScprojHost.Services.Solution.FullName);
+            Directory.CreateDirectory(Path.Combine(root, ".git"));
+            File.WriteAllText(Path.Combine(root, ".gitattributes"), "* text=auto\n");
+            SitecoreProjectPackage.TDSSolutionOptions.DontShowItemMergeConfig = false;
+            UserSettings.Default.DisableGitWarnings = false;
+            var saved = UserSettings.Default.ContentFileSync;
+            UserSettings.Default.ContentFileSync = true;
+            UserSettings.Default.Save();
+            UserSettings.Default.ContentFileSync = false;
+            try
+            {
+                using (var host = new ScprojHost(ScprojHost.DefaultProperties + "    <SourceWebProject>{5D0B1A3C-7E2F-4B8A-9C6D-1E2F3A4B5C6D}|web\\web.csproj</SourceWebProject>\n"))
+                using (var closer = new PageDriver.DialogCloser(DialogResult.Yes, form =>
+                {
+                    if (!(form is GitMergeToolConfig))
+                        return false;
+                    var configure = PageDriver.All(form).OfType<Button>().Single(b => b.Text == "Configure");
+                    form.BeginInvoke((Action)(() => configure.PerformClick()));
+                    return true;
+                }))
+                {
+                    ScprojHost.Dte.Child("Solution").Handlers["FullName"] = args => ScprojHost.Services.Solution.FullName;
+                    ScprojHost.Dte.Calls.Clear();
+                    var listener = new SolutionListenerForSolutionLoad(host.Package);
+
+                    Assert.Equal(0, listener.OnAfterOpenSolution(null, 0));
+                    Assert.True(GitTools.IsGitAttributesCorrect(ScprojHost.Services.Solution.FullName));
+                    Assert.Equal(3, closer.Shown.Count);
+                    Assert.Contains(Resources.GitIncorrectGitAttributes, closer.Shown[0]);
+                    Assert.Contains(Resources.GitAttributeUpdated, closer.Shown[1]);
+                    Assert.Contains("MergeToolChooser.exe", File.ReadAllText(Path.Combine(root, ".git", "config")));
+
+                    var web = Path.Combine(root, "web", "web.csproj");
+                    for (int i = 0; i < 100 && !ScprojHost.Dte.Calls.ToArray().Any(c => c.Contains("Start autocopy content changes for " + web)); i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(100);
+                    }
+                    Assert.True(UserSettings.Default.ContentFileSync);
+                    Assert.Contains(ScprojHost.Dte.Calls.ToArray(), c => c.Contains("Start autocopy content changes for " + web));
+                    System.Threading.Thread.Sleep(500);
+                    Assert.DoesNotContain(ScprojHost.Dte.Calls.ToArray(), c => c.Contains(Resources.ErrorExecutingPostSolutionLoadTasks));
+                }
+            }
+            finally
+            {
+                UserSettings.Default.ContentFileSync = saved;
+                UserSettings.Default.Save();
+                ScprojHost.UseTestSettings();
+                Directory.Delete(Path.Combine(root, ".git"), true);
+                File.Delete(Path.Combine(root, ".gitattributes"));
+            }
+        }
+
         private static List<EventIDs> Events()
         {
             var field = typeof(Event).Assembly.GetType("SollaRo.SitecoreProject.VSIP.Telemetry.EventManager").GetField("_events", BindingFlags.Static | BindingFlags.NonPublic);

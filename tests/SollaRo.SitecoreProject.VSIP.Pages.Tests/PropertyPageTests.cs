@@ -155,6 +155,49 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         }
 
         /// <summary>
+        /// Multi-project page: ticking another TDS project of the solution under Package Bundling writes a
+        /// BundledProject item with its ProjectId and a non-output ProjectReference to it, and the shell's build
+        /// manager then has the project depend on it.
+        /// </summary>
+        [Fact]
+        public void MultiProjectPageBundlesAnotherProject()
+        {
+            using (var bundled = new ScprojHost())
+            {
+                bundled.Node.ProjectIDGuid = Guid.NewGuid();
+                using (var host = new ScprojHost())
+                {
+                    ScprojHost.Services.Solution.AddProject(bundled.Node);
+                    ScprojHost.Dte.Child("Solution").Handlers["FullName"] = args => ScprojHost.Services.Solution.FullName;
+                    using (var driver = new PageDriver(new MultiProjectPropertyPage(), host))
+                    {
+                        driver.Find<CheckedListBox>("BundledProjects").SetItemChecked(0, true);
+                        Assert.Equal(0, driver.Apply());
+                        host.Node.Save(null, 1, 0);
+
+                        using (var collection = new ProjectCollection())
+                        {
+                            var project = collection.LoadProject(host.FileName);
+                            var item = Assert.Single(project.GetItems("BundledProject"));
+                            Assert.Equal(bundled.Node.ProjectIDGuid.ToString("B"), item.GetMetadataValue("ProjectId"));
+                            Assert.EndsWith("test.scproj", item.EvaluatedInclude);
+                            var reference = Assert.Single(project.GetItems("ProjectReference"));
+                            Assert.Equal(item.EvaluatedInclude, reference.EvaluatedInclude);
+                            Assert.Equal("false", reference.GetMetadataValue("ReferenceOutputAssembly"));
+                        }
+                        var count = new uint[1];
+                        var manager = (Microsoft.VisualStudio.Shell.Interop.IVsSolutionBuildManager2)Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolutionBuildManager));
+                        var dependencies = new Microsoft.VisualStudio.Shell.Interop.IVsHierarchy[1];
+                        Assert.Equal(0, manager.GetProjectDependencies(host.Node, 1, dependencies, count));
+                        Assert.Equal(1u, count[0]);
+                        Assert.Same(bundled.Node, dependencies[0]);
+                        Assert.Empty(driver.Shown);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// Validations page: the validators are found by a file pattern kept in the task library's hidden string
         /// table, which reads empty here; the page reports that it cannot read the project's properties.
         /// </summary>

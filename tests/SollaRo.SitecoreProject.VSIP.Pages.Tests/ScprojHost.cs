@@ -36,6 +36,10 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
             FileChanges = new FileChangeService();
             Services = new VisualStudioHost.HostServices(Path.Combine(registry, "Test.sln"));
             Services.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsFileChangeEx), FileChanges);
+            Services.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolutionBuildManager), new VisualStudioHost.SolutionBuildManager(Services.Solution));
+            Selection = new VisualStudioHost.MonitorSelection();
+            Services.Add(typeof(Microsoft.VisualStudio.Shell.Interop.SVsShellMonitorSelection), Selection);
+            Services.Add(typeof(Microsoft.VisualStudio.Shell.Interop.IVsMonitorSelection), Selection);
             Services.Site();
             // its debugger, in design mode
             typeof(SollaRo.SitecoreProject.VSIP.Utils.ExtensibilitySupport).GetField("_debuggerService", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, new DteHost(typeof(Microsoft.VisualStudio.Shell.Interop.IVsDebugger), Dte.Calls).As<Microsoft.VisualStudio.Shell.Interop.IVsDebugger>());
@@ -88,6 +92,15 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
             Node.GlobalSolutionEvents.OnActiveProjectCfgChange(Node);
         }
 
+        /// <summary>
+        /// Gives the package the IDE's services as its site would (Package.SetSite itself needs WPF, and goes on to
+        /// the package's Initialize, which stops at the licence check).
+        /// </summary>
+        public void SitePackage()
+        {
+            typeof(Microsoft.VisualStudio.Shell.Package).GetField("_provider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(Package, new Microsoft.VisualStudio.Shell.ServiceProvider(Services));
+        }
+
         /// <summary>The user settings the tests run with (in memory only): no first-run prompts, caches loaded at once.</summary>
         public static void UseTestSettings()
         {
@@ -114,6 +127,7 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         public SitecoreProjectPackage Package { get; private set; }
         public SitecoreProjectNode Node { get; private set; }
         public static FileChangeService FileChanges { get; private set; }
+        public static VisualStudioHost.MonitorSelection Selection { get; private set; }
         public static VisualStudioHost.HostServices Services { get; private set; }
 
         public void Dispose()

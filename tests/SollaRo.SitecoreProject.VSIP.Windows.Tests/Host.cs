@@ -29,6 +29,9 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             {
                 Environment.SetEnvironmentVariable("MSBUILD_EXE_PATH", "/usr/lib/mono/xbuild/14.0/bin/xbuild.exe");
             }
+            // Mono's web client posts its completions to the calling thread's WinForms context, which a blocking call on
+            // that thread never lets run; Visual Studio's runtime does not, so the calls here run without that context.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             UserSettings.Default.UpgradeSettings = false;
             UserSettings.Default.DisableTelemetryPopup = true;
             UserSettings.Default.BackgroundCacheLoading = false;
