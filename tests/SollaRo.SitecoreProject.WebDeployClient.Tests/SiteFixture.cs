@@ -1,11 +1,10 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
+using SollaRo.Tests.Shared;
 
 namespace SollaRo.SitecoreProject.WebDeployClient.Tests
 {
@@ -20,51 +19,26 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Tests
             "System.Web.Http.WebHost.dll", "System.Net.Http.Formatting.dll", "Newtonsoft.Json.dll"
         };
 
-        readonly Process _host;
+        readonly WebHostSite _site;
         readonly string _baseUrl;
 
         public SiteFixture()
         {
-            var output = Path.GetDirectoryName(new Uri(typeof(SiteFixture).Assembly.CodeBase).LocalPath);
-            var site = output;
-            while (!File.Exists(Path.Combine(site, "site", "web.config")))
-                site = Path.GetDirectoryName(site);
-            site = Path.Combine(site, "site");
+            _site = new WebHostSite("webdeploy");
+            WebHostSite.CopyFolder(WebHostSite.FindSite("web.config"), Root);
+            _site.CopyToBin(BinFiles);
 
-            Root = Path.Combine(Path.GetTempPath(), "webdeploy-" + Guid.NewGuid().ToString("N"));
-            foreach (var file in Directory.GetFiles(site, "*", SearchOption.AllDirectories))
-            {
-                var relative = file.Substring(site.Length + 1);
-                if (relative.StartsWith("bin"))
-                    continue;
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Root, relative)));
-                File.Copy(file, Path.Combine(Root, relative));
-            }
-            Directory.CreateDirectory(Bin);
-            foreach (var file in BinFiles)
-                File.Copy(Path.Combine(output, file), Path.Combine(Bin, file));
-
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            _baseUrl = "http://127.0.0.1:" + port + "/api/TDS/WebDeploy/";
-            _host = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --root \"{1}\" --port {2}", Path.Combine(output, "WebHost.exe"), Root, port))
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            _host.StandardOutput.ReadLine();
+            _site.Start();
+            _baseUrl = _site.BaseUrl + "api/TDS/WebDeploy/";
 
             // The first request starts the module, which starts a deploy job; it finds no package yet.
-            Status();
+            _site.WaitUntilServing("api/TDS/WebDeploy/Status");
             WaitFor(() => Messages(false).Any(m => m.Contains("No web deploy packages found")));
         }
 
-        public string Root { get; private set; }
+        public string Root { get { return _site.Root; } }
 
-        public string Bin { get { return Path.Combine(Root, "bin"); } }
+        public string Bin { get { return _site.Bin; } }
 
         public string PackageRoot { get { return Path.Combine(Root, "LinkContent"); } }
 
@@ -109,16 +83,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Tests
 
         public void Dispose()
         {
-            _host.StandardInput.Close();
-            if (!_host.WaitForExit(10000))
-                _host.Kill();
-            try
-            {
-                Directory.Delete(Root, true);
-            }
-            catch (IOException)
-            {
-            }
+            _site.Dispose();
         }
     }
 }
