@@ -1,4 +1,5 @@
 // WCF client contract of the Sitecore connector web service (/_DEV/TdsService.asmx), written from the calls of TdsServiceSoapClient.
+// Its messages and data types: the build tasks' SitecoreConnector/Messages.cs (built here in this namespace), the other files of this folder and those below.
 namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
     
     
@@ -100,7 +101,111 @@ namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
         bool IsSitecoreVersionOrHigher(int major, int minor, int build, int version);
     }
     
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface TdsServiceSoapChannel : TdsServiceSoap, System.ServiceModel.IClientChannel {
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class VersionRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Version", Namespace="http://melmeto.com/", Order=0)]
+        public VersionRequestBody Body;
+        
+        public VersionRequest() {
+        }
+        
+        public VersionRequest(VersionRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class VersionRequestBody {
+        
+
+        public VersionRequestBody() {
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class VersionResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="VersionResponse", Namespace="http://melmeto.com/", Order=0)]
+        public VersionResponseBody Body;
+        
+        public VersionResponse() {
+        }
+        
+        public VersionResponse(VersionResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class UnlockResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="UnlockResponse", Namespace="http://melmeto.com/", Order=0)]
+        public UnlockResponseBody Body;
+        
+        public UnlockResponse() {
+        }
+        
+        public UnlockResponse(UnlockResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class CheckIfInstalledResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public bool CheckIfInstalledResult;
+        
+        public CheckIfInstalledResponseBody() {
+        }
+        
+        public CheckIfInstalledResponseBody(bool CheckIfInstalledResult) {
+            this.CheckIfInstalledResult = CheckIfInstalledResult;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class GetFieldListRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string key;
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string accessGuid;
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string databaseName;
+        
+        public GetFieldListRequestBody() {
+        }
+        public GetFieldListRequestBody(string key, string accessGuid, string databaseName) {
+            this.key = key;
+            this.accessGuid = accessGuid;
+            this.databaseName = databaseName;
+        }
+    }
+    
+    [System.SerializableAttribute()]
+    [System.Runtime.Serialization.CollectionDataContractAttribute(Name="ArrayOfString", ItemName="string", Namespace="http://melmeto.com/")]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    public class ArrayOfString : System.Collections.Generic.List<string>
+    {
     }
 }

@@ -409,73 +409,419 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector
         }
     }
 
-    [DebuggerStepThrough()]
-    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
-    [DataContract(Name = "PackageInstallStatus", Namespace = "http://melmeto.com/")]
-    [Serializable()]
-    public class PackageInstallStatus
-    {
-        [DataMember(IsRequired = true)]
-        public bool Complete { get; set; }
-
-        [DataMember(EmitDefaultValue = false)]
-        public string Status { get; set; }
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class GetItemPathRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string sitecoreDatabase;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string accessGuid;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=2)]
+        public System.Guid itemId;
+        
+        public GetItemPathRequestBody() {
+        }
+        
+        public GetItemPathRequestBody(string sitecoreDatabase, string accessGuid, System.Guid itemId) {
+            this.sitecoreDatabase = sitecoreDatabase;
+            this.accessGuid = accessGuid;
+            this.itemId = itemId;
+        }
     }
-
-    [DebuggerStepThrough()]
-    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
-    [DataContract(Name = "SitecoreFieldList", Namespace = "http://melmeto.com/")]
-    [Serializable()]
-    public class SitecoreFieldList
-    {
-        [DataMember(EmitDefaultValue = false)]
-        public string SectionName { get; set; }
-
-        [DataMember(EmitDefaultValue = false, Order = 1)]
-        public FieldAndType[] FieldsInSection { get; set; }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class GetItemIconRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string sitecoreDatabase;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string accessGuid;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string itemIdOrPath;
+        
+        public GetItemIconRequestBody() {
+        }
+        
+        public GetItemIconRequestBody(string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
+            this.sitecoreDatabase = sitecoreDatabase;
+            this.accessGuid = accessGuid;
+            this.itemIdOrPath = itemIdOrPath;
+        }
     }
-
-    [DebuggerStepThrough()]
-    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
-    [DataContract(Name = "FieldAndType", Namespace = "http://melmeto.com/")]
-    [Serializable()]
-    public class FieldAndType
-    {
-        [DataMember(EmitDefaultValue = false)]
-        public string FieldName { get; set; }
-
-        [DataMember(EmitDefaultValue = false, Order = 1)]
-        public string TypeName { get; set; }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetItemIconResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemIconResponse", Namespace="http://melmeto.com/", Order=0)]
+        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemIconResponseBody Body;
+        
+        public GetItemIconResponse() {
+        }
+        
+        public GetItemIconResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemIconResponseBody Body) {
+            this.Body = Body;
+        }
     }
-
-    [DebuggerStepThrough()]
-    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
-    [DataContract(Name = "ItemCrc", Namespace = "http://melmeto.com/")]
-    [Serializable()]
-    public class ItemCrc
-    {
-        [DataMember(IsRequired = true)]
-        public System.Guid ItemId { get; set; }
-
-        [DataMember(IsRequired = true, Order = 1)]
-        public uint RevisionCrc { get; set; }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class GetChildrenRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string sitecoreDatabase;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string accessGuid;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string itemIdOrPath;
+        
+        public GetChildrenRequestBody() {
+        }
+        
+        public GetChildrenRequestBody(string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
+            this.sitecoreDatabase = sitecoreDatabase;
+            this.accessGuid = accessGuid;
+            this.itemIdOrPath = itemIdOrPath;
+        }
     }
-
-    [Serializable()]
-    [CollectionDataContract(Name = "ArrayOfGuid", ItemName = "guid", Namespace = "http://melmeto.com/")]
-    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
-    public class ArrayOfGuid : System.Collections.Generic.List<System.Guid>
-    {
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class LoadItemRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string key;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string sitecoreDatabase;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string accessGuid;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+        public string itemPath;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
+        public byte[] definition;
+        
+        public LoadItemRequestBody() {
+        }
+        
+        public LoadItemRequestBody(string key, string sitecoreDatabase, string accessGuid, string itemPath, byte[] definition) {
+            this.key = key;
+            this.sitecoreDatabase = sitecoreDatabase;
+            this.accessGuid = accessGuid;
+            this.itemPath = itemPath;
+            this.definition = definition;
+        }
     }
-
-    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
-    [DataContract(Name = "DeleteActions", Namespace = "http://melmeto.com/")]
-    public enum DeleteActions
-    {
-        [EnumMember()]
-        Delete = 0,
-
-        [EnumMember()]
-        SitecoreRecycle = 1,
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class LoadItemResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadItemResponse", Namespace="http://melmeto.com/", Order=0)]
+        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemResponseBody Body;
+        
+        public LoadItemResponse() {
+        }
+        
+        public LoadItemResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class LoadItemFieldRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadItemField", Namespace="http://melmeto.com/", Order=0)]
+        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemFieldRequestBody Body;
+        
+        public LoadItemFieldRequest() {
+        }
+        
+        public LoadItemFieldRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemFieldRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class LoadItemFieldRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string key;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string sitecoreDatabase;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string accessGuid;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+        public string itemIdOrPath;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
+        public string languageName;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=5)]
+        public System.Nullable<int> version;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=6)]
+        public string fieldIdOrName;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=7)]
+        public string fieldValue;
+        
+        public LoadItemFieldRequestBody() {
+        }
+        
+        public LoadItemFieldRequestBody(string key, string sitecoreDatabase, string accessGuid, string itemIdOrPath, string languageName, System.Nullable<int> version, string fieldIdOrName, string fieldValue) {
+            this.key = key;
+            this.sitecoreDatabase = sitecoreDatabase;
+            this.accessGuid = accessGuid;
+            this.itemIdOrPath = itemIdOrPath;
+            this.languageName = languageName;
+            this.version = version;
+            this.fieldIdOrName = fieldIdOrName;
+            this.fieldValue = fieldValue;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class LoadItemFieldResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadItemFieldResponse", Namespace="http://melmeto.com/", Order=0)]
+        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemFieldResponseBody Body;
+        
+        public LoadItemFieldResponse() {
+        }
+        
+        public LoadItemFieldResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemFieldResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class LoadItemFieldResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public bool LoadItemFieldResult;
+        
+        public LoadItemFieldResponseBody() {
+        }
+        
+        public LoadItemFieldResponseBody(bool LoadItemFieldResult) {
+            this.LoadItemFieldResult = LoadItemFieldResult;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class DeleteItemRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string key;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string sitecoreDatabase;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string accessGuid;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+        public string itemPath;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=4)]
+        public DeleteActions action;
+        
+        public DeleteItemRequestBody() {
+        }
+        
+        public DeleteItemRequestBody(string key, string sitecoreDatabase, string accessGuid, string itemPath, DeleteActions action) {
+            this.key = key;
+            this.sitecoreDatabase = sitecoreDatabase;
+            this.accessGuid = accessGuid;
+            this.itemPath = itemPath;
+            this.action = action;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class DeleteItemResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteItemResponse", Namespace="http://melmeto.com/", Order=0)]
+        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteItemResponseBody Body;
+        
+        public DeleteItemResponse() {
+        }
+        
+        public DeleteItemResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteItemResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class DeleteItemResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public bool DeleteItemResult;
+        
+        public DeleteItemResponseBody() {
+        }
+        
+        public DeleteItemResponseBody(bool DeleteItemResult) {
+            this.DeleteItemResult = DeleteItemResult;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class HasChildrenRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string sitecoreDatabase;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string accessGuid;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string itemIdOrPath;
+        
+        public HasChildrenRequestBody() {
+        }
+        
+        public HasChildrenRequestBody(string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
+            this.sitecoreDatabase = sitecoreDatabase;
+            this.accessGuid = accessGuid;
+            this.itemIdOrPath = itemIdOrPath;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class ItemExistsRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string sitecoreDatabase;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string accessGuid;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string itemIdOrPath;
+        
+        public ItemExistsRequestBody() {
+        }
+        
+        public ItemExistsRequestBody(string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
+            this.sitecoreDatabase = sitecoreDatabase;
+            this.accessGuid = accessGuid;
+            this.itemIdOrPath = itemIdOrPath;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class ItemExistsResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="ItemExistsResponse", Namespace="http://melmeto.com/", Order=0)]
+        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.ItemExistsResponseBody Body;
+        
+        public ItemExistsResponse() {
+        }
+        
+        public ItemExistsResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.ItemExistsResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class ClearCacheResponseBody {
+        
+        public ClearCacheResponseBody() {
+        }
+            }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class UnlockRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="Unlock", Namespace="http://melmeto.com/", Order=0)]
+        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.UnlockRequestBody Body;
+        
+        public UnlockRequest() {
+        }
+        
+        public UnlockRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.UnlockRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    public partial class UnlockRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string key;
+        
+        public UnlockRequestBody() {
+        }
+        
+        public UnlockRequestBody(string key) {
+            this.key = key;
+        }
     }
 }

@@ -1,4 +1,14 @@
+// Request and response messages and data types of the Sitecore connector web service (see TdsServiceSoap),
+// built into the tasks and into the VS package, each in its own namespace.
+#if VSIP2019
+namespace SollaRo.SitecoreProject.VSIP.SitecoreConnector {
+#else
 namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
+#endif
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Diagnostics;
+    using System.Runtime.Serialization;
     
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -8,12 +18,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class DatabaseCheckRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="DatabaseCheck", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.DatabaseCheckRequestBody Body;
+        public DatabaseCheckRequestBody Body;
         
         public DatabaseCheckRequest() {
         }
         
-        public DatabaseCheckRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.DatabaseCheckRequestBody Body) {
+        public DatabaseCheckRequest(DatabaseCheckRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -26,16 +36,13 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string accessGuid;
         
         public DatabaseCheckRequestBody() {
         }
-        
         public DatabaseCheckRequestBody(string key, string sitecoreDatabase, string accessGuid) {
             this.key = key;
             this.sitecoreDatabase = sitecoreDatabase;
@@ -50,12 +57,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class DatabaseCheckResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="DatabaseCheckResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.DatabaseCheckResponseBody Body;
+        public DatabaseCheckResponseBody Body;
         
         public DatabaseCheckResponse() {
         }
         
-        public DatabaseCheckResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.DatabaseCheckResponseBody Body) {
+        public DatabaseCheckResponse(DatabaseCheckResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -84,12 +91,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetItemRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItem", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemRequestBody Body;
+        public GetItemRequestBody Body;
         
         public GetItemRequest() {
         }
         
-        public GetItemRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemRequestBody Body) {
+        public GetItemRequest(GetItemRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -102,19 +109,15 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
         public string itemIdOrPath;
         
         public GetItemRequestBody() {
         }
-        
         public GetItemRequestBody(string key, string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
             this.key = key;
             this.sitecoreDatabase = sitecoreDatabase;
@@ -130,12 +133,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetItemResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemResponseBody Body;
+        public GetItemResponseBody Body;
         
         public GetItemResponse() {
         }
         
-        public GetItemResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemResponseBody Body) {
+        public GetItemResponse(GetItemResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -164,38 +167,13 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetItemPathRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemPath", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemPathRequestBody Body;
+        public GetItemPathRequestBody Body;
         
         public GetItemPathRequest() {
         }
         
-        public GetItemPathRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemPathRequestBody Body) {
+        public GetItemPathRequest(GetItemPathRequestBody Body) {
             this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class GetItemPathRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
-        public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(Order=2)]
-        public System.Guid itemId;
-        
-        public GetItemPathRequestBody() {
-        }
-        
-        public GetItemPathRequestBody(string sitecoreDatabase, string accessGuid, System.Guid itemId) {
-            this.sitecoreDatabase = sitecoreDatabase;
-            this.accessGuid = accessGuid;
-            this.itemId = itemId;
         }
     }
     
@@ -206,12 +184,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetItemPathResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemPathResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemPathResponseBody Body;
+        public GetItemPathResponseBody Body;
         
         public GetItemPathResponse() {
         }
         
-        public GetItemPathResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemPathResponseBody Body) {
+        public GetItemPathResponse(GetItemPathResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -240,54 +218,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetItemIconRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemIcon", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemIconRequestBody Body;
+        public GetItemIconRequestBody Body;
         
         public GetItemIconRequest() {
         }
         
-        public GetItemIconRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemIconRequestBody Body) {
-            this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class GetItemIconRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
-        public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
-        public string itemIdOrPath;
-        
-        public GetItemIconRequestBody() {
-        }
-        
-        public GetItemIconRequestBody(string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
-            this.sitecoreDatabase = sitecoreDatabase;
-            this.accessGuid = accessGuid;
-            this.itemIdOrPath = itemIdOrPath;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class GetItemIconResponse {
-        
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemIconResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemIconResponseBody Body;
-        
-        public GetItemIconResponse() {
-        }
-        
-        public GetItemIconResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemIconResponseBody Body) {
+        public GetItemIconRequest(GetItemIconRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -316,38 +252,13 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetChildrenRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetChildren", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetChildrenRequestBody Body;
+        public GetChildrenRequestBody Body;
         
         public GetChildrenRequest() {
         }
         
-        public GetChildrenRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetChildrenRequestBody Body) {
+        public GetChildrenRequest(GetChildrenRequestBody Body) {
             this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class GetChildrenRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
-        public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
-        public string itemIdOrPath;
-        
-        public GetChildrenRequestBody() {
-        }
-        
-        public GetChildrenRequestBody(string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
-            this.sitecoreDatabase = sitecoreDatabase;
-            this.accessGuid = accessGuid;
-            this.itemIdOrPath = itemIdOrPath;
         }
     }
     
@@ -358,12 +269,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetChildrenResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetChildrenResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetChildrenResponseBody Body;
+        public GetChildrenResponseBody Body;
         
         public GetChildrenResponse() {
         }
         
-        public GetChildrenResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetChildrenResponseBody Body) {
+        public GetChildrenResponse(GetChildrenResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -392,62 +303,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class LoadItemRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadItem", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemRequestBody Body;
+        public LoadItemRequestBody Body;
         
         public LoadItemRequest() {
         }
         
-        public LoadItemRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemRequestBody Body) {
-            this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class LoadItemRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
-        public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
-        public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
-        public string itemPath;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
-        public byte[] definition;
-        
-        public LoadItemRequestBody() {
-        }
-        
-        public LoadItemRequestBody(string key, string sitecoreDatabase, string accessGuid, string itemPath, byte[] definition) {
-            this.key = key;
-            this.sitecoreDatabase = sitecoreDatabase;
-            this.accessGuid = accessGuid;
-            this.itemPath = itemPath;
-            this.definition = definition;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class LoadItemResponse {
-        
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadItemResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemResponseBody Body;
-        
-        public LoadItemResponse() {
-        }
-        
-        public LoadItemResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemResponseBody Body) {
+        public LoadItemRequest(LoadItemRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -473,179 +334,16 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class LoadItemFieldRequest {
-        
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadItemField", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemFieldRequestBody Body;
-        
-        public LoadItemFieldRequest() {
-        }
-        
-        public LoadItemFieldRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemFieldRequestBody Body) {
-            this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class LoadItemFieldRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
-        public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
-        public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
-        public string itemIdOrPath;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
-        public string languageName;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=5)]
-        public System.Nullable<int> version;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=6)]
-        public string fieldIdOrName;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=7)]
-        public string fieldValue;
-        
-        public LoadItemFieldRequestBody() {
-        }
-        
-        public LoadItemFieldRequestBody(string key, string sitecoreDatabase, string accessGuid, string itemIdOrPath, string languageName, System.Nullable<int> version, string fieldIdOrName, string fieldValue) {
-            this.key = key;
-            this.sitecoreDatabase = sitecoreDatabase;
-            this.accessGuid = accessGuid;
-            this.itemIdOrPath = itemIdOrPath;
-            this.languageName = languageName;
-            this.version = version;
-            this.fieldIdOrName = fieldIdOrName;
-            this.fieldValue = fieldValue;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class LoadItemFieldResponse {
-        
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadItemFieldResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemFieldResponseBody Body;
-        
-        public LoadItemFieldResponse() {
-        }
-        
-        public LoadItemFieldResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadItemFieldResponseBody Body) {
-            this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class LoadItemFieldResponseBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
-        public bool LoadItemFieldResult;
-        
-        public LoadItemFieldResponseBody() {
-        }
-        
-        public LoadItemFieldResponseBody(bool LoadItemFieldResult) {
-            this.LoadItemFieldResult = LoadItemFieldResult;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class DeleteItemRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteItem", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteItemRequestBody Body;
+        public DeleteItemRequestBody Body;
         
         public DeleteItemRequest() {
         }
         
-        public DeleteItemRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteItemRequestBody Body) {
+        public DeleteItemRequest(DeleteItemRequestBody Body) {
             this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class DeleteItemRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
-        public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
-        public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
-        public string itemPath;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(Order=4)]
-        public DeleteActions action;
-        
-        public DeleteItemRequestBody() {
-        }
-        
-        public DeleteItemRequestBody(string key, string sitecoreDatabase, string accessGuid, string itemPath, DeleteActions action) {
-            this.key = key;
-            this.sitecoreDatabase = sitecoreDatabase;
-            this.accessGuid = accessGuid;
-            this.itemPath = itemPath;
-            this.action = action;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class DeleteItemResponse {
-        
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteItemResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteItemResponseBody Body;
-        
-        public DeleteItemResponse() {
-        }
-        
-        public DeleteItemResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteItemResponseBody Body) {
-            this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class DeleteItemResponseBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
-        public bool DeleteItemResult;
-        
-        public DeleteItemResponseBody() {
-        }
-        
-        public DeleteItemResponseBody(bool DeleteItemResult) {
-            this.DeleteItemResult = DeleteItemResult;
         }
     }
     
@@ -656,38 +354,13 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class HasChildrenRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="HasChildren", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.HasChildrenRequestBody Body;
+        public HasChildrenRequestBody Body;
         
         public HasChildrenRequest() {
         }
         
-        public HasChildrenRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.HasChildrenRequestBody Body) {
+        public HasChildrenRequest(HasChildrenRequestBody Body) {
             this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class HasChildrenRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
-        public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
-        public string itemIdOrPath;
-        
-        public HasChildrenRequestBody() {
-        }
-        
-        public HasChildrenRequestBody(string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
-            this.sitecoreDatabase = sitecoreDatabase;
-            this.accessGuid = accessGuid;
-            this.itemIdOrPath = itemIdOrPath;
         }
     }
     
@@ -698,12 +371,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class HasChildrenResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="HasChildrenResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.HasChildrenResponseBody Body;
+        public HasChildrenResponseBody Body;
         
         public HasChildrenResponse() {
         }
         
-        public HasChildrenResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.HasChildrenResponseBody Body) {
+        public HasChildrenResponse(HasChildrenResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -732,54 +405,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class ItemExistsRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="ItemExists", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.ItemExistsRequestBody Body;
+        public ItemExistsRequestBody Body;
         
         public ItemExistsRequest() {
         }
         
-        public ItemExistsRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.ItemExistsRequestBody Body) {
-            this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class ItemExistsRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
-        public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
-        public string itemIdOrPath;
-        
-        public ItemExistsRequestBody() {
-        }
-        
-        public ItemExistsRequestBody(string sitecoreDatabase, string accessGuid, string itemIdOrPath) {
-            this.sitecoreDatabase = sitecoreDatabase;
-            this.accessGuid = accessGuid;
-            this.itemIdOrPath = itemIdOrPath;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class ItemExistsResponse {
-        
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="ItemExistsResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.ItemExistsResponseBody Body;
-        
-        public ItemExistsResponse() {
-        }
-        
-        public ItemExistsResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.ItemExistsResponseBody Body) {
+        public ItemExistsRequest(ItemExistsRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -808,12 +439,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class ClearCacheRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="ClearCache", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.ClearCacheRequestBody Body;
+        public ClearCacheRequestBody Body;
         
         public ClearCacheRequest() {
         }
         
-        public ClearCacheRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.ClearCacheRequestBody Body) {
+        public ClearCacheRequest(ClearCacheRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -829,7 +460,6 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         public ClearCacheRequestBody() {
         }
-        
         public ClearCacheRequestBody(string accessGuid) {
             this.accessGuid = accessGuid;
         }
@@ -842,25 +472,15 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class ClearCacheResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="ClearCacheResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.ClearCacheResponseBody Body;
+        public ClearCacheResponseBody Body;
         
         public ClearCacheResponse() {
         }
         
-        public ClearCacheResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.ClearCacheResponseBody Body) {
+        public ClearCacheResponse(ClearCacheResponseBody Body) {
             this.Body = Body;
         }
     }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class ClearCacheResponseBody {
-        
-        public ClearCacheResponseBody() {
-        }
-            }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -869,12 +489,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class CheckAccessGuidRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckAccessGuid", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckAccessGuidRequestBody Body;
+        public CheckAccessGuidRequestBody Body;
         
         public CheckAccessGuidRequest() {
         }
         
-        public CheckAccessGuidRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckAccessGuidRequestBody Body) {
+        public CheckAccessGuidRequest(CheckAccessGuidRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -890,7 +510,6 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         public CheckAccessGuidRequestBody() {
         }
-        
         public CheckAccessGuidRequestBody(string accessGuid) {
             this.accessGuid = accessGuid;
         }
@@ -903,12 +522,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class CheckAccessGuidResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckAccessGuidResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckAccessGuidResponseBody Body;
+        public CheckAccessGuidResponseBody Body;
         
         public CheckAccessGuidResponse() {
         }
         
-        public CheckAccessGuidResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckAccessGuidResponseBody Body) {
+        public CheckAccessGuidResponse(CheckAccessGuidResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -934,49 +553,15 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
-    public partial class UnlockRequest {
-        
-        [System.ServiceModel.MessageBodyMemberAttribute(Name="Unlock", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.UnlockRequestBody Body;
-        
-        public UnlockRequest() {
-        }
-        
-        public UnlockRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.UnlockRequestBody Body) {
-            this.Body = Body;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
-    public partial class UnlockRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string key;
-        
-        public UnlockRequestBody() {
-        }
-        
-        public UnlockRequestBody(string key) {
-            this.key = key;
-        }
-    }
-    
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class GetHistoryRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetHistory", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetHistoryRequestBody Body;
+        public GetHistoryRequestBody Body;
         
         public GetHistoryRequest() {
         }
         
-        public GetHistoryRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetHistoryRequestBody Body) {
+        public GetHistoryRequest(GetHistoryRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -989,25 +574,19 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string databaseName;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
         public string rootPath;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(Order=4)]
+                [System.Runtime.Serialization.DataMemberAttribute(Order=4)]
         public System.DateTime startTime;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(Order=5)]
+                [System.Runtime.Serialization.DataMemberAttribute(Order=5)]
         public int itemCount;
         
         public GetHistoryRequestBody() {
         }
-        
         public GetHistoryRequestBody(string key, string accessGuid, string databaseName, string rootPath, System.DateTime startTime, int itemCount) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1025,12 +604,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetHistoryResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetHistoryResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetHistoryResponseBody Body;
+        public GetHistoryResponseBody Body;
         
         public GetHistoryResponse() {
         }
         
-        public GetHistoryResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetHistoryResponseBody Body) {
+        public GetHistoryResponse(GetHistoryResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1059,12 +638,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetLatestHistoryRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetLatestHistory", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetLatestHistoryRequestBody Body;
+        public GetLatestHistoryRequestBody Body;
         
         public GetLatestHistoryRequest() {
         }
         
-        public GetLatestHistoryRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetLatestHistoryRequestBody Body) {
+        public GetLatestHistoryRequest(GetLatestHistoryRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1077,19 +656,15 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string databaseName;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(Order=3)]
+                [System.Runtime.Serialization.DataMemberAttribute(Order=3)]
         public System.DateTime endTime;
         
         public GetLatestHistoryRequestBody() {
         }
-        
         public GetLatestHistoryRequestBody(string key, string accessGuid, string databaseName, System.DateTime endTime) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1105,12 +680,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetLatestHistoryResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetLatestHistoryResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetLatestHistoryResponseBody Body;
+        public GetLatestHistoryResponseBody Body;
         
         public GetLatestHistoryResponse() {
         }
         
-        public GetLatestHistoryResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetLatestHistoryResponseBody Body) {
+        public GetLatestHistoryResponse(GetLatestHistoryResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1139,12 +714,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class CheckForMissingItemsRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckForMissingItems", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckForMissingItemsRequestBody Body;
+        public CheckForMissingItemsRequestBody Body;
         
         public CheckForMissingItemsRequest() {
         }
         
-        public CheckForMissingItemsRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckForMissingItemsRequestBody Body) {
+        public CheckForMissingItemsRequest(CheckForMissingItemsRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1157,19 +732,15 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string databaseName;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
         public ArrayOfGuid itemsToCheck;
         
         public CheckForMissingItemsRequestBody() {
         }
-        
         public CheckForMissingItemsRequestBody(string key, string accessGuid, string databaseName, ArrayOfGuid itemsToCheck) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1185,12 +756,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class CheckForMissingItemsResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckForMissingItemsResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckForMissingItemsResponseBody Body;
+        public CheckForMissingItemsResponseBody Body;
         
         public CheckForMissingItemsResponse() {
         }
         
-        public CheckForMissingItemsResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckForMissingItemsResponseBody Body) {
+        public CheckForMissingItemsResponse(CheckForMissingItemsResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1219,12 +790,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class SetItemTemplateRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="SetItemTemplate", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.SetItemTemplateRequestBody Body;
+        public SetItemTemplateRequestBody Body;
         
         public SetItemTemplateRequest() {
         }
         
-        public SetItemTemplateRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.SetItemTemplateRequestBody Body) {
+        public SetItemTemplateRequest(SetItemTemplateRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1237,22 +808,17 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string sitecoreDatabase;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
         public string itemIdOrPath;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
         public string templateIdOrPath;
         
         public SetItemTemplateRequestBody() {
         }
-        
         public SetItemTemplateRequestBody(string key, string accessGuid, string sitecoreDatabase, string itemIdOrPath, string templateIdOrPath) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1269,12 +835,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class SetItemTemplateResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="SetItemTemplateResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.SetItemTemplateResponseBody Body;
+        public SetItemTemplateResponseBody Body;
         
         public SetItemTemplateResponse() {
         }
         
-        public SetItemTemplateResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.SetItemTemplateResponseBody Body) {
+        public SetItemTemplateResponse(SetItemTemplateResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1282,12 +848,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    [System.Runtime.Serialization.DataContractAttribute()]
     public partial class SetItemTemplateResponseBody {
         
         public SetItemTemplateResponseBody() {
         }
-            }
+    }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -1296,12 +862,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetKnownRolesRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetKnownRoles", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetKnownRolesRequestBody Body;
+        public GetKnownRolesRequestBody Body;
         
         public GetKnownRolesRequest() {
         }
         
-        public GetKnownRolesRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetKnownRolesRequestBody Body) {
+        public GetKnownRolesRequest(GetKnownRolesRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1314,13 +880,11 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
         
         public GetKnownRolesRequestBody() {
         }
-        
         public GetKnownRolesRequestBody(string key, string accessGuid) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1334,12 +898,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetKnownRolesResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetKnownRolesResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetKnownRolesResponseBody Body;
+        public GetKnownRolesResponseBody Body;
         
         public GetKnownRolesResponse() {
         }
         
-        public GetKnownRolesResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetKnownRolesResponseBody Body) {
+        public GetKnownRolesResponse(GetKnownRolesResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1368,12 +932,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetRoleRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetRole", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetRoleRequestBody Body;
+        public GetRoleRequestBody Body;
         
         public GetRoleRequest() {
         }
         
-        public GetRoleRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetRoleRequestBody Body) {
+        public GetRoleRequest(GetRoleRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1386,16 +950,13 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string roleName;
         
         public GetRoleRequestBody() {
         }
-        
         public GetRoleRequestBody(string key, string accessGuid, string roleName) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1410,12 +971,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetRoleResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetRoleResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetRoleResponseBody Body;
+        public GetRoleResponseBody Body;
         
         public GetRoleResponse() {
         }
         
-        public GetRoleResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetRoleResponseBody Body) {
+        public GetRoleResponse(GetRoleResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1444,12 +1005,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class LoadRoleRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadRole", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadRoleRequestBody Body;
+        public LoadRoleRequestBody Body;
         
         public LoadRoleRequest() {
         }
         
-        public LoadRoleRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadRoleRequestBody Body) {
+        public LoadRoleRequest(LoadRoleRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1462,19 +1023,15 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string roleName;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
         public byte[] definition;
         
         public LoadRoleRequestBody() {
         }
-        
         public LoadRoleRequestBody(string key, string accessGuid, string roleName, byte[] definition) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1490,12 +1047,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class LoadRoleResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="LoadRoleResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadRoleResponseBody Body;
+        public LoadRoleResponseBody Body;
         
         public LoadRoleResponse() {
         }
         
-        public LoadRoleResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.LoadRoleResponseBody Body) {
+        public LoadRoleResponse(LoadRoleResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1503,12 +1060,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    [System.Runtime.Serialization.DataContractAttribute()]
     public partial class LoadRoleResponseBody {
         
         public LoadRoleResponseBody() {
         }
-            }
+    }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -1517,12 +1074,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class DeleteRoleRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteRole", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteRoleRequestBody Body;
+        public DeleteRoleRequestBody Body;
         
         public DeleteRoleRequest() {
         }
         
-        public DeleteRoleRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteRoleRequestBody Body) {
+        public DeleteRoleRequest(DeleteRoleRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1535,16 +1092,13 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string roleName;
         
         public DeleteRoleRequestBody() {
         }
-        
         public DeleteRoleRequestBody(string key, string accessGuid, string roleName) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1559,12 +1113,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class DeleteRoleResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="DeleteRoleResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteRoleResponseBody Body;
+        public DeleteRoleResponseBody Body;
         
         public DeleteRoleResponse() {
         }
         
-        public DeleteRoleResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.DeleteRoleResponseBody Body) {
+        public DeleteRoleResponse(DeleteRoleResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1572,12 +1126,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    [System.Runtime.Serialization.DataContractAttribute()]
     public partial class DeleteRoleResponseBody {
         
         public DeleteRoleResponseBody() {
         }
-            }
+    }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -1586,12 +1140,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class ExecutePostDeployActionsRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="ExecutePostDeployActions", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.ExecutePostDeployActionsRequestBody Body;
+        public ExecutePostDeployActionsRequestBody Body;
         
         public ExecutePostDeployActionsRequest() {
         }
         
-        public ExecutePostDeployActionsRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.ExecutePostDeployActionsRequestBody Body) {
+        public ExecutePostDeployActionsRequest(ExecutePostDeployActionsRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1604,16 +1158,13 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string deployActionsXml;
         
         public ExecutePostDeployActionsRequestBody() {
         }
-        
         public ExecutePostDeployActionsRequestBody(string key, string accessGuid, string deployActionsXml) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1628,12 +1179,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class ExecutePostDeployActionsResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="ExecutePostDeployActionsResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.ExecutePostDeployActionsResponseBody Body;
+        public ExecutePostDeployActionsResponseBody Body;
         
         public ExecutePostDeployActionsResponse() {
         }
         
-        public ExecutePostDeployActionsResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.ExecutePostDeployActionsResponseBody Body) {
+        public ExecutePostDeployActionsResponse(ExecutePostDeployActionsResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1641,12 +1192,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    [System.Runtime.Serialization.DataContractAttribute()]
     public partial class ExecutePostDeployActionsResponseBody {
         
         public ExecutePostDeployActionsResponseBody() {
         }
-            }
+    }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -1655,12 +1206,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class CheckIfInstalledRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckIfInstalled", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckIfInstalledRequestBody Body;
+        public CheckIfInstalledRequestBody Body;
         
         public CheckIfInstalledRequest() {
         }
         
-        public CheckIfInstalledRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckIfInstalledRequestBody Body) {
+        public CheckIfInstalledRequest(CheckIfInstalledRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1673,16 +1224,13 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public PackageInfo packageInfo;
         
         public CheckIfInstalledRequestBody() {
         }
-        
         public CheckIfInstalledRequestBody(string key, string accessGuid, PackageInfo packageInfo) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1697,12 +1245,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class CheckIfInstalledResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckIfInstalledResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckIfInstalledResponseBody Body;
+        public CheckIfInstalledResponseBody Body;
         
         public CheckIfInstalledResponse() {
         }
         
-        public CheckIfInstalledResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.CheckIfInstalledResponseBody Body) {
+        public CheckIfInstalledResponse(CheckIfInstalledResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1714,12 +1262,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class StartPackageInstallRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="StartPackageInstall", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.StartPackageInstallRequestBody Body;
+        public StartPackageInstallRequestBody Body;
         
         public StartPackageInstallRequest() {
         }
         
-        public StartPackageInstallRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.StartPackageInstallRequestBody Body) {
+        public StartPackageInstallRequest(StartPackageInstallRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1732,19 +1280,15 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string packageName;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
         public byte[] packageBytes;
         
         public StartPackageInstallRequestBody() {
         }
-        
         public StartPackageInstallRequestBody(string key, string accessGuid, string packageName, byte[] packageBytes) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1760,12 +1304,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class StartPackageInstallResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="StartPackageInstallResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.StartPackageInstallResponseBody Body;
+        public StartPackageInstallResponseBody Body;
         
         public StartPackageInstallResponse() {
         }
         
-        public StartPackageInstallResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.StartPackageInstallResponseBody Body) {
+        public StartPackageInstallResponse(StartPackageInstallResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1773,12 +1317,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
+    [System.Runtime.Serialization.DataContractAttribute()]
     public partial class StartPackageInstallResponseBody {
         
         public StartPackageInstallResponseBody() {
         }
-            }
+    }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -1787,12 +1331,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetPackageInstallStatusRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetPackageInstallStatus", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetPackageInstallStatusRequestBody Body;
+        public GetPackageInstallStatusRequestBody Body;
         
         public GetPackageInstallStatusRequest() {
         }
         
-        public GetPackageInstallStatusRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetPackageInstallStatusRequestBody Body) {
+        public GetPackageInstallStatusRequest(GetPackageInstallStatusRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1805,13 +1349,11 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
         
         public GetPackageInstallStatusRequestBody() {
         }
-        
         public GetPackageInstallStatusRequestBody(string key, string accessGuid) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1825,12 +1367,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetPackageInstallStatusResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetPackageInstallStatusResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetPackageInstallStatusResponseBody Body;
+        public GetPackageInstallStatusResponseBody Body;
         
         public GetPackageInstallStatusResponse() {
         }
         
-        public GetPackageInstallStatusResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetPackageInstallStatusResponseBody Body) {
+        public GetPackageInstallStatusResponse(GetPackageInstallStatusResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1859,12 +1401,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetFieldListRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetFieldList", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetFieldListRequestBody Body;
+        public GetFieldListRequestBody Body;
         
         public GetFieldListRequest() {
         }
         
-        public GetFieldListRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetFieldListRequestBody Body) {
+        public GetFieldListRequest(GetFieldListRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1876,12 +1418,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetFieldListResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetFieldListResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetFieldListResponseBody Body;
+        public GetFieldListResponseBody Body;
         
         public GetFieldListResponse() {
         }
         
-        public GetFieldListResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetFieldListResponseBody Body) {
+        public GetFieldListResponse(GetFieldListResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1910,12 +1452,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetItemCrcListRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemCrcList", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemCrcListRequestBody Body;
+        public GetItemCrcListRequestBody Body;
         
         public GetItemCrcListRequest() {
         }
         
-        public GetItemCrcListRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemCrcListRequestBody Body) {
+        public GetItemCrcListRequest(GetItemCrcListRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -1928,19 +1470,15 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string key;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string accessGuid;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string databaseName;
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+                [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
         public ArrayOfGuid itemIds;
         
         public GetItemCrcListRequestBody() {
         }
-        
         public GetItemCrcListRequestBody(string key, string accessGuid, string databaseName, ArrayOfGuid itemIds) {
             this.key = key;
             this.accessGuid = accessGuid;
@@ -1956,12 +1494,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetItemCrcListResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetItemCrcListResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemCrcListResponseBody Body;
+        public GetItemCrcListResponseBody Body;
         
         public GetItemCrcListResponse() {
         }
         
-        public GetItemCrcListResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetItemCrcListResponseBody Body) {
+        public GetItemCrcListResponse(GetItemCrcListResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -1990,12 +1528,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetSerializationSettingRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetSerializationSetting", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetSerializationSettingRequestBody Body;
+        public GetSerializationSettingRequestBody Body;
         
         public GetSerializationSettingRequest() {
         }
         
-        public GetSerializationSettingRequest(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetSerializationSettingRequestBody Body) {
+        public GetSerializationSettingRequest(GetSerializationSettingRequestBody Body) {
             this.Body = Body;
         }
     }
@@ -2006,9 +1544,10 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     [System.Runtime.Serialization.DataContractAttribute(Namespace="http://melmeto.com/")]
     public partial class GetSerializationSettingRequestBody {
         
+
         public GetSerializationSettingRequestBody() {
         }
-            }
+    }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
@@ -2017,12 +1556,12 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     public partial class GetSerializationSettingResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetSerializationSettingResponse", Namespace="http://melmeto.com/", Order=0)]
-        public SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetSerializationSettingResponseBody Body;
+        public GetSerializationSettingResponseBody Body;
         
         public GetSerializationSettingResponse() {
         }
         
-        public GetSerializationSettingResponse(SollaRo.SitecoreProject.Tasks.SitecoreConnector.GetSerializationSettingResponseBody Body) {
+        public GetSerializationSettingResponse(GetSerializationSettingResponseBody Body) {
             this.Body = Body;
         }
     }
@@ -2044,4 +1583,77 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
         }
     }
     
+    [Serializable()]
+    [CollectionDataContract(Name = "ArrayOfGuid", ItemName = "guid", Namespace = "http://melmeto.com/")]
+    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
+    public class ArrayOfGuid : System.Collections.Generic.List<System.Guid>
+    {
+    }
+
+    [DebuggerStepThrough()]
+    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
+    [DataContract(Name = "ItemCrc", Namespace = "http://melmeto.com/")]
+    [Serializable()]
+    public class ItemCrc
+    {
+        [DataMember(IsRequired = true)]
+        public Guid ItemId { get; set; }
+
+        [DataMember(IsRequired = true, Order = 1)]
+        public uint RevisionCrc { get; set; }
+    }
+
+    [DebuggerStepThrough()]
+    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
+    [DataContract(Name = "SitecoreFieldList", Namespace = "http://melmeto.com/")]
+    [Serializable()]
+    public class SitecoreFieldList
+    {
+        [DataMember(EmitDefaultValue = false)]
+        public string SectionName { get; set; }
+
+        [DataMember(EmitDefaultValue = false, Order = 1)]
+        public FieldAndType[] FieldsInSection { get; set; }
+    }
+
+    [DebuggerStepThrough()]
+    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
+    [DataContract(Name = "FieldAndType", Namespace = "http://melmeto.com/")]
+    [Serializable()]
+    public class FieldAndType
+    {
+        [DataMember(EmitDefaultValue = false)]
+        public string FieldName { get; set; }
+
+        [DataMember(EmitDefaultValue = false, Order = 1)]
+        public string TypeName { get; set; }
+    }
+
+    [DebuggerStepThrough()]
+    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
+    [DataContract(Name = "PackageInstallStatus", Namespace = "http://melmeto.com/")]
+    [Serializable()]
+    public class PackageInstallStatus
+    {
+        [DataMember(IsRequired = true)]
+        public bool Complete { get; set; }
+
+        [DataMember(EmitDefaultValue = false, Order = 1)]
+        public string Status { get; set; }
+    }
+
+    [GeneratedCode("System.Runtime.Serialization", "4.0.0.0")]
+    [DataContract(Name = "DeleteActions", Namespace = "http://melmeto.com/")]
+    public enum DeleteActions
+    {
+        [EnumMember()]
+        Delete = 0,
+
+        [EnumMember()]
+        SitecoreRecycle = 1,
+    }
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public interface TdsServiceSoapChannel : TdsServiceSoap, System.ServiceModel.IClientChannel {
+    }
 }

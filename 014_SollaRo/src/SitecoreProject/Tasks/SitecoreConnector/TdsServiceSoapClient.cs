@@ -5,10 +5,6 @@ namespace SollaRo.SitecoreProject.Tasks.SitecoreConnector {
     using System.ComponentModel;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface TdsServiceSoapChannel : SollaRo.SitecoreProject.Tasks.SitecoreConnector.TdsServiceSoap, System.ServiceModel.IClientChannel {
-    }
-    
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     public class TdsServiceSoapClient : System.ServiceModel.ClientBase<SollaRo.SitecoreProject.Tasks.SitecoreConnector.TdsServiceSoap>, SollaRo.SitecoreProject.Tasks.SitecoreConnector.TdsServiceSoap {
         
