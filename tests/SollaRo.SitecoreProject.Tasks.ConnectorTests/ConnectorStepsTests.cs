@@ -7,6 +7,7 @@ using System.Linq;
 using ConnectorService.Tests;
 using SollaRo.SitecoreProject.Service;
 using SollaRo.SitecoreProject.Tasks.SitecoreConnector;
+using SollaRo.Tests.Shared;
 using Xunit;
 
 namespace SollaRo.SitecoreProject.Tasks.ConnectorTests
@@ -31,7 +32,7 @@ namespace SollaRo.SitecoreProject.Tasks.ConnectorTests
             _site = site;
             _client = site.CreateClient();
             _projectDir = Path.Combine(Path.GetTempPath(), "scproj" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            CopyDirectory(Path.Combine(BaseDir, "Sample"), _projectDir);
+            WebHostSite.CopyFolder(Path.Combine(BaseDir, "Sample"), _projectDir);
         }
 
         private static string BaseDir => AppDomain.CurrentDomain.BaseDirectory;
@@ -191,20 +192,6 @@ namespace SollaRo.SitecoreProject.Tasks.ConnectorTests
                 string log = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 return (process.ExitCode, log + error.Result);
-            }
-        }
-
-        private static void CopyDirectory(string source, string target)
-        {
-            Directory.CreateDirectory(target);
-            foreach (string file in Directory.GetFiles(source))
-            {
-                File.Copy(file, Path.Combine(target, Path.GetFileName(file)));
-            }
-
-            foreach (string directory in Directory.GetDirectories(source))
-            {
-                CopyDirectory(directory, Path.Combine(target, Path.GetFileName(directory)));
             }
         }
     }

@@ -8,6 +8,7 @@ using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Shell.Interop;
 using SollaRo.SitecoreProject.VSIP;
 using SollaRo.SitecoreProject.VSIP.Utils;
+using SollaRo.Tests.Shared;
 using VisualStudioHost;
 
 namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
@@ -60,7 +61,7 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
         public static SitecoreProjectNode OpenProject(string siteUrl, string accessGuid, string targetsFile = null, Func<string, string> change = null)
         {
             string folder = Path.Combine(Path.GetTempPath(), "vsip-sample-" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample"), folder);
+            WebHostSite.CopyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample"), folder);
             string file = Path.Combine(folder, "Sample.scproj");
             File.WriteAllText(file, File.ReadAllText(file)
                 .Replace("http://127.0.0.1:1", siteUrl)
@@ -167,19 +168,6 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 {
                     yield return text;
                 }
-            }
-        }
-
-        private static void Copy(string source, string target)
-        {
-            Directory.CreateDirectory(target);
-            foreach (string file in Directory.GetFiles(source))
-            {
-                File.Copy(file, Path.Combine(target, Path.GetFileName(file)), true);
-            }
-            foreach (string folder in Directory.GetDirectories(source))
-            {
-                Copy(folder, Path.Combine(target, Path.GetFileName(folder)));
             }
         }
     }
