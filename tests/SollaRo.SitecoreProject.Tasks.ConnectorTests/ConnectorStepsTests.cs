@@ -59,6 +59,17 @@ namespace SollaRo.SitecoreProject.Tasks.ConnectorTests
         }
 
         [Fact]
+        public void Deploy_WithInstallSitecoreConnector_InstallsTheConnectorFirst()
+        {
+            string deployFolder = Path.Combine(_projectDir, "website");
+
+            var result = Build("-t:Deploy", "-p:EnableProjectReport=false", "-p:InstallSitecoreConnector=True", "-p:SitecoreDeployFolder=" + deployFolder);
+
+            Assert.True(result.ExitCode == 0, result.Log);
+            Assert.True(File.Exists(Path.Combine(deployFolder, "_DEV", "TdsService.asmx")));
+        }
+
+        [Fact]
         public void Deploy_LoadsItemsAndRolesPublishesThemAndClearsCache()
         {
             File.WriteAllText(Path.Combine(_projectDir, "Deployer.role"), "----role----\r\nname: sitecore\\Deployer\r\n\r\n");

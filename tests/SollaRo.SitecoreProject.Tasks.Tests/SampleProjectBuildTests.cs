@@ -75,6 +75,7 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
             XNamespace ns = nuspec.Root.Name.Namespace;
             Assert.Equal("Sample.Items", nuspec.Descendants(ns + "id").Single().Value);
             Assert.Equal(new[] { "Base.Items", "Other.Items" }, nuspec.Descendants(ns + "dependency").Select(d => (string)d.Attribute("id")));
+            Assert.All(nuspec.Descendants(ns + "file").Select(f => Path.Combine(Output, (string)f.Attribute("src"))), src => Assert.True(File.Exists(src), src));
         }
 
         [Fact]
@@ -86,6 +87,30 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
             Assert.Contains("Transform: Web.config with Web.Debug.config", result.Log);
             Assert.DoesNotContain("Web.Release.config", result.Log.Split('\n').Where(l => l.Contains("Transform:")).Aggregate("", (a, b) => a + b));
             Assert.True(File.Exists(Path.Combine(Output, "Content", "Web.config")));
+        }
+
+        [Fact]
+        public void Build_WithDeployFolderAndValidations_DeploysTheWebProjectRunsTheValidatorsAndRemovesDroppedContent()
+        {
+            string site = Path.Combine(projectDir, "website"), web = Path.Combine(projectDir, "web");
+            File.WriteAllText(Path.Combine(projectDir, "rules.xml"), "<RuleSet><Rules /></RuleSet>");
+            File.WriteAllText(Path.Combine(web, "Web.Debug.config"), "<configuration xmlns:xdt=\"http://schemas.microsoft.com/XML-Document-Transform\"><appSettings xdt:Transform=\"Insert\" /></configuration>");
+            File.Copy(Path.Combine(web, "bin", "SollaRo.SitecoreProject.Tasks.dll"), Path.Combine(web, "bin", "Sitecore.Kernel.dll"));
+            string scproj = Path.Combine(projectDir, "Sample.scproj");
+            File.WriteAllText(scproj, File.ReadAllText(scproj).Replace("<SitecoreAssembly ", "<ExcludedAssemblies Include=\"Sitecore.%2a.dll\" /><SitecoreAssembly "));
+            string[] arguments = { "-p:EnableProjectReport=false", "-p:EnableAssemblyValidation=false", "-p:EnableValidations=true", "-p:ValidationSettingsFilePath=rules.xml", "-p:SitecoreDeployFolder=" + site, "-v:d" };
+
+            var result = Build(arguments);
+
+            Assert.True(result.ExitCode == 0, result.Log);
+            Assert.Contains("Done executing task \"RunValidators\"", result.Log);
+            Assert.NotNull(XDocument.Load(Path.Combine(site, "Web.config")).Root.Element("appSettings"));
+            Assert.True(File.Exists(Path.Combine(site, "Views", "Home.cshtml")) && File.Exists(Path.Combine(site, "bin", "SollaRo.SitecoreProject.Tasks.dll")));
+            Assert.False(File.Exists(Path.Combine(site, "bin", "Sitecore.Kernel.dll")));
+
+            File.WriteAllText(Path.Combine(web, "web.csproj"), File.ReadAllText(Path.Combine(web, "web.csproj")).Replace("<Content Include=\"Views\\Home.cshtml\" />", ""));
+            Assert.Equal(0, Build(arguments).ExitCode);
+            Assert.False(File.Exists(Path.Combine(Output, "Content", "Views", "Home.cshtml")));
         }
 
         [Theory]

@@ -26,8 +26,8 @@ namespace SollaRo.SitecoreProject.Tasks
             AddOrUpdateElement(spec, ConfigurationToBuild, "ConfigurationToBuild");
             AddOrUpdateElement(spec, CompiledFiles, "CompiledFiles");
             AddOrUpdateElement(spec, SolutionDir, "SolutionDir");
-            AddOrUpdateElement(spec, SeperateFilesAndItems.ToString(), "SeperateFilesAndItems");
-            AddOrUpdateElement(spec, AddDateTimeToPackageName.ToString(), "AddDateTimeToPackageName");
+            AddOrUpdateElement(spec, SeperateFilesAndItems.ToString().ToLowerInvariant(), "SeperateFilesAndItems");
+            AddOrUpdateElement(spec, AddDateTimeToPackageName.ToString().ToLowerInvariant(), "AddDateTimeToPackageName");
             AddOrUpdateElement(spec, PackageDateTimeFormat, "PackageDateTimeFormat");
             AddOrUpdateElement(spec, RecursiveDeployAction, "RecursiveDeployAction");
             AddOrUpdateElement(spec, SitecoreAssemblyPath, "SitecoreAssemblyPath");
@@ -38,7 +38,7 @@ namespace SollaRo.SitecoreProject.Tasks
             AddOrUpdateElement(spec, PackageReadme, "PackageReadme");
             AddOrUpdateElement(spec, CullItemClass, "CullItemClass");
             AddOrUpdateElement(spec, CullItemParameters, "CullItemParameters");
-            AddOrUpdateElement(spec, ExcludeCode.ToString(), "ExcludeCode");
+            AddOrUpdateElement(spec, ExcludeCode.ToString().ToLowerInvariant(), "ExcludeCode");
             AddOrUpdateElement(spec, Verbose ? "Verbose" : String.Empty, "Verbose");
             AddOrUpdateElement(spec, SerializationFormat, "SerializationFormat");
 
