@@ -51,10 +51,10 @@ namespace SollaRo.SitecoreProject.PackageBuilder.Tests
             return path;
         }
 
-        (int ExitCode, string Output) Run(string arguments, string owner = null, string key = null)
+        (int ExitCode, string Output) Run(string arguments, string owner = null, string key = null, bool build = false)
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SollaRo.SitecoreProject.PackageBuilder.exe");
-            var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
+            var start = new ProcessStartInfo(build ? "dotnet" : "mono", build ? "msbuild -nologo -v:n -nr:false " + arguments : "\"" + exe + "\" " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -64,6 +64,11 @@ namespace SollaRo.SitecoreProject.PackageBuilder.Tests
             start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(_folder, "registry");
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             start.EnvironmentVariables["MSBUILD_EXE_PATH"] = MSBuildExePath;
+            if (build)
+            {
+                // the build runs the builder as installed, with only what `dotnet msbuild` hands it
+                start.EnvironmentVariables.Remove("MSBUILD_EXE_PATH");
+            }
             foreach (var name in new[] { "TDS_Owner", "TDS_OWNER", "TDS_Key", "TDS_KEY" })
             {
                 start.EnvironmentVariables.Remove(name);
@@ -100,6 +105,19 @@ namespace SollaRo.SitecoreProject.PackageBuilder.Tests
 
             Assert.EndsWith("Sitecore Visual Studio Integration license error: The license could not be validated: Invalid user key.\n", result.Output);
             Assert.Equal(0, result.ExitCode);
+        }
+
+        [Fact]
+        public void ABuildWithGeneratePackageRunsTheBuilderBesideTheTasksUpToTheLicenceCheck()
+        {
+            var scproj = Path.Combine(_folder, "Sample", "Sample.scproj");
+            File.WriteAllText(scproj, File.ReadAllText(scproj).Replace("</Project>", "  <Import Project=\"$(MSBuildExtensionsPath)\\SollaRo\\SitecoreProject\\v9.0\\SollaRo.SitecoreProject.targets\" />\n</Project>"));
+            var ext = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ext") + Path.DirectorySeparatorChar;
+
+            var result = Run("\"" + scproj + "\" -p:GeneratePackage=true \"-p:MSBuildExtensionsPath=" + ext + "\"", build: true);
+
+            Assert.Contains("Sitecore Visual Studio Integration license error: The license could not be validated: Can't find product key", result.Output);
+            Assert.True(result.ExitCode == 0, result.Output);
         }
 
         [Theory]

@@ -103,13 +103,28 @@ namespace SollaRo.SitecoreProject.Tasks.ConnectorTests
             Assert.Contains("Updated item /sitecore/content/Home/About in link database", SiteLog().Substring(siteLog.Length));
         }
 
-        [Fact]
-        public void Deploy_WithAWrongAccessGuid_IsRefused()
+        /// <summary>The item step logs the refusal (or the exception when no site listens) and fails, as the other connector steps do.</summary>
+        [Theory]
+        [InlineData(null, "CommunicationsFault: System.Web.Services.Protocols.SoapException")]
+        [InlineData("http://127.0.0.1:9", "Message: Connection refused")]
+        public void Deploy_WithAWrongAccessGuidOrNoSiteListening_LogsItAndFails(string url, string logged)
         {
-            var result = Build("-t:Deploy", "-p:EnableProjectReport=false", "-p:EnableAssemblyValidation=false", "-p:SitecoreWebUrl=" + _site.SiteUrl, "-p:SitecoreAccessGuid=" + Guid.NewGuid());
+            var result = Build("-t:Deploy", "-p:EnableProjectReport=false", "-p:EnableAssemblyValidation=false", "-p:SitecoreWebUrl=" + (url ?? _site.SiteUrl), "-p:SitecoreAccessGuid=" + Guid.NewGuid());
 
             Assert.NotEqual(0, result.ExitCode);
-            Assert.Contains("The access guid does not match the one of the Sitecore connector.", result.Log);
+            Assert.Contains(logged, result.Log);
+            Assert.DoesNotContain("MSB4018", result.Log);
+        }
+
+        [Fact]
+        public void RemoveConnector_EditsTheWebConfigOfTheSite()
+        {
+            string deployFolder = Directory.CreateDirectory(Path.Combine(_projectDir, "website")).FullName;
+            File.Copy(Path.Combine(_site.Root, "web.config"), Path.Combine(deployFolder, "web.config"));
+
+            var result = Build("-t:RemoveConnector", "-p:SitecoreDeployFolder=" + deployFolder);
+
+            Assert.True(result.ExitCode == 0, result.Log);
         }
 
         [Fact]

@@ -10,13 +10,40 @@ namespace SollaRo.SitecoreProject.Tasks
 {
 	public partial class DeploySitecoreItems
 	{
+		public override bool Execute()
+		{
+			try
+			{
+				return DeployItems();
+			}
+			catch (System.ServiceModel.FaultException fe)
+			{
+				var fault = fe.CreateMessageFault();
+				Log.LogError("CommunicationsFault: {0}",
+					string.IsNullOrEmpty(fault.Actor) ? fe.Message : fault.Actor);
+				LogExceptionDetails(fe);
+				return false;
+			}
+			catch (Exception ex)
+			{
+				LogExceptionDetails(ex);
+				return false;
+			}
+		}
+
+		void LogExceptionDetails(Exception ex)
+		{
+			Log.LogMessage(MessageImportance.Normal, "Message: {0}\r\nExceptionType: {1}\r\nStackTrace: {2}",
+				ex.Message, ex.GetType().Name, ex.StackTrace);
+		}
+
 		/// <summary>
 		/// Checks the collected item tree, orders the deployable items so that each follows what it
 		/// depends on, and loads them one by one through the connector. Deploy-once items that
 		/// already exist are left alone; in lightning mode items whose CRC matches the target's are
 		/// skipped. The collected items are kept per project for the post-deploy actions.
 		/// </summary>
-		public override bool Execute()
+		private bool DeployItems()
 		{
 			SerializationFormats? format = null;
 			SerializationFormats parsedFormat;

@@ -58,6 +58,10 @@ namespace SollaRo.SitecoreProject.Tasks
                 // .NET Framework programs run under mono where there is no Windows loader
                 startInfo.FileName = "mono";
                 startInfo.Arguments = string.Format("\"{0}\" \"{1}\"", builder, specPath);
+                // its MSBuild finds no tool set there but through MSBUILD_EXE_PATH, and must evaluate the project with the
+                // extensions path this file lies under (SollaRo\SitecoreProject\v9.0), not the one dotnet hands its child processes
+                startInfo.EnvironmentVariables["MSBUILD_EXE_PATH"] = builder;
+                startInfo.EnvironmentVariables["MSBuildExtensionsPath"] = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(builder), "..", "..", "..")) + Path.DirectorySeparatorChar;
             }
             else
             {
