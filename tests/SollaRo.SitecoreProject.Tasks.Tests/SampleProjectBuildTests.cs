@@ -16,7 +16,7 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
 
         public SampleProjectBuildTests()
         {
-            projectDir = Path.Combine(Path.GetTempPath(), "scproj" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            projectDir = Path.Combine(Path.GetTempPath(), "Scproj" + Guid.NewGuid().ToString("N").Substring(0, 8));
             CopyDirectory(Path.Combine(BaseDir, "Sample"), projectDir);
             File.Copy(Path.Combine(ExtensionsDir, "SollaRo", "SitecoreProject", "v9.0", "SollaRo.SitecoreProject.Tasks.dll"), Path.Combine(Directory.CreateDirectory(Path.Combine(projectDir, "web", "bin")).FullName, "SollaRo.SitecoreProject.Tasks.dll"));
         }
