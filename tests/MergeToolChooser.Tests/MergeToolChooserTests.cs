@@ -57,7 +57,7 @@ namespace MergeToolChooser.Tests
 
             Assert.Equal(0, exitCode);
             Assert.Contains("Matched extension Default", output);
-            Assert.Contains("A\nb\nc\nd\nE\n", output);
+            Assert.Equal("A\nb\nc\nd\nE\n", System.IO.File.ReadAllText(Path.Combine(_dir, "merged.txt")));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace SollaRo.SitecoreProject.VSIP.Caching
 {
@@ -16,7 +17,8 @@ namespace SollaRo.SitecoreProject.VSIP.Caching
 
     /// <summary>
     /// The items of a project known to have been in Sitecore, per configuration, kept in a file next to
-    /// the project (obj\&lt;configuration&gt;\KnownItems.txt). Auto sync and the history sync use it to tell
+    /// the project (obj\KnownItems.xml: a Configuration element per configuration holding Id elements with a
+    /// Path attribute, as the item merge tool reads them). Auto sync and the history sync use it to tell
     /// an item deleted in Sitecore (known, now missing) from one never deployed (unknown).
     /// </summary>
     internal class KnownItemCache : IKnownItemCache
@@ -134,7 +136,7 @@ namespace SollaRo.SitecoreProject.VSIP.Caching
                 {
                     return null;
                 }
-                return Path.Combine(Path.Combine(Path.Combine(_project.ProjectFolder, "obj"), _configuration), "KnownItems.txt");
+                return Path.Combine(Path.Combine(_project.ProjectFolder, "obj"), "KnownItems.xml");
             }
         }
 
@@ -146,13 +148,12 @@ namespace SollaRo.SitecoreProject.VSIP.Caching
             {
                 return;
             }
-            foreach (var line in File.ReadAllLines(file))
+            foreach (var element in ConfigurationElements(XDocument.Load(file)).Elements("Id"))
             {
-                var tab = line.IndexOf('\t');
                 Guid id;
-                if (tab > 0 && Guid.TryParse(line.Substring(0, tab), out id))
+                if (Guid.TryParse(element.Value, out id))
                 {
-                    _knownItems[id] = line.Substring(tab + 1);
+                    _knownItems[id] = (string)element.Attribute("Path") ?? string.Empty;
                 }
             }
         }
@@ -164,8 +165,17 @@ namespace SollaRo.SitecoreProject.VSIP.Caching
             {
                 return;
             }
+            var document = File.Exists(file) ? XDocument.Load(file) : new XDocument(new XElement("KnownItems"));
+            ConfigurationElements(document).Remove();
+            document.Root.Add(new XElement("Configuration", new XAttribute("Name", _configuration),
+                _knownItems.Select(kv => new XElement("Id", new XAttribute("Path", kv.Value), kv.Key.ToString("B")))));
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllLines(file, _knownItems.Select(kv => kv.Key.ToString("B") + "\t" + kv.Value));
+            document.Save(file);
+        }
+
+        private IEnumerable<XElement> ConfigurationElements(XDocument document)
+        {
+            return document.Root.Elements("Configuration").Where(c => string.Equals((string)c.Attribute("Name"), _configuration, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

@@ -8,3 +8,4 @@ using SyreVan.Library.LicenseManager;
 [assembly: AssemblyFileVersion("1.0.0.0")]
 [assembly: SyreVanProduct("Sitecore Visual Studio Integration 2.0")]
 [assembly: InternalsVisibleTo("SollaRo.SitecoreItemMerge.Tests")]
+[assembly: InternalsVisibleTo("SollaRo.SitecoreProject.VSIP.Windows.Tests")]
