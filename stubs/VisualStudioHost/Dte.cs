@@ -1,4 +1,4 @@
-// Stand-in for the Visual Studio IDE: its automation object (DTE) with the solution, the output window, the status bar and the commands the package runs.
+// Stand-in for the Visual Studio IDE: its automation object (DTE) with the solution, the main window, the output window, the status bar and the commands the package runs.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -12,6 +12,7 @@ namespace VisualStudioHost
         private readonly OutputWindow outputWindow;
         private readonly HostStatusBar statusBar;
         private readonly HostWindows windows;
+        private readonly HostMainWindow mainWindow = new HostMainWindow();
 
         public Dte(HostSolution solution)
         {
@@ -28,6 +29,8 @@ namespace VisualStudioHost
         public EnvDTE.Windows Windows { get { return this.windows; } }
 
         public EnvDTE.StatusBar StatusBar { get { return this.statusBar; } }
+
+        public EnvDTE.Window MainWindow { get { return this.mainWindow; } }
 
         /// <summary>Runs the IDE commands the package calls: saving all.</summary>
         public void ExecuteCommand(string CommandName, string CommandArgs = "")
@@ -49,7 +52,6 @@ namespace VisualStudioHost
         object EnvDTE80.DTE2.CommandBars { get { throw new NotImplementedException(); } }
         EnvDTE.Events EnvDTE80.DTE2.Events { get { throw new NotImplementedException(); } }
         EnvDTE.AddIns EnvDTE80.DTE2.AddIns { get { throw new NotImplementedException(); } }
-        EnvDTE.Window EnvDTE80.DTE2.MainWindow { get { throw new NotImplementedException(); } }
         EnvDTE.Window EnvDTE80.DTE2.ActiveWindow { get { throw new NotImplementedException(); } }
         EnvDTE.vsDisplay EnvDTE80.DTE2.DisplayMode { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
         EnvDTE.Commands EnvDTE80.DTE2.Commands { get { throw new NotImplementedException(); } }
@@ -93,7 +95,6 @@ namespace VisualStudioHost
         object EnvDTE.DTE.CommandBars { get { throw new NotImplementedException(); } }
         EnvDTE.Events EnvDTE.DTE.Events { get { throw new NotImplementedException(); } }
         EnvDTE.AddIns EnvDTE.DTE.AddIns { get { throw new NotImplementedException(); } }
-        EnvDTE.Window EnvDTE.DTE.MainWindow { get { throw new NotImplementedException(); } }
         EnvDTE.Window EnvDTE.DTE.ActiveWindow { get { throw new NotImplementedException(); } }
         EnvDTE.vsDisplay EnvDTE.DTE.DisplayMode { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
         EnvDTE.Commands EnvDTE.DTE.Commands { get { throw new NotImplementedException(); } }
@@ -211,5 +212,45 @@ namespace VisualStudioHost
         void EnvDTE.StatusBar.SetLineColumnCharacter(int Line, int Column, int Character) { throw new NotImplementedException(); }
         void EnvDTE.StatusBar.Highlight(bool Highlight) { throw new NotImplementedException(); }
         bool EnvDTE.StatusBar.ShowTextUpdates(bool TextUpdates) { throw new NotImplementedException(); }
+    }
+
+    /// <summary>The IDE's main window: none is on screen here, so its handle is zero and the package's dialogs open without an owner.</summary>
+    [ComVisible(true)]
+    public class HostMainWindow : EnvDTE.Window
+    {
+        public IntPtr HWnd { get { return IntPtr.Zero; } }
+
+        EnvDTE.Windows EnvDTE.Window.Collection { get { throw new NotImplementedException(); } }
+        bool EnvDTE.Window.Visible { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        int EnvDTE.Window.Left { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        int EnvDTE.Window.Top { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        int EnvDTE.Window.Width { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        int EnvDTE.Window.Height { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        EnvDTE.vsWindowState EnvDTE.Window.WindowState { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        EnvDTE.vsWindowType EnvDTE.Window.Type { get { throw new NotImplementedException(); } }
+        EnvDTE.LinkedWindows EnvDTE.Window.LinkedWindows { get { throw new NotImplementedException(); } }
+        EnvDTE.Window EnvDTE.Window.LinkedWindowFrame { get { throw new NotImplementedException(); } }
+        string EnvDTE.Window.Kind { get { throw new NotImplementedException(); } }
+        string EnvDTE.Window.ObjectKind { get { throw new NotImplementedException(); } }
+        object EnvDTE.Window.Object { get { throw new NotImplementedException(); } }
+        object EnvDTE.Window.get_DocumentData(string bstrWhichData) { throw new NotImplementedException(); }
+        EnvDTE.ProjectItem EnvDTE.Window.ProjectItem { get { throw new NotImplementedException(); } }
+        EnvDTE.Project EnvDTE.Window.Project { get { throw new NotImplementedException(); } }
+        EnvDTE.DTE EnvDTE.Window.DTE { get { throw new NotImplementedException(); } }
+        EnvDTE.Document EnvDTE.Window.Document { get { throw new NotImplementedException(); } }
+        object EnvDTE.Window.Selection { get { throw new NotImplementedException(); } }
+        bool EnvDTE.Window.Linkable { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        string EnvDTE.Window.Caption { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        bool EnvDTE.Window.IsFloating { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        bool EnvDTE.Window.AutoHides { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        EnvDTE.ContextAttributes EnvDTE.Window.ContextAttributes { get { throw new NotImplementedException(); } }
+        void EnvDTE.Window.SetFocus() { throw new NotImplementedException(); }
+        void EnvDTE.Window.SetKind(EnvDTE.vsWindowType eKind) { throw new NotImplementedException(); }
+        void EnvDTE.Window.Detach() { throw new NotImplementedException(); }
+        void EnvDTE.Window.Attach(System.IntPtr lWindowHandle) { throw new NotImplementedException(); }
+        void EnvDTE.Window.Activate() { throw new NotImplementedException(); }
+        void EnvDTE.Window.Close(EnvDTE.vsSaveChanges SaveChanges) { throw new NotImplementedException(); }
+        void EnvDTE.Window.SetSelectionContainer(ref object[] Objects) { throw new NotImplementedException(); }
+        void EnvDTE.Window.SetTabPicture(object Picture) { throw new NotImplementedException(); }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Visual Studio IDE: the open solution, as the shell (IVsSolution) and the automation model (EnvDTE.Solution) show it.
+// Stand-in for the Visual Studio IDE: the open solution, as the shell (IVsSolution) and the automation model (EnvDTE.Solution, EnvDTE80.Solution2) show it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 namespace VisualStudioHost
 {
     [ComVisible(true)]
-    public class HostSolution : EnvDTE.Solution, IVsSolution
+    public class HostSolution : EnvDTE.Solution, EnvDTE80.Solution2, IVsSolution
     {
         private readonly List<IVsHierarchy> projects = new List<IVsHierarchy>();
         private readonly string fileName;
@@ -50,6 +50,15 @@ namespace VisualStudioHost
             {
                 project.Save(null);
             }
+        }
+
+        /// <summary>Saves the project's file as the shell does: if it is dirty, or always with SLNSAVEOPT_ForceSave.</summary>
+        public int SaveSolutionElement(uint grfSaveOpts, IVsHierarchy pHier, uint docCookie)
+        {
+            EnvDTE.Project project = AutomationObject(pHier);
+            if (project.IsDirty || (grfSaveOpts & (uint)__VSSLNSAVEOPTIONS.SLNSAVEOPT_ForceSave) != 0)
+                project.Save(null);
+            return VSConstants.S_OK;
         }
 
         public EnvDTE.ProjectItem FindProjectItem(string FileName)
@@ -152,11 +161,38 @@ namespace VisualStudioHost
         void EnvDTE._Solution.Remove(EnvDTE.Project proj) { throw new NotImplementedException(); }
         void EnvDTE._Solution.Create(string Destination, string Name) { throw new NotImplementedException(); }
         string EnvDTE._Solution.ProjectItemsTemplatePath(string ProjectKind) { throw new NotImplementedException(); }
+        EnvDTE.DTE EnvDTE80.Solution2.DTE { get { throw new NotImplementedException(); } }
+        EnvDTE.DTE EnvDTE80.Solution2.Parent { get { throw new NotImplementedException(); } }
+        int EnvDTE80.Solution2.Count { get { throw new NotImplementedException(); } }
+        string EnvDTE80.Solution2.FileName { get { throw new NotImplementedException(); } }
+        EnvDTE.Properties EnvDTE80.Solution2.Properties { get { throw new NotImplementedException(); } }
+        bool EnvDTE80.Solution2.IsDirty { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        string EnvDTE80.Solution2.get_TemplatePath(string projectType) { throw new NotImplementedException(); }
+        bool EnvDTE80.Solution2.Saved { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        EnvDTE.Globals EnvDTE80.Solution2.Globals { get { throw new NotImplementedException(); } }
+        EnvDTE.AddIns EnvDTE80.Solution2.AddIns { get { throw new NotImplementedException(); } }
+        object EnvDTE80.Solution2.get_Extender(string extenderName) { throw new NotImplementedException(); }
+        object EnvDTE80.Solution2.ExtenderNames { get { throw new NotImplementedException(); } }
+        string EnvDTE80.Solution2.ExtenderCATID { get { throw new NotImplementedException(); } }
+        bool EnvDTE80.Solution2.IsOpen { get { throw new NotImplementedException(); } }
+        EnvDTE.SolutionBuild EnvDTE80.Solution2.SolutionBuild { get { throw new NotImplementedException(); } }
+        EnvDTE.Projects EnvDTE80.Solution2.Projects { get { throw new NotImplementedException(); } }
+        EnvDTE.Project EnvDTE80.Solution2.Item(object index) { throw new NotImplementedException(); }
+        System.Collections.IEnumerator EnvDTE80.Solution2.GetEnumerator() { throw new NotImplementedException(); }
+        void EnvDTE80.Solution2.SaveAs(string FileName) { throw new NotImplementedException(); }
+        EnvDTE.Project EnvDTE80.Solution2.AddFromTemplate(string FileName, string Destination, string ProjectName, bool Exclusive) { throw new NotImplementedException(); }
+        EnvDTE.Project EnvDTE80.Solution2.AddFromFile(string FileName, bool Exclusive) { throw new NotImplementedException(); }
+        void EnvDTE80.Solution2.Open(string FileName) { throw new NotImplementedException(); }
+        void EnvDTE80.Solution2.Remove(EnvDTE.Project proj) { throw new NotImplementedException(); }
+        void EnvDTE80.Solution2.Create(string Destination, string Name) { throw new NotImplementedException(); }
+        string EnvDTE80.Solution2.ProjectItemsTemplatePath(string ProjectKind) { throw new NotImplementedException(); }
+        EnvDTE.Project EnvDTE80.Solution2.AddSolutionFolder(string Name) { throw new NotImplementedException(); }
+        string EnvDTE80.Solution2.GetProjectTemplate(string TemplateName, string Language) { throw new NotImplementedException(); }
+        string EnvDTE80.Solution2.GetProjectItemTemplate(string TemplateName, string Language) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.CreateProject(ref System.Guid rguidProjectType, string lpszMoniker, string lpszLocation, string lpszName, uint grfCreateFlags, ref System.Guid iidProject, out System.IntPtr ppProject) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.GenerateUniqueProjectName(string lpszRoot, out string pbstrProjectName) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.AdviseSolutionEvents(Microsoft.VisualStudio.Shell.Interop.IVsSolutionEvents pSink, out uint pdwCookie) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.UnadviseSolutionEvents(uint dwCookie) { throw new NotImplementedException(); }
-        int Microsoft.VisualStudio.Shell.Interop.IVsSolution.SaveSolutionElement(uint grfSaveOpts, Microsoft.VisualStudio.Shell.Interop.IVsHierarchy pHier, uint docCookie) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.CloseSolutionElement(uint grfCloseOpts, Microsoft.VisualStudio.Shell.Interop.IVsHierarchy pHier, uint docCookie) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.GetProjectOfProjref(string pszProjref, out Microsoft.VisualStudio.Shell.Interop.IVsHierarchy ppHierarchy, out string pbstrUpdatedProjref, Microsoft.VisualStudio.Shell.Interop.VSUPDATEPROJREFREASON[] puprUpdateReason) { throw new NotImplementedException(); }
         int Microsoft.VisualStudio.Shell.Interop.IVsSolution.GetProjrefOfProject(Microsoft.VisualStudio.Shell.Interop.IVsHierarchy pHierarchy, out string pbstrProjref) { throw new NotImplementedException(); }

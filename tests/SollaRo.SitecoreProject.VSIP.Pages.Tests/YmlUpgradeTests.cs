@@ -25,12 +25,13 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         /// The General page switched to the YML serialization format, in a project of .item files: asked whether to
         /// upgrade (Yes), the page sets the format and opens UpgradeSitecoreItemsToYml (Support.UpgradeProjectToYaml),
         /// whose OK writes each item as .yml (ID, Parent, Template, Path, DB, shared fields, languages and versions),
-        /// deletes the .item file, points the project item and its node at the .yml and reports that it is done.
+        /// deletes the .item file, points the project item and its node at the .yml, saves the project file (AutosaveProjectFile,
+        /// on by default) and reports that it is done.
         /// </summary>
         [Fact]
         public void GeneralPageUpgradesTheItemsToYml()
         {
-            UserSettings.Default.AutosaveProjectFile = false;
+            UserSettings.Default.AutosaveProjectFile = true;
             using (var host = ItemProject(".item"))
             using (var driver = new PageDriver(new SollaRo.SitecoreProject.VSIP.PropertyPages.SitecoreGeneralPropertyPage(), host))
             {
@@ -54,6 +55,7 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
                     File.ReadAllText(home).Replace("\r\n", "\n"));
                 Assert.Equal(new[] { @"sitecore\content.yml", @"sitecore\content\Home.yml" },
                     host.Node.BuildProject.GetItems("SitecoreItem").Select(i => i.UnevaluatedInclude).OrderBy(i => i));
+                Assert.Contains(@"sitecore\content\Home.yml", File.ReadAllText(host.FileName));
                 Assert.NotNull(host.Node.FindChild(home));
             }
         }

@@ -25,20 +25,8 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
             SitecoreItemNode home = Host.FindItem(project, "/sitecore/content/Home");
             List<string> listed = null;
-            IList<GetSitecoreItems.CheckedSitecoreItem> items = null;
 
-            var shown = Host.Run(() =>
-            {
-                using (GetSitecoreItems dialog = new GetSitecoreItems(project, home, "/sitecore/content/Home", project.SitecoreAccessGuid))
-                {
-                    dialog.ShowDialog();
-                    items = dialog.SelectedItems.ToList();
-                }
-                using (GetItemStatus dialog = new GetItemStatus(items, project, project.SitecoreAccessGuid))
-                {
-                    dialog.ShowDialog();
-                }
-            }, form =>
+            var shown = Host.Run(() => Host.Package.GetNewSitecoreItems(project, home), form =>
             {
                 if (form is GetSitecoreItems)
                 {
@@ -54,11 +42,11 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
             Assert.Contains("About", listed);
             Assert.Contains("News", listed);
-            Assert.Equal("/sitecore/content/Home/News", Assert.Single(items).SitecorePath);
             string file = Path.Combine(project.ProjectFolder, "sitecore", "content", "Home", "News.item");
             Assert.Contains("<p>Latest news</p>", File.ReadAllText(file));
             Assert.NotNull(Host.FindItem(project, "/sitecore/content/Home/News"));
             Assert.Contains(project.BuildProject.GetItems("SitecoreItem"), i => i.EvaluatedInclude == @"sitecore\content\Home\News.item");
+            Assert.Contains(@"sitecore\content\Home\News.item", File.ReadAllText(project.FileName));
         }
 
         /// <summary>

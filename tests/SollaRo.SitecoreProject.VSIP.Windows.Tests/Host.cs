@@ -42,6 +42,9 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             Services.Add(typeof(SVsFileChangeEx), new FileChangeService());
             Services.Site();
             Package = new SitecoreProjectPackage();
+            // the package's solution menu commands, as its Initialize registers them (its licence check stops it here)
+            foreach (var field in typeof(SitecoreProjectPackage).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Where(f => f.FieldType == typeof(System.ComponentModel.Design.MenuCommand)))
+                field.SetValue(null, new System.ComponentModel.Design.MenuCommand((s, e) => { }, new System.ComponentModel.Design.CommandID(GuidList.guidSitecoreProjectCmdSet3, 0)));
         }
 
         /// <summary>The IDE's services (its DTE with the output window and status bar).</summary>
@@ -79,15 +82,16 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             project.Package = Package;
             Guid guid = Guid.Empty;
             int canceled = 0;
+            int logged = Output.Length;
             List<string> shown = Run(() =>
             {
                 project.Load(file, folder, "Sample", 0, ref guid, out canceled);
                 // The shell tells the project its configuration is active once the solution has it loaded.
                 project.GlobalSolutionEvents.OnActiveProjectCfgChange(project);
             });
-            if (shown.Count != 0)
+            if (shown.Count != 0 || Output.Substring(logged).Contains("Exception"))
             {
-                throw new InvalidOperationException("Loading the project showed: " + string.Join("\n", shown));
+                throw new InvalidOperationException("Loading the project showed: " + string.Join("\n", shown) + Output.Substring(logged));
             }
             return project;
         }
