@@ -12,7 +12,7 @@ namespace VisualStudioHost
         private readonly OutputWindow outputWindow;
         private readonly HostStatusBar statusBar;
         private readonly HostWindows windows;
-        private readonly HostMainWindow mainWindow = new HostMainWindow();
+        private readonly HostWindow mainWindow = new HostWindow();
 
         public Dte(HostSolution solution)
         {
@@ -214,9 +214,9 @@ namespace VisualStudioHost
         bool EnvDTE.StatusBar.ShowTextUpdates(bool TextUpdates) { throw new NotImplementedException(); }
     }
 
-    /// <summary>The IDE's main window: none is on screen here, so its handle is zero and the package's dialogs open without an owner.</summary>
+    /// <summary>A window of the IDE (the main window, the Output window's frame): none is on screen here, so its handle is zero and the package's dialogs open without an owner.</summary>
     [ComVisible(true)]
-    public class HostMainWindow : EnvDTE.Window
+    public class HostWindow : EnvDTE.Window
     {
         public IntPtr HWnd { get { return IntPtr.Zero; } }
 
