@@ -16,25 +16,10 @@ namespace SollaRo.SitecoreProject.Tasks
 			{
 				return DeployItems();
 			}
-			catch (System.ServiceModel.FaultException fe)
-			{
-				var fault = fe.CreateMessageFault();
-				Log.LogError("CommunicationsFault: {0}",
-					string.IsNullOrEmpty(fault.Actor) ? fe.Message : fault.Actor);
-				LogExceptionDetails(fe);
-				return false;
-			}
 			catch (Exception ex)
 			{
-				LogExceptionDetails(ex);
-				return false;
+				return TdsClientFactory.LogFailure(Log, ex);
 			}
-		}
-
-		void LogExceptionDetails(Exception ex)
-		{
-			Log.LogMessage(MessageImportance.Normal, "Message: {0}\r\nExceptionType: {1}\r\nStackTrace: {2}",
-				ex.Message, ex.GetType().Name, ex.StackTrace);
 		}
 
 		/// <summary>

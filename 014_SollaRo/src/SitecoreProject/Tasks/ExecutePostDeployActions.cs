@@ -66,28 +66,13 @@ namespace SollaRo.SitecoreProject.Tasks
                 TdsClientFactory.InvokeWithLogging(client, s => client.ExecutePostDeployActions(s, this.SitecoreConnectorAccessGuid,
                     request.ToString()));
             }
-            catch (System.ServiceModel.FaultException fe)
-            {
-                var fault = fe.CreateMessageFault();
-                Log.LogError("CommunicationsFault: {0}",
-                    string.IsNullOrEmpty(fault.Actor) ? fe.Message : fault.Actor);
-                LogExceptionDetails(fe);
-                return false;
-            }
             catch (Exception ex)
             {
-                LogExceptionDetails(ex);
-                return false;
+                return TdsClientFactory.LogFailure(Log, ex);
             }
 
             Log.LogMessage(MessageImportance.Normal, "Post-deploy tasks/scripts successful");
             return true;
-        }
-
-        void LogExceptionDetails(Exception ex)
-        {
-            Log.LogMessage(MessageImportance.Normal, "Message: {0}\r\nExceptionType: {1}\r\nStackTrace: {2}",
-                ex.Message, ex.GetType().Name, ex.StackTrace);
         }
 
         internal XElement BuildDeployXml()

@@ -163,6 +163,20 @@ namespace SollaRo.SitecoreProject.Tasks
             });
         }
 
+        /// <summary>Logs a failed connector call: a fault as a CommunicationsFault error, then the exception's details. Returns false.</summary>
+        internal static bool LogFailure(TaskLoggingHelper log, Exception ex)
+        {
+            var fe = ex as FaultException;
+            if (fe != null)
+            {
+                var fault = fe.CreateMessageFault();
+                log.LogError("CommunicationsFault: {0}", string.IsNullOrEmpty(fault.Actor) ? fe.Message : fault.Actor);
+            }
+            log.LogMessage(MessageImportance.Normal, "Message: {0}\r\nExceptionType: {1}\r\nStackTrace: {2}",
+                ex.Message, ex.GetType().Name, ex.StackTrace);
+            return false;
+        }
+
         
 
         private static Dictionary<string, string> MessageFaultDetails(System.ServiceModel.Channels.MessageFault messageFault)
