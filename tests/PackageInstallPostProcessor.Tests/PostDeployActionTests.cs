@@ -130,6 +130,8 @@ namespace PackageInstallPostProcessor.Tests
             Assert.Equal("<new />", File.ReadAllText(config));
             var backup = Directory.GetFiles(folder, "Test.config.backup*").Single();
             Assert.Equal("<old />", File.ReadAllText(backup));
+            // Named by the 24-hour time it was made.
+            Assert.InRange(DateTime.ParseExact(backup.Substring(backup.Length - 14), "yyyyMMddHHmmss", null), DateTime.Now.AddMinutes(-1), DateTime.Now);
             Assert.False(File.Exists(config + ".update"));
             Assert.Equal(3, host.Messages.Count);
         }

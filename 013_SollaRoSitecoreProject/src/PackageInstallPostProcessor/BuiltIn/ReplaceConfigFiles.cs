@@ -37,7 +37,7 @@ namespace SollaRo.SitecoreProject.PackageInstallPostProcessor.BuiltIn
                 var updatedConfigFilePath = this.FindNewConfigFile(host, configFileBasePath);
                 if (!string.IsNullOrEmpty(updatedConfigFilePath))
                 {
-                    var backupPath = configFileBasePath + string.Format(".backup{0:yyyyMMddhhmmss}", DateTime.Now);
+                    var backupPath = configFileBasePath + string.Format(".backup{0:yyyyMMddHHmmss}", DateTime.Now);
                     if (File.Exists(backupPath))
                     {
                         File.Delete(backupPath);
