@@ -120,11 +120,21 @@ namespace SollaRo.SitecoreProject.Tasks.ConnectorTests
         public void RemoveConnector_EditsTheWebConfigOfTheSite()
         {
             string deployFolder = Directory.CreateDirectory(Path.Combine(_projectDir, "website")).FullName;
-            File.Copy(Path.Combine(_site.Root, "web.config"), Path.Combine(deployFolder, "web.config"));
+            string webConfig = Path.Combine(deployFolder, "web.config");
+            File.WriteAllText(webConfig, File.ReadAllText(Path.Combine(_site.Root, "web.config")).Replace("</configuration>",
+                "<runtime><assemblyBinding xmlns=\"urn:schemas-microsoft-com:asm.v1\">" +
+                "<dependentAssembly><assemblyIdentity name=\"System.ServiceModel\" /></dependentAssembly>" +
+                "<dependentAssembly><assemblyIdentity name=\"Other\" /></dependentAssembly></assemblyBinding></runtime>" +
+                "<system.serviceModel><client /><bindings /></system.serviceModel></configuration>"));
 
             var result = Build("-t:RemoveConnector", "-p:SitecoreDeployFolder=" + deployFolder);
 
             Assert.True(result.ExitCode == 0, result.Log);
+            string edited = File.ReadAllText(webConfig);
+            Assert.DoesNotContain("System.ServiceModel", edited);
+            Assert.DoesNotContain("<client", edited);
+            Assert.Contains("<assemblyIdentity name=\"Other\" />", edited);
+            Assert.Contains("<bindings />", edited);
         }
 
         [Fact]

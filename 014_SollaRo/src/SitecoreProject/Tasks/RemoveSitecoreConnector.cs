@@ -1,6 +1,6 @@
 /*
  * Edits Web.config in place to drop the service connector settings. It removes the
- * System.ServiceModel assemblyIdentity entry found under the runtime section and the client
+ * System.ServiceModel dependentAssembly entry found under the runtime section and the client
  * element under system.serviceModel. Each removal is skipped when its node is absent. Every change
  * is made in memory, and the file is written only by the final Save.
  */
@@ -43,10 +43,12 @@ namespace SollaRo.SitecoreProject.Tasks
 				webConfig.XmlResolver = null;
 				webConfig.Load(this.WebConfigPath);
 
-				XmlNode assemblyBindingNode = webConfig.SelectSingleNode(@"//configuration/runtime/*[@xmlns='urn:schemas-microsoft-com:asm.v1']");
+				XmlNamespaceManager namespaces = new XmlNamespaceManager(webConfig.NameTable);
+				namespaces.AddNamespace("asm", "urn:schemas-microsoft-com:asm.v1");
+				XmlNode assemblyBindingNode = webConfig.SelectSingleNode(@"//configuration/runtime/asm:*", namespaces);
 				if (assemblyBindingNode != null)
 				{
-					XmlNode foundNode = assemblyBindingNode.SelectSingleNode(@"//dependentAssembly/assemblyIdentity[@name='System.ServiceModel']");
+					XmlNode foundNode = assemblyBindingNode.SelectSingleNode(@"asm:dependentAssembly[asm:assemblyIdentity/@name='System.ServiceModel']", namespaces);
 					if (foundNode != null)
 					{
 						// remove the DependentAssembly
