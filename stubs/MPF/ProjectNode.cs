@@ -148,11 +148,11 @@ namespace Microsoft.VisualStudio.Project
             }
         }
 
-        public bool IsProjectFileDirty { get { return this.isDirty; } }
+        public bool IsProjectFileDirty { get { return this.isDirty || (this.buildProject != null && this.buildProject.Xml.HasUnsavedChanges); } }
 
         public virtual int IsDirty(out int isDirty)
         {
-            isDirty = this.isDirty ? 1 : 0;
+            isDirty = this.IsProjectFileDirty ? 1 : 0;
             return VSConstants.S_OK;
         }
 

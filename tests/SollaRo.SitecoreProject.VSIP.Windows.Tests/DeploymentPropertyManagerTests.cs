@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using SollaRo.SitecoreProject.VSIP.Controls.Models;
@@ -18,7 +19,7 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             _site = site;
         }
 
-        /// <summary>Home is set to deploy once, then its setting is given to all its descendants.</summary>
+        /// <summary>Home is set to deploy once, then its setting is given to all its descendants; Save All writes the project file.</summary>
         [Fact]
         public void SetsDeploymentOfItemAndDescendants()
         {
@@ -38,11 +39,15 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 Host.Find<ComboBox>(control, "ItemDeployment").SelectedIndex = (int)ItemDeploymentOptions.DeployOnce;
                 Host.Find<Button>(control, "SetAllDecendents").PerformClick();
             }
+            Host.Services.Solution.AddProject(project);
+            Host.Services.Dte.ExecuteCommand("File.SaveAll");
+            Host.Services.Solution.Close();
 
             Assert.Equal(ItemDeploymentOptions.DeployOnce, Host.FindItem(project, "/sitecore/content/Home").ItemDeployment);
             Assert.Equal(ItemDeploymentOptions.DeployOnce, Host.FindItem(project, "/sitecore/content/Home/About").ItemDeployment);
             Assert.Equal(ItemDeploymentOptions.NeverDeploy, Host.FindItem(project, "/sitecore/content").ItemDeployment);
             Assert.Equal("DeployOnce", project.BuildProject.GetItems("SitecoreItem").Single(i => i.EvaluatedInclude == @"sitecore\content\Home\Contact.item").GetMetadataValue("ItemDeployment"));
+            Assert.Contains("<ItemDeployment>DeployOnce</ItemDeployment>", File.ReadAllText(project.Url));
         }
 
         /// <summary>With UseOldDPM the window hosts the older manager, which lists the items under the chosen one.</summary>
