@@ -26,6 +26,7 @@ namespace VisualStudioHost
             this.Add(typeof(EnvDTE.IVsExtensibility), new Extensibility(this.Dte));
             this.Add(typeof(STextTemplating), this.TextTemplating);
             this.Add(typeof(SVsFileChangeEx), new FileChangeService());
+            this.Add(typeof(SVsQueryEditQuerySave), new QueryEditQuerySave());
         }
 
         public HostSolution Solution { get; private set; }

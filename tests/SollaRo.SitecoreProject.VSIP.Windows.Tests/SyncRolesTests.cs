@@ -54,12 +54,24 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 Host.Find<Button>(control, "SelectedFromWeb").PerformClick();
                 shown = Host.Run(() => Host.Find<Button>(control, "DoUpdates").PerformClick());
                 Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
+
+                // a role both have, with other members in Sitecore, comes over the project's .role file
+                client.LoadRole("", _site.AccessGuid, @"sitecore\Developer", Encoding.UTF8.GetBytes("----role----\r\nname: sitecore\\Developer\r\n\r\n----role-in-role----\r\nrolename: sitecore\\Designer\r\n\r\n"));
+                Host.Run(() => window.LoadRoles(project));
+                developer = roles.Items.Cast<ListViewItem>().Single(i => i.Text == @"sitecore\Developer");
+                Assert.Equal(SitecoreSyncTreeNode.SyncStatuses.Different, developer.SubItems[1].Tag);
+                developer.Selected = true;
+                Host.Find<Button>(control, "SelectedFromWeb").PerformClick();
+                shown = Host.Run(() => Host.Find<Button>(control, "DoUpdates").PerformClick());
+                Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
             }
 
             Assert.Contains("rolename: sitecore\\Author", Encoding.UTF8.GetString(client.GetRole("", _site.AccessGuid, @"sitecore\Developer")));
             Assert.Contains(project.BuildProject.GetItems("SitecoreRole"), i => i.EvaluatedInclude.EndsWith("Author.role"));
             string authorFile = Directory.GetFiles(project.ProjectFolder, "Author.role", SearchOption.AllDirectories).Single();
             Assert.Contains(@"name: sitecore\Author", File.ReadAllText(authorFile));
+            string developerFile = Directory.GetFiles(project.ProjectFolder, "Developer.role", SearchOption.AllDirectories).Single();
+            Assert.Equal(Encoding.UTF8.GetString(client.GetRole("", _site.AccessGuid, @"sitecore\Developer")), File.ReadAllText(developerFile));
         }
     }
 }
