@@ -21,14 +21,21 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
 
         /// <summary>
         /// The project imports the targets file laid out as installed (tasks beside it, the connector in its bin
-        /// folder); the site's folder is the deploy folder. Every test passes; with a wrong access guid (and no deploy
-        /// folder to reinstall the connector into) the access guid test fails and the run stops there.
+        /// folder); the site's folder is the deploy folder. Every test passes. With a guid the site does not have, the
+        /// access guid test runs before the connection test: with no deploy folder it fails with its own message; with
+        /// the site's folder it reinstalls the connector, which writes the project's guid into the site's _DEV\web.config,
+        /// but the web host stand-in does not start the site again after that change unloads it, so the check after the
+        /// reinstall reaches no site and the run stops there (that case runs on a site of its own).
         /// </summary>
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void TestsTheEnvironment(bool rightGuid)
+        [InlineData(true, true)]
+        [InlineData(false, false)]
+        [InlineData(false, true)]
+        public void TestsTheEnvironment(bool rightGuid, bool deployFolder)
         {
+            using ConnectorSiteFixture own = !rightGuid && deployFolder ? new ConnectorSiteFixture() : null;
+            ConnectorSiteFixture site = own ?? _site;
+            int logged = Host.Output.Length;
             string targets = Path.Combine(Path.GetTempPath(), "vsip-targets-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(targets, "bin"));
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -36,10 +43,15 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             File.Copy(Path.Combine(baseDirectory, "SollaRo.SitecoreProject.Tasks.dll"), Path.Combine(targets, "SollaRo.SitecoreProject.Tasks.dll"));
             File.Copy(Path.Combine(baseDirectory, "SollaRo.SitecoreProject.Service.dll"), Path.Combine(targets, "bin", "SollaRo.SitecoreProject.Service.dll"));
             // A Sitecore site answers at /sitecore (its shell); the sample site stands for it with a page there.
-            File.WriteAllText(Path.Combine(_site.Root, "sitecore"), "Sitecore");
-            string guid = rightGuid ? _site.AccessGuid : Guid.NewGuid().ToString();
-            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, guid, Path.Combine(targets, "SollaRo.SitecoreProject.targets"));
-            ProjectContext context = new ProjectContext(project, rightGuid ? _site.Root : "", guid, _site.SiteUrl, true, "Debug", !rightGuid);
+            File.WriteAllText(Path.Combine(site.Root, "sitecore"), "Sitecore");
+            string guid = rightGuid ? site.AccessGuid : Guid.NewGuid().ToString();
+            // The property page passes the project's own deploy folder, which the InstallConnector target installs into.
+            SitecoreProjectNode project = Host.OpenProject(site.SiteUrl, guid, Path.Combine(targets, "SollaRo.SitecoreProject.targets"),
+                text => deployFolder ? text.Replace("</SitecoreDatabase>", "</SitecoreDatabase>\n    <SitecoreDeployFolder>" + site.Root + "</SitecoreDeployFolder>") : text);
+            // Mono cannot cast the project's own IUnknown back to IVsHierarchy, as SetOutputLogger does before a build
+            // (the cast recurses until the stack overflows); the logger it would make is given here.
+            project.BuildLogger = new TDSIDEBuildLogger(null, null, project);
+            ProjectContext context = new ProjectContext(project, deployFolder ? site.Root : "", guid, site.SiteUrl, true, "Debug", !deployFolder);
 
             string[][] results = null;
             var shown = Host.Run(() =>
@@ -57,17 +69,24 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 return form is BuildTestDialog;
             });
 
-            Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
-            string failed = string.Join("\n", results.Select(r => string.Join(": ", r))) + "\n" + Host.Output;
+            string output = Host.Output.Substring(logged);
+            Assert.True(shown.Count == 0, string.Join("\n", shown) + output);
+            string failed = string.Join("\n", results.Select(r => string.Join(": ", r))) + "\n" + output;
             if (rightGuid)
             {
                 Assert.True(results.Length == 10 && results.All(r => r[1] == "Passed"), failed);
             }
             else
             {
-                Assert.Equal(new[] { Resources.BuildTestConnection, "Failed" }, results.Last());
+                Assert.Equal(new[] { Resources.BuildTestVerifyAccessGuid, "Failed" }, results.Last());
                 Assert.True(results.Take(results.Length - 1).All(r => r[1] == "Passed"), failed);
-                Assert.Contains("The access guid does not match", Host.Output);
+                Assert.Contains(deployFolder ? Resources.BuildTestVerifyAccessGuidMessageIncorrect : Resources.BuildTestVerifyAccessGuidFailureIncorrectGuid, output);
+            }
+            if (own != null)
+            {
+                Assert.DoesNotContain(Resources.BuildTestVerifyAccessGuidFailureInstalling, output);
+                Assert.Contains("accessGuid=\"" + guid + "\"", File.ReadAllText(Path.Combine(site.Root, "_DEV", "web.config")));
+                Assert.Contains("EndpointNotFoundException", output);
             }
         }
 

@@ -59,8 +59,8 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                 yield return new InstallSetTest(_context);
                 yield return new InstallTest(_context);
             }
-            yield return new ConnectionTest(_context);
             yield return new AccessGuidTest(_context);
+            yield return new ConnectionTest(_context);
             yield return new TDSConnectorVersionTest(_context);
             yield return new DatabaseTest(_context);
         }
