@@ -47,10 +47,10 @@ namespace SollaRo.SitecoreProject.Tasks
         public override bool Execute()
         {
             var results = new System.Collections.Generic.List<TaskItem>();
-            string projectPath = Path.Combine(webProjectRoot, webProject.Substring(1)).ToLower(); //this is the path of the web project
+            string projectPath = Path.Combine(webProjectRoot, webProject.Substring(1)); //this is the path of the web project
 
-            var coll = ProjectCollection.GlobalProjectCollection.LoadedProjects.Where((proj) => proj.FullPath.ToLower() == projectPath);
-            if (!coll.Any()) coll = new Project[] { new Project(Path.Combine(webProjectRoot, webProject.Substring(1))) }; //load the web project from its path
+            var coll = ProjectCollection.GlobalProjectCollection.LoadedProjects.Where((proj) => proj.FullPath.ToLower() == projectPath.ToLower());
+            if (!coll.Any()) coll = new Project[] { new Project(projectPath) }; //load the web project from its path
 
             if (coll.Count() != 1)
                 Log.LogWarning("Expected to find only one loaded project called {0}, but found {1}. Continuing to evaluate item group from first project found.", projectPath, coll.Count());
