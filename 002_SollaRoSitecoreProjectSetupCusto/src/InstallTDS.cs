@@ -156,19 +156,22 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2017
 			RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft");
 			// Keys under Wow6432Node are searched first, and SOFTWARE\Microsoft is searched only
 			// when none start with "VisualStudio_".
-			var eps = rk.GetSubKeyNames().Where(rkName => rkName.StartsWith("VisualStudio_")).ToList();
+			var eps = (rk == null ? new string[0] : rk.GetSubKeyNames()).Where(rkName => rkName.StartsWith("VisualStudio_")).ToList();
 			if (!eps.Any())
 			{
 				// look for a 32-bit installation
+				if (rk != null) rk.Close();
 				rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft");
 				eps = rk.GetSubKeyNames().Where(rkName => rkName.StartsWith("VisualStudio_")).ToList();
 			}
+			using (rk)
 			if (eps.Any())
 			{
 				foreach (var ep in eps)
 				{
 					Trace.WriteLine("Custom Action::Install:: Found Key " + ep);
-					var cap = rk.OpenSubKey(ep + "\\Capabilities");
+					using (var cap = rk.OpenSubKey(ep + "\\Capabilities"))
+					{
 					if (cap == null) continue;
 					// Only the first key whose Capabilities report this exact application name is
 					// used, and any others are skipped.
@@ -183,6 +186,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2017
 					// Traced with the format above, "@%SystemRoot%\system32\shell32.dll,-24578"
 					// loses the "@", is cut at the comma, and yields "%SystemRoot%\system32".
 					return Path.GetDirectoryName(appDesc);
+					}
 				}
 				Trace.WriteLine("Custom Action::Install:: EnvironmentPath not found.");
 				// Reached when keys exist but none match. The exception reaches Install's catch
@@ -203,12 +207,20 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2017
 			if (!string.IsNullOrEmpty(launcherCommand))
 			{
 				Trace.WriteLine("CustomAction::Install:: Found VSLauncher " + launcherCommand);
-				var p = Process.Start(new ProcessStartInfo
+				Process p = null;
+				try
 				{
-					Arguments = "SollaRo.SitecoreProject.VSIP2017.vsix",
-					FileName = launcherCommand,
-					WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
-				});
+					p = Process.Start(new ProcessStartInfo
+					{
+						Arguments = "SollaRo.SitecoreProject.VSIP2017.vsix",
+						FileName = launcherCommand,
+						WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
+					});
+				}
+				catch (Win32Exception x)
+				{
+					Trace.WriteLine("Custom Action::Install:: VSLauncher did not start: " + x.Message);
+				}
 				if (p != null)
 				{
 					p.WaitForExit();
