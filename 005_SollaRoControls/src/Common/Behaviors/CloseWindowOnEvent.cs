@@ -25,7 +25,7 @@ namespace SollaRo.Controls.Common.Behaviors
             return (ICloseWindowEventSource)obj.GetValue(CloseWindowEventSourceProperty);
         }
 
-        public static void SetCloseWindowEventSource(DependencyObject obj, Boolean value)
+        public static void SetCloseWindowEventSource(DependencyObject obj, ICloseWindowEventSource value)
         {
             obj.SetValue(CloseWindowEventSourceProperty, value);
         }
@@ -59,12 +59,14 @@ namespace SollaRo.Controls.Common.Behaviors
             if (newEventSource != null)
             {
                 newEventSource.CloseWindow += OnCloseWindowEvent;
+                dialogWindow.Closed -= OnDialogWindowClosed;
+                dialogWindow.Closed += OnDialogWindowClosed;
 
 				lock (_eventSourceToWindowMapLock)
 				{
 					// The indexer overwrites, so a source attached to a second window afterwards
 					// closes only that window. An entry stays in the map until the property
-					// changes on its window.
+					// changes on its window or the window closes.
 					_eventSourceToWindowMap[newEventSource] = dialogWindow;
 				}
             }
@@ -72,6 +74,13 @@ namespace SollaRo.Controls.Common.Behaviors
 
         private static Dictionary<ICloseWindowEventSource, Window> _eventSourceToWindowMap = new Dictionary<ICloseWindowEventSource, Window>();
 		private static object _eventSourceToWindowMapLock = new object();
+
+        private static void OnDialogWindowClosed(object sender, EventArgs e)
+        {
+            var closedWindow = (Window)sender;
+            closedWindow.Closed -= OnDialogWindowClosed;
+            closedWindow.ClearValue(CloseWindowEventSourceProperty);
+        }
 
         private static void OnCloseWindowEvent(object sender, CloseWindowEventSourceEventArgs e)
         {
