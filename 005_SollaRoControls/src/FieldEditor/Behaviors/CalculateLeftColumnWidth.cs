@@ -12,7 +12,7 @@ namespace SollaRo.Controls.FieldEditor.Behaviors
 	{
 		/// <summary>
 		/// Maps each ListBox to the model it updates; entries are removed when the attached value
-		/// changes away from a model.
+		/// changes away from a model or the ListBox is unloaded, and restored when it loads again.
 		/// </summary>
 		private static Dictionary<ListBox, ViewModels.FieldEditorDialogViewModel> _controlToPropertyMap = new Dictionary<ListBox, ViewModels.FieldEditorDialogViewModel>();
 		private static object _controlToPropertyMapLock = new object();
@@ -25,7 +25,7 @@ namespace SollaRo.Controls.FieldEditor.Behaviors
 			return (ViewModels.FieldEditorDialogViewModel)obj.GetValue(DialogModelProperty);
 		}
 
-		public static void SetDialogModel(DependencyObject obj, bool value)
+		public static void SetDialogModel(DependencyObject obj, ViewModels.FieldEditorDialogViewModel value)
 		{
 			obj.SetValue(DialogModelProperty, value);
 		}
@@ -47,6 +47,8 @@ namespace SollaRo.Controls.FieldEditor.Behaviors
 			if (old != null)
 			{
 				list.SizeChanged -= ListBox_SizeChanged;
+				list.Loaded -= ListBox_Loaded;
+				list.Unloaded -= ListBox_Unloaded;
 				lock (_controlToPropertyMapLock)
 				{
 					if (_controlToPropertyMap.ContainsKey(list))
@@ -58,12 +60,39 @@ namespace SollaRo.Controls.FieldEditor.Behaviors
 			if (@new != null)
             {
 				list.SizeChanged += ListBox_SizeChanged;
+				list.Loaded += ListBox_Loaded;
+				list.Unloaded += ListBox_Unloaded;
 				lock (_controlToPropertyMapLock)
 				{
 					// The indexer overwrites any earlier entry instead of throwing on a duplicate
 					// key.
 					_controlToPropertyMap[list] = @new;
 				}
+			}
+		}
+
+		static void ListBox_Loaded(object sender, RoutedEventArgs e)
+		{
+			var list = sender as ListBox;
+			if (list == null)
+				return;
+			var model = GetDialogModel(list);
+			if (model == null)
+				return;
+			lock (_controlToPropertyMapLock)
+			{
+				_controlToPropertyMap[list] = model;
+			}
+		}
+
+		static void ListBox_Unloaded(object sender, RoutedEventArgs e)
+		{
+			var list = sender as ListBox;
+			if (list == null)
+				return;
+			lock (_controlToPropertyMapLock)
+			{
+				_controlToPropertyMap.Remove(list);
 			}
 		}
 
