@@ -85,7 +85,7 @@ namespace SollaRo.Controls.FieldEditor.ViewModels
                // calculate the number of positions each pointer needs to advance to bring the list back into sync
 
                // move the pointer with the smallest movement first
-               if (posDiffLeft < posDiffRight)
+               if (posDiffLeft - leftListPos < posDiffRight - rightListPos)
                {
                    // A value equal to the list length means no match. In that case both targets
                    // stay as computed, and everything left on each side becomes one-sided rows.
@@ -191,9 +191,9 @@ namespace SollaRo.Controls.FieldEditor.ViewModels
                    minMatch = matchPosResult;
                }
 
-               // The scan stops early once the best index is no more than one past matchStartPos,
+               // The scan stops early once the best index equals listPos,
                // so later candidates are not searched.
-               if (minMatch <= matchStartPos + 1)
+               if (minMatch <= listPos)
                {
                    break;
                }
