@@ -95,7 +95,7 @@ namespace SollaRo.Controls.Support
                         }
                         else
                         {
-                            state = XmlParseState.Unknown;
+                            state = currentCharacter == '<' ? XmlParseState.Symbol : XmlParseState.Unknown;
                         }
                         accumulatedText.Clear();
                     }
@@ -131,6 +131,10 @@ namespace SollaRo.Controls.Support
                         accumulatedText.Append(currentCharacter);
                         state = XmlParseState.Symbol;
                     }
+                    else if (currentCharacter == '-' || currentCharacter == '_' || currentCharacter == '.')
+                    {
+                        accumulatedText.Append(currentCharacter);
+                    }
                     else
                     {
                         state = XmlParseState.Unknown;
@@ -149,12 +153,23 @@ namespace SollaRo.Controls.Support
                     }
                     else if (currentCharacter == '=')
                     {
-                        // An attribute name ends only at '='. The '=' starts the next buffer, so
+                        // An attribute name ends at '='. The '=' starts the next buffer, so
                         // it is later emitted together with the opening quote.
                         yield return new XmlTextPartModel { PartType = XmlPartType.XmlAttribute, Value = accumulatedText.ToString() };
                         accumulatedText.Clear();
                         accumulatedText.Append(currentCharacter);
                         state = XmlParseState.AttributeValueOpen;
+                    }
+                    else if (currentCharacter == '<' || currentCharacter == '/' || currentCharacter == '>')
+                    {
+                        yield return new XmlTextPartModel { PartType = XmlPartType.XmlAttribute, Value = accumulatedText.ToString() };
+                        accumulatedText.Clear();
+                        accumulatedText.Append(currentCharacter);
+                        state = XmlParseState.Symbol;
+                    }
+                    else
+                    {
+                        accumulatedText.Append(currentCharacter);
                     }
                     break;
                 case XmlParseState.AttributeValueOpen:
@@ -213,6 +228,10 @@ namespace SollaRo.Controls.Support
                             accumulatedText.Append(currentCharacter);
                             state = XmlParseState.Guid;
                         }
+                        else
+                        {
+                            accumulatedText.Append(currentCharacter);
+                        }
                     }
                     else
                     {
@@ -242,6 +261,7 @@ namespace SollaRo.Controls.Support
                     else
                     {
                         state = XmlParseState.AttributeValue;
+                        currentPos--;
                     }
                     break;
                 }
