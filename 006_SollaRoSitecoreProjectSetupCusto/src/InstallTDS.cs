@@ -202,6 +202,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
 
             if (!vsKeys.Any())
             {
+                machineKey.Dispose();
                 machineKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft");
                 vsKeys = machineKey.GetSubKeyNames().Where(rkName => rkName.StartsWith("VisualStudio_")).ToList();
 
@@ -214,7 +215,8 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
 				foreach (var key in vsKeys)
 				{
 					Trace.WriteLine("Custom Action::Install:: Found Key " + key);
-					var regKey = machineKey.OpenSubKey(key + @"\Capabilities");
+					using (var regKey = machineKey.OpenSubKey(key + @"\Capabilities"))
+					{
 
                     // Keys without a Capabilities subkey give null here and are skipped.
                     var appVersion = regKey?.GetValue("ApplicationName") as string;
@@ -237,13 +239,16 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
                                 applicationPath = applicationPath.Substring(0, sepChar);
                             }
 
+                            machineKey.Dispose();
                             return Path.GetDirectoryName(applicationPath);
                         }
 
                     }
+					}
 				}
 
                 Trace.WriteLine("Custom Action::Install:: EnvironmentPath not found.");
+                machineKey.Dispose();
 
 				// Reaching here means VisualStudio_ keys existed but none described a 2022
 				// installation with a description path; both throw paths end in the callers' catch
@@ -252,6 +257,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
 			}
 
 			Trace.WriteLine("Custom Action::Install:: EnvironmentPath not found.");
+			machineKey.Dispose();
 
 			throw new HedgehogLicenseException("EnvironmentPath not found");
 		}
@@ -267,12 +273,20 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
 			if (!String.IsNullOrEmpty(vsixen))
 			{
 				Trace.WriteLine("CustomAction::Install:: Found VSLauncher " + vsixen);
-                var process = Process.Start(new ProcessStartInfo
+                Process process = null;
+                try
                 {
-                    Arguments = "SollaRo.SitecoreProject.VSIP.vsix",
-                    FileName = vsixen,
-                    WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
-                });
+                    process = Process.Start(new ProcessStartInfo
+                    {
+                        Arguments = "SollaRo.SitecoreProject.VSIP.vsix",
+                        FileName = vsixen,
+                        WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
+                    });
+                }
+                catch (Win32Exception x)
+                {
+                    Trace.WriteLine("Custom Action::Install:: VSLauncher did not start: " + x.Message);
+                }
                 if (process != null)
                 {
                     process.WaitForExit();
