@@ -228,6 +228,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2019
             {
                 // key is reassigned so that the subkeys opened below come from the same root as
                 // the name list.
+                key?.Close();
                 key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft");
                 visualStudioKeys =
                     key.GetSubKeyNames()
@@ -235,12 +236,13 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2019
                         .ToList();
             }
 
+            using (key)
             if (visualStudioKeys.Any())
             {
                 foreach (var subKey in visualStudioKeys)
                 {
                     Trace.WriteLine("Custom Action::Install:: Found Key " + subKey);
-                    var visualStudioKey = key.OpenSubKey(subKey + "\\Capabilities");
+                    using (var visualStudioKey = key.OpenSubKey(subKey + "\\Capabilities"))
                     if (visualStudioKey != null)
                     {
                         var appName = visualStudioKey.GetValue("ApplicationName") as string;
@@ -290,12 +292,20 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2019
                 Trace.WriteLine("CustomAction::Install:: Found VSLauncher " + vsIdeLauncherCommand);
                 // The .vsix is named relative to the working directory, so it must sit next to
                 // this assembly.
-                var loaderProcess = Process.Start(new ProcessStartInfo
+                Process loaderProcess = null;
+                try
                 {
-                    Arguments = "SollaRo.SitecoreProject.VSIP.vsix",
-                    FileName = vsIdeLauncherCommand
-                    , WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
-                });
+                    loaderProcess = Process.Start(new ProcessStartInfo
+                    {
+                        Arguments = "SollaRo.SitecoreProject.VSIP.vsix",
+                        FileName = vsIdeLauncherCommand
+                        , WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
+                    });
+                }
+                catch (Win32Exception x)
+                {
+                    Trace.WriteLine("Custom Action::Install:: VSLauncher did not start: " + x.Message);
+                }
 
                 // Process.Start can return null when no new process is started; in that case
                 // execution falls through to the VsixInstaller route.
