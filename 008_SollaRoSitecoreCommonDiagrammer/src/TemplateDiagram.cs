@@ -310,9 +310,10 @@ namespace SollaRo.SitecoreCommon.Diagrammer
                         loading.UpdatePosition(string.Format("Adding {0}", template.Name));
                         var shape = CreateShapeForTemplate(template);
 
-                        // Only templates with at least one base ID are kept for linking;
-                        // LinkShapes both starts from and looks up bases within this set.
-                        if (template.BaseTemplateIds.Count > 0)
+                        // Every template shape is kept for linking, so a base with no bases of
+                        // its own is still found; LinkShapes both starts from and looks up bases
+                        // within this set.
+                        if (shape != null)
                         {
                             linkableShapes.Add(shape);
                         }
@@ -737,10 +738,15 @@ namespace SollaRo.SitecoreCommon.Diagrammer
 
         protected override void Dispose(bool disposing)
         {
-            // Only the designer container is disposed here.
+            // The designer container is disposed and the assembly resolver is removed here.
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+
+            if (disposing)
+            {
+                AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             }
             
             base.Dispose(disposing);
