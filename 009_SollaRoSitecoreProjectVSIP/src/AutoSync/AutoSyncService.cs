@@ -30,11 +30,12 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
 			{
 				if (!_autoSyncProjects.Contains(project))
 					_autoSyncProjects.Add(project);
+				_shutdownAutoSync = false;
+				if (_autoSyncWorker == null)
+					StartAutoSyncWorker();
+				else
+					_abortCurrentUpdate = true;
 			}
-			if (_autoSyncWorker == null)
-				StartAutoSyncWorker();
-			else
-				_abortCurrentUpdate = true;
 		}
 
 		public static void StopProjectAutoSync(SitecoreProjectNode project)
@@ -106,7 +107,7 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
 							if (string.IsNullOrEmpty(project.SitecoreWebUrl) || !project.InstallSitecoreConnector)
 							{
 								ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.AutosyncDisabledNoSitecoreWebUrl, project.Caption));
-								_autoSyncProjects.Remove(project);
+								lock (_autoSyncListLock) { _autoSyncProjects.Remove(project); }
 								continue;
 							}
 
@@ -137,18 +138,24 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
 							{
 								ExtensibilitySupport.WriteMessageToOutputWindow(Resources.ExceptionAutoSyncWorkerDisabledForProject, new object[] { project.Caption, ace.Message, ace.GetType().Name });
 								var sitecoreWebUrl = project.SitecoreWebUrl;
-								_autoSyncProjects.Where(p => p.SitecoreWebUrl == sitecoreWebUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+								lock (_autoSyncListLock) { _autoSyncProjects.Where(p => p.SitecoreWebUrl == sitecoreWebUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p)); }
 								break;	// don't keep beating the crap out of this broken server
 							}
 							catch (Exception ex)
 							{
 								ExtensibilitySupport.WriteMessageToOutputWindow(Resources.ExceptionAutoSyncWorkerDisabledForProject, new object[] { project.Caption, ex.Message, ex.GetType().Name });
-								_autoSyncProjects.Remove(project);
+								lock (_autoSyncListLock) { _autoSyncProjects.Remove(project); }
 							}
 						}
 						WaitForSeconds(2);
 						lock (_autoSyncListLock) { autoSyncList = new List<SitecoreProjectNode>(_autoSyncProjects); }
 					}
+				}
+				lock (_autoSyncListLock)
+				{
+					_autoSyncWorker = null;
+					if (!_shutdownAutoSync && UserSettings.Default.AutoSyncEnabled && _autoSyncProjects.Any())
+						StartAutoSyncWorker();
 				}
 			}
 			catch (Exception ex)
@@ -157,7 +164,7 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
 				ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
 			}
 			finally
-			{ _autoSyncWorker = null; }
+			{ lock (_autoSyncListLock) { if (_autoSyncWorker == Thread.CurrentThread) _autoSyncWorker = null; } }
 		}
 
 		private static bool AllProjectsLoaded()
