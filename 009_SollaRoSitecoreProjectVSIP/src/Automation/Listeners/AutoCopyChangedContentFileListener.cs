@@ -38,6 +38,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 		/// </summary>
 		private AutoResetEvent _newChangedFilesEvent = new AutoResetEvent(false);
 		private object _changedFilesLock = new object();
+		private object _knownItemsLock = new object();
 		/// <summary>
 		/// Keys are lowercased full paths, so every lookup must lowercase too.
 		/// </summary>
@@ -111,9 +112,12 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
 		private void CollectKnownItemsInProject()
 		{
-			_knownContentFiles.Clear();
+			lock (_knownItemsLock)
+			{
+				_knownContentFiles.Clear();
 
-			CollectKnownItemsInProject(_watchedProjectInfo.Project.ProjectItems, _watchedProjectInfo.Project.FileName);
+				CollectKnownItemsInProject(_watchedProjectInfo.Project.ProjectItems, _watchedProjectInfo.Project.FileName);
+			}
 		}
 
 		/// <summary>
@@ -192,6 +196,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 								changedFiles.AddRange(_changedFiles);
 							}
 
+							lock (_knownItemsLock)
 							foreach (var changedFile in changedFiles)
 							{
 								if (changedFile.ChangeType == WatcherChangeTypes.Changed)
@@ -238,7 +243,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
 												_knownFolders.Remove(folderPath);
 
-												var filesToDelete = _knownContentFiles.Where(f => f.StartsWith(folderPath)).ToList();
+												var filesToDelete = _knownContentFiles.Where(f => f.StartsWith(folderPath + Path.DirectorySeparatorChar)).ToList();
 
 												foreach (var fileToDelete in filesToDelete)
 												{
@@ -302,7 +307,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 												_knownFolders.Remove(oldFolderPathKey);
 												_knownFolders.Add(changedFile.FilePath.ToLower());
 
-												var filesToDelete = _knownContentFiles.Where(f => f.StartsWith(oldFolderPathKey)).ToList();
+												var filesToDelete = _knownContentFiles.Where(f => f.StartsWith(oldFolderPathKey + Path.DirectorySeparatorChar)).ToList();
 
 												foreach (var f in filesToDelete)
 												{
@@ -344,7 +349,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 							{
 								// Removes only the entries that were processed, so events queued
 								// during the batch stay for the next pass.
-								changedFiles.ForEach(f => _changedFiles.Remove(f));
+								_changedFiles.RemoveWhere(e => changedFiles.Any(f => ReferenceEquals(e, f)));
 							}
 						}
 
@@ -384,7 +389,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 			var changedFileDirPathKey = Path.GetDirectoryName(changedFile).ToLower();
 
 			if (!_knownFolders.Contains(changedFileDirPathKey))
-				_knownFolders.Add(changedFileDirPathKey);
+				AddDirectoryPaths(Path.GetDirectoryName(_watchedProjectInfo.Project.FileName).ToLower(), changedFileDirPathKey);
 
 			try
 			{
@@ -532,12 +537,10 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 			{
 				var fileChange = new FileChangeEvent { ChangeType = e.ChangeType, FilePath = e.FullPath };
 
-				if (!_changedFiles.Contains(fileChange))
-				{
-					_changedFiles.Add(fileChange);
+				_changedFiles.Remove(fileChange);
+				_changedFiles.Add(fileChange);
 
-					_newChangedFilesEvent.Set();
-				}
+				_newChangedFilesEvent.Set();
 			}
 		}
 
