@@ -29,7 +29,9 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
             Action = action;
             ID = node.ID;
 
-            SitecoreID = ((SitecoreProjectNode)node.ProjectMgr).Cache.SitecoreCache.GetCacheEntry(node).Id;
+            var cacheEntry = ((SitecoreProjectNode)node.ProjectMgr).Cache.SitecoreCache.GetCacheEntry(node);
+            if (cacheEntry != null)
+                SitecoreID = cacheEntry.Id;
 
             // debugging only
             _name = node.Caption;
