@@ -139,14 +139,15 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 					errSource.AppendFormat("{0} at line {1} column {2}:\r\n\r\n",
 						err.Message, err.Line, err.Column);
 
-					if (err.Line >= lines.Length)
+					if (err.Line > lines.Length)
 					{
-						err.Line = lines.Length - 1;
+						err.Line = lines.Length;
 					}
 
-					int start = (int)Math.Max(0, err.Line.Value - 4.0M);
+					int lineIndex = err.Line.Value - 1;
+					int start = (int)Math.Max(0, lineIndex - 4.0M);
 
-					for (int i = start; i < err.Line; i++)
+					for (int i = start; i < lineIndex; i++)
 					{
 						errSource.Append(lines[i]);
 						errSource.Append("\r\n");
@@ -154,12 +155,12 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 
 					errSource.Append("\r\n");
 					errSource.Append("--==> ");     // error line marker!!
-					errSource.Append(lines[err.Line.Value]);
+					errSource.Append(lines[lineIndex]);
 					errSource.Append("\r\n");
 					errSource.Append("\r\n");
 
-					int max = (int)Math.Min(err.Line.Value + 5.0M, lines.Length);
-					for (int i = err.Line.Value + 1; i < max; i++)
+					int max = (int)Math.Min(lineIndex + 5.0M, lines.Length);
+					for (int i = lineIndex + 1; i < max; i++)
 					{
 						errSource.Append(lines[i]);
 						errSource.Append("\r\n");
