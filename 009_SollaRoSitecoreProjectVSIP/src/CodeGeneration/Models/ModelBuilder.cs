@@ -71,7 +71,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
 
             foreach (var baseTemplateId in templateItem.BaseTemplateIds)
             {
-                if (_builtTemplateCache.ContainsKey(baseTemplateId))
+                if (_builtTemplateCache.ContainsKey(baseTemplateId) && _builtTemplateCache[baseTemplateId] is SitecoreTemplate)
                 {
                     scTemplate.BaseTemplates.Add(_builtTemplateCache[baseTemplateId] as SitecoreTemplate);
                 }
