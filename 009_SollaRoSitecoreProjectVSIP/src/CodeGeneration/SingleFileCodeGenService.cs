@@ -130,7 +130,8 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 				datasource.ItemIds.OrderBy
 					(ti => ti)) //just order the items for more consistent output during multiple runs)
 			{
-				sparseCachedResults.Append(ReadCache(itemId));
+				if (File.Exists(GetCachedFilePath(itemId)))
+					sparseCachedResults.Append(ReadCache(itemId));
 			}
 
 			// initialize the challenge of writing the complete output file
