@@ -43,6 +43,12 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         public void SetProject(SitecoreProjectNode projectRoot, SitecoreItemNode startingNode)
         {
+            if (this._projectRoot != null)
+            {
+                this._projectRoot.GlobalPropetyHandler.ActiveConfigurationChanged -=
+                    this.GlobalPropetyHandler_ActiveConfigurationChanged;
+            }
+
             this._projectRoot = projectRoot;
             this._startingNode = startingNode;
             this._projectRoot.GlobalPropetyHandler.ActiveConfigurationChanged +=
@@ -660,9 +666,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         private void RefreshChildrenExcludes(SitecoreItemNode currentNode)
         {
-            for (var child = currentNode.FirstChild as SitecoreItemNode; child != null; child = child.NextSibling as SitecoreItemNode)
+            for (var node = currentNode.FirstChild; node != null; node = node.NextSibling)
             {
-                if (!child.IsNonMemberItem)
+                var child = node as SitecoreItemNode;
+                if (child != null && !child.IsNonMemberItem)
                 {
                     var childItem = this.FindListViewItem(child);
                     childItem.SubItems[1].Text = "|" + child.ExcludeItemFrom + "|";
@@ -677,6 +684,12 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && this._projectRoot != null)
+            {
+                this._projectRoot.GlobalPropetyHandler.ActiveConfigurationChanged -=
+                    this.GlobalPropetyHandler_ActiveConfigurationChanged;
+            }
+
             if (disposing && this.components != null)
             {
                 this.components.Dispose();
