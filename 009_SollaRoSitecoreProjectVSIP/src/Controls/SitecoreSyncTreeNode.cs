@@ -368,6 +368,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 else
                 {
                     Remove();
+                    return;
                 }
             }
 
@@ -781,7 +782,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                         {
                             newNodes.Add(itemNode);
                             if (ssNode.SitecoreItem != null)
+                            {
                                 ssNode.MergeSitecoreChildren(client, newNodes, itemNode, ssNode.LocalItem.ID);
+                                continue;
+                            }
                         }
 
                         if (itemNode != null)
@@ -927,7 +931,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             if (client == null)
                 throw new SitecoreSyncException(Resources.InvalidServiceReference);
 
-            foreach (SitecoreSyncTreeNode node in Nodes)
+            TreeNode[] children = new TreeNode[Nodes.Count];
+            Nodes.CopyTo(children, 0);
+
+            foreach (SitecoreSyncTreeNode node in children)
             {
                 if (node != null)
                     node.RemoveSitecoreItemWithChildren(client);
