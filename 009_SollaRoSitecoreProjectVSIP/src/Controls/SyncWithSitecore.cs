@@ -220,6 +220,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             if (!_monitoredProjects.Contains(project))
             {
                 project.GlobalPropetyHandler.ActiveConfigurationChanged += GlobalPropetyHandler_ActiveConfigurationChanged;
+                _monitoredProjects.Add(project);
             }
 
             _syncingWithSitecore = true;
@@ -1112,11 +1113,13 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
             if (affectedItems.Any())
             {
-                var warningDialog = new ItemsEffectedByFieldDelete();
-                warningDialog.PopulateList(affectedItems);
-                if (warningDialog.ShowDialog(OwnerWindow.Window) == DialogResult.OK)
+                using (var warningDialog = new ItemsEffectedByFieldDelete())
                 {
-                    affectedItems = warningDialog.GetSelectedItems();
+                    warningDialog.PopulateList(affectedItems);
+                    if (warningDialog.ShowDialog(OwnerWindow.Window) == DialogResult.OK)
+                    {
+                        affectedItems = warningDialog.GetSelectedItems();
+                    }
                 }
             }
 
