@@ -58,12 +58,15 @@ namespace SollaRo.SitecoreProject.VSIP
 			{
                 // Note we need some toughness here to handle multi-select where we will be passed an array
                 SitecoreProjectNode project = null;
+                SitecoreItemNode node = null;
 
                 // Docs suggest that value should be null if not a single object
                 if (context.Instance is SitecoreItemNodeProperties)
-                    project = ((context.Instance as SitecoreItemNodeProperties).Node as SitecoreItemNode).ProjectMgr as SitecoreProjectNode;
+                    node = (context.Instance as SitecoreItemNodeProperties).Node as SitecoreItemNode;
                 else if (context.Instance is SitecoreItemNode[])
-                    project = ((context.Instance as SitecoreItemNodeProperties[])[0].Node as SitecoreItemNode).ProjectMgr as SitecoreProjectNode;
+                    node = (context.Instance as SitecoreItemNode[])[0];
+                if (node != null)
+                    project = node.ProjectMgr as SitecoreProjectNode;
 
                 // Without a project the dialog has nothing to list fields from, so the current
                 // value is kept.
@@ -71,13 +74,13 @@ namespace SollaRo.SitecoreProject.VSIP
                     return value;
 
                 // Should just be the single selected item, not sure how a multi-select would have accessed the editor
-                EditFieldLevelDeployment editor = new EditFieldLevelDeployment(project, 
-                            ((context.Instance as SitecoreItemNodeProperties).Node as SitecoreItemNode));
-
-                // The dialog's CheckedFields replace the property only when the dialog closes with
-                // OK; any other result falls through.
-                if (editor.ShowDialog() == DialogResult.OK)
-                    return editor.CheckedFields;
+                using (EditFieldLevelDeployment editor = new EditFieldLevelDeployment(project, node))
+                {
+                    // The dialog's CheckedFields replace the property only when the dialog closes with
+                    // OK; any other result falls through.
+                    if (editor.ShowDialog() == DialogResult.OK)
+                        return editor.CheckedFields;
+                }
 
 			}
 			// Reached on cancel as well as when no editor service is available, so the property is
