@@ -198,16 +198,19 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                         {
                             // Update the node with the latest data from deserialization
                             newNode.RefreshSitecoreInfo();
+
+                            // Save it so its children can find their parent node
+                            parentProjectNodes[item.SitecorePath] = newNode;
                         }
 
                         if (item.GetAllChildren)
                         {
+                            var client = Support.GetTdsServiceSoapClient(_project);
+                            var children = client.GetChildren(_project.SitecoreDatabase, _sitecoreAccessGuid, _currentItemPath);
+
                             if (addChildrenAction == null)
                                 addChildrenAction = () =>
                                     {
-                                        var client = Support.GetTdsServiceSoapClient(_project);
-                                        var children = client.GetChildren(_project.SitecoreDatabase, _sitecoreAccessGuid, _currentItemPath);
-
                                         foreach (var childItem in children)
                                         {
                                             additionalRecursiveItems.Add(new GetSitecoreItems.CheckedSitecoreItem
