@@ -146,9 +146,12 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                     Support.ClearConnectorVersionCache();
                     Support.ShowInvalidSitecoreAccessGuid(_project);
                 }
-                if(fEx.Message.Contains("Invalid Access Guid")) {
+                else if(fEx.Message.Contains("Invalid Access Guid")) {
                     Support.ClearConnectorVersionCache();
                     Support.ShowInvalidSitecoreAccessGuid(_project);
+                }
+                else {
+                    throw;
                 }
             }
         }
@@ -307,12 +310,14 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                     ClearTreeNodeSelection();
                     SitecoreItems.ContextMenuStrip = null;
                 }
-                SitecoreItems.EndUpdate();
             }
             catch(Exception err) {
                 Support.ShowMessage(string.Format("Error {0}({1}) getting sitecore items.\n{2}", err.Message, err.GetType().Name, err.StackTrace),
                     MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 Support.WriteExceptionToOutputWindow(err);
+            }
+            finally {
+                SitecoreItems.EndUpdate();
             }
         }
 
@@ -330,17 +335,17 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
         // Handle manual selection of children checkboxes.
         private void SitecoreItems_AfterCheck(object sender, TreeViewEventArgs e)
         {
+            var node = e.Node as GetSitecoreItemsTreeNode;
+            if(node == null) {
+                return;
+            }
+
+            //If the event originated from the code, the selections are already correct.
+            if(e.Action == TreeViewAction.Unknown) {
+                return;
+            }
+
             try {
-                var node = e.Node as GetSitecoreItemsTreeNode;
-                if(node == null) {
-                    return;
-                }
-
-                //If the event originated from the code, the selections are already correct.
-                if(e.Action == TreeViewAction.Unknown) {
-                    return;
-                }
-
                 SitecoreItems.BeginUpdate();
 
                 if(!node.Checked) {
@@ -369,12 +374,14 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                         ClearTreeNodeSelection();
                     }
                 }
-                SitecoreItems.EndUpdate();
             }
             catch(Exception err) {
                 Support.ShowMessage(string.Format("Error {0}({1}) getting sitecore items.\n{2}", err.Message, err.GetType().Name, err.StackTrace),
                     MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 Support.WriteExceptionToOutputWindow(err);
+            }
+            finally {
+                SitecoreItems.EndUpdate();
             }
         }
 
@@ -433,6 +440,9 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
             if(node.ProjectNode == null) {
                 node.Selected = withinSelection;
                 node.Text = node.Text;
+                if(!withinSelection) {
+                    _selectedNodes.Remove(node);
+                }
             }
 
             //Next, evaluate to see if we need to change the state of withinSelection
@@ -590,7 +600,9 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                 foreach(var node in _selectedNodes) {
                     UpdateGetAllChildren(node, false);
                     node.Checked = false;
-                    HideCheckBox(node);
+                    if(node.ProjectNode != null) {
+                        HideCheckBox(node);
+                    }
                 }
             }
             catch(Exception err) {
