@@ -61,7 +61,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 if (context.Instance is SitecoreItemNodeProperties)
                     project = ((context.Instance as SitecoreItemNodeProperties).Node as SitecoreItemNode).ProjectMgr as SitecoreProjectNode;
                 else if (context.Instance is SitecoreItemNode[])
-                    project = ((context.Instance as SitecoreItemNodeProperties[])[0].Node as SitecoreItemNode).ProjectMgr as SitecoreProjectNode;
+                    project = (context.Instance as SitecoreItemNode[])[0].ProjectMgr as SitecoreProjectNode;
 
                 // Without an owning project there are no configuration names to offer, so the
                 // property keeps its current value.
