@@ -153,15 +153,26 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             }
             else
             {
-                var strOpenFilePath = new Uri(System.IO.Path.Combine(_propertyPage.GetProjectRootFolder(), this.FileLocation.Text));
-                return strOpenFilePath.LocalPath;
+                try
+                {
+                    var strOpenFilePath = new Uri(System.IO.Path.Combine(_propertyPage.GetProjectRootFolder(), this.FileLocation.Text));
+                    return strOpenFilePath.LocalPath;
+                }
+                catch (ArgumentException)
+                {
+                    return _propertyPage.GetProjectRootFolder();
+                }
+                catch (UriFormatException)
+                {
+                    return _propertyPage.GetProjectRootFolder();
+                }
             }
         }
         private void Location_TextChanged(object sender, EventArgs e)
         {
             this.EditingControlValueChanged = true;
             this.EditingControlDataGridView.NotifyCurrentCellDirty(true);
-            this.EditingControlDataGridView.SelectedCells[0].Value = this.FileLocation.Text;
+            this.EditingControlDataGridView.CurrentCell.Value = this.FileLocation.Text;
             if (inpTextChanged != null)
                 inpTextChanged(this, e);
         }
