@@ -141,7 +141,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
                 // MakeRelativeUri escapes characters, for example a space becomes %20, and uses
                 // forward slashes; this turns it back into a Windows path.
-                string relativePath = HttpUtility.UrlDecode(relativeUri.OriginalString).Replace("/", "\\");
+                string relativePath = Uri.UnescapeDataString(relativeUri.OriginalString).Replace("/", "\\");
 
                 // A file below the project folder has no leading "..", so ".\\" is added to mark
                 // it as relative.
