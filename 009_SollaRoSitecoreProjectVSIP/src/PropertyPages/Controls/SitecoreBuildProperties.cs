@@ -116,6 +116,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             {
                 this.SitecoreDeployFolder.Text = find.SelectedPath;
             }
+            find.Dispose();
         }
 
         private void InstallSitecoreConnector_CheckedChanged(object sender, EventArgs e)
