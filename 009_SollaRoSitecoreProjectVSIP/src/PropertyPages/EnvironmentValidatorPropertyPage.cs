@@ -282,6 +282,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         {
             var currentConfig = ProjectMgr.GetProjectProperty("Configuration");
 
+            try
+            {
             foreach (var configuration in EligibleConfigurations)
             {
                 ProjectMgr.SetConfiguration(configuration);
@@ -348,9 +350,12 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                     }
                 }
             }
-
+            }
+            finally
+            {
             // Returns to the configuration that was active before the loop started.
             ProjectMgr.SetConfiguration(currentConfig);
+            }
         }
         private void UpdateProjectFile(Action op)
         {
