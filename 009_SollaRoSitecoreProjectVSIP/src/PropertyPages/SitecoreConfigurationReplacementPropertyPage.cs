@@ -83,10 +83,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                     }
                 }
 
-                if (configReplacementItems != null && commonReplacementItems != null)
+                if (commonReplacementItems != null)
                 {
                     commonReplacementItems =
-                        commonReplacementItems.Intersect(configReplacementItems, new ReplacementItem.Compare()).ToList();
+                        commonReplacementItems.Intersect(configReplacementItems ?? new List<ReplacementItem>(), new ReplacementItem.Compare()).ToList();
                 }
 
                 if (commonReplacementItems == null || !commonReplacementItems.Any())
@@ -203,6 +203,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
                 configItemGroup = null;
             }
+
+            var appliedReplacementItems = ((SitecoreReplacements)_propertiesControl).GetReplacementItems().ToList();
+            _replacementItems.Clear();
+            _replacementItems.AddRange(appliedReplacementItems);
 
             ProjectMgr.SetProjectFileDirty(true);
             IsDirty = false;
