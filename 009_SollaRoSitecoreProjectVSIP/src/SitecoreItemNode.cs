@@ -385,7 +385,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 File.Delete(path);
             }
 
-            string folderPath = path.Remove(path.IndexOf(".item"));
+            string folderPath = path.Remove(path.LastIndexOf(".item"));
             if (Directory.Exists(folderPath))
             {
                 try
@@ -984,7 +984,7 @@ namespace SollaRo.SitecoreProject.VSIP
             //Ensure that nothing else exists with the new name
             for (HierarchyNode n = this.Parent.FirstChild; n != null; n = n.NextSibling)
             {
-                if (n != this && String.Compare(n.Caption, label, StringComparison.OrdinalIgnoreCase) == 0)
+                if (n != this && String.Compare(n.Caption, label.Substring(0, label.Length - ".item".Length), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     throw new InvalidOperationException(String.Format(CultureInfo.CurrentCulture, SR.GetString(SR.FileOrFolderAlreadyExists, CultureInfo.CurrentUICulture), label));
                 }
@@ -1051,7 +1051,8 @@ namespace SollaRo.SitecoreProject.VSIP
                 //Do a one off check on the file system to verify that the new path doesn't exist.
                 if (this.IsFileOnDisk(newPath))
                 {
-                    File.Delete(newPath);
+                    ((SitecoreProjectNode)ProjectMgr).Cache.AddItemToCaches(this);
+                    throw new InvalidOperationException(String.Format(CultureInfo.CurrentCulture, SR.GetString(SR.FileOrFolderAlreadyExists, CultureInfo.CurrentUICulture), label));
                 }
 
                 // Verify that the new file path is not too long
