@@ -372,7 +372,7 @@ namespace SollaRo.SitecoreProject.VSIP
                     // fall back to a iteration
                     foreach (BuildItem i in this.BuildProject.GetEvaluatedItemsByName("SitecoreItem"))
                     {
-                        if (i.Include == strParentPath)
+                        if (HttpUtility.UrlDecode(i.Include) == strParentPath)
                         {
                             parent = CreateSitecoreItemNodeOnProjectLoad(i);
                             break;
@@ -631,7 +631,7 @@ namespace SollaRo.SitecoreProject.VSIP
             Tracker.OnItemAdded(syncNode.Url, VSADDFILEFLAGS.VSADDFILEFLAGS_NoFlags);
 
             _cache.AddItemToCaches(syncNode);
-            _cache.NodeCache.Add(localItemPath, syncNode);
+            _cache.NodeCache.Add(fullPath, syncNode);
 
             return syncNode;
         }
@@ -853,9 +853,12 @@ namespace SollaRo.SitecoreProject.VSIP
             if (this.ShowAllFilesFlag)
             {
                 IVsUIHierarchyWindow uiWindow = UIHierarchyUtilities.GetUIHierarchyWindow(this.Site, HierarchyNode.SolutionExplorer);
-                ShowAllSitecoreItems(uiWindow, this, Path.Combine(this.ProjectFolder, "sitecore"));
+                if (Directory.Exists(Path.Combine(this.ProjectFolder, "sitecore")))
+                {
+                    ShowAllSitecoreItems(uiWindow, this, Path.Combine(this.ProjectFolder, "sitecore"));
+                }
 
-                if (_templateContainer != null)
+                if (_templateContainer != null && Directory.Exists(Path.Combine(this.ProjectFolder, "Code Generation Templates")))
                 {
                     this.ShowAllTemplates(uiWindow, _templateContainer, Path.Combine(this.ProjectFolder, "Code Generation Templates"));
                 }
