@@ -777,6 +777,10 @@ namespace SollaRo.SitecoreProject.VSIP
 		{
 			SitecoreProjectNode projectNode = Support.GetSelectedProjectNode(this);
 			SitecoreItemNode itemNode = GetSelectedItemNode();
+			if (projectNode == null)
+			{
+				return;
+			}
 
 			// force a save all...
 			DTE2 dte = Support.GetDTE2();
@@ -800,10 +804,12 @@ namespace SollaRo.SitecoreProject.VSIP
 
 				if (projectNode != null && itemNode != null)
 				{
-					EditFieldLevelDeployment dlg = new EditFieldLevelDeployment(projectNode, itemNode);
-					if (dlg.ShowDialog() == DialogResult.OK)
+					using (EditFieldLevelDeployment dlg = new EditFieldLevelDeployment(projectNode, itemNode))
 					{
-						itemNode.DeployAlwaysFields = dlg.CheckedFields;
+						if (dlg.ShowDialog() == DialogResult.OK)
+						{
+							itemNode.DeployAlwaysFields = dlg.CheckedFields;
+						}
 					}
 				}
 			}
