@@ -70,6 +70,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                     if (!String.IsNullOrEmpty(oldItemUri))
                     {
                         _itemPathByUri.Remove(oldItemUri);
+                        _projectByItemUri.Remove(oldItemUri);
                     }
                 }
                 if (_urisByItemPath.ContainsKey(node.ItemFilePath))
@@ -94,6 +95,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                 var itemUri = GetUriForSitecoreItemNode(node);
                 _itemPathByUri.Remove(itemUri);
                 _urisByItemPath.Remove(node.ItemFilePath);
+                _projectByItemUri.Remove(itemUri);
             }
         }
 
@@ -348,7 +350,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                 // sync children
                 foreach (var childItem in client.GetChildren(project.SitecoreDatabase, project.SitecoreAccessGuid, itemGuid))
                 {
-                    childItems.Add(childItem.Name.ToLower(), childItem.ID);
+                    childItems[childItem.Name.ToLower()] = childItem.ID;
                     ReSyncNodeWithSitecore(client, node, childItem.ID.ToString("B").ToLower(), projectUriPrefix, itemsToRemove);
                 }
 
