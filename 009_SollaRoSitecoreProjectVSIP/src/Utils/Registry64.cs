@@ -10,10 +10,13 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
     internal static class Registry64
     {
         [DllImport("Advapi32.dll", EntryPoint = "RegOpenKeyEx")]
-        private static extern uint RegOpenKeyEx(UIntPtr hKey, string lpSubKey, uint ulOptions, int samDesired, out int phkResult);
+        private static extern uint RegOpenKeyEx(UIntPtr hKey, string lpSubKey, uint ulOptions, int samDesired, out IntPtr phkResult);
 
         [DllImport("Advapi32.dll", EntryPoint = "RegCloseKey")]
-        private static extern uint RegCloseKey(int hKey);
+        private static extern uint RegCloseKey(IntPtr hKey);
+
+        [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
+        private static extern int RegQueryValueEx(IntPtr hKey, string lpValueName, int lpReserved, ref uint lpType, StringBuilder lpData, ref uint lpcbData);
 
         [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
         public static extern int RegQueryValueEx(int hKey, string lpValueName, int lpReserved, ref uint lpType, StringBuilder lpData, ref uint lpcbData);
@@ -30,7 +33,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 
         public static string GetRegKey64(UIntPtr inHive, string inKeyName, RegSAM in32or64key, string inPropertyName)
         {
-            int hkey = 0;
+            IntPtr hkey = IntPtr.Zero;
 
             try
             {
@@ -44,14 +47,18 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                 uint size = 1024;
                 StringBuilder keyBuffer = new StringBuilder(1024);
 
-                RegQueryValueEx(hkey, inPropertyName, 0, ref type, keyBuffer, ref size);
+                int queryResult = RegQueryValueEx(hkey, inPropertyName, 0, ref type, keyBuffer, ref size);
+                if (queryResult != 0)
+                {
+                    return null;
+                }
 
                 string keyValue = keyBuffer.ToString();
                 return keyValue;
             }
             finally
             {
-                if (hkey != 0)
+                if (hkey != IntPtr.Zero)
                 {
                     RegCloseKey(hkey);
                 }
