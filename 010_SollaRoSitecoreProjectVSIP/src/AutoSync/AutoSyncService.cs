@@ -83,7 +83,10 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                 if (_autoSyncWorker == null)
                     StartAutoSyncWorker();
                 else
+                {
+                    _shutdownAutoSync = false;
                     _abortCurrentUpdate = true;
+                }
             }
         }
 
@@ -178,7 +181,10 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                         if (String.IsNullOrEmpty(project.SitecoreWebUrl) || !project.InstallSitecoreConnector)
                         {
                             ExtensibilitySupport.WriteMessageToOutputWindow(String.Format(Resources.AutosyncDisabledNoSitecoreWebUrl, project.Caption));
-                            _autoSyncProjects.Remove(project);
+                            lock (_autoSyncListLock)
+                            {
+                                _autoSyncProjects.Remove(project);
+                            }
                             continue;
                         }
 
@@ -186,12 +192,22 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                         {
                             bool doFullDeleteCheck = false;
 
-                            if (!_isSitecore9.ContainsKey(project))
+                            bool isKnownVersion;
+                            lock (_autoSyncListLock)
+                            {
+                                isKnownVersion = _isSitecore9.ContainsKey(project);
+                            }
+                            if (!isKnownVersion)
                             {
                                 try
                                 {
                                     var client = Support.GetTdsServiceSoapClient(project, true);
-                                    _isSitecore9.Add(project, client.IsSitecoreVersionOrHigher(11, 0, 0, 0));
+                                    // The connector compares the Sitecore.Kernel file version: 11.x is Sitecore 9.0.
+                                    bool isVersion9 = client.IsSitecoreVersionOrHigher(11, 0, 0, 0);
+                                    lock (_autoSyncListLock)
+                                    {
+                                        _isSitecore9[project] = isVersion9;
+                                    }
                                 }
                                 catch (EndpointNotFoundException)
                                 {
@@ -208,7 +224,12 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                                     // ignore other exceptions when attempting to determine if the version is sitecore9 or not.
                                 }
                             }
-                            if (_isSitecore9.ContainsKey(project) && _isSitecore9[project])
+                            bool isSitecore9 = false;
+                            lock (_autoSyncListLock)
+                            {
+                                _isSitecore9.TryGetValue(project, out isSitecore9);
+                            }
+                            if (isSitecore9)
                             {
                                 if (!_lastDebuggingRun.ContainsKey(project))
                                     _lastDebuggingRun.Add(project, DateTime.Now);
@@ -247,13 +268,19 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                         {
                             ExtensibilitySupport.WriteMessageToOutputWindow(Resources.ExceptionAutoSyncWorkerDisabledForProject, project.Caption, aex.Message, aex.GetType().Name);
                             string sitecoreWebUrl = project.SitecoreWebUrl;
-                            _autoSyncProjects.Where(p => p.SitecoreWebUrl == sitecoreWebUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+                            lock (_autoSyncListLock)
+                            {
+                                _autoSyncProjects.Where(p => p.SitecoreWebUrl == sitecoreWebUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+                            }
                             break;
                         }
                         catch (Exception ex)
                         {
                             ExtensibilitySupport.WriteMessageToOutputWindow(Resources.ExceptionAutoSyncWorkerDisabledForProject, project.Caption, ex.Message, ex.GetType().Name);
-                            _autoSyncProjects.Remove(project);
+                            lock (_autoSyncListLock)
+                            {
+                                _autoSyncProjects.Remove(project);
+                            }
                             break;
                         }
                     }
@@ -264,6 +291,12 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                         projectsToSync = new List<SitecoreProjectNode>(_autoSyncProjects);
                     }
                 }
+                lock (_autoSyncListLock)
+                {
+                    _autoSyncWorker = null;
+                    if (!_shutdownAutoSync && UserSettings.Default.AutoSyncEnabled && _autoSyncProjects.Any())
+                        StartAutoSyncWorker();
+                }
             }
             catch (Exception ex)
             {
@@ -272,7 +305,11 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
             }
             finally
             {
-                _autoSyncWorker = null;
+                lock (_autoSyncListLock)
+                {
+                    if (_autoSyncWorker == System.Threading.Thread.CurrentThread)
+                        _autoSyncWorker = null;
+                }
             }
         }
 
@@ -557,7 +594,10 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
             catch (Exception)
             {
                 string sitecoreWebUrl = project.SitecoreWebUrl;
-                _autoSyncProjects.Where(p => p.SitecoreWebUrl == sitecoreWebUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+                lock (_autoSyncListLock)
+                {
+                    _autoSyncProjects.Where(p => p.SitecoreWebUrl == sitecoreWebUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+                }
                 throw;
             }
             client.Endpoint.Binding.OpenTimeout = new TimeSpan(0, 0, 5);
