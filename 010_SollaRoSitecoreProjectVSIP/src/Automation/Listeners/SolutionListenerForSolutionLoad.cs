@@ -139,8 +139,10 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                     // This runs regardless of the attributes check or the user's answer to it.
                     if (GitTools.ShowMergeToolConfigurationDialog(solutionFile))
                     {
-                        var gitDialog = new GitMergeToolConfig(solutionFile);
-                        gitDialog.ShowDialog(ExtensibilitySupport.GetVisualStudioWindow());
+                        using (var gitDialog = new GitMergeToolConfig(solutionFile))
+                        {
+                            gitDialog.ShowDialog(ExtensibilitySupport.GetVisualStudioWindow());
+                        }
                     }
                 }
             }
