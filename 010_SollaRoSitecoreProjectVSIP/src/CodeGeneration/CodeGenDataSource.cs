@@ -78,7 +78,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 
             var templates = new List<SitecoreTemplate>();
 
-            using (FileStream stream = new FileStream(filename,FileMode.Open))
+            using (FileStream stream = new FileStream(filename,FileMode.Open,FileAccess.Read))
             {
                 BinaryFormatter formatter = new BinaryFormatter();
                 formatter.Binder = new CodeGenSerializationBinder();
