@@ -30,18 +30,27 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                         else
                         {
                             var type = Type.GetType(typeName);
-                            _internalTypeCache[typeName] = type;
-                            return type;
+                            if (type != null && type.Assembly.FullName.Contains("SollaRo.SitecoreProject"))
+                            {
+                                _internalTypeCache[typeName] = type;
+                                return type;
+                            }
                         }
                     }
                 }
                 catch (Exception ex)
                 {
                     ExtensibilitySupport.WriteMessageToOutputWindow("Warning: Code Generaion can't bind type {0}. Reason is {1}", typeName, ex.Message);
+                    throw new SerializationException(string.Format("Type {0} from assembly {1} can't be bound.", typeName, assemblyName), ex);
+                }
+
+                // The models also hold the runtime's own types (Guid, string, int?), which bind as they always did.
+                if (assemblyName.StartsWith("mscorlib,", StringComparison.Ordinal))
+                {
                     return null;
                 }
 
-                return null;
+                throw new SerializationException(string.Format("Type {0} from assembly {1} is not allowed.", typeName, assemblyName));
             }
         }
     }
