@@ -150,10 +150,11 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                     {
                         sb.AppendFormat("{0} at line {1} column {2}:\r\n\r\n", err.Message, err.Line, err.Column);
 
-                        if (err.Line.Value >= lines.Length)
-                            err.Line = lines.Length - 1;
+                        int lineIndex = err.Line.Value - 1;
+                        if (lineIndex >= lines.Length)
+                            lineIndex = lines.Length - 1;
 
-                        for (int i = (int)Math.Max(0, err.Line.Value - 4); i != err.Line; i++)
+                        for (int i = (int)Math.Max(0, lineIndex - 4); i < lineIndex; i++)
                         {
                             sb.Append(lines[i]);
                             sb.Append("\r\n");
@@ -161,14 +162,14 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 
                         sb.Append("\r\n");
                         sb.Append("--==> ");
-                        sb.Append(lines[err.Line.Value]);
+                        sb.Append(lines[lineIndex]);
                         sb.Append("\r\n");
 
                         sb.Append("\r\n");
 
                         // Print the following lines
-                        var nextLines = (int)Math.Min(err.Line.Value + 5, lines.Length);
-                        for (int i = err.Line.Value + 1; i < nextLines; i++)
+                        var nextLines = (int)Math.Min(lineIndex + 5, lines.Length);
+                        for (int i = lineIndex + 1; i < nextLines; i++)
                         {
                             sb.Append(lines[i]);
                             sb.Append("\r\n");
@@ -221,6 +222,8 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
             session["Model"] = projectHeader;
             session["DefaultNamespace"] = defaultNamespace;
 
+            // track last used template for callback
+            CurrentTemplate = settings.GlobalTemplateFullName;
             var content = File.ReadAllText(settings.GlobalTemplateFullName);
 
             string generatedTemplate =
