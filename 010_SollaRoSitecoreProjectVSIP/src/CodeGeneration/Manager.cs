@@ -418,7 +418,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                 foreach(var templateItem in referencedProject.Cache.SitecoreCache.GetTemplateItemNodes())
                 {
                     var templateCache = referencedProject.Cache.SitecoreCache.GetCacheEntry(templateItem);
-                    if (!(result.ContainsKey(templateCache.Id)) && !baseTemplates.Any(x => x.Value.SitecoreID == templateCache.Id && x.Value.SitecoreItemFilePath == templateItem.ItemFilePath && x.Value.Action == Actions.Delete))
+                    if (templateCache != null && !(result.ContainsKey(templateCache.Id)) && !baseTemplates.Any(x => x.Value.SitecoreID == templateCache.Id && x.Value.SitecoreItemFilePath == templateItem.ItemFilePath && x.Value.Action == Actions.Delete))
                     {
                         result.AddItemReference(templateCache.Id, templateItem.ItemFilePath, true, true);
                         result.Metadata.Add(templateCache.Id, new ActionableNode(templateItem, Actions.ReferencedItem));
@@ -583,7 +583,12 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                             Support.DispatchToUIThread(() => RegenerateAllChangedFiles(projectsToRegenerateCopy[0]));
                             projectsToRegenerateCopy.RemoveAt(0);
                         }
-                        _regenerateCodeThread = null;
+                        lock (_regenerateCodeLock)
+                        {
+                            if (_projectsToRegenerate.Any())
+                                continue;
+                            _regenerateCodeThread = null;
+                        }
                         break;
                     }
                     else
@@ -596,6 +601,10 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
             {
                 ExtensibilitySupport.WriteMessageToOutputWindow("Error regenerating code after project reload.");
                 ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+                lock (_regenerateCodeLock)
+                {
+                    _regenerateCodeThread = null;
+                }
             }
         }
 
