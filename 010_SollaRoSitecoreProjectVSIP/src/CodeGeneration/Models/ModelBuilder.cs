@@ -44,7 +44,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
       var metadata = sitecoreDataSource.Metadata[templateItem.ID];
       template.Data = metadata != null ? metadata.CodeGenData : "";
       template.Namespace = metadata != null ? metadata.CodeGenNamespace : "";
-      template.ReferencedItem = metadata.Action == Actions.ReferencedItem;
+      template.ReferencedItem = metadata != null && metadata.Action == Actions.ReferencedItem;
 
       if( template.ReferencedItem )
       {
@@ -85,7 +85,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
               Type = field.Fields["Type"] ?? "",
               Data = fieldMetadata != null ? fieldMetadata.CodeGenData : "",
               Path = referencedItem != null ? referencedItem.Path : "",
-              ReferencedItem = fieldMetadata.Action == Actions.ReferencedItem
+              ReferencedItem = fieldMetadata != null && fieldMetadata.Action == Actions.ReferencedItem
             };
             ApplySitecoreFields( sitecoreField, referencedItem, fieldsForCodeGen );
             template.Fields.Add( sitecoreField );
@@ -98,7 +98,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
         if( !templateStack.Contains( baseTemplateId ) )
         {
           templateStack.Push( baseTemplateId );
-          if( _builtTemplateCache.ContainsKey( baseTemplateId ) )
+          if( _builtTemplateCache.ContainsKey( baseTemplateId ) && _builtTemplateCache[baseTemplateId] is SitecoreTemplate )
           {
             template.BaseTemplates.Add( _builtTemplateCache[baseTemplateId] as SitecoreTemplate );
           }
