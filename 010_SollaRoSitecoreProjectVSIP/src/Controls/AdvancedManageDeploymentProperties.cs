@@ -294,28 +294,29 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
         }
       }
 
-      e.Bounds.Offset(0, 1);
+      Rectangle bounds = e.Bounds;
+      bounds.Offset(0, 1);
 
       if (item.IsDifferentThanParent || item.Parent == null)
       {
         if (e.ColumnIndex == 1)
         {
-          TextRenderer.DrawText(e.Graphics, GetItemDeploymentRenderText(item.SitecoreItemNode.ItemDeployment), this.DeploymentProperties.Font, e.Bounds, textColor, backColor);
+          TextRenderer.DrawText(e.Graphics, GetItemDeploymentRenderText(item.SitecoreItemNode.ItemDeployment), this.DeploymentProperties.Font, bounds, textColor, backColor);
         }
         else if (e.ColumnIndex == 2)
         {
-          TextRenderer.DrawText(e.Graphics, GetChildSyncRenderText(item.SitecoreItemNode.ChildItemSynchronization), this.DeploymentProperties.Font, e.Bounds, textColor, backColor);
+          TextRenderer.DrawText(e.Graphics, GetChildSyncRenderText(item.SitecoreItemNode.ChildItemSynchronization), this.DeploymentProperties.Font, bounds, textColor, backColor);
         }
         else if (e.ColumnIndex == 3)
         {
-          TextRenderer.DrawText(e.Graphics, item.SitecoreItemNode.ExcludeItemFrom, this.DeploymentProperties.Font, e.Bounds, textColor, backColor, TextFormatFlags.EndEllipsis);
+          TextRenderer.DrawText(e.Graphics, item.SitecoreItemNode.ExcludeItemFrom, this.DeploymentProperties.Font, bounds, textColor, backColor, TextFormatFlags.EndEllipsis);
         }
       }
       else
       {
         if (e.ColumnIndex == 2)
         {
-          TextRenderer.DrawText(e.Graphics, Resources.SameAsParent, this.DeploymentProperties.Font, e.Bounds, textColor, backColor);
+          TextRenderer.DrawText(e.Graphics, Resources.SameAsParent, this.DeploymentProperties.Font, bounds, textColor, backColor);
         }
       }
     }
@@ -906,10 +907,13 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
         {
           _loadingItemEditPane = false;
         }
-        string newExcludeConfigs = String.Join("|", ExcludeFromConfiguration.CheckedItems.Cast<string>().Select(s => s).ToArray());
-
         PerformOperationOnSelectedItems((currentItem) =>
           {
+            string[] itemConfigs = currentItem.SitecoreItemNode.ExcludeItemFrom.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            string newExcludeConfigs = String.Join("|", Enumerable.Range(0, ExcludeFromConfiguration.Items.Count)
+              .Where(i => ExcludeFromConfiguration.GetItemCheckState(i) == CheckState.Checked
+                || (ExcludeFromConfiguration.GetItemCheckState(i) == CheckState.Indeterminate && itemConfigs.Contains(ExcludeFromConfiguration.Items[i] as string)))
+              .Select(i => ExcludeFromConfiguration.Items[i] as string).ToArray());
             if (currentItem.SitecoreItemNode.ExcludeItemFrom != newExcludeConfigs)
             {
               currentItem.SitecoreItemNode.ExcludeItemFrom = newExcludeConfigs;
