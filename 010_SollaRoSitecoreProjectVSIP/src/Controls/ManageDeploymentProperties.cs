@@ -59,6 +59,8 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         public void SetProject(SitecoreProjectNode projectRoot, SitecoreItemNode startingNode)
         {
+            if (_projectRoot != null)
+                _projectRoot.GlobalSolutionEvents.ActiveConfigurationChanged -= GlobalPropetyHandler_ActiveConfigurationChanged;
             _projectRoot = projectRoot;
             _startingNode = startingNode;
 
@@ -283,7 +285,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 if (e.ColumnIndex == 4)
                 {
                     text = e.SubItem.Text;
-                    e.Graphics.DrawImageUnscaled(Images.Images[0], rect.Left + (int)(FIELD_LEVEL_DEPLOY_BUTTON_OFFSET * DpiScaleing), rect.Top);
+                    Images.Draw(e.Graphics, rect.Left + (int)(FIELD_LEVEL_DEPLOY_BUTTON_OFFSET * DpiScaleing), rect.Top, 0);
                 }
 
                 if (e.Item.Checked)
@@ -404,7 +406,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                     {
                         SitecoreItemNode currentNode = null;
                         System.Windows.Forms.ListViewItem nextItem = DeploymentProperties.Items.Count > focusedItem.Index + 1 ? DeploymentProperties.Items[focusedItem.Index + 1] : null;
-                        System.Windows.Forms.ListViewItem previousItem = focusedItem.Index > 1 ? DeploymentProperties.Items[focusedItem.Index - 1] : null;
+                        System.Windows.Forms.ListViewItem previousItem = focusedItem.Index > 0 ? DeploymentProperties.Items[focusedItem.Index - 1] : null;
                         if (nextItem != null && nextItem.Selected == true && nextItem.Tag is SitecoreItemNode)
                             currentNode = nextItem.Tag as SitecoreItemNode;
                         else if (previousItem != null && previousItem.Selected == true && previousItem.Tag is SitecoreItemNode)
@@ -432,21 +434,23 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             {
                 SitecoreItemNode currentNode = focusedItem.Tag as SitecoreItemNode;
 
-                int fieldLevelDeploy = ItemName.Width + ChildSyncOptions.Width + DeployOptions.Width + CurrentConfig.Width + FIELD_LEVEL_DEPLOY_BUTTON_OFFSET;
+                int fieldLevelDeploy = ItemName.Width + ChildSyncOptions.Width + DeployOptions.Width + CurrentConfig.Width + (int)(FIELD_LEVEL_DEPLOY_BUTTON_OFFSET * DpiScaleing);
 
                 if (e.X >= fieldLevelDeploy && e.X <= fieldLevelDeploy + 16)
                 {
-                    Dialogs.EditFieldLevelDeployment dialog = new Dialogs.EditFieldLevelDeployment(_projectRoot, currentNode);
-                    if (dialog.ShowDialog() == DialogResult.OK)
+                    using (Dialogs.EditFieldLevelDeployment dialog = new Dialogs.EditFieldLevelDeployment(_projectRoot, currentNode))
                     {
-                        currentNode.DeployAlwaysFields = dialog.CheckedFields;
-                        Utils.ExtensibilitySupport.AutosaveProjectFile(_projectRoot);
-                        if (currentNode.DeployAlwaysFields.Any())
-                            focusedItem.SubItems[4].Text = Resources.DPM_HasFields;
-                        else
-                            focusedItem.SubItems[4].Text = "";
+                        if (dialog.ShowDialog() == DialogResult.OK)
+                        {
+                            currentNode.DeployAlwaysFields = dialog.CheckedFields;
+                            Utils.ExtensibilitySupport.AutosaveProjectFile(_projectRoot);
+                            if (currentNode.DeployAlwaysFields.Any())
+                                focusedItem.SubItems[4].Text = Resources.DPM_HasFields;
+                            else
+                                focusedItem.SubItems[4].Text = "";
 
-                        _invalidatedItems.Remove(focusedItem);
+                            _invalidatedItems.Remove(focusedItem);
+                        }
                     }
 
                     return;
@@ -714,9 +718,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         private void RefreshChildrenExcludes(SitecoreItemNode currentNode)
         {
-            for (SitecoreItemNode currentChild = currentNode.FirstChild as SitecoreItemNode; currentChild != null; currentChild = currentChild.NextSibling as SitecoreItemNode)
+            for (HierarchyNode childNode = currentNode.FirstChild; childNode != null; childNode = childNode.NextSibling)
             {
-                if (currentChild.IsNonMemberItem == false)
+                SitecoreItemNode currentChild = childNode as SitecoreItemNode;
+                if (currentChild != null && currentChild.IsNonMemberItem == false)
                 {
                     ListViewItem listViewItem = FindListViewItem(currentChild);
                     listViewItem.SubItems[1].Text = "|" + currentChild.ExcludeItemFrom + "|";
@@ -740,7 +745,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         private void DeploymentProperties_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Shift)
+            if (e.KeyCode == Keys.ShiftKey)
             {
                 _firstShift = true;
                 // handle the case where we ctrl-selected items to start.
@@ -806,7 +811,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         private void DeploymentProperties_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Shift)
+            if (e.KeyCode == Keys.ShiftKey)
             {
                 _firstShift = false;
             }
@@ -814,6 +819,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && _projectRoot != null)
+            {
+                _projectRoot.GlobalSolutionEvents.ActiveConfigurationChanged -= GlobalPropetyHandler_ActiveConfigurationChanged;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
