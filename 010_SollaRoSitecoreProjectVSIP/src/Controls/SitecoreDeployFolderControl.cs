@@ -64,14 +64,15 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         private void BrowseForFolder_Click(object sender, EventArgs e)
         {
-            FolderBrowserDialog path = new FolderBrowserDialog()
+            using (FolderBrowserDialog path = new FolderBrowserDialog()
             {
                 Description = "Please select the folder you wish to deploy the sitecore files to.",
-            };
-
-            if (path.ShowDialog() == DialogResult.OK)
+            })
             {
-                SitecoreDeployFolder.Text = path.SelectedPath;
+                if (path.ShowDialog() == DialogResult.OK)
+                {
+                    SitecoreDeployFolder.Text = path.SelectedPath;
+                }
             }
         }
 
@@ -137,6 +138,14 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             _validationThread.DoWork += (sender, args) => { args.Result = doFilesExist(path); };
             _validationThread.RunWorkerCompleted += (sender, args) =>
             {
+                if (args.Error != null)
+                {
+                    if (path == SitecoreDeployFolder.Text)
+                    {
+                        configureMessages(false);
+                    }
+                    return;
+                }
                 if (args.Result != null)
                 {
                     if ((args.Result is Tuple<string, bool>) && (!args.Cancelled))
