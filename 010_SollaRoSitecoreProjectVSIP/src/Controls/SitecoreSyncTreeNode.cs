@@ -225,7 +225,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             _caption = path.Substring(path.LastIndexOf("/") + 1);
             if (_caption.EndsWith(_project.GetSerializationFileExtension()))
             {
-                _caption = _caption.Substring(0, _caption.IndexOf("."));
+                _caption = _caption.Substring(0, _caption.Length - _project.GetSerializationFileExtension().Length);
             }
             Text = _caption;
 
@@ -337,7 +337,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 Rectangle bounds = new Rectangle(
                     widthBounds.Left + widthBounds.Height + 2,
                     widthBounds.Top,
-                    statusBounds.Left,
+                    statusBounds.Left - (widthBounds.Left + widthBounds.Height + 2),
                     widthBounds.Height
                     );
                 if (Excluded)
@@ -562,6 +562,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                         ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.WarningDuplicatesFoundSyncWindow, _sitecorePath));
                         SyncStatus = SyncStatuses.Duplicate;
                         remoteItemEncoded = null;
+                        ReleaseChildEvents(this.Nodes);
                         this.Nodes.Clear();
                         return;
                     }
@@ -630,6 +631,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 else
                 {
                     Remove();
+                    return;
                 }
             }
 
@@ -1153,7 +1155,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                             // Remember that this node is being reparented.
                             newNodes.Add(newSitecoreNode);
                             if (node.SitecoreItem != null)
+                            {
                                 node.MergeSitecoreChildren(client, newNodes, newSitecoreNode, node.LocalItem.ID);
+                                continue;
+                            }
                         }
                         if (newSitecoreNode != null)
                             node.MergeSitecoreChildren(client, newNodes, newSitecoreNode, null);
@@ -1314,7 +1319,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 throw new SitecoreSyncException(Resources.InvalidServiceReference);
 
             // Recurse first
-            foreach (SitecoreSyncTreeNode node in Nodes)
+            foreach (SitecoreSyncTreeNode node in Nodes.Cast<SitecoreSyncTreeNode>().ToList())
             {
                 if (node != null)
                 {
@@ -1429,6 +1434,15 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
         {
             ReleaseEvents();
             base.Remove();
+        }
+
+        private static void ReleaseChildEvents(TreeNodeCollection nodes)
+        {
+            foreach (SitecoreSyncTreeNode child in nodes)
+            {
+                ReleaseChildEvents(child.Nodes);
+                child.ReleaseEvents();
+            }
         }
 
         public void ReloadLocalItem()
