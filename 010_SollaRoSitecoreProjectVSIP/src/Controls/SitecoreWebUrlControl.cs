@@ -83,7 +83,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             {
                 url = url.Replace('\\', '/');
 
-                if ((!url.StartsWith("http://")) & (!url.StartsWith("https://")))
+                if ((!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase)) & (!url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
                 {
                     url = "http://" + url;
                 }
