@@ -253,7 +253,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 						foreach (var siblingItem in syncHistoryItemList.GetSyncHistoryItems())
 						{
 							var siblingParsedItems = (ParsedItemPair)siblingItem.Tag;
-							if (!ReferenceEquals(siblingParsedItems, parsedItems) && siblingParsedItems.SitecorePath.StartsWith(parsedItems.SitecorePath, StringComparison.InvariantCultureIgnoreCase))
+							if (!ReferenceEquals(siblingParsedItems, parsedItems) && siblingParsedItems.SitecorePath.StartsWith(parsedItems.SitecorePath.TrimEnd('/') + "/", StringComparison.InvariantCultureIgnoreCase))
 							{
 								purgedItems.Add(siblingItem);
 								parsedItems.Project.Cache.KnownItemCache.RemoveItemFromKnownCache(siblingParsedItems.ItemId);
