@@ -143,6 +143,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 					Support.ClearConnectorVersionCache();
 					Support.ShowInvalidSitecoreAccessGuid(_project);
 				}
+				else
+				{
+					throw;
+				}
 			}
 		}
 
@@ -493,6 +497,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 							break;
 						case SyncActions.RemoveFromProject:
 							DoRemoveFromProject(client, parsedRole);
+							itemsToRemove.Add(item);
 							break;
 						case SyncActions.RemoveFromSitecore:
 							DoRemoveRoleFromSitecore(client, parsedRole);
@@ -556,7 +561,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			{
 				SitecoreRolesFolderNode folderNode = null;
 				var roleDomain = Support.GetSitecoreRoleDomainName(parsedRole.RoleName);
-				foreach (SitecoreRolesFolderNode node in _project.SitecoreRolesFolder.GetChildNodes())
+				foreach (SitecoreRolesFolderNode node in _project.SitecoreRolesFolder.GetChildNodes().OfType<SitecoreRolesFolderNode>())
 				{
 					if (node.Caption.Equals(roleDomain, StringComparison.InvariantCultureIgnoreCase))
 					{
