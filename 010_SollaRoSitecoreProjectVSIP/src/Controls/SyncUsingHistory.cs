@@ -183,7 +183,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			if (!this._projects.Any())
 				return;
 
-			if (!this._projects.Any(p => !string.IsNullOrEmpty(p.SitecoreWebUrl)))
+			if (this._projects.Any(p => string.IsNullOrEmpty(p.SitecoreWebUrl)))
 			{
 				var missingProjects = string.Join(", ", this._projects.Where(p => string.IsNullOrEmpty(p.SitecoreWebUrl)).Select(p => p.Caption));
 				Support.ShowWarningMessage(string.Format(Resources.PleaseSetTheSitecoreUrl, missingProjects), MessageBoxButtons.OK);
@@ -371,7 +371,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 				}));
 				foreach (var project in this._projects.Where(p => p.InstallSitecoreConnector && !string.IsNullOrEmpty(p.SitecoreAccessGuid)))
 				{
-					if (this._parsedItems.ContainsKey(new ParsedItemKey() { ItemId = historyItem.ID, ProjectId = project.ProjectIDGuid }))
+					if ((bool)this.Invoke(new Func<bool>(() => this._parsedItems.ContainsKey(new ParsedItemKey() { ItemId = historyItem.ID, ProjectId = project.ProjectIDGuid }))))
 						continue;
 					var pi = ParseSitecoreItems(client, project, historyItem);
 					if (pi == null)
@@ -384,7 +384,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 						var childItems = SollaRo.SitecoreProject.VSIP.AutoSync.AutoSyncService.FindChildItemsInSitecore(client, pi.ItemId, project, ChildItemSynchronizationOptions.KeepAllChildrenSynchronized);
 						foreach (var childItem in childItems)
 						{
-							if (this._parsedItems.ContainsKey(new ParsedItemKey() { ItemId = childItem.ItemId, ProjectId = project.ProjectIDGuid }))
+							if ((bool)this.Invoke(new Func<bool>(() => this._parsedItems.ContainsKey(new ParsedItemKey() { ItemId = childItem.ItemId, ProjectId = project.ProjectIDGuid }))))
 								continue;
 							childItem.HistoryDate = pi.HistoryDate.AddMilliseconds(childItem.SitecorePath.Length);
 							childItem.SyncAction = SitecoreSyncTreeNode.SyncActions.NoAction;
@@ -398,12 +398,18 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
 		private void ProcessParsedItemPair(int clientWidth, SitecoreProjectNode project, ParsedItemPair parsedItem)
 		{
-			if (this.IsChildOfRenamedItem(parsedItem))
-				return;
+			var isChildOfRenamedItem = (bool)this.Invoke(new Func<bool>(() =>
+			{
+				if (this.IsChildOfRenamedItem(parsedItem))
+					return true;
 
-			if (parsedItem.SyncStatus == SitecoreSyncTreeNode.SyncStatuses.Moved || parsedItem.SyncStatus == SitecoreSyncTreeNode.SyncStatuses.MoveRename || parsedItem.SyncStatus == SitecoreSyncTreeNode.SyncStatuses.Renamed)
-				this.RemoveEntriesForChildItems(parsedItem);
-			this._parsedItems.Add(new ParsedItemKey() { ItemId = parsedItem.ItemId, ProjectId = project.ProjectIDGuid }, parsedItem);
+				if (parsedItem.SyncStatus == SitecoreSyncTreeNode.SyncStatuses.Moved || parsedItem.SyncStatus == SitecoreSyncTreeNode.SyncStatuses.MoveRename || parsedItem.SyncStatus == SitecoreSyncTreeNode.SyncStatuses.Renamed)
+					this.RemoveEntriesForChildItems(parsedItem);
+				this._parsedItems.Add(new ParsedItemKey() { ItemId = parsedItem.ItemId, ProjectId = project.ProjectIDGuid }, parsedItem);
+				return false;
+			}));
+			if (isChildOfRenamedItem)
+				return;
 			ExtensibilitySupport.WriteMessageToOutputWindow("Found: {0}, {1}, {2}", parsedItem.HistoryDate.ToString("yyyy-MM-dd hh:mm:ss tt"), parsedItem.SitecorePath, parsedItem.SyncStatus);
 			this.Invoke(new Action(() =>
 																						{
@@ -563,7 +569,11 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			if (itemNode != null && File.Exists(itemNode.ItemFilePath))
 				localItem = Factory.GetItem(File.ReadAllText(itemNode.ItemFilePath));
 
-			if (localItem == null)
+			if (syncStatus == SitecoreSyncTreeNode.SyncStatuses.Duplicate)
+			{
+				// keep the status reported by the server
+			}
+			else if (localItem == null)
 			{
 				if (sitecoreItem == null)
 					return null;
