@@ -82,6 +82,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
         private int _syncProgressMax;
         private string _currentSyncNode;
         private bool _abortSync;
+        private System.Threading.Thread _syncWorker;
         private List<SitecoreSyncTreeNode> _currentNodesToSync = new List<SitecoreSyncTreeNode>();
 
         public SyncWithSitecore()
@@ -120,6 +121,16 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 components.Dispose();
             }
 
+            if (disposing)
+            {
+                foreach (var p in _monitoredProjects)
+                {
+                    p.GlobalSolutionEvents.ActiveConfigurationChanged -= GlobalPropetyHandler_ActiveConfigurationChanged;
+                }
+
+                _monitoredProjects.Clear();
+            }
+
             ItalicTreeNodeFont.Dispose();
             base.Dispose(disposing);
         }
@@ -132,12 +143,23 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             }
         }
 
+        private List<SitecoreSyncTreeNode> SnapshotSyncNodes()
+        {
+            lock (_syncNodes)
+            {
+                return _syncNodes.Values.ToList();
+            }
+        }
+
         internal void ClearSyncControls()
         {
             ItemCounts.Text = "";
             SyncItemTree.Nodes.Clear();
-            ReleaseEventsOnNodes(_syncNodes);
-            _syncNodes.Clear();
+            lock (_syncNodes)
+            {
+                ReleaseEventsOnNodes(_syncNodes);
+                _syncNodes.Clear();
+            }
             SitecoreDifferences.Items.Clear();
         }
 
@@ -178,6 +200,12 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         internal void BeginSitecoreSync(IEnumerable<SitecoreProjectNode> projects, TdsServiceSoapClient client, bool syncChildren)
         {
+            if (_syncWorker != null && _syncWorker.IsAlive)
+            {
+                _abortSync = true;
+                _syncWorker.Join();
+            }
+
             SetLightningModeButtonState();
             _syncChildren = syncChildren;
 
@@ -210,8 +238,8 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 SyncItemTree.Nodes.Remove(node);
             }
 
-            var worker = new System.Threading.Thread(SyncThread);
-            worker.Start();
+            _syncWorker = new System.Threading.Thread(SyncThread);
+            _syncWorker.Start();
 
             Cancel.Visible = true;
             SyncStatusTimer.Enabled = true;
@@ -705,6 +733,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                         Support.ClearConnectorVersionCache();
                         throw new UnauthorizedAccessException();
                     }
+
+                    // An item that is only in the project has no children in Sitecore.
+                    if (!exception.Message.Contains("not found"))
+                        throw;
                 }
             }
 
@@ -736,7 +768,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 {
                     Support.ClearConnectorVersionCache();
                     var faultDetails = faultException.CreateMessageFault();
-                    throw new SitecoreSyncException(string.Format(Resources.ExceptionDoingUpdatesToSitecore, node.SitecorePath, string.IsNullOrEmpty(faultDetails.Actor) ? faultException.Message : faultDetails.Actor), faultException);
+                    throw new SitecoreSyncException(string.Format(Resources.ExceptionDoingUpdatesToSitecore, child.SitecorePath, string.IsNullOrEmpty(faultDetails.Actor) ? faultException.Message : faultDetails.Actor), faultException);
                 }
                 catch (Exception exception)
                 {
@@ -756,10 +788,13 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                     sitecoreChild.StatusSize = _statusSize;
                     node.Nodes.Add(sitecoreChild);
 
-                    if (!_syncNodes.ContainsKey(project.ProjectIDGuid + path.ToLower()))
+                    lock (_syncNodes)
                     {
-                        _syncNodes.Add(project.ProjectIDGuid + path.ToLower(), sitecoreChild);
-                        // This can happen when trying to sync a Sitecore Item that has been renamed.
+                        if (!_syncNodes.ContainsKey(project.ProjectIDGuid + path.ToLower()))
+                        {
+                            _syncNodes.Add(project.ProjectIDGuid + path.ToLower(), sitecoreChild);
+                            // This can happen when trying to sync a Sitecore Item that has been renamed.
+                        }
                     }
 
                     SyncSitecoreNode(project, sitecoreChild, client);
@@ -923,10 +958,15 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                     Support.ShowInvalidSitecoreAccessGuid(_projects.First());
                 }
 
-                if (faultException.Message.Contains("Invalid Access Guid"))
+                else if (faultException.Message.Contains("Invalid Access Guid"))
                 {
                     Support.ClearConnectorVersionCache();
                     Support.ShowInvalidSitecoreAccessGuid(_projects.First());
+                }
+                else
+                {
+                    Support.ShowMessage(faultException.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ExtensibilitySupport.WriteExceptionToOutputWindow(faultException);
                 }
             }
             catch (PathException pathException)
@@ -1294,15 +1334,17 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             RemoveNodesChosenForSync(nodesToSync, effectedItems);
             if (effectedItems.Any())
             {
-                var fieldUseDisplay = new ItemsEffectedByFieldDelete
+                using (var fieldUseDisplay = new ItemsEffectedByFieldDelete
                 {
                     Parent = Parent,
                     Project = project,
-                };
-                fieldUseDisplay.PopulateList(effectedItems);
-                if (fieldUseDisplay.ShowDialog(((WindowPane)OwnerWindow).Window) == DialogResult.OK)
+                })
                 {
-                    effectedItems = fieldUseDisplay.GetSelectedItems();
+                    fieldUseDisplay.PopulateList(effectedItems);
+                    if (fieldUseDisplay.ShowDialog(((WindowPane)OwnerWindow).Window) == DialogResult.OK)
+                    {
+                        effectedItems = fieldUseDisplay.GetSelectedItems();
+                    }
                 }
             }
 
@@ -1480,8 +1522,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             if (_statusSize < 0)
             {
                 // Need to find out how long the Statuses are
-                var g = CreateGraphics();
-                _statusSize = (int)SitecoreSyncTreeNode.StatusText.Select(x => g.MeasureString(x.Value, SyncItemTree.Font).Width).Max();
+                using (var g = CreateGraphics())
+                {
+                    _statusSize = (int)SitecoreSyncTreeNode.StatusText.Select(x => g.MeasureString(x.Value, SyncItemTree.Font).Width).Max();
+                }
                 _statusSize += 20;
             }
 
@@ -2053,8 +2097,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                     field2 = diff.Item.SitecoreItem.Fields.FirstOrDefault(x => x.Name == diff.Label && x.Language == diff.Language && x.Version == diff.Version);
                 }
 
-                var mergeDetails = new MergeFieldsDetail(diff.Item.SitecorePath, diff.Label, field == null ? string.Empty : field.Value, field2 == null ? string.Empty : field2.Value);
-                mergeDetails.ShowDialog();
+                using (var mergeDetails = new MergeFieldsDetail(diff.Item.SitecorePath, diff.Label, field == null ? string.Empty : field.Value, field2 == null ? string.Empty : field2.Value))
+                {
+                    mergeDetails.ShowDialog();
+                }
             };
 
             diffs.Add(key, diff);
@@ -2159,6 +2205,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
         {
             foreach (SitecoreSyncTreeNode node in treeNodes)
             {
+                node.Excluded = node.SitecoreItemNode != null && ("|" + node.SitecoreItemNode.ExcludeItemFrom + "|").Contains("|" + currentConfig);
                 UpdateExcludedStatus(node, currentConfig);
             }
         }
@@ -2167,7 +2214,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
         {
             foreach (SitecoreSyncTreeNode node in parent.Nodes)
             {
-                if (node.SitecoreItemNode != null && (node.SitecoreItemNode.ExcludeItemFrom + "|").Contains(currentConfig))
+                if (node.SitecoreItemNode != null && ("|" + node.SitecoreItemNode.ExcludeItemFrom + "|").Contains("|" + currentConfig))
                 {
                     node.Excluded = true;
                 }
@@ -2282,7 +2329,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         public void SetToWeb()
         {
-            foreach (SitecoreSyncTreeNode node in _syncNodes.Values)
+            foreach (SitecoreSyncTreeNode node in SnapshotSyncNodes())
             {
                 if (node.Checked && !node.Masked)
                 {
@@ -2316,7 +2363,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         public void SetFromWeb()
         {
-            foreach (SitecoreSyncTreeNode node in _syncNodes.Values)
+            foreach (SitecoreSyncTreeNode node in SnapshotSyncNodes())
             {
                 if (node.Checked && !node.Masked)
                 {
@@ -2354,7 +2401,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
         public void SetMerge()
         {
-            foreach (SitecoreSyncTreeNode node in _syncNodes.Values)
+            foreach (SitecoreSyncTreeNode node in SnapshotSyncNodes())
             {
                 if (node.Checked && !node.Masked)
                 {
