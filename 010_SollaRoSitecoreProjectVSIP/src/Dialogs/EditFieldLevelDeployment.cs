@@ -88,11 +88,17 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
 
         internal List<string> CheckedFields {
             get {
+                if (_templateListItem == null) {
+                    return _selectedItem.DeployAlwaysFields;
+                }
                 List<string> checkedFields = new List<string>();
                 if (_templateListItem.Checked) {
                     checkedFields.Add("!ITEM_TEMPLATE!");
                 }
                 foreach (ListViewItem listItem in this.TemplateFields.CheckedItems) {
+                    if (listItem == _templateListItem) {
+                        continue;
+                    }
                     checkedFields.Add(listItem.Text);
                 }
 
