@@ -34,8 +34,9 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
         }
 
         private void RefreshTimer_Tick(object sender, EventArgs e) {
-            this.GetItemProgress.Maximum = this._totalItems;
-            this.GetItemProgress.Value = this._itemsRetrieved;
+            int itemsRetrieved = this._itemsRetrieved;
+            this.GetItemProgress.Maximum = Math.Max(this._totalItems, itemsRetrieved);
+            this.GetItemProgress.Value = itemsRetrieved;
             this.CurrentItemPath.Text = this._currentItemPath;
 
             if (this._ex != null) {
@@ -123,6 +124,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
                             GetAllChildren = false,
                         };
                         
+                        this._totalItems++;
                         var additionalParentItems = GetItem(parentItem, createdNodes);
 
                         additionalRecursiveItems.AddRange(additionalParentItems);
@@ -141,6 +143,10 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
                 var matchedItem = children.FirstOrDefault(x => x.Name == itemName);
                 item.ChildItem = matchedItem;
             }
+            if (item.ChildItem == null) {
+                this._itemsRetrieved++;
+                return additionalRecursiveItems;
+            }
             if (!Support.CheckName(item.ChildItem.Name, _currentItemPath)) {
                 throw new NameException(string.Format(Resources.WarningIllegalCharacters, _currentItemPath));
             }
@@ -157,7 +163,10 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
 
             SitecoreItemNode newNode = Support.FindChildByCaption(parentProjectNode, item.ChildItem.Name) as SitecoreItemNode;
             if (newNode != null && newNode.IsNonMemberItem) {
-                newNode.Remove(false);
+                var nonMemberNode = newNode;
+                Support.DispatchToUIThread(() => {
+                    nonMemberNode.Remove(false);
+                });
                 newNode = null;
             } else if (newNode != null) {
                 createdNodes.Add(item.SitecorePath, newNode);
@@ -215,9 +224,9 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
             }
 
             if (item.GetAllChildren) {
+                var get = Support.GetTdsServiceSoapClient(_project, true); 
+                var children = get.GetChildren(_project.SitecoreDatabase, _sitecoreAccessGuid, item.SitecorePath);
                 Support.DispatchToUIThread(() => {
-                    var get = Support.GetTdsServiceSoapClient(_project, true); 
-                    var children = get.GetChildren(_project.SitecoreDatabase, _sitecoreAccessGuid, item.SitecorePath);
                     if (GetDuplicateItems(children, item.SitecorePath).Any()) {
                         if (_duplicateMessageDisplay) {
                             bool showMessage = true;
