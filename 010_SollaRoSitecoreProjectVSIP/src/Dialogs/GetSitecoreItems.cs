@@ -323,7 +323,9 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
                     var p2 = new PointF(textRect.Left + size.Width, lineY);
 
                     e.Graphics.DrawString($"{currentNode.Text}    {Resources.GetItemDuplicate}", tree.Font, foreBrush, textRect);
-                    e.Graphics.DrawLine(new Pen(foreBrush), p1, p2);
+                    using (var pen = new Pen(foreBrush)) {
+                        e.Graphics.DrawLine(pen, p1, p2);
+                    }
                 } else {
                     e.Graphics.DrawString(currentNode.Text, tree.Font, foreBrush, textRect);
                 }
@@ -331,7 +333,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
                 e.Graphics.FillRectangle(backBrush, rect);
                 e.Graphics.DrawString($"Exception {ex.Message}({ex.GetType().Name})", tree.Font, Brushes.Red, rect);
             } finally {
-                if (foreBrush != null && !currentNode.Selected && currentNode.ProjectNode != null && currentNode.ProjectNode.IsFileOnDisk(currentNode.ProjectNode.Url!)) {
+                if (foreBrush != null && (currentNode.IsDuplicate || (!currentNode.Selected && currentNode.ProjectNode != null && currentNode.ProjectNode.IsFileOnDisk(currentNode.ProjectNode.Url!)))) {
                     foreBrush.Dispose();
                 }
             }
@@ -344,58 +346,59 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
                 }
 
                 SitecoreItems.BeginUpdate();
+                try {
+                    if (node.ProjectNode == null) {
+                        if (ModifierKeys == Keys.Control) {
+                            node.Selected = !node.Selected;
 
-                if (node.ProjectNode == null) {
-                    if (ModifierKeys == Keys.Control) {
-                        node.Selected = !node.Selected;
-
-                        if (node.Selected) {
-                            _selectedNodes.Add(node);
-                        } else {
-                            _selectedNodes.Remove(node);
-                        }
-                    } else if (ModifierKeys == Keys.Shift) {
-                        if (_lastSelectedNode != null) {
-                            SelectNodeRange(_lastSelectedNode, node);
-                        }
-                    } else if (MouseButtons != MouseButtons.Right) {
-                        ClearTreeNodeSelection();
-
-                        node.Selected = true;
-                        _selectedNodes.Add(node);
-                        _lastSelectedNode = node;
-                    } else {
-                        if (_selectedNodes.Count < 2 || !_selectedNodes.Contains(SitecoreItems.SelectedNode as GetSitecoreItemsTreeNode)) {
+                            if (node.Selected) {
+                                _selectedNodes.Add(node);
+                            } else {
+                                _selectedNodes.Remove(node);
+                            }
+                        } else if (ModifierKeys == Keys.Shift) {
+                            if (_lastSelectedNode != null) {
+                                SelectNodeRange(_lastSelectedNode, node);
+                            }
+                        } else if (MouseButtons != MouseButtons.Right) {
                             ClearTreeNodeSelection();
 
                             node.Selected = true;
                             _selectedNodes.Add(node);
                             _lastSelectedNode = node;
+                        } else {
+                            if (_selectedNodes.Count < 2 || !_selectedNodes.Contains(SitecoreItems.SelectedNode as GetSitecoreItemsTreeNode)) {
+                                ClearTreeNodeSelection();
+
+                                node.Selected = true;
+                                _selectedNodes.Add(node);
+                                _lastSelectedNode = node;
+                            }
+                        }
+
+                        if (_selectedNodes.Contains(SitecoreItems.SelectedNode as GetSitecoreItemsTreeNode)) {
+                            SitecoreItems.ContextMenuStrip = TreeRightClickMenu;
+                        } else {
+                            SitecoreItems.ContextMenuStrip = null;
+                        }
+                    } else {
+                        if (MouseButtons == MouseButtons.Right) {
+                            ClearTreeNodeSelection();
+
+                            node.Selected = true;
+                            _selectedNodes.Add(node);
+                            _lastSelectedNode = node;
+
+                            SitecoreItems.ContextMenuStrip = TreeRightClickMenu;
+                        } else {
+                            ClearTreeNodeSelection();
+
+                            SitecoreItems.ContextMenuStrip = null;
                         }
                     }
-
-                    if (_selectedNodes.Contains(SitecoreItems.SelectedNode as GetSitecoreItemsTreeNode)) {
-                        SitecoreItems.ContextMenuStrip = TreeRightClickMenu;
-                    } else {
-                        SitecoreItems.ContextMenuStrip = null;
-                    }
-                } else {
-                    if (MouseButtons == MouseButtons.Right) {
-                        ClearTreeNodeSelection();
-
-                        node.Selected = true;
-                        _selectedNodes.Add(node);
-                        _lastSelectedNode = node;
-
-                        SitecoreItems.ContextMenuStrip = TreeRightClickMenu;
-                    } else {
-                        ClearTreeNodeSelection();
-
-                        SitecoreItems.ContextMenuStrip = null;
-                    }
+                } finally {
+                    SitecoreItems.EndUpdate();
                 }
-
-                SitecoreItems.EndUpdate();
             } catch (Exception ex) {
                 Support.ShowMessage($"Error {ex.Message}({ex.GetType().Name}) getting sitecore items.\n{ex.StackTrace}", icon: MessageBoxIcon.Error);
                 ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
@@ -420,31 +423,32 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
                     }
 
                     SitecoreItems.BeginUpdate();
+                    try {
+                        if (!node.Checked) {
+                            // Un-check all child nodes.
+                            UnCheckChildNodes(node.Nodes);
 
-                    if (!node.Checked) {
-                        // Un-check all child nodes.
-                        UnCheckChildNodes(node.Nodes);
+                            // Un-check all the selected nodes.
+                            if (node.Selected) {
+                                SetCheckOnNodes(_selectedNodes, false);
+                            } else {
+                                ClearTreeNodeSelection();
+                            }
 
-                        // Un-check all the selected nodes.
-                        if (node.Selected) {
-                            SetCheckOnNodes(_selectedNodes, false);
+                            node.GetAllChildren = false;
+                            ClearGetAllChildrenOnParents(node);
                         } else {
-                            ClearTreeNodeSelection();
-                        }
+                            CheckAncestorNodes(node);
 
-                        node.GetAllChildren = false;
-                        ClearGetAllChildrenOnParents(node);
-                    } else {
-                        CheckAncestorNodes(node);
-
-                        if (node.Selected) {
-                            SetCheckOnNodes(_selectedNodes, true);
-                        } else {
-                            ClearTreeNodeSelection();
+                            if (node.Selected) {
+                                SetCheckOnNodes(_selectedNodes, true);
+                            } else {
+                                ClearTreeNodeSelection();
+                            }
                         }
+                    } finally {
+                        SitecoreItems.EndUpdate();
                     }
-
-                    SitecoreItems.EndUpdate();
                 }
             } catch (Exception ex) {
                 Support.ShowMessage($"Error {ex.Message}({ex.GetType().Name}) getting sitecore items.\n{ex.StackTrace}", icon: MessageBoxIcon.Error);
@@ -516,6 +520,8 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
 
             if (node.Selected && !_selectedNodes.Contains(node)) {
                 _selectedNodes.Add(node);
+            } else if (!node.Selected) {
+                _selectedNodes.Remove(node);
             }
 
             if (node.IsExpanded) {
