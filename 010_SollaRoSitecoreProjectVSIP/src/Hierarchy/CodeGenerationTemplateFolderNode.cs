@@ -25,8 +25,8 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
     public class CodeGenerationTemplateFolderNode : FolderNode
     {
         // Frame close flags used when the folder's document is closed on removal.
-        private const __FRAMECLOSE PromptSaveCloseFlags = (__FRAMECLOSE)0x10400;
-        private const __FRAMECLOSE NoSaveCloseFlags = (__FRAMECLOSE)0x10100;
+        private const __FRAMECLOSE PromptSaveCloseFlags = __FRAMECLOSE.FRAMECLOSE_PromptSave;
+        private const __FRAMECLOSE NoSaveCloseFlags = __FRAMECLOSE.FRAMECLOSE_NoSave;
 
         private SitecoreProjectNode _root;
 
