@@ -278,7 +278,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
 
                 uint pfEditVerdict;
                 queryEditQuerySave.QuerySaveFile(fileUrl, 0, pFileInfo, out pfEditVerdict);
-                return true;
+                return pfEditVerdict == (uint)tagVSQuerySaveResult.QSR_SaveOK;
             }
 
             return false;
