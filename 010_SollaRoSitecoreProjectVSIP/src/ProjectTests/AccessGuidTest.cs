@@ -28,6 +28,8 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
               };
 
             TdsServiceSoapClient client = this.CreateTdsServiceClient(false);
+            try
+            {
             VersionInfo versionInfo = Support.CallServiceWrapper(client, this.ProjectContext.Project, key => client.Version());
             FileVersionInfo fileVersionInfo = Support.GetFileVersionInfo();
             action(versionInfo, fileVersionInfo);
@@ -92,6 +94,11 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
 
             ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestVerifyAccessGuidPass);
             return true;
+            }
+            finally
+            {
+                ((IDisposable)client).Dispose();
+            }
         }
     }
 }
