@@ -86,7 +86,8 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
                     ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
                 }
             }
-            return true;
+            ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestDeployFolderFailureGeneral);
+            return false;
         }
     }
 }
