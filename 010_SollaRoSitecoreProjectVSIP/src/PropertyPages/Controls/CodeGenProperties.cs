@@ -249,6 +249,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
 		private void LoadFieldsForCodeGen(string fields)
 		{
+			CodeGenFields.Items.Clear();
 			foreach (var field in fields.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(f => f))
 			{
 				CodeGenFields.Items.Add(field);
