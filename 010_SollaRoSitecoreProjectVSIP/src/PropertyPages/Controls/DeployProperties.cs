@@ -162,6 +162,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         /// </summary>
         private void PostStepList_SelectedIndexChanged(object sender, EventArgs e)
         {
+            var wasSuppressed = _suppressChanges;
             _suppressChanges = true;
             if (PostStepList.SelectedItems.Count > 0)
             {
@@ -180,7 +181,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             {
                 ClearPerItemProperties();
             }
-            _suppressChanges = false;
+            _suppressChanges = wasSuppressed;
         }
 
         /// <summary>
@@ -198,8 +199,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         }
 
         /// <summary>
-        /// Checking adds the row's Tag object to the parent's list. Unchecking removes the first
-        /// stored action with the same ClassName, matched by name rather than by reference.
+        /// Checking adds the row's Tag object to the parent's list. Unchecking removes that same
+        /// object, matched by reference, so another row with the same ClassName keeps its action.
         /// </summary>
         private void PostStepList_ItemChecked(object sender, ItemCheckedEventArgs e)
         {
@@ -213,7 +214,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                     _parent.PostDeployActions.Add(deployStep);
                 else
                 {
-                    var existingStep = _parent.PostDeployActions.Where(ds => ds.ClassName == deployStep.ClassName).FirstOrDefault();
+                    var existingStep = _parent.PostDeployActions.Where(ds => ReferenceEquals(ds, deployStep)).FirstOrDefault();
                     if (existingStep != null)
                         _parent.PostDeployActions.Remove(existingStep);
                 }
