@@ -88,7 +88,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
         private void StringList_SelectedIndexChanged(object sender, EventArgs e)
         {
-            RemoveString.Enabled = true;
+            RemoveString.Enabled = StringList.SelectedItem != null;
         }
 
         /// <summary>
@@ -153,6 +153,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             // 
             // RemoveString
             // 
+            this.RemoveString.Enabled = false;
             this.RemoveString.Location = new System.Drawing.Point(81, 26);
             this.RemoveString.Name = "RemoveString";
             this.RemoveString.Size = new System.Drawing.Size(75, 23);
