@@ -67,7 +67,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
       {
         // Ensure that the cell used for the template is a FileSystemBrowserCell.
         if (value != null &&
-            !value.GetType().IsAssignableFrom(typeof(FileSystemBrowserCell)))
+            !typeof(FileSystemBrowserCell).IsAssignableFrom(value.GetType()))
         {
           throw new System.InvalidCastException("Must be a FileBrowseCell");
         }
