@@ -59,6 +59,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 				{
 					this.FileLocation.Text = dlg.SelectedPath;
 				}
+
+				dlg.Dispose();
 			}
 			else
 			{
@@ -70,6 +72,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 				{
 					this.FileLocation.Text = dlg.FileName;
 				}
+
+				dlg.Dispose();
 			}
     }
 
@@ -99,7 +103,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 			this.EditingControlValueChanged = true;
 
 			this.EditingControlDataGridView.NotifyCurrentCellDirty(true);
-			this.EditingControlDataGridView.SelectedCells[0].Value = FileLocation.Text;
+			this.EditingControlDataGridView.CurrentCell.Value = FileLocation.Text;
 
 			if (TextChanged != null)
 			{
