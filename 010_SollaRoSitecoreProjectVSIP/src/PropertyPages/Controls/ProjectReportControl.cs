@@ -20,6 +20,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         private TdsServiceSoapClient _client;
         private SitecoreFieldList[] _allFields;
         private bool _populatingFieldFields;
+        private readonly object _populateLock = new object();
         private string _oldExtension;
 
         private System.ComponentModel.IContainer components;
@@ -74,6 +75,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                 Support.ShowMessage(Resources.SelectConnectorConfig);
 
                 Enabled = false;
+                _suppressChanges = true;
                 _allFields = new SitecoreFieldList[0];
                 FindFieldsForReport.Items.Clear();
             }
@@ -127,9 +129,20 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         }
 
 
+        private bool TryBeginPopulate()
+        {
+            lock (_populateLock)
+            {
+                if (_populatingFieldFields)
+                    return false;
+                _populatingFieldFields = true;
+                return true;
+            }
+        }
+
         private void PopulateFindFieldsForReport()
         {
-            while (_populatingFieldFields)
+            while (!TryBeginPopulate())
             {
                 _abortFindFieldUpdate = true;
                 Thread.Sleep(10);
@@ -144,6 +157,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                 {
                     FindFieldsForReport.BeginUpdate();
                     FindFieldsForReport.Items.Clear();
+                    FindFieldsForReport.Groups.Clear();
                 });
                 bool groupPopulated = false;
 
@@ -185,7 +199,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             }
             finally
             {
-                _populatingFieldFields = false;
+                lock (_populateLock)
+                {
+                    _populatingFieldFields = false;
+                }
                 Support.DispatchToUIThread(() => FindFieldsForReport.EndUpdate());
             }
         }
