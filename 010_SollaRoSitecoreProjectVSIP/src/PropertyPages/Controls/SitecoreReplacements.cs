@@ -193,6 +193,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             {
                 Support.ShowMessage("Can not delete this row value. Please edit the .user file to remove it", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, null);
                 e.Cancel = true;
+                return;
             }
             _propertyPage.RemoveReplacement(e.Row.Tag as ReplacementItem);
         }
