@@ -20,6 +20,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         private RuleSet _currentRuleset = new RuleSet();
         private ValidatorInfo _currentValidatorInfo;
         private Rule _selectedRule;
+        private bool _settingsLoadFailed;
 
         public ValidationsProperties(ValidationsPropertyPage parent)
             : base(parent)
@@ -242,7 +243,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         {
             try
             {
-                if (_currentRuleset != null &&
+                if (_currentRuleset != null && !_settingsLoadFailed &&
                     this._parent != null &&
                     this._parent.ProjectMgr != null &&
                     !string.IsNullOrEmpty(ValidationSettingsFilePath.Text))
@@ -305,6 +306,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                             out queryResult);
                         return true;
                     }
+                    throw new InvalidOperationException("The validation settings file cannot be edited.");
                 }
                 else
                 {
@@ -326,15 +328,18 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         private void ReloadSettingsFile()
         {
             var path = Path.Combine(_parent.ProjectMgr.ProjectFolder, ValidationSettingsFilePath.Text);
+            _settingsLoadFailed = false;
             if (File.Exists(path))
             {
                 try
                 {
                     _currentRuleset = RuleSetLoader.Load(path);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     _currentRuleset = new RuleSet();
+                    _settingsLoadFailed = true;
+                    Utils.ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
                 }
 
                 _suppressChanges = true;
@@ -360,6 +365,12 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             else
             {
                 _currentRuleset = new RuleSet();
+                _suppressChanges = true;
+                foreach (ListViewItem item in AvailableValidators.Items)
+                {
+                    item.Checked = false;
+                }
+                _suppressChanges = false;
             }
         }
 
