@@ -104,7 +104,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 {
                     _eligibleConfigurations.Add(config);
 
-                    if (!string.IsNullOrEmpty(ProjectMgr.GetProjectProperty("InstallPackageIfMissing", false)))
+                    if (GetBoolean(ProjectMgr.GetProjectProperty("InstallPackageIfMissing", false), false))
                         _installPackageConfigurations.Add(config);
                 }
             }
@@ -136,6 +136,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         private void ReplaceOnlyValidatePackageProperties()
         {
             var currentConfig = ProjectMgr.GetProjectProperty("Configuration");
+            try
+            {
             foreach (var configuration in EligibleConfigurations)
             {
                 ProjectMgr.SetConfiguration(configuration);
@@ -179,7 +181,11 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                     UpdateProjectFile(() => ProjectMgr.BuildProject.RemoveProperty(onlyValidateProperty));
                 }
             }
-            ProjectMgr.SetConfiguration(currentConfig);
+            }
+            finally
+            {
+                ProjectMgr.SetConfiguration(currentConfig);
+            }
         }
 
         private void UpdateProjectFile(Action op)
