@@ -110,9 +110,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         {
             try
             {
-                // Adds only files not already present and never removes any, so rebinding keeps
-                // earlier entries. Any exception is swallowed, leaving whatever was added up to
-                // that point.
+                // Clears earlier entries, then adds each file not already present. Any exception
+                // is swallowed, leaving whatever was added up to that point.
+                CodeGenReferenceFiles.Clear();
                 foreach (var file in ((SitecoreProjectNode)ProjectMgr).CodeGenReferenceFiles)
                     if (!CodeGenReferenceFiles.Contains(file)) CodeGenReferenceFiles.Add(file);
             }
@@ -137,7 +137,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             }
             catch (Exception)
             {
-                return new List<BundledProject>();
+                throw;
             }
         }
 
