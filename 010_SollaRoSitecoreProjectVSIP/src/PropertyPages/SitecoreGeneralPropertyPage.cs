@@ -249,7 +249,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages {
                 }
                 _excludedAssemblies = ProjectMgr.BuildProject.GetItems("ExcludedAssemblies").ToArray()
                     .Select(ea => ea.EvaluatedInclude.Replace("%2a", "*").Replace("%3f", "?")).ToList();
-                if (ProjectMgr.BuildProject.GetPropertyValue("EnableCodeGeneration") == null) {
+                if (ProjectMgr.BuildProject.GetProperty("EnableCodeGeneration") == null) {
                     ProjectMgr.BuildProject.SetProperty("EnableCodeGeneration", "false");
                     IsDirty = true;
                 }
@@ -319,6 +319,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages {
                             this.ProjectMgr.SetProjectProperty("SerializationFormat", _serializationFormat.ToString());
                             Support.UpgradeProjectToYaml((SitecoreProjectNode)this.ProjectMgr);
                         }
+                    } else {
+                        this.ProjectMgr.SetProjectProperty("SerializationFormat", _serializationFormat.ToString());
                     }
                 }
             }
@@ -330,6 +332,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages {
                             ((SitecoreGeneralProperties)this.ld).ReloadSerializationProperty();
                         }
                     }
+                    this.ProjectMgr.SetProjectProperty("SerializationFormat", _serializationFormat.ToString());
                 }
             }
             this.ProjectMgr.SetProjectProperty("SitecoreDatabase", _sitecoreDatabase);
