@@ -131,7 +131,7 @@ namespace SollaRo.SitecoreProject.VSIP
 
             if (withChildren)
                 foreach (var child in node.GetChildNodes())
-                    MarkChildrenForUpdate(child, false);
+                    MarkChildrenForUpdate(child, withChildren);
         }
         #endregion
 
@@ -503,7 +503,7 @@ namespace SollaRo.SitecoreProject.VSIP
             // handling the directory
             string FullPathWithoutExtension;
             if (path.IndexOf(((SitecoreProjectNode)ProjectMgr).GetSerializationFileExtension()) != -1)
-                FullPathWithoutExtension = path.Remove(path.IndexOf(((SitecoreProjectNode)ProjectMgr).GetSerializationFileExtension()));
+                FullPathWithoutExtension = path.Remove(path.LastIndexOf(((SitecoreProjectNode)ProjectMgr).GetSerializationFileExtension()));
             else
                 FullPathWithoutExtension = path;
             if (Directory.Exists(FullPathWithoutExtension))
@@ -989,7 +989,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 uint saveVerdict;
                 queryEditService.QuerySaveFile(editFile, 0, fileInfo, out saveVerdict);
 
-                return true;
+                return saveVerdict == (uint)tagVSQuerySaveResult.QSR_SaveOK;
             }
 
             return true;
@@ -1143,9 +1143,10 @@ namespace SollaRo.SitecoreProject.VSIP
             // Make sure the new filename doesn't exist or is the same as the original name.
             // Can't rely on string comparison due to case-insensitivity and the possibility
             // that we may be doing a save-as operation to the same name but different case.
+            string labelCaption = HttpUtility.UrlDecode(label.Substring(0, label.Length - ((SitecoreProjectNode)this.ProjectMgr).GetSerializationFileExtension().Length)).Replace("#Asterisk", "*");
             for (HierarchyNode n = this.Parent.FirstChild; n != null; n = n.NextSibling)
             {
-                if (n != this && String.Compare(n.Caption, label, StringComparison.OrdinalIgnoreCase) == 0)
+                if (n != this && String.Compare(n.Caption, labelCaption, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     throw new InvalidOperationException(String.Format(CultureInfo.CurrentCulture, SR.GetString(SR.FileOrFolderAlreadyExists, CultureInfo.CurrentUICulture), label));
                 }
@@ -1189,6 +1190,7 @@ namespace SollaRo.SitecoreProject.VSIP
             // can take a correct action.
             // First, store the current ID.
             uint oldId = this.ID;
+            bool stoppedObserving = false;
 
             string basePath = Path.GetDirectoryName(relativePath);
             string newFileName = Path.Combine(basePath, label);
@@ -1213,6 +1215,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 ((SitecoreProjectNode)this.ProjectMgr).Cache.DeleteItemFromCaches(this);
                 ((SitecoreProjectNode)this.ProjectMgr).Listener.UnObserveFileChange(this);
                 _scProjectNode.Listener.FilesChangedEvent -= new ItemFileChangeListener.FileChangeHandler(Listener_FilesChangedEvent);
+                stoppedObserving = true;
                 if (this.IsFileOnDisk(newPath))
                     File.Delete(newPath);
                 if (newPath.Length > 260)
@@ -1231,6 +1234,12 @@ namespace SollaRo.SitecoreProject.VSIP
                 {
                     ItemNode.Rename(oldMetaData);
                     ItemNode.RefreshProperties();
+                    if (stoppedObserving)
+                    {
+                        ((SitecoreProjectNode)this.ProjectMgr).Cache.AddItemToCaches(this);
+                        ((SitecoreProjectNode)this.ProjectMgr).Listener.ObserveFileChange(this);
+                        _scProjectNode.Listener.FilesChangedEvent += new ItemFileChangeListener.FileChangeHandler(Listener_FilesChangedEvent);
+                    }
                 }
 
                 foreach (var folder in renamedFiles.OrderByDescending(f => f.OriginalName.Length))
@@ -1435,6 +1444,7 @@ namespace SollaRo.SitecoreProject.VSIP
             // delete old item from the cache
             ((SitecoreProjectNode)this.ProjectMgr).Cache.DeleteItemFromCaches(this);
             ((SitecoreProjectNode)this.ProjectMgr).Listener.UnObserveFileChange(this);
+            _scProjectNode.Listener.FilesChangedEvent -= new ItemFileChangeListener.FileChangeHandler(Listener_FilesChangedEvent);
 
             // set the new path of the item
             var newPath = newFileName.Substring(ProjectMgr.BaseURI.Uri.LocalPath.Length);
@@ -1456,7 +1466,7 @@ namespace SollaRo.SitecoreProject.VSIP
             DocumentManager.RenameDocument(this.ProjectMgr.Site, oldFileName, newFileName, newFileNode.ID);
             try
             {
-                UIHierarchyUtilities.GetUIHierarchyWindow(ProjectMgr.Site, HierarchyNode.SolutionExplorer).ExpandItem(this.ProjectMgr, this.ID, EXPANDFLAGS.EXPF_ExpandFolder);
+                UIHierarchyUtilities.GetUIHierarchyWindow(ProjectMgr.Site, HierarchyNode.SolutionExplorer).ExpandItem(this.ProjectMgr, newFileNode.ID, EXPANDFLAGS.EXPF_ExpandFolder);
             }
             catch (Exception)
             {
