@@ -570,6 +570,7 @@ namespace SollaRo.SitecoreProject.VSIP
             try
             {
                 ProcessingFiles = true;
+                GlobalSolutionEvents.ActiveConfigurationChanged -= GlobalPropetyHandler_ActiveConfigurationChanged;
                 GlobalSolutionEvents.ActiveConfigurationChanged += GlobalPropetyHandler_ActiveConfigurationChanged;
                 // Process Sitecore Roles
                 RefreshSitecoreRolesContainer();
@@ -1899,6 +1900,10 @@ namespace SollaRo.SitecoreProject.VSIP
         internal bool IsNuGetPackageVersionCorrect()
         {
             var targetVersion = GetProjectProperty("TDSTargetVersionNumber");
+            if (string.IsNullOrEmpty(targetVersion))
+            {
+                return true;
+            }
             var ver = Support.GetFileVersionInfo();
             if (!string.IsNullOrEmpty(targetVersion))
             {
