@@ -162,7 +162,7 @@ namespace SollaRo.SitecoreProject.VSIP
             var vsMajorVersion = AppDomain.CurrentDomain
                 .GetAssemblies()
                 .Where(a => a.GetName().Name.StartsWith("Microsoft.VisualStudio") && a.GetName().Version.Major >= 10)
-                .Select(a => a.GetName().Version.Major).FirstOrDefault();
+                .Select(a => a.GetName().Version.Major).DefaultIfEmpty(0).Max();
 
             switch (vsMajorVersion)
             {
@@ -835,7 +835,7 @@ namespace SollaRo.SitecoreProject.VSIP
                     catch (Exception ex)  //Likely access denied to project on save attempt.  Cancel reload with message to close solution and alter edit permissions.
                     {
                         this.GlobalFileListener.GlobalFileError(ex, projects.Values);
-                        break;
+                        return;
                     }
                 }
             }
@@ -1290,9 +1290,11 @@ namespace SollaRo.SitecoreProject.VSIP
                     ExtensibilitySupport.GetDTE2().ExecuteCommand("File.OpenFile", string.Format("\"{0}\"", filename));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Don't allow any exceptions to propagate from here.
+                ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+                Support.ShowMessage(string.Format("Exception {0}({1})", ex.Message, ex.GetType().Name),
+                                    MessageBoxButtons.OK, MessageBoxIcon.None, null);
             }
         }
 
@@ -1589,6 +1591,10 @@ namespace SollaRo.SitecoreProject.VSIP
         public void DoCodeGeneration(object sender, EventArgs e)
         {
             SitecoreProjectNode projectNode = ExtensibilitySupport.GetSelectedProjectNode(this);
+            if (projectNode == null)
+            {
+                return;
+            }
             ExtensibilitySupport.GetDTE2().ExecuteCommand("File.SaveAll", string.Empty);
             projectNode.RunCodeGenOnSave = SitecoreProjectNode.CodeGenOnSave.All;
             projectNode.RunCodeGeneration(true);
@@ -1598,6 +1604,10 @@ namespace SollaRo.SitecoreProject.VSIP
         {
             EventManager.AddEvent(new Event() { EventID = EventIDs.ExportCodeGenerationRefFile });
             SitecoreProjectNode projectNode = ExtensibilitySupport.GetSelectedProjectNode(this);
+            if (projectNode == null)
+            {
+                return;
+            }
             //Need to run the copy to file command so the template model has the latest version of the item nodes prior to export
             ExtensibilitySupport.GetDTE2().ExecuteCommand("SaveAll", string.Empty);
 
@@ -1968,11 +1978,13 @@ namespace SollaRo.SitecoreProject.VSIP
 
                 if (project != null && selectedItem != null)
                 {
-                    EditFieldLevelDeployment dlg = new EditFieldLevelDeployment(project, selectedItem);
-                    if (dlg.ShowDialog() == DialogResult.OK)
+                    using (EditFieldLevelDeployment dlg = new EditFieldLevelDeployment(project, selectedItem))
                     {
-                        selectedItem.DeployAlwaysFields = dlg.CheckedFields;
-                        ExtensibilitySupport.AutosaveProjectFile(project);
+                        if (dlg.ShowDialog() == DialogResult.OK)
+                        {
+                            selectedItem.DeployAlwaysFields = dlg.CheckedFields;
+                            ExtensibilitySupport.AutosaveProjectFile(project);
+                        }
                     }
                 }
             }
