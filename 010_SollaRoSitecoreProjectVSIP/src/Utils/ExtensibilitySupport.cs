@@ -213,9 +213,9 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             // Note that we cache the output window pane 'cause VS may choke if we try
             // and obtain the DTE outputwindow multiple times in a single method of class
 
-            if(!_outputWindowPanes.ContainsKey(windowPaneName)) 
+            if(!IsOutputWindowPaneCached(windowPaneName)) 
             {
-                // The outer check lets lookups of an already cached pane skip the lock entirely.
+                // The outer check also reads under the lock, so it never races with an Add.
                 lock(_outputWindowPaneLock) 
                 {
                     // We could have had multiple entrants to the lock so with this construct
@@ -258,7 +258,18 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                 }
             }
 
-            return _outputWindowPanes[windowPaneName];
+            lock(_outputWindowPaneLock)
+            {
+                return _outputWindowPanes[windowPaneName];
+            }
+        }
+
+        private static bool IsOutputWindowPaneCached(string windowPaneName)
+        {
+            lock(_outputWindowPaneLock)
+            {
+                return _outputWindowPanes.ContainsKey(windowPaneName);
+            }
         }
 
         // This method gets the VS build output window pane (forced to active)
@@ -417,7 +428,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             // Opens the URL in the IDE's web browser window. The ID is formatted with "D"
             // (hyphenated, no braces) and wrapped in %7b and %7d, the URL-encoded braces; the
             // whole URL is quoted so it passes as one command argument.
-            GetDTE2().ExecuteCommand("View.WebBrowser", string.Format("\"{0}/sitecore/shell/sitecore/content/Applications/Content%20Editor.aspx?id=%7b{1}%7d&amp;la=en&amp;vs=1&amp;sc_content={2}&amp;fo=%7b{1}%7d&ic=People%2f16x16%2fcubes_blue.png&he=Content+Editor&cl=0\"", sitecoreUrl, ID.ToString("D"), sitecoreDatabase));
+            GetDTE2().ExecuteCommand("View.WebBrowser", string.Format("\"{0}/sitecore/shell/sitecore/content/Applications/Content%20Editor.aspx?id=%7b{1}%7d&la=en&vs=1&sc_content={2}&fo=%7b{1}%7d&ic=People%2f16x16%2fcubes_blue.png&he=Content+Editor&cl=0\"", sitecoreUrl, ID.ToString("D"), sitecoreDatabase));
         }
         
         // This method communicates with the VS UI shell
