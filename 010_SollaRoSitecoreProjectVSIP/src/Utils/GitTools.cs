@@ -20,12 +20,13 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 			var ProjectFileFolder = Path.GetDirectoryName(projectFilePath);
 
 			string d = ProjectFileFolder;
-			// Climbs parent folders until one holds a .git directory: for C:\src\app\web.csproj it
+			// Climbs parent folders until one holds a .git directory, or a .git file as in a
+			// worktree or submodule: for C:\src\app\web.csproj it
 			// checks C:\src\app, then C:\src, then C:\, and GetDirectoryName of the drive root
 			// returns null, ending the loop.
 			while (!string.IsNullOrEmpty(d))
 			{
-				if (Directory.Exists(Path.Combine(d, ".git")))
+				if (Directory.Exists(Path.Combine(d, ".git")) || File.Exists(Path.Combine(d, ".git")))
 				{
 					return d;
 				}
@@ -74,7 +75,16 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 
 		internal static string GetGitFolder(string projectFilePath)
 		{
-			return Path.Combine(GetGitRoot(projectFilePath), ".git");
+			var gitFolder = Path.Combine(GetGitRoot(projectFilePath), ".git");
+			// In a worktree or submodule .git is a file, "gitdir: <folder>"; a worktree's folder
+			// names the repository's shared folder in its commondir file.
+			if (File.Exists(gitFolder))
+			{
+				gitFolder = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(gitFolder), File.ReadAllText(gitFolder).Trim().Substring("gitdir:".Length).Trim()));
+				if (File.Exists(Path.Combine(gitFolder, "commondir")))
+					gitFolder = Path.GetFullPath(Path.Combine(gitFolder, File.ReadAllText(Path.Combine(gitFolder, "commondir")).Trim()));
+			}
+			return gitFolder;
 		}
 	}
 }
