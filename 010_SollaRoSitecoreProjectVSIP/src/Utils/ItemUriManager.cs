@@ -94,7 +94,10 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                         //Then delete the item path key and its key
                         var keyToDelete = _itemPathByUri.Where(kvp => kvp.Value == node.ItemFilePath).Select(kvp => kvp.Key).FirstOrDefault();
                         if (!string.IsNullOrEmpty(keyToDelete))
+                        {
                             _itemPathByUri.Remove(keyToDelete);
+                            _projectByItemUri.Remove(keyToDelete);
+                        }
                     }
 
                     //Or if the Sitecore item already has a diffrent item path
@@ -387,7 +390,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                 var currentChildUris = new Dictionary<string, Guid>();
                 foreach (var child in client.GetChildren(project.SitecoreDatabase, project.SitecoreAccessGuid, itemGuid))
                 {
-                    currentChildUris.Add(child.Name.ToLower(), child.ID);
+                    currentChildUris[child.Name.ToLower()] = child.ID;
                     ReSyncNodeWithSitecore(client, startNode, child.ID.ToString("B").ToLower(), projectUriPrefix, itemsToRemove);
                 }
 
