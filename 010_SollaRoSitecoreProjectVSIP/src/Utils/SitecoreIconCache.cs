@@ -132,7 +132,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                 return "?";
             }
 
-            if (!map.ItemIconMap.ContainsKey(path))
+            lock (map.Lock)
             {
                 lock (map.Lock)
                 {
@@ -229,9 +229,9 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                         }
                     }
                 }
-            }
 
-            return map.ItemIconMap[path];
+                return map.ItemIconMap[path];
+            }
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
         private static CachedIconPaths GetCachedIconMap(ProjectNode project)
         {
             var projectPath = project.Url.ToLower();
-            if(!_itemIconMaps.ContainsKey(projectPath))
+            lock (_itemIconMapLock)
             {
                 lock (_itemIconMapLock)
                 {
@@ -325,9 +325,9 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                         _itemIconMaps[projectPath] = map;
                     }
                 }
-            }
 
-            return _itemIconMaps[projectPath];
+                return _itemIconMaps[projectPath];
+            }
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             iconUrl = iconUrl.Trim();
 
             var cacheLocation = GetIconCacheFolder(project);
-            var cachedIconFile = Path.GetFileName(iconUrl);
+            var cachedIconFile = iconUrl.TrimStart('/', '\\').Replace('/', '_').Replace('\\', '_');
             string cachedIcon = Path.Combine(cacheLocation, cachedIconFile);
             if(cachedIcon.Contains("?"))
             {
@@ -403,7 +403,12 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             catch(System.Net.WebException e)
             {
                 var re = e.Response as System.Net.HttpWebResponse;
-                if(re != null && re.StatusCode == System.Net.HttpStatusCode.NotFound)
+                var notFound = re != null && re.StatusCode == System.Net.HttpStatusCode.NotFound;
+                if(e.Response != null)
+                {
+                    e.Response.Close();
+                }
+                if(notFound)
                 {
                     if(itemPath == null)
                     {
@@ -444,6 +449,8 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                     _lastConnectFailure = DateTime.Now;
                     return new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("SollaRo.SitecoreProject.VSIP.Resources.NoSitecoreIcon.bmp"));
                 }
+
+                return new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("SollaRo.SitecoreProject.VSIP.Resources.NoSitecoreIcon.bmp"));
             }
             catch
             {
