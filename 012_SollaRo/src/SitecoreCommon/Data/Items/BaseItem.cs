@@ -156,12 +156,7 @@ namespace SollaRo.SitecoreCommon.Data.Items
 
         public void RemoveLargeData()
         {
-            if (this.RawText == null)
-            {
-                return;
-            }
-
-            if (this.RawText.Length > 20000)
+            if (this.RawText != null && this.RawText.Length > 20000)
             {
                 this.RawText = REMOVED;
             }
