@@ -90,8 +90,9 @@ namespace SollaRo.SitecoreRocks.Diagrammer
                 }
 
                 //handle baseids
-                string baseIdText = node.Attributes["baseids"].Value;
-                string[] baseIds = baseIdText.Split('|');
+                XmlAttribute baseIdAttr = node.Attributes["baseids"];
+                string baseIdText = baseIdAttr != null ? baseIdAttr.Value : string.Empty;
+                string[] baseIds = baseIdText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var b in baseIds)
                 {
                     template.BaseTemplateIds.Add(new Guid(b));
