@@ -166,7 +166,7 @@ namespace SollaRo.SitecoreRocks.Diagrammer
                 designer.DataSource = datasource;
                 if (!string.IsNullOrEmpty(descendantsOrSelf))
                 {
-                    designer.PreFilter = datasource.Templates.Where(t => t.Path.StartsWith(descendantsOrSelf));
+                    designer.PreFilter = datasource.Templates.Where(t => t.Path == descendantsOrSelf || t.Path.StartsWith(descendantsOrSelf.TrimEnd('/') + "/"));
                 }
 
                 designer.LoadDiagram();
