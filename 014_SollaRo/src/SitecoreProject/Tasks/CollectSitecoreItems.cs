@@ -105,9 +105,9 @@ namespace SollaRo.SitecoreProject.Tasks
 
 			// Clean up file path into a Sitecore path
 			if( itempath.EndsWith( ".sitecore" ) )
-			itempath = itempath.Remove ( itempath.Length - 5 );
+			itempath = itempath.Remove ( itempath.Length - 9 );
 			if( itempath.EndsWith( ".item" ) )
-			itempath = itempath.Remove ( itempath.Length - 4 );
+			itempath = itempath.Remove ( itempath.Length - 5 );
 			itempath = itempath.Replace( @"\", "/" ).ToLower();
 			if( ! itempath.StartsWith( "/" ) )
 			itempath = "/" + itempath;
@@ -115,7 +115,7 @@ namespace SollaRo.SitecoreProject.Tasks
 
 			// Determine if this item should be added to the DeployExclusions list
 			bool isExcluded = false;
-			if( (ExcludeItemFrom+";").Contains( CurrentConfig+";") )
+			if( Array.IndexOf( (ExcludeItemFrom ?? "").Split( '|', ';' ), CurrentConfig ) >= 0 )
 			{
 				Log.LogMessage( MessageImportance.Normal, "ItemPath {0} is configured for exclusion under this build configuration.", itempath );
 				isExcluded = true;
