@@ -92,14 +92,14 @@ namespace SollaRo.SitecoreProject.Tasks
 
 		/// <summary>
 		/// Recurses through the children of parent and returns true as soon as a child is reached
-		/// while parent's ItemDeployment is not NeverDeploy, so an item with no children always
+		/// whose ItemDeployment is not NeverDeploy, so an item with no children always
 		/// yields false.
 		/// </summary>
 		private bool HasDeployableChildren(SitecoreItem parent)
 		{
 			foreach (var item in parent.Children.Values)
 			{
-				if (parent.ItemDeployment != ItemDeploymentOptions.NeverDeploy)
+				if (item.ItemDeployment != ItemDeploymentOptions.NeverDeploy)
 					return true;
 
 				if (HasDeployableChildren(item))
