@@ -117,7 +117,7 @@ namespace SollaRo.SitecoreProject.Tasks
 
             IReportGeneratorSupport generatorInterface = reportGeneratorSupport;
 
-            if (!Directory.Exists(reportDirectoryPath))
+            if (!String.IsNullOrEmpty(reportDirectoryPath) && !Directory.Exists(reportDirectoryPath))
             {
                 Directory.CreateDirectory(reportDirectoryPath);
             }
