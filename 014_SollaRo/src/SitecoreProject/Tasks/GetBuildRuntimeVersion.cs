@@ -30,6 +30,7 @@ namespace SollaRo.SitecoreProject.Tasks
         {
             String clrVersionString = RuntimeEnvironment.GetSystemVersion();
             int endPosition = clrVersionString.IndexOf("V");
+            if (endPosition < 1) endPosition = clrVersionString.Length;
             frameworkVersion = clrVersionString.Substring(1, endPosition-1);
             FileVersionInfo TDSVersion = TdsClientFactory.GetExecutingVersionInfo();
             tdsVersion = string.Format("{0}.{1}.{2}.{3}",TDSVersion.FileMajorPart, TDSVersion.FileMinorPart, TDSVersion.FileBuildPart, TDSVersion.FilePrivatePart); 
