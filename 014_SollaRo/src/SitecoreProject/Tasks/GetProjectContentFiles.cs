@@ -71,7 +71,7 @@ namespace SollaRo.SitecoreProject.Tasks
                     string path = null;
                     try
                     {
-                        path = Path.GetDirectoryName(destinationSubFolder.EvaluatedValue);
+                        path = Path.GetDirectoryName(destinationSubFolder.EvaluatedValue.TrimEnd('\\', '/') + Path.DirectorySeparatorChar);
 
                     }
                     catch (Exception ex)
