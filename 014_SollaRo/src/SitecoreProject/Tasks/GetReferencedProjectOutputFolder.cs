@@ -69,7 +69,8 @@ namespace SollaRo.SitecoreProject.Tasks
 					return true;
 				}
 
-				path = solutionProject.Attribute("OutDir").Value;
+				ProjectOutputFolder = outdirAttribute.Value;
+				return true;
 			}
 
 			if (!File.Exists(path))
