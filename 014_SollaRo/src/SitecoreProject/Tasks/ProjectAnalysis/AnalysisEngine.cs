@@ -21,16 +21,19 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
 
         private ValidatorFactory _validatorFactory = new ValidatorFactory();
 
-        public AnalysisEngine(RuleSet ruleSet)
+        static AnalysisEngine()
         {
-            _ruleSet = ruleSet;
-
             // The handler is registered on the whole AppDomain, so it also serves loads that the
             // engine did not cause.
             AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
         }
 
-        private System.Reflection.Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
+        public AnalysisEngine(RuleSet ruleSet)
+        {
+            _ruleSet = ruleSet;
+        }
+
+        private static System.Reflection.Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
             var request = args.Name.Split(',');
             var fileInfo = new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
