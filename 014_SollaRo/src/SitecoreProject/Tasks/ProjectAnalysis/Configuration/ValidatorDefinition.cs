@@ -17,7 +17,8 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis.Configuration
         {
             get
             {
-                return TypeName.Substring(0, TypeName.IndexOf(','));
+                int commaIndex = TypeName.IndexOf(',');
+                return commaIndex < 0 ? TypeName : TypeName.Substring(0, commaIndex);
             }
         }
     }
