@@ -15,8 +15,8 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
         {
             ReportingPosition rp = new ReportingPosition();
             XElement itemElement = scprojDocument.Descendants()
-                .Where(p => p.Name == this.ProjectNamespace + "Include"
-                    && p.Attribute("Path").Value == item.ItemFile)
+                .Where(p => p.Name == this.ProjectNamespace + "SitecoreItem"
+                    && (string)p.Attribute("Include") == item.ItemFile)
                     .FirstOrDefault();
 
             if (itemElement != null)
