@@ -6,7 +6,7 @@ using System.Xml.Linq;
 
 namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
 {
-	public abstract class Validator
+	public abstract partial class Validator
 	{
 		protected XNamespace ProjectNamespace = @"http://schemas.microsoft.com/developer/msbuild/2003";
 
