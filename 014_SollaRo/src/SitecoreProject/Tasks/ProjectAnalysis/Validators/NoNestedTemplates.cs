@@ -66,8 +66,14 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis.Validators
 
             foreach (var childItem in folder.Children.Values)
             {
-                string childItemName = items[childItem.ItemId].ParsedItem.Name;
-                string childItemTemplateName = items[childItem.ItemId].ParsedItem.TemplateName;
+                SitecoreDeployInfo childInfo;
+                if (!items.TryGetValue(childItem.ItemId, out childInfo))
+                {
+                    continue;
+                }
+
+                string childItemName = childInfo.ParsedItem.Name;
+                string childItemTemplateName = childInfo.ParsedItem.TemplateName;
 
                 if (childItemName != NoNestedTemplates.OFFICIAL_TEMPLATE_SECTION_NAME &&
                     childItemTemplateName != Messages.TemplateSectionName)
@@ -87,7 +93,13 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis.Validators
 
             foreach (var childItem in templateSection.Children.Values)
             {
-                string childItemTemplateName = items[childItem.ItemId].ParsedItem.TemplateName;
+                SitecoreDeployInfo childInfo;
+                if (!items.TryGetValue(childItem.ItemId, out childInfo))
+                {
+                    continue;
+                }
+
+                string childItemTemplateName = childInfo.ParsedItem.TemplateName;
 
                 if (childItemTemplateName != Messages.TemplateFieldName)
                 {
