@@ -139,8 +139,8 @@ namespace SollaRo.SitecoreProject.Tasks.Providers
                 return string.Format("concat(cast(N'{0}' as nvarchar(max)))", formattedValueString);
             }
 
-            // Without "$(" the value stays a single literal, so it's becomes 'it''s'.
-            return string.Format("'{0}'", formattedValueString);
+            // Without "$(" the value stays a single literal, so it's becomes N'it''s'.
+            return string.Format("N'{0}'", formattedValueString);
         }
 
         public void WriteFilesToPackage(string pathToFolder)
