@@ -97,7 +97,7 @@ namespace SollaRo.SitecoreProject.Tasks
                             Log.LogMessage(MessageImportance.Normal, "Permanently deleting [{0}]: [{1}]", itemDescription, DeleteAction);
                             deletedItems.Add(child.ID);
                         } catch(Exception ex) {
-                            Log.LogMessage(MessageImportance.High, "Failed to permanently delete [{0}]: [{1}] failed with exception [{2}]", itemDescription, ex.Message);
+                            Log.LogMessage(MessageImportance.High, "Failed to permanently delete [{0}]: [{1}] failed with exception [{2}]", itemDescription, DeleteAction, ex.Message);
                             // If it fails it fails.  Just skip it and move on to the next.  It might have simply already been deleted.
                         }
                     }
