@@ -36,6 +36,11 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
                 {
                     definedDataTypes.AddRange(asm.GetTypes());
                 }
+                catch(ReflectionTypeLoadException ex)
+                {
+                    // the types that did load still carry their handlers
+                    definedDataTypes.AddRange(ex.Types.Where(t => t != null));
+                }
                 catch(Exception)
                 {
                 }
