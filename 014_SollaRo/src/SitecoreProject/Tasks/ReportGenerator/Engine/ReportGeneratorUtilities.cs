@@ -118,7 +118,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
 
 
                         ssFile += "." + ext;
-                        using (FileStream f = File.Open(Path.Combine(imgDir, ssFile), FileMode.Create))
+                        using (FileStream f = File.Open(Path.Combine(imgDir, Path.GetFileName(ssFile)), FileMode.Create))
                         {
                             f.Write(bytes, 0, bytes.Length);
                         }
@@ -164,18 +164,19 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
             {
                 using (Stream stream = webReponse.GetResponseStream())
                 {
-                    var bmp = new Bitmap(stream);
-
+                    using (var bmp = new Bitmap(stream))
                     if (large)
                     {
-                        var resized = new Bitmap(24, 24);
-                        using (Graphics graph = Graphics.FromImage(resized))
+                        using (var resized = new Bitmap(24, 24))
                         {
-                            graph.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                            graph.DrawImage(bmp, 0, 0, 24, 24);
-                        }
+                            using (Graphics graph = Graphics.FromImage(resized))
+                            {
+                                graph.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                                graph.DrawImage(bmp, 0, 0, 24, 24);
+                            }
 
-                        resized.Save(outputFilePath, ImageFormat.Png);
+                            resized.Save(outputFilePath, ImageFormat.Png);
+                        }
                     }
                     else
                     {
@@ -430,7 +431,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
                     if (el != null)
                     {
 
-                        var attData = el.Attribute("d");
+                        var attData = el.Attribute("l");
                         if (attData != null)
                         {
                             result.Add(Guid.Parse(attData.Value));
