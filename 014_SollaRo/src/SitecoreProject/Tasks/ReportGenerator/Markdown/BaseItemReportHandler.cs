@@ -96,11 +96,11 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
                 {
                     if (!string.IsNullOrEmpty(field.Key.Language))
                     {
-                        writer.WriteLine("> **Deploy Field {0} ({1}):** {2}", field.Key.Name.Replace("_", "`_") ,field.Key.Language, field.Value);
+                        writer.WriteLine("> **Deploy Field {0} ({1}):** {2}", field.Key.Name.Replace("_", "\\_") ,field.Key.Language, field.Value);
                     }
                     else
                     {
-                        writer.WriteLine("> **Deploy Field {0}:** {1}", field.Key.Name.Replace("_", "`_"), field.Value);
+                        writer.WriteLine("> **Deploy Field {0}:** {1}", field.Key.Name.Replace("_", "\\_"), field.Value);
                     }
                 }
             }
