@@ -18,7 +18,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 
     public virtual void WriteReportHeader(IReportGeneratorSupport support, string reportFilename, string projectFile, string projectName, TextWriter writer)
     {
-      writer.WriteLine("# Sitecore Project Report", projectName);
+      writer.WriteLine("# Sitecore Project Report: {0}", projectName);
       writer.WriteLine("Generated: {0}; Report of project: {1}", DateTime.Now, projectFile);
       writer.WriteLine();
     }
