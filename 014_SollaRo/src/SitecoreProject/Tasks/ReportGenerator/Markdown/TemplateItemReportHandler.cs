@@ -40,7 +40,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 			//based on the number of base templates
 			var baseTemplates = ReportGeneratorUtilities.GetBaseTemplateArray(parsedItem);
 
-			return string.Format("All/{0}/{1}", 1000 - baseTemplates.Count(), parsedItem.Item.SitecoreItemPath);
+			return string.Format("All/{0:D4}/{1}", 1000 - baseTemplates.Count(), parsedItem.Item.SitecoreItemPath);
 		}
 
 		public override void RenderReportEntry(IReportGeneratorSupport support, SitecoreDeployInfo parsedItem, TextWriter writer)
@@ -186,7 +186,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
 			writer.Write("<a id='{0}'></a>", info.ParsedItem.Name);
 
 			// general info about the field
-			writer.WriteLine("<a id='{0}'></a>%s", ReportGeneratorUtilities.GetFieldValue(info, "ShortID", Resources2.StringLookup.Lookup(360)));
+			writer.WriteLine("<a id='{0}'></a>", ReportGeneratorUtilities.GetFieldValue(info, "ShortID", Resources2.StringLookup.Lookup(360)));
 			RenderGenericField(info, "Source", "Source", writer, Resources2.StringLookup.Lookup(675));
 			RenderGenericField(info, "Title", Resources2.StringLookup.Lookup(676), writer, Resources2.StringLookup.Lookup(675));
 			RenderGenericField(info, "Description", Resources2.StringLookup.Lookup(677), writer, Resources2.StringLookup.Lookup(675));
