@@ -52,7 +52,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 			string itemThumbnailFile = ReportGeneratorUtilities.CreateThumbnailFilePath(support, parsedItem, out itemThumbnailPath);
 			if (! string.IsNullOrEmpty(itemThumbnailFile))
 			{
-				writer.WriteLine(@"<thumbnail relativePath=""{0}"">{1}</thumbnail>", itemThumbnailPath, itemThumbnailFile);
+				writer.WriteLine(@"<thumbnail relativePath=""{0}"">{1}</thumbnail>", XmlSafeValue(itemThumbnailPath), XmlSafeValue(itemThumbnailFile));
 			}
 
 			writer.WriteLine(@"<path>{0}</path>", parsedItem.ParsedItem.Path);
@@ -80,7 +80,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				writer.WriteLine(@"<deployAlwaysFields>");
 				foreach (KeyValuePair<NameAndLanguage, string> field in parsedItem.Item.DeployAlwaysFields)
 				{
-					writer.WriteLine(@"<field name=""{0}"" language=""{1}"">{2}</field>", field.Key.Name, field.Key.Language, field.Value);
+					writer.WriteLine(@"<field name=""{0}"" language=""{1}"">{2}</field>", field.Key.Name, field.Key.Language, XmlSafeValue(field.Value));
 				}
 				writer.WriteLine(@"</deployAlwaysFields>");
 			}
@@ -177,7 +177,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 						writer.WriteLine(@"<field label=""{0}"" type=""{1}"">{2}</field>", displayFieldName, fieldType, field.Value);
 						break;
 					case "rule":
-						writer.WriteLine(@"<field label=""{0}"" type=""{1}"">{2}&lt;/ruleset&gt;</field>", displayFieldName, fieldType, XmlSafeValue(field.Value));
+						writer.WriteLine(@"<field label=""{0}"" type=""{1}"">{2}</field>", displayFieldName, fieldType, XmlSafeValue(field.Value));
 						break;
 					case "multivariateprofiletestcombinationselector":
 						RenderMultivariateTestField(support, parsedItem, field, displayFieldName, fieldType, writer);
@@ -291,7 +291,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				return;
 			}
 
-			writer.WriteLine(@"<field name=""{1}"" label=""{2}"" type=""{3}"">", 
+			writer.WriteLine(@"<field name=""{0}"" label=""{1}"" type=""{2}"">", 
 				field.Name, fieldLabel, fieldType);
 
 			try
@@ -310,14 +310,14 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 						Guid id;
 						if (Guid.TryParse(attr.Value, out id))
 						{
-							writer.WriteLine(@"<valuePair yourKey=""{0}"" sitecoreId=""{2}&lt;/valuePair&gt;", attr.Name, 
+							writer.WriteLine(@"<valuePair yourKey=""{0}"" sitecoreId=""{2}"">{1}</valuePair>", attr.Name, 
 								ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), 
 								id);
 						}
 					}
 					else
 					{
-						writer.WriteLine(@"<valuePair yourKey=""{0}"">{1}&lt;/valuePair&gt;", attr.Name, XmlSafeValue(attr.Value));
+						writer.WriteLine(@"<valuePair yourKey=""{0}"">{1}</valuePair>", attr.Name, XmlSafeValue(attr.Value));
 					}
 				}
 			}
@@ -339,7 +339,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				return;
 			}
 
-			writer.WriteLine(@"<field name=""{1}"" label=""{2}"" type=""{3}"">", 
+			writer.WriteLine(@"<field name=""{0}"" label=""{1}"" type=""{2}"">", 
 				field.Name, fieldLabel, fieldType);
 
 			// Example: &firstTag=x1111366afb644c93b043568e02ba57c8&secondTag=x861d8674462b4bd98af7ce12511e32b1
@@ -357,7 +357,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				{
 					continue;
 				}
-				writer.WriteLine(@"<valuePair sitecoreTagName=""{0}"" sitecorePath=""{1}"">{2}&lt;/valuePair&gt;", 
+				writer.WriteLine(@"<valuePair sitecoreTagName=""{0}"" sitecorePath=""{1}"">{2}</valuePair>", 
 					XmlSafeValue(parts[0]),
 					ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), 
 					id);
@@ -396,14 +396,14 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				Guid id;
 				if (! Guid.TryParse(refValue, out id))
 				{
-					writer.WriteLine(@"<valuePair key=""{0}"">{1}</valuePair>", XmlSafeValue(fieldProperty[0]), XmlSafeValue(field.Value));
+					writer.WriteLine(@"<valuePair key=""{0}"">{1}</valuePair>", XmlSafeValue(fieldProperty[0]), XmlSafeValue(fieldProperty[1]));
 					continue;
 				}
 				IItem propertyItem = ReportGeneratorUtilities.GetParsedItem(support, id, parsedItem.ParsedItem.Properties["database"]);
 				if (propertyItem != null)
 				{
 
-					writer.WriteLine(@"<valuePair yourKey=""{0}"" sitecorePath=""{2}&lt;/valuePair&gt;"">", 
+					writer.WriteLine(@"<valuePair yourKey=""{0}"" sitecorePath=""{1}"">{2}</valuePair>", 
 						fieldProperty[0], 
 						ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id),
 						id);
