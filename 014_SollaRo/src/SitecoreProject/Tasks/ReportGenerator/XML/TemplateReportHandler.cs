@@ -70,7 +70,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
         {
             IEnumerable<Guid> baseTemplates = ReportGeneratorUtilities.GetBaseTemplateArray(parsedItem);
             // I'm assuming that no template would have more than 1,000 base templates!!
-            return string.Format("[{0}]_{1}", (1000 - baseTemplates.Count()), parsedItem.Item.SitecoreItemPath);
+            return string.Format("[{0:D4}]_{1}", (1000 - baseTemplates.Count()), parsedItem.Item.SitecoreItemPath);
         }
 
         public override void RenderReportEntry(IReportGeneratorSupport support, SitecoreDeployInfo parsedItem, TextWriter writer)
@@ -194,7 +194,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
                 string database = parsedItem.ParsedItem.Properties["database"];
                 foreach (Guid validator in validators)
                 {
-                    writer.WriteLine("<ValidationRule path=\"{1}\" icon=\"{0}\">{0}</ValidationRule>",
+                    writer.WriteLine("<ValidationRule path=\"{1}\" icon=\"{0}\">{2}</ValidationRule>",
                         Path.GetFileNameWithoutExtension(ReportGeneratorUtilities.GetItemPath(support, database, validator)),
                         ReportGeneratorUtilities.GetItemPath(support, database, validator),
                         validator);
