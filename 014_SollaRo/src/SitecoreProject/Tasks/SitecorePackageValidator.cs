@@ -42,6 +42,8 @@ namespace SollaRo.SitecoreProject.Tasks
 			// Created once before the loop; every check, upload and status poll below goes through
 			// this same client.
 			var proxy = TdsClientFactory.CreateClient(sitecoreUrl, connectorTimeoutSeconds, Log, null);
+			try
+			{
 
 			foreach (var package in sitecorePackages)
 			{
@@ -86,6 +88,14 @@ namespace SollaRo.SitecoreProject.Tasks
 			}
 
 			return allSucceeded;
+			}
+			finally
+			{
+				if (proxy.State == System.ServiceModel.CommunicationState.Faulted)
+					proxy.Abort();
+				else
+					proxy.Close();
+			}
 		}
 
 		void Install(SitecoreConnector.TdsServiceSoapClient proxy, string file)
@@ -148,9 +158,9 @@ namespace SollaRo.SitecoreProject.Tasks
 			using (ZipFile zf = new ZipFile(path))
 			{
 				// FindEntry matches the name ignoring case and returns the entry's index, or -1
-				// when absent; only an index of 0 takes the nested path, where that entry is
+				// when absent; any found index takes the nested path, where that entry is
 				// itself read as a zip held in memory.
-				if (zf.FindEntry(@"files/metadata/item.properties", true) == 0)
+				if (zf.FindEntry(@"files/metadata/item.properties", true) >= 0)
 				{
 					var innerEntry = zf.GetEntry(@"files/metadata/item.properties");
 					using (var innerMS = new MemoryStream())
