@@ -25,10 +25,10 @@ namespace SollaRo.SitecoreProject.Tasks
             string myAssembly = System.Reflection.Assembly.GetExecutingAssembly().Location;
 
             Connector<TdsServiceSoapChannel> connector = new Connector<TdsServiceSoapChannel>(
-                string.Format("TDS Deploy v{0}", myAssembly),
+                string.Format("TDS Deploy v{0}", FileVersionInfo.GetVersionInfo(myAssembly).FileVersion),
                 new Uri(string.Format("{0}/_DEV/TdsService.asmx", url)));
 
-            if (url.StartsWith("https://"))
+            if (url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 ((BasicHttpBinding)connector.Endpoint.Binding).Security.Mode = BasicHttpSecurityMode.Transport;
 
             int seconds;
@@ -69,6 +69,7 @@ namespace SollaRo.SitecoreProject.Tasks
 
             if (versionInfo.MajorVersion != info.FileMajorPart || versionInfo.MinorVersion != info.FileMinorPart || versionInfo.FileBuild != info.FileBuildPart)
             {
+                serviceClient.Abort();
                 throw new Exception(ResourceStrings.VersionMismatchMessage);
             }
 
@@ -76,6 +77,7 @@ namespace SollaRo.SitecoreProject.Tasks
             {
                 if (expectedFormat != null && expectedFormat.Value == SerializationFormats.YML)
                 {
+                    serviceClient.Abort();
                     throw new Exception(ResourceStrings.YmlNotSupportedMessage);
                 }
 
@@ -85,11 +87,13 @@ namespace SollaRo.SitecoreProject.Tasks
                 string serialization = serviceClient.GetSerializationSetting().ToLower();
                 if (expectedFormat.Value == SerializationFormats.YML && serialization != "yaml")
                 {
+                    serviceClient.Abort();
                     throw new Exception(ResourceStrings.SerializationYmlMismatchMessage);
 
                 }
                 else if (expectedFormat.Value != SerializationFormats.YML && serialization == "yaml")
                 {
+                    serviceClient.Abort();
                     throw new Exception(ResourceStrings.SerializationMismatchMessage);
                 }
             }
