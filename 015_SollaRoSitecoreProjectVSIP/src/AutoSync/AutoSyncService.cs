@@ -42,7 +42,7 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                     _autoSyncProjects.Add(project);
                 }
                 _isSitecore9.Clear();
-                if (_autoSyncWorker == null)
+                if (_autoSyncWorker == null || _shutdownAutoSync)
                 {
                     StartAutoSyncWorker();
                 }
@@ -122,7 +122,7 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                 {
                     autoSyncProjectsCopy = new List<SitecoreProjectNode>(_autoSyncProjects);
                 }
-                while (!_shutdownAutoSync && UserSettings.Default.AutoSyncEnabled && autoSyncProjectsCopy.Any())
+                while (!_shutdownAutoSync && _autoSyncWorker == Thread.CurrentThread && UserSettings.Default.AutoSyncEnabled && autoSyncProjectsCopy.Any())
                 {
                     Action debuggingCheck = () => { };
                     bool isDebugging = false;
@@ -144,7 +144,7 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
 
                     foreach (var project in autoSyncProjectsCopy.Where(p => p.InstallSitecoreConnector && !String.IsNullOrEmpty(p.SitecoreAccessGuid)))
                     {
-                        if (_shutdownAutoSync)
+                        if (_shutdownAutoSync || _autoSyncWorker != Thread.CurrentThread)
                         {
                             break;
                         }
@@ -154,19 +154,31 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                                 String.Format(
                                     Resources.AutosyncDisabledNoSitecoreWebUrl,
                                     project.Caption));
-                            _autoSyncProjects.Remove(project);
+                            lock (_autoSyncListLock)
+                            {
+                                _autoSyncProjects.Remove(project);
+                            }
                             continue;
                         }
                         try
                         {
                             bool sitecore9HistoryUpdate = false;
 
-                            if (!_isSitecore9.ContainsKey(project))
+                            bool versionKnown;
+                            lock (_autoSyncListLock)
+                            {
+                                versionKnown = _isSitecore9.ContainsKey(project);
+                            }
+                            if (!versionKnown)
                             {
                                 try
                                 {
                                     var client = Support.GetTdsServiceSoapClient(project, true);
-                                    _isSitecore9.Add(project, client.IsSitecoreVersionOrHigher(11, 0, 0, 0));
+                                    var isHigher = client.IsSitecoreVersionOrHigher(11, 0, 0, 0);
+                                    lock (_autoSyncListLock)
+                                    {
+                                        _isSitecore9[project] = isHigher;
+                                    }
                                 }
                                 catch (EndpointNotFoundException)
                                 {
@@ -184,7 +196,12 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                                 }
                             }
 
-                            if (_isSitecore9.ContainsKey(project) && _isSitecore9[project])
+                            bool isSitecore9;
+                            lock (_autoSyncListLock)
+                            {
+                                _isSitecore9.TryGetValue(project, out isSitecore9);
+                            }
+                            if (isSitecore9)
                             {
                                 if (!projectSitecoreUpdateTime.ContainsKey(project))
                                 {
@@ -229,7 +246,10 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                                 Resources.ExceptionAutoSyncWorkerDisabledForProject, project.Caption,
                                 ex.Message, ex.GetType().Name);
                             var selectedUrl = project.SitecoreWebUrl;
-                            _autoSyncProjects.Where(p => p.SitecoreWebUrl == selectedUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+                            lock (_autoSyncListLock)
+                            {
+                                _autoSyncProjects.Where(p => p.SitecoreWebUrl == selectedUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+                            }
                             break;
                         }
                         catch (Exception ex)
@@ -237,7 +257,10 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
                             ExtensibilitySupport.WriteMessageToOutputWindow(
                                 Resources.ExceptionAutoSyncWorkerDisabledForProject, project.Caption,
                                 ex.Message, ex.GetType().Name);
-                            _autoSyncProjects.Remove(project);
+                            lock (_autoSyncListLock)
+                            {
+                                _autoSyncProjects.Remove(project);
+                            }
                             break;
                         }
                     }
@@ -255,7 +278,13 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
             }
             finally
             {
-                _autoSyncWorker = null;
+                lock (_autoSyncListLock)
+                {
+                    if (_autoSyncWorker == Thread.CurrentThread)
+                    {
+                        _autoSyncWorker = null;
+                    }
+                }
             }
         }
 
@@ -551,7 +580,10 @@ namespace SollaRo.SitecoreProject.VSIP.AutoSync
             }
             catch (Exception)
             {
-                _autoSyncProjects.Where(p => p.SitecoreWebUrl == project.SitecoreWebUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+                lock (_autoSyncListLock)
+                {
+                    _autoSyncProjects.Where(p => p.SitecoreWebUrl == project.SitecoreWebUrl).ToList().ForEach(p => _autoSyncProjects.Remove(p));
+                }
                 throw;
             }
             client.Endpoint.Binding.OpenTimeout = new TimeSpan(0, 0, 5);
