@@ -197,7 +197,12 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                             if (_watchedProjectInfo == null)
                             {
                                 // Unloaded. Just skip events
-                                changedFilesCopy.Clear();
+                                lock (_changedFilesLock)
+                                {
+                                    _changedFiles.RemoveWhere(c => changedFilesCopy.Contains(c));
+                                }
+
+                                continue;
                             }
 
                             foreach (var changedFileEvent in changedFilesCopy)
@@ -253,7 +258,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                                                                            {
                                                                                var folderPath = processEvent.FilePath.ToLower();
                                                                                _knownFolders.Remove(folderPath);
-                                                                               var toRemove = _knownContentFiles.Where(f => f.StartsWith(folderPath)).ToList();
+                                                                               var toRemove = _knownContentFiles.Where(f => f.StartsWith(folderPath + Path.DirectorySeparatorChar)).ToList();
                                                                                foreach (var r in toRemove)
                                                                                {
                                                                                    var targetFilePath = GetTargetFilePath(r);
@@ -305,7 +310,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                                         {
                                             _knownFolders.Remove(oldFolderPathKey);
                                             _knownFolders.Add(processEvent.FilePath.ToLower());
-                                            var knownFilesCopy = _knownContentFiles.Where(f => f.StartsWith(oldFolderPathKey)).ToList();
+                                            var knownFilesCopy = _knownContentFiles.Where(f => f.StartsWith(oldFolderPathKey + Path.DirectorySeparatorChar)).ToList();
                                             foreach (var knownFile in knownFilesCopy)
                                             {
                                                 try
@@ -337,7 +342,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                             errorRetryCount = 0;
                             lock (_changedFilesLock)
                             {
-                                changedFilesCopy.ForEach(f => _changedFiles.Remove(f));
+                                _changedFiles.RemoveWhere(c => changedFilesCopy.Contains(c));
                             }
                         }
 
@@ -655,11 +660,13 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                                             FilePath = e.FullPath,
                                         };
 
-                if (!_changedFiles.Contains(fileEventArgs))
+                if (_changedFiles.Contains(fileEventArgs))
                 {
-                    _changedFiles.Add(fileEventArgs);
-                    _newChangedFilesEvent.Set();
+                    _changedFiles.Remove(fileEventArgs);
                 }
+
+                _changedFiles.Add(fileEventArgs);
+                _newChangedFilesEvent.Set();
             }
         }
 
