@@ -62,7 +62,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                 throw new Exception(String.Format(Resources.ErrorCodeGenImportFileNotFound, filename));
             }
             List<Models.SitecoreTemplate> newTempLates;
-            using (FileStream sr = new FileStream(filename, FileMode.Open))
+            using (FileStream sr = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 bf.Binder = new CodeGenDataSource.CodeGenSerializationBinder();
