@@ -625,8 +625,15 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                             projectsToRegenerateCopy.RemoveAt(0);
                         }
 
-                        _regenerateCodeThread = null;
-                        break;
+                        lock (_regenerateCodeLock)
+                        {
+                            if (_projectsToRegenerate.Count == 0)
+                            {
+                                _regenerateCodeThread = null;
+                                break;
+                            }
+                        }
+                        continue;
                     }
 
                     System.Threading.Thread.Sleep(2000);
@@ -636,6 +643,10 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
             {
                 ExtensibilitySupport.WriteMessageToOutputWindow("Error regenerating code after project reload.");
                 ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+                lock (_regenerateCodeLock)
+                {
+                    _regenerateCodeThread = null;
+                }
             }
         }
     }
