@@ -254,29 +254,30 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 					textColor = Color.Gray;
 				}
 			}
-			e.Bounds.Offset(0, 1);
+			var bounds = e.Bounds;
+			bounds.Offset(0, 1);
 			if (currentItem.IsDifferentThanParent || currentItem.Parent == null)
 			{
 				if (e.ColumnIndex == 1)
 				{
 					TextRenderer.DrawText(e.Graphics, GetItemDeploymentRenderText(currentItem.SitecoreItemNode.ItemDeployment),
-						DeploymentProperties.Font, e.Bounds, textColor, backColor);
+						DeploymentProperties.Font, bounds, textColor, backColor);
 				}
 				else if (e.ColumnIndex == 2)
 				{
 					TextRenderer.DrawText(e.Graphics, GetChildSyncRenderText(currentItem.SitecoreItemNode.ChildItemSynchronization),
-						DeploymentProperties.Font, e.Bounds, textColor, backColor);
+						DeploymentProperties.Font, bounds, textColor, backColor);
 				}
 				else if (e.ColumnIndex == 3)
 				{
 					TextRenderer.DrawText(e.Graphics, currentItem.SitecoreItemNode.ExcludeItemFrom,
-						DeploymentProperties.Font, e.Bounds, textColor, backColor, TextFormatFlags.EndEllipsis);
+						DeploymentProperties.Font, bounds, textColor, backColor, TextFormatFlags.EndEllipsis);
 				}
 			}
 			else if(e.ColumnIndex == 2)
 			{
 				TextRenderer.DrawText(e.Graphics, Resources.SameAsParent,
-					DeploymentProperties.Font, e.Bounds, textColor, backColor);
+					DeploymentProperties.Font, bounds, textColor, backColor);
 			}
 		}
 
@@ -872,11 +873,15 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 				{
 					_loadingItemEditPane = false;
 				}
-				string newExcludeConfigs = String.Join("|", (from string s in ExcludeFromConfiguration.CheckedItems select s).ToArray());
-
 				PerformOperationOnSelectedItems(
 					(currentItem) =>
 					{
+						var itemConfigs = currentItem.SitecoreItemNode.ExcludeItemFrom.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+						string newExcludeConfigs = String.Join("|", (from i in Enumerable.Range(0, ExcludeFromConfiguration.Items.Count)
+							let s = ExcludeFromConfiguration.Items[i] as string
+							where ExcludeFromConfiguration.GetItemCheckState(i) == CheckState.Checked
+								|| (ExcludeFromConfiguration.GetItemCheckState(i) == CheckState.Indeterminate && itemConfigs.Contains(s))
+							select s).ToArray());
 						if (currentItem.SitecoreItemNode.ExcludeItemFrom != newExcludeConfigs)
 						{
 							currentItem.SitecoreItemNode.ExcludeItemFrom = newExcludeConfigs;
