@@ -327,7 +327,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls.Services
             foreach (var historyItem in syncHistoryItemList.GetSyncHistoryItems())
               {
               var parsed = (ParsedItemPair)historyItem.Tag;
-              if (parsed != parsedItems && parsed.SitecorePath.StartsWith(parsedItems.SitecorePath, StringComparison.InvariantCultureIgnoreCase))
+              if (parsed != parsedItems && parsed.SitecorePath.StartsWith(parsedItems.SitecorePath.TrimEnd('/') + "/", StringComparison.InvariantCultureIgnoreCase))
                 {
                 itemsInHistoryToRemove.Add(historyItem);
                 parsedItems.Project.Cache.KnownItemCache.RemoveItemFromKnownCache(parsed.ItemId);
