@@ -242,12 +242,12 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			_iconPath = icon;
 			_sitecorePath = path;
 			// The caption is the last path segment. If that segment ends with the serialization
-			// extension, everything from its first dot on is cut: with an extension of ".item",
+			// extension, that extension is cut: with an extension of ".item",
 			// "/a/b/Home.item" gives "Home".
 			_caption = path.Substring(path.LastIndexOf("/") + 1);
 			if (_caption.EndsWith(project.GetSerializationFileExtension()))
 			{
-				_caption = _caption.Substring(0, _caption.IndexOf("."));
+				_caption = _caption.Substring(0, _caption.Length - project.GetSerializationFileExtension().Length);
 			}
 
 			Text = _caption;
@@ -631,6 +631,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
 						SyncStatus = SyncStatuses.Duplicate;
 						data = null;
+						ReleaseChildEvents(Nodes);
 						Nodes.Clear();
 						return;
 					}
@@ -711,6 +712,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 				}
 
 				Remove();
+				return;
 			}
 
 			LocalItem = SollaRo.SitecoreCommon.Data.Factory.GetItem(localItemText);
@@ -1631,7 +1633,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 				throw new SitecoreSyncException(Resources.InvalidServiceReference);
 			}
 
-			foreach (SitecoreSyncTreeNode child in Nodes)
+			foreach (SitecoreSyncTreeNode child in Nodes.Cast<SitecoreSyncTreeNode>().ToList())
 			{
 				if (child != null)
 				{
@@ -1792,6 +1794,15 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 		public void ReleaseEvents()
 		{
 			SitecoreItemNode = null;
+		}
+
+		private static void ReleaseChildEvents(TreeNodeCollection nodes)
+		{
+			foreach (SitecoreSyncTreeNode child in nodes)
+			{
+				ReleaseChildEvents(child.Nodes);
+				child.ReleaseEvents();
+			}
 		}
 
 		/// <summary>
