@@ -185,6 +185,11 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                     Support.ClearConnectorVersionCache();
                     Support.ShowInvalidSitecoreAccessGuid(_project);
                 }
+                else
+                {
+                    Support.ShowErrorMessage(ex.Message);
+                    ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+                }
 
             }
         }
@@ -573,6 +578,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
                         case SitecoreSyncTreeNode.SyncActions.RemoveFromProject:
                             DoRemoveFromProject(tdsServiceClient, parsedRolePair);
+                            if (parsedRolePair.SitecoreRole == null) removes.Add(item);
                             break;
 
                         case SitecoreSyncTreeNode.SyncActions.RemoveFromSitecore:
@@ -649,7 +655,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
                 SitecoreRolesFolderNode folderNode = null;
 
                 var projectFolderName = Support.GetSitecoreRoleDomainName(parsedRole.RoleName);
-                foreach (SitecoreRolesFolderNode node in _project.SitecoreRolesFolder.GetChildNodes())
+                foreach (var node in _project.SitecoreRolesFolder.GetChildNodes().OfType<SitecoreRolesFolderNode>())
                 {
                     if (node.Caption.Equals(projectFolderName, StringComparison.InvariantCultureIgnoreCase))
                     {
