@@ -42,6 +42,14 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			{
 				this.components.Dispose();
 			}
+			if (disposing)
+			{
+				foreach (var project in this._monitoredProjects)
+				{
+					project.GlobalSolutionEvents.ActiveConfigurationChanged -= new EventHandler<ActiveConfigurationChangedEventArgs>(this.GlobalPropetyHandler_ActiveConfigurationChanged);
+				}
+				this._monitoredProjects.Clear();
+			}
 			this.ItalicTreeNodeFont.Dispose();
 			base.Dispose(disposing);
 		}
@@ -71,12 +79,23 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			}
 		}
 
+		private List<SitecoreSyncTreeNode> SnapshotSyncNodes()
+		{
+			lock (this._syncNodes)
+			{
+				return this._syncNodes.Values.ToList();
+			}
+		}
+
 		internal void ClearSyncControls()
 		{
 			this.ItemCounts.Text = "";
 			this.SyncItemTree.Nodes.Clear();
-			this.ReleaseEventsOnNodes(this._syncNodes);
-			this._syncNodes.Clear();
+			lock (this._syncNodes)
+			{
+				this.ReleaseEventsOnNodes(this._syncNodes);
+				this._syncNodes.Clear();
+			}
 			this.SitecoreDifferences.Items.Clear();
 		}
 
@@ -165,6 +184,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 				this.Status.Text = this._currentSyncNode;
 				if (this._abortSync || !((SyncWithSitecoreToolWindow)this.OwnerWindow).IsVisible)
 				{
+					this._abortSync = true;
 					this.SyncItemTree.Nodes.Clear();
 					this._currentNodesToSync = null;
 					this.HideSyncStatus();
@@ -296,17 +316,18 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
 		private void SyncThread()
 		{
+			var nodesToSync = this._currentNodesToSync;
 			try
 			{
 				// Lightning Mode uses a significant optimization to compare items.
 				if (UserSettings.Default.LightningSyncMode && this._syncChildren)
 				{
 					var quickSyncItemCrcs = new Dictionary<string, SollaRo.SitecoreProject.VSIP.Utils.SitecoreDeployManager.QuickCheckListItem>();
-					this._currentNodesToSync.BuildQuickSyncCrc(quickSyncItemCrcs, true);
+					nodesToSync.BuildQuickSyncCrc(quickSyncItemCrcs, true);
 					this._projects.CheckSyncStatus(quickSyncItemCrcs, this._client);
 				}
 
-				foreach (var node in this._currentNodesToSync)
+				foreach (var node in nodesToSync)
 				{
 					this.SyncSitecoreNode(node.Project, node, this._client);
 				}
@@ -316,7 +337,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 				this._syncException = exc;
 				return;
 			}
-			this._syncComplete = true;
+			if (nodesToSync == this._currentNodesToSync)
+			{
+				this._syncComplete = true;
+			}
 		}
 
 		private void ScanForMismatchedMovesAndRenames(SitecoreProjectNode project, TreeNodeCollection treeNodes, TdsServiceSoapClient client)
@@ -654,9 +678,12 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 					var newNode = new SitecoreSyncTreeNode(project, path, child.Icon);
 					newNode.StatusSize = this._statusSize;
 					node.Nodes.Add(newNode);
-					if (!this._syncNodes.ContainsKey(project.ProjectIDGuid.ToString() + path.ToLower()))
+					lock (this._syncNodes)
 					{
-						this._syncNodes.Add(project.ProjectIDGuid.ToString() + path.ToLower(), newNode);
+						if (!this._syncNodes.ContainsKey(project.ProjectIDGuid.ToString() + path.ToLower()))
+						{
+							this._syncNodes.Add(project.ProjectIDGuid.ToString() + path.ToLower(), newNode);
+						}
 					}
 					this.SyncSitecoreNode(project, newNode, client);
 				}
@@ -809,10 +836,15 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 					Support.ClearConnectorVersionCache();
 					this._projects.First().ShowInvalidSitecoreAccessGuid();
 				}
-				if (exc.Message.Contains("Invalid Access Guid"))
+				else if (exc.Message.Contains("Invalid Access Guid"))
 				{
 					Support.ClearConnectorVersionCache();
 					this._projects.First().ShowInvalidSitecoreAccessGuid();
+				}
+				else
+				{
+					Support.ShowMessage(exc.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					exc.WriteExceptionToOutputWindow();
 				}
 			}
 			catch (PathException exc)
@@ -1404,8 +1436,10 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 		{
 			if (this._statusSize < 0)
 			{
-				var g = this.CreateGraphics();
-				this._statusSize = (int)(SitecoreSyncTreeNode.StatusText.Select(x => g.MeasureString(x.Value, this.SyncItemTree.Font).Width).Max());
+				using (var g = this.CreateGraphics())
+				{
+					this._statusSize = (int)(SitecoreSyncTreeNode.StatusText.Select(x => g.MeasureString(x.Value, this.SyncItemTree.Font).Width).Max());
+				}
 				this._statusSize += 20; // Right margin
 			}
 			if (this._lastTreeTopNode != this.SyncItemTree.TopNode)
@@ -1925,7 +1959,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			                     		var sitecoreField = (diff.Item != null && diff.Item.SitecoreItem != null)
 			                     		                    	? diff.Item.SitecoreItem.Fields.FirstOrDefault(x => x.Name == diff.Label && x.Language == diff.Language && x.Version == diff.Version)
 			                     		                    	: null;
-			                     		var mergeForm = new MergeFieldsDetail(diff.Item.SitecorePath, diff.Label, localField == null ? string.Empty : localField.Value, sitecoreField == null ? string.Empty : sitecoreField.Value);
+			                     		using (var mergeForm = new MergeFieldsDetail(diff.Item.SitecorePath, diff.Label, localField == null ? string.Empty : localField.Value, sitecoreField == null ? string.Empty : sitecoreField.Value))
 			                     		mergeForm.ShowDialog();
 			                     	};
 			diffs.Add(key, diff);
@@ -2037,16 +2071,16 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 		// Recursive function to update the excluded status to match the current config
 		private void UpdateExcludedStatus(SitecoreSyncTreeNode parent, string currentConfig)
 		{
+			if (parent.SitecoreItemNode != null && ("|" + parent.SitecoreItemNode.ExcludeItemFrom + "|").Contains("|" + currentConfig))
+			{
+				parent.Excluded = true;
+			}
+			else
+			{
+				parent.Excluded = false;
+			}
 			foreach (SitecoreSyncTreeNode node in parent.Nodes)
 			{
-				if (node.SitecoreItemNode != null && (node.SitecoreItemNode.ExcludeItemFrom + "|").Contains(currentConfig))
-				{
-					node.Excluded = true;
-				}
-				else
-				{
-					node.Excluded = false;
-				}
 				this.UpdateExcludedStatus(node, currentConfig);
 			}
 		}
@@ -2142,7 +2176,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
 		public void SetToWeb()
 		{
-			foreach (var node in this._syncNodes.Values)
+			foreach (var node in this.SnapshotSyncNodes())
 			{
 				if (node.Checked && !node.Masked)
 				{
@@ -2211,7 +2245,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
 		public void SetFromWeb()
 		{
-			foreach (var node in this._syncNodes.Values)
+			foreach (var node in this.SnapshotSyncNodes())
 			{
 				if (node.Checked && !node.Masked)
 				{
@@ -2284,7 +2318,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
 		public void SetMerge()
 		{
-			foreach (var node in this._syncNodes.Values)
+			foreach (var node in this.SnapshotSyncNodes())
 			{
 				if (node.Checked && !node.Masked)
 				{
