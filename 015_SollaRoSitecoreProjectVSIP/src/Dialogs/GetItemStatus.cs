@@ -177,6 +177,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
 							GetAllChildren = false
 						};
 
+					_totalItems++;
 					IEnumerable<CheckedSitecoreItem> parentRecursiveItem = this.GetItem(checkParentItem, createdNodes);
 					additionalRecursiveItems.AddRange(parentRecursiveItem);
 
