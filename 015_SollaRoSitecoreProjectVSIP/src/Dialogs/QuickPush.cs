@@ -173,6 +173,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
 								});
 								if (parentNotFound)
 								{
+									_abortQuickPush = true;
 									Support.DispatchToUIThread(() =>
 																{
 																	Close();
@@ -220,10 +221,14 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
 											Support.CallServiceWrapper(client, project, key =>
 											{
 												bool loadItem = true;
-												if (item.SitecoreItemNode.ItemDeployment == ItemDeploymentOptions.NeverDeploy)
+												if (item.SitecoreItemNode.ItemDeployment == ItemDeploymentOptions.DeployOnce)
 												{
 													// Check if the item already exists in Sitecore
 													loadItem = !client.ItemExists(sitecoreDatabase, accessGuid, item.SafeItem.ID.ToString());
+												}
+												else if (item.SitecoreItemNode.ItemDeployment == ItemDeploymentOptions.NeverDeploy)
+												{
+													loadItem = false;
 												}
 												if (loadItem)
 												{
