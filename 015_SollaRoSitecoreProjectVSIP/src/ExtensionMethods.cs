@@ -18,7 +18,7 @@ namespace SollaRo.SitecoreProject.VSIP
             var propertyInfo = ((MemberExpression)property.Body).Member as PropertyInfo;
 
             if (propertyInfo == null ||
-                !instance.GetType().IsSubclassOf(propertyInfo.ReflectedType) ||
+                !propertyInfo.ReflectedType.IsAssignableFrom(instance.GetType()) ||
                 instance.GetType().GetProperty(propertyInfo.Name, propertyInfo.PropertyType) == null)
             {
                 throw new ArgumentException("The lambda expression 'property' must reference a valid property on this Control.");
