@@ -55,7 +55,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
 
         protected override bool CanDeleteItem(__VSDELETEITEMOPERATION deleteOperation)
         {
-            if (deleteOperation == __VSDELETEITEMOPERATION.DELETEITEM_RemoveFromProject)
+            if (deleteOperation == __VSDELETEITEMOPERATION.DELITEMOP_RemoveFromProject)
             {
                 return Parent is SitecoreRolesFolderNode;
             }
