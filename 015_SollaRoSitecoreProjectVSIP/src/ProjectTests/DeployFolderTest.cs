@@ -62,6 +62,8 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
                         ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestDeployFolderPass);
                         return true;
                     }
+                    ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestDeployFolderFailureGeneral);
+                    return false;
                 }
                 catch (WebException)
                 {
