@@ -235,12 +235,13 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 				Uri dir = new Uri("file://" + _parent.ProjectMgr.ProjectFolder + "/.");
 				Uri file = new Uri("file://" + ofd.FileName);
 				Uri relativeFile = dir.MakeRelativeUri(file);
-				string relativeFilePath = HttpUtility.UrlDecode(relativeFile.OriginalString.Replace('/', '\\'));
+				string relativeFilePath = Uri.UnescapeDataString(relativeFile.OriginalString.Replace('/', '\\'));
 				if (!relativeFilePath.StartsWith(".."))
 					relativeFilePath = @".\" + relativeFilePath;
 				CodeGenReferenceFiles.Items.Add(relativeFilePath);
 				_parent.CodeGenReferenceFiles.Add(relativeFilePath);
 			}
+			ofd.Dispose();
 		}
 
 		protected override void Dispose(bool disposing)
