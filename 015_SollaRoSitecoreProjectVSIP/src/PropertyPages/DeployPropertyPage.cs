@@ -100,7 +100,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             }
             catch(Exception)
             {
-                return new List<PostDeployAction>();
+                throw;
             }
         }
 
