@@ -164,7 +164,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 }
                 _eligibleConfigurations.Add(config);
                 if (
-                    !string.IsNullOrEmpty(ProjectMgr.GetProjectProperty("InstallPackageIfMissing",false))
+                    GetBoolean(ProjectMgr.GetProjectProperty("InstallPackageIfMissing",false), false)
                 )
                 {
                     _installPackageConfigurations.Add(config);
