@@ -142,7 +142,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             try
             {
                 // One item with a missing or malformed ProjectId makes the Guid constructor throw.
-                // The catch then returns an empty list for all items.
+                // The catch then rethrows so the load error is reported instead of hidden.
                 return this.ProjectMgr.BuildProject.GetItems("BundledProject")
                     .Cast<ProjectItem>()
                     .Select(i =>
@@ -155,7 +155,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             }
             catch (Exception)
             {
-                return new List<BundledProject>();
+                throw;
             }
         }
 
