@@ -359,6 +359,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 						Support.UpgradeProjectToYaml((SitecoreProjectNode)ProjectMgr);
 					}
 				}
+				else
+					this.ProjectMgr.SetProjectProperty("SerializationFormat", _serializationFormat.ToString());
 			}
 			if (_serializationFormat == SerializationFormats.Item && previousSerializationFormat == SerializationFormats.YML.ToString())
 			{
@@ -372,6 +374,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 						((SitecoreGeneralProperties)control).ReloadSerializationProperty();
 					}
 				}
+				this.ProjectMgr.SetProjectProperty("SerializationFormat", _serializationFormat.ToString());
 			}
 
 			this.ProjectMgr.SetProjectProperty("SitecoreDatabase", this._sitecoreDatabase);
