@@ -231,7 +231,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 }
                 else if (context.Instance is SitecoreItemNode[])
                 {
-                    project = ((SitecoreItemNodeProperties[])context.Instance)[0].Node.ProjectMgr as SitecoreProjectNode;
+                    project = ((SitecoreItemNode[])context.Instance)[0].ProjectMgr as SitecoreProjectNode;
                 }
 
                 if (project == null)
@@ -278,7 +278,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 }
                 else if (context.Instance is SitecoreItemNode[])
                 {
-                    project = ((SitecoreItemNodeProperties[])context.Instance)[0].Node.ProjectMgr as SitecoreProjectNode;
+                    project = ((SitecoreItemNode[])context.Instance)[0].ProjectMgr as SitecoreProjectNode;
                 }
 
                 if (project == null)
@@ -350,23 +350,27 @@ namespace SollaRo.SitecoreProject.VSIP
             if (edSvc != null)
             {
                 SitecoreProjectNode project = null;
+                SitecoreItemNode node = null;
                 if (context.Instance is SitecoreItemNodeProperties)
                 {
+                    node = (SitecoreItemNode)(context.Instance as SitecoreItemNodeProperties).Node;
                     project = (context.Instance as SitecoreItemNodeProperties).Node.ProjectMgr as SitecoreProjectNode;
                 }
                 else if (context.Instance is SitecoreItemNode[])
                 {
-                    project = ((SitecoreItemNodeProperties[])context.Instance)[0].Node.ProjectMgr as SitecoreProjectNode;
+                    node = ((SitecoreItemNode[])context.Instance)[0];
+                    project = node.ProjectMgr as SitecoreProjectNode;
                 }
 
                 if (project == null)
                     return value;
 
-                var editForm = new EditFieldLevelDeployment(project, (SitecoreItemNode)(context.Instance as SitecoreItemNodeProperties).Node);
-
-                if (editForm.ShowDialog() == DialogResult.OK)
+                using (var editForm = new EditFieldLevelDeployment(project, node))
                 {
-                    return editForm.CheckedFields;
+                    if (editForm.ShowDialog() == DialogResult.OK)
+                    {
+                        return editForm.CheckedFields;
+                    }
                 }
             }
 
