@@ -139,7 +139,7 @@ public class SitecoreItemNode : HierarchyNode
         {
             foreach (HierarchyNode child in node.GetChildNodes())
             {
-                MarkChildrenForUpdate(child);
+                MarkChildrenForUpdate(child, withChildren);
             }
         }
     }
@@ -1104,6 +1104,7 @@ public class SitecoreItemNode : HierarchyNode
 
 
             iVsQueryEditQuerySave.QuerySaveFile(myPath, 0, info, out queryResults);
+            return queryResults == (uint)tagVSQuerySaveResult.QSR_SaveOK;
         }
         return true;
     }
@@ -1274,7 +1275,7 @@ public class SitecoreItemNode : HierarchyNode
 
         for(HierarchyNode child = this.Parent.FirstChild;child != null; child = child.NextSibling)
         {
-            if(child != this && String.Compare(child.Caption, label, StringComparison.OrdinalIgnoreCase) == 0)
+            if(child != this && String.Compare(child.Caption, label.Substring(0, label.Length - ((SitecoreProjectNode)ProjectMgr).GetSerializationFileExtension().Length), StringComparison.OrdinalIgnoreCase) == 0)
             {
                 throw new InvalidOperationException(String.Format(CultureInfo.CurrentCulture, SR.GetString(SR.FileOrFolderAlreadyExists, CultureInfo.CurrentUICulture), label));
             }
@@ -1625,7 +1626,7 @@ public class SitecoreItemNode : HierarchyNode
         try
         {
             IVsUIHierarchyWindow uiWindow = UIHierarchyUtilities.GetUIHierarchyWindow(ProjectMgr.Site, HierarchyNode.SolutionExplorer);
-            uiWindow.ExpandItem(this.ProjectMgr, ID, EXPANDFLAGS.EXPF_SelectItem);
+            uiWindow.ExpandItem(this.ProjectMgr, renamedNode.ID, EXPANDFLAGS.EXPF_SelectItem);
         }
         catch (Exception)
         {
