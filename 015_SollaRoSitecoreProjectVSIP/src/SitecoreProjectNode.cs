@@ -744,6 +744,7 @@ namespace SollaRo.SitecoreProject.VSIP
             {
                 ProcessingFiles = true;
 
+                this.GlobalSolutionEvents.ActiveConfigurationChanged -= new EventHandler<ActiveConfigurationChangedEventArgs>(this.GlobalPropetyHandler_ActiveConfigurationChanged);
                 this.GlobalSolutionEvents.ActiveConfigurationChanged += new EventHandler<ActiveConfigurationChangedEventArgs>(this.GlobalPropetyHandler_ActiveConfigurationChanged);
 
                 this.RefreshSitecoreRolesContainer();
@@ -1816,6 +1817,11 @@ namespace SollaRo.SitecoreProject.VSIP
             bool suppressUpdate = (bool)currentItem.GetProperty((int)__VSHPROPID.VSHPROPID_Expanded);                          // record initial state
 
             // build the list of files on disk
+            if (!Directory.Exists(folder))
+            {
+                return;
+            }
+
             HashSet<string> templateFiles = new HashSet<string>(Directory.GetFiles(folder).Select(f => Path.GetFileName(f).ToLower()));
 
             // iterate over the children to remove items already in project
