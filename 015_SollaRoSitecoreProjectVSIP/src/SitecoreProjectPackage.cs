@@ -147,7 +147,7 @@ namespace SollaRo.SitecoreProject.VSIP
             // Check the VS version
             var majorVersion = AppDomain.CurrentDomain.GetAssemblies().Where(
                 a => a.GetName().Name.StartsWith("Microsoft.VisualStudio") && a.GetName().Version.Major >= 10)
-                .Select(a => a.GetName().Version.Major).FirstOrDefault();
+                .Select(a => a.GetName().Version.Major).DefaultIfEmpty(0).Max();
 
             // Record the version in telemetry
             switch (majorVersion)
@@ -1484,8 +1484,10 @@ namespace SollaRo.SitecoreProject.VSIP
                     dte.ExecuteCommand("File.OpenFile", string.Format("\"{0}\"", filename));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+                Support.ShowMessage(string.Format("Exception {0}({1})", ex.Message, ex.GetType().Name), MessageBoxButtons.OK, MessageBoxIcon.None);
             }
         }
 
