@@ -162,9 +162,9 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 
         internal static EnvDTE.OutputWindowPane GetOutputWindowPane(string windowPaneName)
         {
-            if (!_outputWindowPanes.ContainsKey(windowPaneName))
+            lock (_outputWindowPaneLock)
             {
-                lock (_outputWindowPaneLock)
+                if (!_outputWindowPanes.ContainsKey(windowPaneName))
                 {
                     if (!_outputWindowPanes.ContainsKey(windowPaneName))
                     {
@@ -194,9 +194,9 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                         }
                     }
                 }
-            }
 
-            return _outputWindowPanes[windowPaneName];
+                return _outputWindowPanes[windowPaneName];
+            }
         }
 
         internal static IVsOutputWindowPane GetVsBuildOutputWindow()
@@ -303,7 +303,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 
         internal static void OpenSitecoreItemEditor(string sitecoreDatabase, string sitecoreUrl, Guid ID)
         {
-            GetDTE2().ExecuteCommand("View.WebBrowser", string.Format(@"""{0}/sitecore/shell/sitecore/content/Applications/Content%20Editor.aspx?id=%7b{1}%7d&amp;la=en&amp;vs=1&amp;sc_content={2}&amp;fo=%7b{1}%7d&ic=People%2f16x16%2fcubes_blue.png&he=Content+Editor&cl=0""", sitecoreUrl, ID.ToString("D"), sitecoreDatabase));
+            GetDTE2().ExecuteCommand("View.WebBrowser", string.Format(@"""{0}/sitecore/shell/sitecore/content/Applications/Content%20Editor.aspx?id=%7b{1}%7d&la=en&vs=1&sc_content={2}&fo=%7b{1}%7d&ic=People%2f16x16%2fcubes_blue.png&he=Content+Editor&cl=0""", sitecoreUrl, ID.ToString("D"), sitecoreDatabase));
         }
 
         internal static void SetStatusBar(string message)
