@@ -178,6 +178,7 @@ namespace SollaRo.SitecoreProject.PackageBuilder
 			}
 
 			_knownPackageFilePaths.Clear();
+			_tempFoldersToRemove.Clear();
 			var diffCmds = new List<ICommand>();
 			var includedItems = new HashSet<string>();
 
@@ -364,7 +365,7 @@ namespace SollaRo.SitecoreProject.PackageBuilder
 				if (ctx.CompiledFiles.Contains("_PublishedWebsites"))
 				{
 					// In this case we are building into a _PublishedWebsites folder so we need to figure out the root folder of the project from the name
-					var publishedWebsiteFolder = sourceTDSProject.GetPropertyValue("Name") ?? Path.GetFileNameWithoutExtension(sourceTDSProject.FullPath);
+					var publishedWebsiteFolder = string.IsNullOrEmpty(sourceTDSProject.GetPropertyValue("Name")) ? Path.GetFileNameWithoutExtension(sourceTDSProject.FullPath) : sourceTDSProject.GetPropertyValue("Name");
 					sourceRootFolder = Path.Combine(Path.GetDirectoryName(ctx.CompiledFiles), publishedWebsiteFolder);
 				}
 				else 
@@ -488,7 +489,7 @@ namespace SollaRo.SitecoreProject.PackageBuilder
 				{
 					actionElement.Add(new XAttribute("Parameter", postDeployAction.Parameter));
 				}
-				actionElement.Add(new XAttribute("Order", postDeployAction.Order ?? "999"));
+				actionElement.Add(new XAttribute("Order", string.IsNullOrEmpty(postDeployAction.Order) ? "999" : postDeployAction.Order));
 				ctx.DeployedItemList.Add(actionElement);
 			}
 		}
@@ -604,6 +605,11 @@ namespace SollaRo.SitecoreProject.PackageBuilder
 			diffCommand = new AddFileCommand(new FileSystemDataItem(tempPath, "_DEV", "DeployedItems.xml"));
 			diffCommand.CollisionBehavior = CollisionBehavior.AlwaysOverwrite;
 			cmds.Add(diffCommand);
+
+			if (!string.IsNullOrEmpty(ctx.PackageBuildTempFolder))
+			{
+				_tempFoldersToRemove.Add(ctx.PackageBuildTempFolder);
+			}
 
 			ctx.PackageBuildTempFolder = tempPath;
 		}
