@@ -478,7 +478,7 @@ namespace SollaRo.SitecoreProject.PackageBuilder
                 if (activePropertyGroup == null)
                     activePropertyGroup = new XElement("PropertyGroup");
 
-                activePropertyGroup.Add(pg.Elements().Where(ele => ele.Attribute("Condition") == null || ele.Attribute("Condition").Value == desiredConfiguration).Select(ele => new XElement(ele.Name.LocalName) { Value = ele.Value }));
+                activePropertyGroup.Add(pg.Elements().Where(ele => ele.Attribute("Condition") == null || ele.Attribute("Condition").Value.ToLower() == desiredConfiguration).Select(ele => new XElement(ele.Name.LocalName) { Value = ele.Value }));
             }
 
             return activePropertyGroup;
