@@ -25,6 +25,11 @@ namespace SollaRo.SitecoreProject.Service.Packaging
         internal static Thread InstallThread;
 
         /// <summary>
+        /// Guards starting the install thread
+        /// </summary>
+        private static readonly object InstallLock = new object();
+
+        /// <summary>
         /// The installation status
         /// </summary>
         internal static string InstallMessage;
@@ -88,6 +93,8 @@ namespace SollaRo.SitecoreProject.Service.Packaging
         /// <exception cref="System.InvalidOperationException">Thrown when the background thread is already running.  Check status, or kill the worker thread if it hangs.</exception>
         internal static void StartInstall(HttpServerUtility httpServerUtility, string fileName, byte[] fileData)
         {
+            lock (InstallLock)
+            {
             if (InstallThread != null)
                 throw new InvalidOperationException("Background thread is already running");
 
@@ -120,6 +127,7 @@ namespace SollaRo.SitecoreProject.Service.Packaging
             InstallComplete = false;
             InstallThread = new Thread(ExecuteInstallPackage);
             InstallThread.Start(localFilename);
+            }
         }
 
         /// <summary>
