@@ -20,13 +20,13 @@ namespace SollaRo.SitecoreProject.Analysis
                 {
                     if (conditionAttribute.Value.Contains("\'$(Configuration)\' == \'Debug\'"))
                     {
-                        var element = scprojDocument.Descendants(ProjectNamespace + "SitecoreDeployFolder").FirstOrDefault();
+                        var element = item.Descendants(ProjectNamespace + "SitecoreDeployFolder").FirstOrDefault();
                         if (element != null && !string.IsNullOrWhiteSpace(element.Value))
                         {
                             ok = true;
                         }
 
-                        element = scprojDocument.Descendants(ProjectNamespace + "SitecoreWebUrl").FirstOrDefault();
+                        element = item.Descendants(ProjectNamespace + "SitecoreWebUrl").FirstOrDefault();
                         if (element != null && !string.IsNullOrWhiteSpace(element.Value))
                         {
                             ok = true;
