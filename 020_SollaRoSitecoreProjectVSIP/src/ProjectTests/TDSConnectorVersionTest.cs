@@ -26,6 +26,11 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
 
             ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestTDSConnectorVersionTargetLocation, targetFilePath);
 
+            if (targetFilePath == null)
+            {
+                return false;
+            }
+
             var connectorLibPath = Path.Combine(Path.GetDirectoryName(targetFilePath), "bin", "SollaRo.SitecoreProject.Service.dll");
             var tasksLibPath = Path.Combine(Path.GetDirectoryName(targetFilePath), "SollaRo.SitecoreProject.Tasks.dll");
             var connectorVersionInfo = FileVersionInfo.GetVersionInfo(connectorLibPath);
