@@ -26,8 +26,8 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
 
             try
             {
-                var wc = new System.Net.WebClient();
-                wc.DownloadString(sitecoreUrl);
+                using (var wc = new System.Net.WebClient())
+                    wc.DownloadString(sitecoreUrl);
                 ExtensibilitySupport.WriteMessageToOutputWindow(String.Format(Resources.BuildTestUrlPass, sitecoreUrl));
             }
             catch (System.Threading.ThreadAbortException)
