@@ -237,6 +237,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
         private void LoadFieldsForCodeGen(string fields)
         {
+            CodeGenFields.Items.Clear();
             foreach (var f in fields.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(f => f))
             {
                 CodeGenFields.Items.Add(f);
