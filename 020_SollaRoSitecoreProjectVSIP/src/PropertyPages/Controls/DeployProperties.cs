@@ -95,8 +95,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
         void LoadKnownPostStepAssemblyList()
         {
-            _suppressChanges = true;
             PostStepList.Items.Clear();
+            _suppressChanges = true;
             // The copy lets matched entries be removed without touching the parent's list, so
             // whatever is left after the first loop is the custom steps.
             var postStepsRemaining = new List<DeployPropertyPage.PostDeployAction>(_parent.PostDeployActions);
@@ -239,9 +239,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                 }
                 else
                 {
-                    // Removal matches by class name rather than reference, so the first entry with
-                    // that name is the one removed.
-                    var step = _parent.PostDeployActions.Where(ds => ds.ClassName == deployStep.ClassName).FirstOrDefault();
+                    // Removal matches by reference, so only the entry tagged on this row is removed.
+                    var step = _parent.PostDeployActions.Where(ds => ReferenceEquals(ds, deployStep)).FirstOrDefault();
                     if (step != null)
                         _parent.PostDeployActions.Remove(step);
                 }
