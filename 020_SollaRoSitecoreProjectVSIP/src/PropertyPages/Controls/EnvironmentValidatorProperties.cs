@@ -101,7 +101,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         private void UpdateButtons()
         {
             // Enable or Disable the Remove Button
-            if (SelectedPackages.SelectedIndex == -1)
+            if (SelectedPackages.SelectedIndex == -1 || !EnablePackageValidation.Checked)
             {
                 RemoveFromList.Enabled = false;
             }
@@ -111,7 +111,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             }
 
             // Enable or Disable the Add Button
-            if (PackagePath.Text.Length == 0)
+            if (PackagePath.Text.Length == 0 || !EnablePackageValidation.Checked)
             {
                 AddToList.Enabled = false;
             }
@@ -180,7 +180,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                 pathUri.Segments[1] == base1.Segments[1] &&
                 pathUri.Segments[2] == base1.Segments[2])
             {
-                string relative = HttpUtility.UrlDecode(base1.MakeRelativeUri(pathUri).OriginalString);
+                string relative = Uri.UnescapeDataString(base1.MakeRelativeUri(pathUri).OriginalString);
                 relative = relative.Replace("/", "\\");
                 
                 if(!relative.StartsWith("."))
