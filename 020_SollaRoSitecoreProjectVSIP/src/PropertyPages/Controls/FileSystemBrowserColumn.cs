@@ -18,7 +18,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
             get { return base.CellTemplate; }
             set
             {
-                if (value != null && !value.GetType().IsAssignableFrom(typeof(FileSystemBrowserCell)))
+                if (value != null && !typeof(FileSystemBrowserCell).IsAssignableFrom(value.GetType()))
                 {
                     throw new InvalidCastException("Must be a FileBrowseCell");
                 }
