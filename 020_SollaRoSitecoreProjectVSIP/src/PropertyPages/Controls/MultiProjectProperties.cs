@@ -193,7 +193,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
         private void AddCodeGenFile_Click(object sender, EventArgs e)
         {
-            var dialog = new OpenFileDialog()
+            using (var dialog = new OpenFileDialog()
                            {
                                AddExtension = true,
                                CheckFileExists = false,
@@ -202,14 +202,14 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                                Multiselect = false,
                                Title = "Code generation export file",
                                ValidateNames = true
-                           };
+                           })
 
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 var baseUri = new Uri($"file://{this._parent.ProjectMgr.ProjectFolder}/.");
                 var targetUri = new Uri($"file://{dialog.FileName}");
 
-                var relativePath = HttpUtility.UrlDecode(baseUri.MakeRelativeUri(targetUri).OriginalString.Replace('/', '\\'));
+                var relativePath = Uri.UnescapeDataString(baseUri.MakeRelativeUri(targetUri).OriginalString.Replace('/', '\\'));
                 if (!relativePath.StartsWith(".."))
                 {
                     relativePath = @".\" + relativePath;
