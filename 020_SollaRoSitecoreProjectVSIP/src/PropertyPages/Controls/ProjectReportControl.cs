@@ -28,6 +28,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         private SitecoreFieldList[] _allFields;
         private bool _populatingFieldFields;
         private string _oldExtension;
+        private readonly object _populateLock = new object();
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Label label1;
@@ -169,12 +170,16 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
 
         private void PopulateFindFieldsForReport()
         {
-            while (this._populatingFieldFields)
+            lock (this._populateLock)
             {
-                this._abortFindFieldUpdate = true;
-                Thread.Sleep(10);
+                while (this._populatingFieldFields)
+                {
+                    this._abortFindFieldUpdate = true;
+                    Thread.Sleep(10);
+                }
+                this._abortFindFieldUpdate = false;
+                this._populatingFieldFields = true;
             }
-            this._abortFindFieldUpdate = false;
             try { 
                 this._populatingFieldFields = true;
 
@@ -259,9 +264,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         {
             if (!this._suppressChanges)
             {
-                this._parent.ProjectReportType = ((ItemReportHandlerWrapper)this.ReportType.SelectedItem).ReportHandler.ReportType;
                 if (this.ReportType.SelectedItem != null)
                 {
+                    this._parent.ProjectReportType = ((ItemReportHandlerWrapper)this.ReportType.SelectedItem).ReportHandler.ReportType;
                     var extension = "." + ((ItemReportHandlerWrapper)this.ReportType.SelectedItem).ReportHandler.DefaultExtension;
                     if (!String.IsNullOrEmpty(_oldExtension) && this.ReportName.Text.ToLower().EndsWith(_oldExtension.ToLower()))
                     {
