@@ -104,7 +104,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                 DisableFileDeployment.Enabled = !_propertyPage.IsDisableFileDeploymentPerUser;
                 LightningDeployMode.Enabled = !_propertyPage.IsLightningDeployModePerUser;
                 EnableContainerDeployment.Enabled = !_propertyPage.IsEnableContainerDeploymentPerUser;
-                ConnectorTimeoutSeconds.Enabled = !_propertyPage.IsConnectorTimeOutPerUser;
+                ConnectorTimeoutSeconds.Enabled = InstallSitecoreConnector.Checked && !_propertyPage.IsConnectorTimeOutPerUser;
             }
 
             // This must happen AFTER we have set the values, so that the environment variables will be resolved
@@ -277,8 +277,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                                                      _propertyPage.InstallSitecoreConnector,
                                                      projectConfigs.First().ConfigName, 
                                                      _propertyPage.EnableContainerDeployment);
-                    var testDialog = new BuildTestDialog(context);
-                    testDialog.ShowDialog();
+                    using (var testDialog = new BuildTestDialog(context))
+                    {
+                        testDialog.ShowDialog();
+                    }
                 }
             }
             catch (Exception exc)
