@@ -55,7 +55,7 @@ namespace SollaRo.SitecoreProject.VSIP.ToolWindows.Drivers
                 return;
             }
 
-            if (_projects != null && _projects.Count > 1)
+            if (_projects != null && _projects.Count > 0)
             {
                 //multi project, just resync everything.
                 SyncProjectsWithSitecore(_projects);
