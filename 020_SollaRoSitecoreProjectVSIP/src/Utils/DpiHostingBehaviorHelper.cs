@@ -112,7 +112,9 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             }
             else
             {
-                return PROCESS_DPI_AWARENESS.PROCESS_DPI_UNAWARE;
+                GetProcessDpiAwareness(Process.GetCurrentProcess().Handle, out PROCESS_DPI_AWARENESS awareness);
+
+                return awareness;
             }
         }
 
@@ -322,7 +324,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             {
                 // Restoring from another thread would change that thread's context instead, so a
                 // thread mismatch throws rather than leaving the original thread switched.
-                if (!object.ReferenceEquals(this.originalThread, Thread.CurrentThread))
+                if (this.originalThread != null && !object.ReferenceEquals(this.originalThread, Thread.CurrentThread))
                 {
                     throw new InvalidOperationException("Current thread has been changed. Can not reset DPI awareness");
                 }
