@@ -41,7 +41,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.App_Start
     public class HttpStartupModule : IHttpModule
     {
       public static bool _registered;
-      public object _registerLock = new object();
+      public static readonly object _registerLock = new object();
 
 
       public void Dispose()
