@@ -38,8 +38,12 @@ namespace SollaRo.SitecoreProject.Analysis {
 
         private IEnumerable<Problem> ValidateTemplate(Dictionary<Guid, SitecoreDeployInfo> projectItems, SitecoreItem sitecoreItem) {
             foreach (var child in sitecoreItem.Children.Values) {
-                var childName = projectItems[child.ItemId].ParsedItem.Name;
-                var templateName = projectItems[child.ItemId].ParsedItem.TemplateName;
+                SitecoreDeployInfo childInfo;
+                if (!projectItems.TryGetValue(child.ItemId, out childInfo)) {
+                    continue;
+                }
+                var childName = childInfo.ParsedItem.Name;
+                var templateName = childInfo.ParsedItem.TemplateName;
 
                 if (childName != STANDARD_VALUES_NAME) {
 
@@ -56,7 +60,11 @@ namespace SollaRo.SitecoreProject.Analysis {
 
         private IEnumerable<Problem> ValidateSection(Dictionary<Guid, SitecoreDeployInfo> projectItems, SitecoreItem sitecoreItem) {
             foreach (var child in sitecoreItem.Children.Values) {
-                var templateName = projectItems[child.ItemId].ParsedItem.TemplateName;
+                SitecoreDeployInfo childInfo;
+                if (!projectItems.TryGetValue(child.ItemId, out childInfo)) {
+                    continue;
+                }
+                var templateName = childInfo.ParsedItem.TemplateName;
                 if (templateName.ToLower() != TEMPLATE_FIELD_NAME) {
                     yield return new Problem(this, child.ItemFile) {
                         Message = string.Format(ValidatorResources.TDSA001_MessageS, sitecoreItem.SitecoreItemPath)
