@@ -13,11 +13,14 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
 	/// </summary>
 	class ProjectAnalyzer
 	{
+		static ProjectAnalyzer()
+		{
+			AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(FindAssembly);
+		}
+
 		public ProjectAnalyzer(RuleSet ruleSet)
 		{
 			this.Rules = ruleSet;
-
-			AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(this.FindAssembly);
 		}
 
 		ValidatorFactory Factory = new ValidatorFactory();
@@ -30,7 +33,7 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
 		/// <param name="sender"></param>
 		/// <param name="args"></param>
 		/// <returns></returns>
-		private Assembly FindAssembly(object sender, ResolveEventArgs args)
+		private static Assembly FindAssembly(object sender, ResolveEventArgs args)
 		{
 			string[] parts = args.Name.Split(',');
 
