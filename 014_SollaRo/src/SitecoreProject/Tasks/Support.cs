@@ -22,7 +22,7 @@ namespace SollaRo.SitecoreProject.Tasks
                  string.Format("{0}.config", binding),
 				new Uri(string.Format("{0}/_DEV/TdsService.asmx", sitecoreUrl)));
 
-			if (sitecoreUrl.StartsWith("https://"))
+			if (sitecoreUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
 				((BasicHttpBinding) ccfSoapChannel.Endpoint.Binding).Security.Mode = BasicHttpSecurityMode.Transport;
 			}
