@@ -94,7 +94,7 @@ internal static class Support
         string assemblyLocation = Assembly.GetExecutingAssembly().Location;
         CustomConfigChannelFactory<TdsServiceSoapChannel> factory = new CustomConfigChannelFactory<TdsServiceSoapChannel>(string.Format("{0}.config", assemblyLocation), new Uri(string.Format("{0}/_DEV/TdsService.asmx", sitecoreWebUrl)));
 
-        if (sitecoreWebUrl.StartsWith("https://"))
+        if (sitecoreWebUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
         {
             ((BasicHttpBinding)factory.Endpoint.Binding).Security.Mode = BasicHttpSecurityMode.Transport;
         }
