@@ -258,7 +258,7 @@ namespace SollaRo.SitecoreCommon.Diagrammer
 
             var newShape = CreateShapeForTemplate(item);
             
-            if (item.BaseTemplateIds.Count > 0)
+            if (newShape != null)
             {
               linkableShapes.Add(newShape);
             }
@@ -877,6 +877,11 @@ namespace SollaRo.SitecoreCommon.Diagrammer
       if (disposing && (this.components != null))
       {
         this.components.Dispose();
+      }
+
+      if (disposing)
+      {
+        AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
       }
 
       base.Dispose(disposing);
