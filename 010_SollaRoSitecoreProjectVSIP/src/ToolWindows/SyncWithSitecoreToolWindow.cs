@@ -69,7 +69,7 @@ namespace SollaRo.SitecoreProject.VSIP.ToolWindows
                 return;
             }
 
-            if (_projects != null && _projects.Count > 1)
+            if (_projects != null && _projects.Count > 0)
             {
                 SyncProjectsWithSitecore(_projects);
                 return;
