@@ -280,6 +280,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
 
                         if (parentNotFound)
                         {
+                            _abortQuickPush = true;
                             Support.DispatchToUIThread(
                                 delegate()
                                 {
@@ -329,9 +330,13 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                                         delegate (string svrkey)
                                         {
                                             var pushItem = true;
-                                            if (item.SitecoreItemNode.ItemDeployment == ItemDeploymentOptions.NeverDeploy)
+                                            if (item.SitecoreItemNode.ItemDeployment == ItemDeploymentOptions.DeployOnce)
                                             {
                                                 pushItem = !loader.ItemExists(database, key, item.SafeItem.ID.ToString());
+                                            }
+                                            else if (item.SitecoreItemNode.ItemDeployment == ItemDeploymentOptions.NeverDeploy)
+                                            {
+                                                pushItem = false;
                                             }
                                             if (pushItem)
                                             {
