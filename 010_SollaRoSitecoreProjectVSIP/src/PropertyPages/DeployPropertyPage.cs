@@ -101,8 +101,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             }
             catch (Exception)
             {
-                // Any failure while reading gives an empty list instead of an error.
-                return new List<PostDeployAction>();
+                throw;
             }
         }
 
