@@ -94,6 +94,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             _active = false;
             if (_controlHolder != null)
             {
+                _controlHolder.Controls.Remove(ld);
                 _controlHolder.Dispose();
                 _controlHolder = null;
             }
