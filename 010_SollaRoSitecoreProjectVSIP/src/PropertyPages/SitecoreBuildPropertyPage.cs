@@ -471,6 +471,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             _active = false;
             if (_controlHolder != null)
             {
+                _controlHolder.Controls.Remove(_propertiesControl);
                 _controlHolder.Dispose();
                 _controlHolder = null;
             }
