@@ -221,7 +221,11 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
               if(_watchedProjectInfo == null)
               {
-                changedFiles.Clear();
+                lock (_changedFilesLock)
+                {
+                  _changedFiles.RemoveWhere(e => changedFiles.Any(f => ReferenceEquals(e, f)));
+                }
+                continue;
               }
 
 
@@ -284,7 +288,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                         var folderPath = changedFileEvent.FilePath.ToLower();
                         _knownFolders.Remove(folderPath);
 
-                        foreach (var eachContentFile in _knownContentFiles.Where(f => f.StartsWith(folderPath)).ToList())
+                        foreach (var eachContentFile in _knownContentFiles.Where(f => f.StartsWith(folderPath + Path.DirectorySeparatorChar)).ToList())
                         {
                           var targetFilePath = GetTargetFilePath(eachContentFile);
                           RemoveReadonlyAttribute(targetFilePath);
@@ -342,7 +346,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                       _knownFolders.Remove(oldFolderPathKey);
                       _knownFolders.Add(changedFileEvent.FilePath.ToLower());
 
-                      foreach (var eachContentFile in _knownContentFiles.Where(f => f.StartsWith(oldFolderPathKey)).ToList())
+                      foreach (var eachContentFile in _knownContentFiles.Where(f => f.StartsWith(oldFolderPathKey + Path.DirectorySeparatorChar)).ToList())
                       {
                         try
                         {
@@ -373,7 +377,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
               lock (_changedFilesLock)
               {
                 //remove the ones we just processed (AFTER we process them)
-                changedFiles.ForEach(f => _changedFiles.Remove(f));
+                _changedFiles.RemoveWhere(e => changedFiles.Any(f => ReferenceEquals(e, f)));
               }
             }
 
@@ -470,7 +474,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
       var folderPath = Path.GetDirectoryName(changedFile).ToLower();
       if (!_knownFolders.Contains(folderPath))
-        _knownFolders.Add(folderPath);
+        AddDirectoryPaths(Path.GetDirectoryName(_watchedProjectInfo.Project.FileName).ToLower(), folderPath);
     }
 
     private void RemoveReadonlyAttribute(string targetFilePath)
@@ -654,11 +658,9 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
           ChangeType = e.ChangeType,
           FilePath = e.FullPath,
         };
-        if (!_changedFiles.Contains(changedFileEvent))
-        {
-          _changedFiles.Add(changedFileEvent);
-          _newChangedFilesEvent.Set();
-        }
+        _changedFiles.Remove(changedFileEvent);
+        _changedFiles.Add(changedFileEvent);
+        _newChangedFilesEvent.Set();
       }
     }
 
