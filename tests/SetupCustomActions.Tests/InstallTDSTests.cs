@@ -110,6 +110,48 @@ namespace SetupCustomActions.Tests
             }
         }
 
+        /// <summary>
+        /// The .vsix launcher is registered but its program is gone: the extension is installed
+        /// with the VsixInstaller of the Visual Studio found in the registry (here a script that
+        /// logs its arguments).
+        /// </summary>
+        [Fact]
+        public void InstallUsesVsixInstallerWhenTheLauncherDoesNotStart()
+        {
+            string ide = Path.Combine(_dir, "IDE");
+            string log = Path.Combine(_dir, "vsixinstaller.log");
+            Directory.CreateDirectory(ide);
+            File.WriteAllText(Path.Combine(ide, "VsixInstaller.exe"), "#!/bin/sh\necho \"$*\" >> '" + log + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x '" + Path.Combine(ide, "VsixInstaller.exe") + "'").WaitForExit();
+            using (var launcher = Registry.ClassesRoot.CreateSubKey(@"VisualStudio.Launcher.Vsix\Shell\Open\Command"))
+                launcher.SetValue("", "\"" + Path.Combine(_dir, "VSLauncher.exe") + "\" \"%1\"");
+            using (var capabilities = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\VisualStudio_16.0_1a2b3c4d\Capabilities"))
+            {
+                capabilities.SetValue("ApplicationName", "Microsoft Visual Studio 2019");
+                capabilities.SetValue("ApplicationDescription", "@" + Path.Combine(ide, "devenv.exe") + ",-1004");
+            }
+            // Mono stores key names lower-cased and lists the folders it finds: this one lists the
+            // name as Windows does (its subkeys are still opened through the lower-cased folder).
+            string listedName = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine/software/microsoft/VisualStudio_16.0_1a2b3c4d");
+            Directory.CreateDirectory(listedName);
+            try
+            {
+                using (var boxes = new MessageBoxCloser())
+                using (InstallTDS installer = Installer())
+                {
+                    installer.Install(new Hashtable());
+                    Assert.Empty(boxes.Texts);
+                    Assert.Equal("SollaRo.SitecoreProject.VSIP.vsix", File.ReadAllLines(log).Last());
+                }
+            }
+            finally
+            {
+                Directory.Delete(listedName);
+                Registry.ClassesRoot.DeleteSubKeyTree("VisualStudio.Launcher.Vsix");
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft");
+            }
+        }
+
         [Fact]
         public void UninstallRemovesPackageBuilder()
         {

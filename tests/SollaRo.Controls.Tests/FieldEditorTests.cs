@@ -71,5 +71,16 @@ namespace SollaRo.Controls.Tests
                 XmlTextPartModel.XmlPartType.XmlSymbol, XmlTextPartModel.XmlPartType.XmlAttributeText, XmlTextPartModel.XmlPartType.XmlSymbol,
                 XmlTextPartModel.XmlPartType.XmlSymbol }, parts.Select(p => p.PartType).ToArray());
         }
+
+        [Theory]
+        [InlineData("<my-list>", new[] { "<", "my-list", ">" })]
+        [InlineData(" q=\"a{b}\"", new[] { " q", "=\"", "a{b}", "\"" })]
+        [InlineData("Hello world", new[] { "Hello world" })]
+        public void XmlLinePartsKeepEveryCharacter(string line, string[] expected)
+        {
+            var parts = XmlPartParser.ParseXmlIntoParts(line, null).Cast<XmlTextPartModel>();
+
+            Assert.Equal(expected, parts.Select(p => p.Value));
+        }
     }
 }

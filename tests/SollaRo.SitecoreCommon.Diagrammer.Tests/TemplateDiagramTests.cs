@@ -141,6 +141,22 @@ namespace SollaRo.SitecoreCommon.Diagrammer.Tests
         }
 
         [Fact]
+        public void ABaseWithoutBasesOfItsOwnIsLinked()
+        {
+            DiagramWindow.Run(true, window =>
+            {
+                Assert.Equal(
+                    new[] { "Article>Metadata", "Article>Page", "News>Article" },
+                    window.Connectors.Select(c => c.FromShape.Name + ">" + c.ToShape.Name).OrderBy(n => n));
+            }, templates =>
+            {
+                // Page becomes a root template: it derives from no other template
+                templates.Single(t => t.Name == "Page").BaseTemplateIds.Clear();
+                return templates;
+            });
+        }
+
+        [Fact]
         public void DoubleClickingATemplateRaisesShapeDoubleClicked()
         {
             DiagramWindow.Run(true, window =>

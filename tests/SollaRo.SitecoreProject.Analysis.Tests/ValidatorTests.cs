@@ -101,5 +101,20 @@ namespace SollaRo.SitecoreProject.Analysis.Tests
 			Assert.Empty(clean.Errors);
 			Assert.Empty(clean.Warnings);
 		}
+
+		[Fact]
+		public void DeploySettingsOfAnotherConfigurationAreNotTakenForDebugOnes()
+		{
+			var ruleSet = new RuleSet();
+			ruleSet.Rules.Add(TestProject.RuleFor(TestProject.UsePlugIn().Single(v => v.ValidatorCode == "TDSA005"), Status.Error));
+			var project = new TestProject();
+			project.Item("/sitecore/content");
+			// closes the Debug group and sets the web address in a Release group
+			project.DebugProperties = "</PropertyGroup><PropertyGroup Condition=\" '$(Configuration)' == 'Release' \"><SitecoreWebUrl>http://localhost/</SitecoreWebUrl>";
+
+			var result = project.Run(ruleSet);
+			Assert.True(result.Result);
+			Assert.Empty(result.Errors);
+		}
 	}
 }

@@ -90,6 +90,19 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
         }
 
         [Fact]
+        public void Build_CopiesWebContentIntoItsDestinationSubFolder()
+        {
+            string webProject = Path.Combine(projectDir, "web", "web.csproj");
+            File.WriteAllText(webProject, File.ReadAllText(webProject).Replace("<Content Include=\"Views\\Home.cshtml\" />",
+                "<Content Include=\"Views\\Home.cshtml\"><DestinationSubFolder>Views\\Shared</DestinationSubFolder></Content>"));
+
+            var result = Build("-p:EnableProjectReport=false");
+
+            Assert.True(result.ExitCode == 0, result.Log);
+            Assert.True(File.Exists(Path.Combine(Output, "Content", "Views", "Shared", "Home.cshtml")), result.Log);
+        }
+
+        [Fact]
         public void Build_WithDeployFolderAndValidations_DeploysTheWebProjectRunsTheValidatorsAndRemovesDroppedContent()
         {
             string site = Path.Combine(projectDir, "website"), web = Path.Combine(projectDir, "web");
@@ -163,6 +176,22 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
 
             Assert.True(result.ExitCode == 0, result.Log);
             Assert.Contains(warnings + " Warning(s)", result.Log);
+        }
+
+        [Theory]
+        [InlineData("Debug|Release", true)]
+        [InlineData("QADebug", false)]
+        public void Build_ItemExcludedFromConfigurations_IsExcludedUnderTheNamedOnesOnly(string excludeItemFrom, bool excluded)
+        {
+            string scproj = Path.Combine(projectDir, "Sample.scproj");
+            File.WriteAllText(scproj, File.ReadAllText(scproj).Replace("<SitecoreItem Include=\"sitecore\\content\\Home\\News.item\" />",
+                "<SitecoreItem Include=\"sitecore\\content\\Home\\News.item\"><ExcludeItemFrom>" + excludeItemFrom + "</ExcludeItemFrom></SitecoreItem>"));
+
+            var result = Build("-p:EnableProjectReport=false");
+
+            Assert.True(result.ExitCode == 0, result.Log);
+            Assert.Equal(excluded, result.Log.Contains("is configured for exclusion under this build configuration."));
+            Assert.Equal(excluded, result.Log.Contains("ItemPath /sitecore/content/home/news is configured for exclusion under this build configuration."));
         }
 
         [Fact]

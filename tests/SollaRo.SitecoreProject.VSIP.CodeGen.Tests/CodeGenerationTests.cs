@@ -84,6 +84,18 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGen.Tests
             Assert.Contains("An error occured while generating code for item '/sitecore/templates/Sample/Article'", File.ReadAllText(host.GeneratedFile));
         }
 
+        /// <summary>So many template errors that the user is asked whether to go on, and declines: the code generated so far is still written.</summary>
+        [Fact]
+        public void WritesCodeWhenStoppedAfterManyErrors()
+        {
+            var host = new Host(Host.ModelTemplate.Replace("<#= template.Name #>", "<# var a = template.NoSuchName1; var b = template.NoSuchName2; var c = template.NoSuchName3; var d = template.NoSuchName4; #>"));
+
+            var shown = Run(() => Host.Package.RegenerateCodeForAllProjects(null, EventArgs.Empty));
+
+            Assert.Contains(shown, text => text.Contains(Resources.WarningExcessiveCodeGenErrors));
+            Assert.Contains("An error occured while generating code for item", File.ReadAllText(host.GeneratedFile));
+        }
+
         private static List<string> Run(Action job)
         {
             var shown = new List<string>();

@@ -55,6 +55,26 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         }
 
         /// <summary>
+        /// Renaming an item node to the name of a sibling item is refused, and the sibling's file stays.
+        /// </summary>
+        [Fact]
+        public void RenamingAnItemToTheNameOfASiblingIsRefused()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties,
+                "    <SitecoreItem Include=\"sitecore\\content.item\" />\n    <SitecoreItem Include=\"sitecore\\content\\Home.item\" />\n    <SitecoreItem Include=\"sitecore\\content\\About.item\" />\n",
+                @"sitecore\content.item", ScprojHost.ItemFile(ContentId, "/sitecore/content", "11111111-1111-1111-1111-111111111111", "Content"),
+                @"sitecore\content\Home.item", ScprojHost.ItemFile("110D559F-DEA5-42EA-9C1C-8A5DF7E70EF9", "/sitecore/content/Home", ContentId, "Home"),
+                @"sitecore\content\About.item", ScprojHost.ItemFile("3C1F9D2A-6B4E-4F8A-9D0C-2E7B5A1F4C63", "/sitecore/content/About", ContentId, "About")))
+            {
+                var about = Path.Combine(host.Folder, "sitecore", "content", "About.item");
+                var home = (SitecoreItemNode)host.Node.FindChild(Path.Combine(host.Folder, "sitecore", "content", "Home.item"));
+
+                Assert.Throws<InvalidOperationException>(() => home.SetEditLabel("About"));
+                Assert.Contains("/sitecore/content/About", File.ReadAllText(about));
+            }
+        }
+
+        /// <summary>
         /// GlobalUpdateSolutionEventListener: the shell's change of a project's active configuration is raised as
         /// ActiveConfigurationChanged, which the loaded project handles without a message.
         /// </summary>
@@ -108,6 +128,35 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
                 Assert.Equal(1, config.Split(new[] { "[mergetool \"tdsitemmerge\"]" }, StringSplitOptions.None).Length - 1);
                 Assert.Contains("MergeToolChooser.exe", config);
                 Assert.False(GitTools.ShowMergeToolConfigurationDialog(solution));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// A solution in a Git worktree, whose .git is a file naming the worktree's folder in the repository: the
+        /// rule for .item files goes into the worktree's .gitattributes, the merge tool into the repository's config.
+        /// </summary>
+        [Fact]
+        public void GitWorktreeGetsItemRulesAndMergeTool()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "vsip-pages-git-" + Guid.NewGuid().ToString("N"));
+            var worktreeGit = Path.Combine(root, "repo", ".git", "worktrees", "wt");
+            Directory.CreateDirectory(worktreeGit);
+            File.WriteAllText(Path.Combine(worktreeGit, "commondir"), "../..\n");
+            Directory.CreateDirectory(Path.Combine(root, "wt", "src"));
+            File.WriteAllText(Path.Combine(root, "wt", ".git"), "gitdir: " + worktreeGit + "\n");
+            var solution = Path.Combine(root, "wt", "src", "Site.sln");
+            try
+            {
+                Assert.True(GitTools.IsGitProject(solution));
+                GitTools.UpdateGitAttributes(solution);
+                Assert.True(File.Exists(Path.Combine(root, "wt", ".gitattributes")));
+                Assert.True(GitTools.IsGitAttributesCorrect(solution));
+                GitMergeToolConfig.WriteMergeToolConfig(GitTools.GetGitFolder(solution), root);
+                Assert.Contains("MergeToolChooser.exe", File.ReadAllText(Path.Combine(root, "repo", ".git", "config")));
             }
             finally
             {

@@ -62,6 +62,60 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         }
     
         /// <summary>
+        /// A page left and opened again (the frame deactivates it and activates the same page object): it shows
+        /// its control again.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(SitecoreGeneralPropertyPage))]
+        [InlineData(typeof(SitecoreBuildPropertyPage))]
+        public void PageActivatedAgainAfterDeactivateShowsItsControl(Type pageType)
+        {
+            using (var host = new ScprojHost())
+            {
+                var page = (SettingsPage)Activator.CreateInstance(pageType);
+                new PageDriver(page, host).Dispose();
+                using (var driver = new PageDriver(page, host))
+                {
+                    Assert.False(driver.Control.IsDisposed);
+                    Assert.Empty(driver.Shown);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Code Generation page bound again while open (as the frame does when the configuration changes): the
+        /// fields for code generation are listed once.
+        /// </summary>
+        [Fact]
+        public void CodeGenPageBoundAgainListsEachFieldOnce()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties + "    <FieldsForCodeGen>Title,Text</FieldsForCodeGen>\n"))
+            using (var driver = new PageDriver(new CodeGenPropertyPage(), host))
+            {
+                driver.Page.SetObjects(1, new object[] { host.Node.ConfigProvider.GetProjectConfiguration("Release") });
+
+                Assert.Equal(new[] { "Text", "Title" }, driver.Find<ListBox>("CodeGenFields").Items.Cast<string>());
+            }
+        }
+
+        /// <summary>
+        /// Environment Validation page: a configuration with a deploy folder and a Sitecore URL whose
+        /// InstallPackageIfMissing is false is listed as not installing missing packages.
+        /// </summary>
+        [Fact]
+        public void EnvironmentValidatorPageListsInstallPackageIfMissingFalseAsUnchecked()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties + "    <SitecoreDeployFolder>.\\deploy</SitecoreDeployFolder>\n" +
+                "    <SitecoreWebUrl>http://127.0.0.1:8080</SitecoreWebUrl>\n    <InstallPackageIfMissing>false</InstallPackageIfMissing>\n"))
+            using (var driver = new PageDriver(new EnvironmentValidatorPropertyPage(), host))
+            {
+                var configurations = driver.Find<CheckedListBox>("InstallPackageConfigurations");
+                Assert.Equal(new[] { "Debug", "Release" }, configurations.Items.Cast<string>().OrderBy(c => c));
+                Assert.Empty(configurations.CheckedItems);
+            }
+        }
+
+        /// <summary>
         /// Build page with "Edit user specific configuration" ticked: the values go to the Debug PropertyGroup of
         /// the project's .scproj.user (made from the package's default per-user file), not to the .scproj; the
         /// project is reloaded with it.
@@ -82,6 +136,22 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
                 Assert.True(group != null, user.ToString());
                 Assert.Equal("http://127.0.0.1:8080", (string)group.Element(ns + "SitecoreWebUrl"));
                 Assert.Equal("", Evaluate(host.FileName, "SitecoreWebUrl"));
+                Assert.Empty(driver.Shown);
+            }
+        }
+
+        /// <summary>Build page: a Sitecore web URL whose scheme is typed in capitals is written as typed.</summary>
+        [Fact]
+        public void BuildPageKeepsUrlWithSchemeInCapitals()
+        {
+            using (var host = new ScprojHost())
+            using (var driver = new PageDriver(new SitecoreBuildPropertyPage(), host))
+            {
+                Edit(PageDriver.All(driver.Control).OfType<TextBoxBase>().Single(c => c.Name == "SitecoreWebUrl"), "HTTPS://cm.local");
+                Assert.Equal(0, driver.Apply());
+                host.Node.Save(null, 1, 0);
+
+                Assert.Equal("HTTPS://cm.local", Evaluate(host.FileName, "SitecoreWebUrl"));
                 Assert.Empty(driver.Shown);
             }
         }
@@ -155,6 +225,44 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         }
 
         /// <summary>
+        /// Deploy page: when the project can't be read as the page opens (a file it imports is away for the moment),
+        /// the page reports it instead of showing no post-deploy actions, so applying the page afterwards can't
+        /// remove the project's own.
+        /// </summary>
+        [Fact]
+        public void DeployPageReadErrorKeepsPostDeployActions()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties,
+                "    <PostDeployAction Include=\"Site.Steps.Warmup, Site\" Condition=\" '$(Configuration)' == 'Debug' \" />\n",
+                "shared.targets", "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\" />\n"))
+            {
+                var shared = Path.Combine(host.Folder, "shared.targets");
+                host.Node.BuildProject.Xml.AddImport("shared.targets");
+                File.Move(shared, shared + ".away");
+                PageDriver driver = null;
+                var refused = Record.Exception(() => driver = new PageDriver(new DeployPropertyPage(), host));
+                File.Move(shared + ".away", shared);
+                if (driver != null)
+                {
+                    // the page opened: the user ticks a step and applies
+                    using (driver)
+                    {
+                        driver.Find<ListView>("PostStepList").Items[0].Checked = true;
+                        Assert.Equal(0, driver.Apply());
+                    }
+                }
+                host.Node.Save(null, 1, 0);
+
+                using (var collection = new ProjectCollection())
+                {
+                    var debug = collection.LoadProject(host.FileName, new Dictionary<string, string> { { "Configuration", "Debug" } }, null);
+                    Assert.Equal("Site.Steps.Warmup, Site", Assert.Single(debug.GetItems("PostDeployAction")).EvaluatedInclude);
+                }
+                Assert.NotNull(refused);
+            }
+        }
+
+        /// <summary>
         /// Multi-project page: ticking another TDS project of the solution under Package Bundling writes a
         /// BundledProject item with its ProjectId and a non-output ProjectReference to it, and the shell's build
         /// manager then has the project depend on it.
@@ -194,6 +302,99 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
                         Assert.Empty(driver.Shown);
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Build page of a project that does not install the connector: the connector timeout can't be edited, as the
+        /// access guid can't.
+        /// </summary>
+        [Fact]
+        public void BuildPageDisablesTheConnectorTimeoutWithoutTheConnector()
+        {
+            using (var host = new ScprojHost())
+            using (var driver = new PageDriver(new SitecoreBuildPropertyPage(), host))
+            {
+                Assert.False(driver.Find<CheckBox>("InstallSitecoreConnector").Checked);
+                Assert.False(driver.Find<Control>("SitecoreAccessGuid").Enabled);
+                Assert.False(driver.Find<Control>("ConnectorTimeoutSeconds").Enabled);
+            }
+        }
+
+        /// <summary>Chooses the file in the open-file dialog (Mono's own dialog form) and presses Open.</summary>
+        internal static Func<Form, bool> ChooseFile(string path)
+        {
+            return form =>
+            {
+                var name = PageDriver.All(form).OfType<ComboBox>().Where(c => c.DropDownStyle != ComboBoxStyle.DropDownList && c.GetType() == typeof(ComboBox)).ToList();
+                var open = PageDriver.All(form).OfType<Button>().Where(b => b.Text == "Open").ToList();
+                if (name.Count != 1 || open.Count != 1)
+                    return false;
+                name[0].Text = path;
+                form.BeginInvoke((Action)(() => open[0].PerformClick()));
+                return true;
+            };
+        }
+
+        /// <summary>
+        /// Environment Validation page: a package browsed to in a folder whose names hold a plus sign is kept under its
+        /// own project-relative path.
+        /// </summary>
+        [Fact]
+        public void EnvironmentValidationPageKeepsAPlusInABrowsedPackagePath()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties, "", @"Packages+Old\Site+1.zip", "zip"))
+            using (var driver = new PageDriver(new EnvironmentValidatorPropertyPage(), host))
+            {
+                var package = Path.Combine(host.Folder, "Packages+Old", "Site+1.zip");
+                driver.Find<CheckBox>("EnablePackageValidation").Checked = true;
+                driver.Find<TextBoxBase>("PackagePath").Text = package;
+                driver.Handle = ChooseFile(package);
+                driver.Find<Button>("BrowseForPackage").PerformClick();
+
+                Assert.Equal(@".\Packages+Old\Site+1.zip", driver.Find<TextBoxBase>("PackagePath").Text);
+            }
+        }
+
+        /// <summary>
+        /// Environment Validation page: with package validation switched off, the package list can't be changed: Add
+        /// and Remove are disabled, whatever is typed or selected.
+        /// </summary>
+        [Fact]
+        public void EnvironmentValidationPageDisablesAddAndRemoveWithPackageValidationOff()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties, "    <SitecorePackage Include=\"Packages\\Site.zip\" />\n"))
+            using (var driver = new PageDriver(new EnvironmentValidatorPropertyPage(), host))
+            {
+                var validation = driver.Find<CheckBox>("EnablePackageValidation");
+                Assert.True(validation.Checked);
+                driver.Find<ListBox>("SelectedPackages").SelectedIndex = 0;
+                driver.Find<TextBoxBase>("PackagePath").Text = @"Packages\Other.zip";
+                Assert.True(driver.Find<Button>("AddToList").Enabled);
+                Assert.True(driver.Find<Button>("RemoveFromList").Enabled);
+
+                validation.Checked = false;
+
+                Assert.False(driver.Find<Button>("AddToList").Enabled);
+                Assert.False(driver.Find<Button>("RemoveFromList").Enabled);
+            }
+        }
+
+        /// <summary>
+        /// Multi-project page: a code generation file added from a folder whose names hold a plus sign is kept under
+        /// its own project-relative path.
+        /// </summary>
+        [Fact]
+        public void MultiProjectPageKeepsAPlusInAnAddedCodeGenFilePath()
+        {
+            using (var host = new ScprojHost())
+            using (var driver = new PageDriver(new MultiProjectPropertyPage(), host))
+            {
+                Directory.CreateDirectory(Path.Combine(host.Folder, "Code+Gen"));
+                driver.Handle = ChooseFile(Path.Combine(host.Folder, "Code+Gen", "Site+1.bin"));
+                driver.Find<Button>("AddCodeGenFile").PerformClick();
+
+                Assert.Equal(new[] { @".\Code+Gen\Site+1.bin" }, driver.Find<ListBox>("CodeGenReferenceFiles").Items.Cast<string>());
             }
         }
 

@@ -61,6 +61,25 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         }
 
         /// <summary>
+        /// The General page switched to the YML serialization format in a project with no .item files: the format is
+        /// written to the project without a question.
+        /// </summary>
+        [Fact]
+        public void GeneralPageWritesTheYmlFormatOfAProjectWithoutItems()
+        {
+            using (var host = new ScprojHost())
+            using (var driver = new PageDriver(new SollaRo.SitecoreProject.VSIP.PropertyPages.SitecoreGeneralPropertyPage(), host))
+            {
+                var format = driver.Page.GetType().GetProperty("SerializationFormat");
+                format.SetValue(driver.Page, Enum.Parse(format.PropertyType, "YML"));
+                Assert.Equal(0, driver.Apply());
+
+                Assert.Empty(driver.Shown);
+                Assert.Equal("YML", host.Node.GetProjectProperty("SerializationFormat"));
+            }
+        }
+
+        /// <summary>
         /// Loading a project of the .item format that lists .yml items: the project opens RemoveYmlFiles
         /// (Support.RemoveYmlFiles), whose OK removes the .yml items from the project and their files from disk.
         /// </summary>

@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using SollaRo.SitecoreProject.VSIP.Controls.Models;
+using SollaRo.SitecoreProject.VSIP.Dialogs;
 using SollaRo.SitecoreProject.VSIP.ToolWindows;
 using Xunit;
 
@@ -48,6 +50,40 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             Assert.Equal(ItemDeploymentOptions.NeverDeploy, Host.FindItem(project, "/sitecore/content").ItemDeployment);
             Assert.Equal("DeployOnce", project.BuildProject.GetItems("SitecoreItem").Single(i => i.EvaluatedInclude == @"sitecore\content\Home\Contact.item").GetMetadataValue("ItemDeployment"));
             Assert.Contains("<ItemDeployment>DeployOnce</ItemDeployment>", File.ReadAllText(project.Url));
+        }
+
+        /// <summary>
+        /// Field level deployment of Home (the Edit Field Level Deployment command's dialog): ticking the item template
+        /// row gives only the template marker; when the item file cannot be read the dialog keeps the item's fields.
+        /// </summary>
+        [Fact]
+        public void FieldLevelDeploymentGivesTemplateMarkerAndKeepsFieldsOfUnreadItem()
+        {
+            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
+            SitecoreItemNode home = Host.FindItem(project, "/sitecore/content/Home");
+            using (EditFieldLevelDeployment dialog = new EditFieldLevelDeployment(project, home))
+            {
+                var shown = Host.Run(() => dialog.ShowDialog(), form =>
+                {
+                    if (form != dialog)
+                    {
+                        return false;
+                    }
+                    Host.Find<ListView>(dialog, "TemplateFields").Items[0].Checked = true;
+                    Host.Find<Button>(dialog, "Ok").PerformClick();
+                    return true;
+                });
+                Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
+                Assert.Equal(new[] { "!ITEM_TEMPLATE!" }, dialog.CheckedFields);
+            }
+
+            home.DeployAlwaysFields = new List<string> { "Title" };
+            File.Delete(home.Url);
+            using (EditFieldLevelDeployment dialog = new EditFieldLevelDeployment(project, home))
+            {
+                Host.Run(() => dialog.ShowDialog());
+                Assert.Equal(new[] { "Title" }, dialog.CheckedFields);
+            }
         }
 
         /// <summary>With UseOldDPM the window hosts the older manager, which lists the items under the chosen one.</summary>

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using SollaRo.SitecoreProject.VSIP.Dialogs;
 using SollaRo.SitecoreProject.VSIP.ProjectTests;
@@ -87,6 +90,37 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 Assert.DoesNotContain(Resources.BuildTestVerifyAccessGuidFailureInstalling, output);
                 Assert.Contains("accessGuid=\"" + guid + "\"", File.ReadAllText(Path.Combine(site.Root, "_DEV", "web.config")));
                 Assert.Contains("EndpointNotFoundException", output);
+            }
+        }
+
+        /// <summary>
+        /// The deploy folder test with a folder the site does not serve, against a site that answers every address with
+        /// a page of its own (as Sitecore does with its not-found page): the page read back is not the test page, so
+        /// the test fails.
+        /// </summary>
+        [Fact]
+        public void DeployFolderTestFailsWhenTheSiteAnswersWithAnotherPage()
+        {
+            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
+            string folder = Path.Combine(Path.GetTempPath(), "vsip-deploy-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using (HttpListener site = new HttpListener())
+            {
+                site.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                site.Start();
+                site.GetContextAsync().ContinueWith(request =>
+                {
+                    byte[] page = Encoding.UTF8.GetBytes("<html><body>The requested document was not found.</body></html>");
+                    request.Result.Response.OutputStream.Write(page, 0, page.Length);
+                    request.Result.Response.Close();
+                });
+                ProjectContext context = new ProjectContext(project, folder, _site.AccessGuid, "http://127.0.0.1:" + port, true, "Debug");
+
+                Assert.False(new DeployFolderTest(context).Execute());
             }
         }
 

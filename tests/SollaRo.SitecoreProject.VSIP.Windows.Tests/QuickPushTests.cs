@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text;
 using SollaRo.SitecoreProject.VSIP.Dialogs;
 using SollaRo.SitecoreProject.VSIP.SitecoreConnector;
@@ -46,6 +47,36 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             TdsServiceSoapClient client = project.GetTdsServiceSoapClient();
             Assert.Contains("Home v2", Encoding.UTF8.GetString(client.GetItem("", "master", _site.AccessGuid, "/sitecore/content/Home")));
             Assert.Contains("<p>Write us</p>", Encoding.UTF8.GetString(client.GetItem("", "master", _site.AccessGuid, "/sitecore/content/Home/Contact")));
+        }
+
+        /// <summary>
+        /// As the deploy build does: About, deploy once and already in Sitecore, keeps Sitecore's text although the
+        /// project's differs; Contact, never deployed, is not pushed (on a site of its own, which has no Contact).
+        /// </summary>
+        [Fact]
+        public void SkipsDeployOnceItemsPresentAndNeverDeployItems()
+        {
+            using ConnectorSiteFixture site = new ConnectorSiteFixture();
+            SitecoreProjectNode project = Host.OpenProject(site.SiteUrl, site.AccessGuid, null, text => text
+                .Replace("About.item\">\n      <ItemDeployment>AlwaysUpdate", "About.item\">\n      <ItemDeployment>DeployOnce")
+                .Replace("Contact.item\">\n      <ItemDeployment>AlwaysUpdate", "Contact.item\">\n      <ItemDeployment>NeverDeploy"));
+            string about = Path.Combine(project.ProjectFolder, "sitecore", "content", "Home", "About.item");
+            File.WriteAllText(about, File.ReadAllText(about).Replace("<p>About us</p>", "<p>About me</p>"));
+            SitecoreItemNode home = Host.FindItem(project, "/sitecore/content/Home");
+
+            var shown = Host.Run(() =>
+            {
+                using (QuickPush dialog = new QuickPush(new[] { project }, home))
+                {
+                    dialog.ShowDialog();
+                }
+            }, form => form is QuickPush);
+            Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
+
+            TdsServiceSoapClient client = project.GetTdsServiceSoapClient();
+            Assert.Contains("Home v3", Encoding.UTF8.GetString(client.GetItem("", "master", site.AccessGuid, "/sitecore/content/Home")));
+            Assert.Contains("<p>About us</p>", Encoding.UTF8.GetString(client.GetItem("", "master", site.AccessGuid, "/sitecore/content/Home/About")));
+            Assert.False(client.ItemExists("master", site.AccessGuid, "/sitecore/content/Home/Contact"));
         }
     }
 }

@@ -109,6 +109,41 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             Assert.Contains("<p>Latest news</p>", File.ReadAllText(Path.Combine(project.ProjectFolder, "sitecore", "content", "Home", "News.item")));
         }
 
+        /// <summary>
+        /// Contact, only in the project, keeps all its children synchronized: the connector answers its children
+        /// request with "Item '...' not found.", and the sync still shows it as missing in Sitecore (on a site of
+        /// its own, which no other test has pushed Contact to).
+        /// </summary>
+        [Fact]
+        public void ItemOnlyInProjectWithChildSynchronizationIsMissingInSitecore()
+        {
+            using ConnectorSiteFixture site = new ConnectorSiteFixture();
+            SitecoreProjectNode project = Host.OpenProject(site.SiteUrl, site.AccessGuid, null, text => text.Replace(
+                "Contact.item\">\n      <ItemDeployment>AlwaysUpdate</ItemDeployment>\n      <ChildItemSynchronization>NoChildSynchronization",
+                "Contact.item\">\n      <ItemDeployment>AlwaysUpdate</ItemDeployment>\n      <ChildItemSynchronization>KeepAllChildrenSynchronized"));
+            Assert.Equal(ChildItemSynchronizationOptions.KeepAllChildrenSynchronized, Host.FindItem(project, "/sitecore/content/Home/Contact").ChildItemSynchronization);
+
+            SyncWithSitecoreToolWindow window = new SyncWithSitecoreToolWindow();
+            window.SetPackage(Host.Package);
+            window.IsVisible = true;
+            SyncWithSitecore control = (SyncWithSitecore)window.Window;
+            using (Form form = new Form { Text = "Sync with Sitecore", Size = new Size(1000, 640) })
+            {
+                control.Dock = DockStyle.Fill;
+                form.Controls.Add(control);
+                form.Show();
+
+                var shown = Host.Run(() =>
+                {
+                    window.SyncItemsWithSitecore(project, null, true);
+                    Host.WaitFor(() => !control.IsSyncing);
+                });
+                Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
+                Dictionary<string, SitecoreSyncTreeNode> nodes = AllNodes(Host.Find<TreeView>(control, "SyncItemTree").Nodes).ToDictionary(n => n.Text);
+                Assert.Equal(SitecoreSyncTreeNode.SyncStatuses.MissingInSitecore, nodes["Contact"].SyncStatus);
+            }
+        }
+
         /// <summary>With VSIP_SCREENSHOT set, saves the X display (the sync window) to that file.</summary>
         private static void Screenshot()
         {

@@ -83,6 +83,21 @@ namespace SollaRo.SitecoreRocks.Diagrammer.Tests
             });
         }
 
+        [Fact]
+        public void FilteredCommandLeavesOutASiblingFolderWhoseNameStartsTheSame()
+        {
+            var xml = RocksHost.TemplatesXml.Replace("</templates>",
+                "<template id='{A1000000-0000-0000-0000-000000000007}' name='Legacy' fullname='User Defined Old/Legacy' icon='' baseids='{00000000-0000-0000-0000-000000000000}' /></templates>");
+            var database = RocksHost.Database(new XmlDataService(xml));
+            var context = RocksHost.Select(RocksHost.Item(database, RocksHost.TemplateFolder, "/sitecore/templates/User Defined"));
+            var command = new FilteredTemplateDiagramCommand();
+
+            RocksHost.Run(() => command.Execute(context), "Template Diagram localhost.master/sitecore/templates/User Defined", window =>
+            {
+                Assert.Equal(new[] { "Article", "Page" }, ShapeNames(ViewOf(window)));
+            });
+        }
+
         [Theory]
         [InlineData("database item", true)]
         [InlineData("no execute requests", false)]
