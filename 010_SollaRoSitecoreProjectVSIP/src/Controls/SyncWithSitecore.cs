@@ -2206,24 +2206,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             foreach (SitecoreSyncTreeNode node in treeNodes)
             {
                 node.Excluded = node.SitecoreItemNode != null && ("|" + node.SitecoreItemNode.ExcludeItemFrom + "|").Contains("|" + currentConfig);
-                UpdateExcludedStatus(node, currentConfig);
-            }
-        }
-
-        private void UpdateExcludedStatus(SitecoreSyncTreeNode parent, string currentConfig)
-        {
-            foreach (SitecoreSyncTreeNode node in parent.Nodes)
-            {
-                if (node.SitecoreItemNode != null && ("|" + node.SitecoreItemNode.ExcludeItemFrom + "|").Contains("|" + currentConfig))
-                {
-                    node.Excluded = true;
-                }
-                else
-                {
-                    node.Excluded = false;
-                }
-
-                UpdateExcludedStatus(node, currentConfig);
+                UpdateExcludedStatus(node.Nodes, currentConfig);
             }
         }
 
