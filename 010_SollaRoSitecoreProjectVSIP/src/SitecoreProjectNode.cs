@@ -1900,10 +1900,6 @@ namespace SollaRo.SitecoreProject.VSIP
         internal bool IsNuGetPackageVersionCorrect()
         {
             var targetVersion = GetProjectProperty("TDSTargetVersionNumber");
-            if (string.IsNullOrEmpty(targetVersion))
-            {
-                return true;
-            }
             var ver = Support.GetFileVersionInfo();
             if (!string.IsNullOrEmpty(targetVersion))
             {
@@ -1919,7 +1915,7 @@ namespace SollaRo.SitecoreProject.VSIP
                     }
                 }
             }
-            return false;
+            return string.IsNullOrEmpty(targetVersion);
         }
 
         private void UpgradeProjectToV5()
