@@ -365,7 +365,8 @@ namespace SollaRo.SitecoreProject.PackageBuilder
 				if (ctx.CompiledFiles.Contains("_PublishedWebsites"))
 				{
 					// In this case we are building into a _PublishedWebsites folder so we need to figure out the root folder of the project from the name
-					var publishedWebsiteFolder = string.IsNullOrEmpty(sourceTDSProject.GetPropertyValue("Name")) ? Path.GetFileNameWithoutExtension(sourceTDSProject.FullPath) : sourceTDSProject.GetPropertyValue("Name");
+					var projectName = sourceTDSProject.GetPropertyValue("Name");
+					var publishedWebsiteFolder = string.IsNullOrEmpty(projectName) ? Path.GetFileNameWithoutExtension(sourceTDSProject.FullPath) : projectName;
 					sourceRootFolder = Path.Combine(Path.GetDirectoryName(ctx.CompiledFiles), publishedWebsiteFolder);
 				}
 				else 
