@@ -155,7 +155,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Services
 
             using (IDisposable proxyDisabler = GetProxyDisablerClass())
             {
-                foreach (XElement element in doc.Element("DeployedItems").Elements("PostDeployAction").OrderBy(e => e.Attribute("Order") == null ? "999" : e.Attribute("Order").Value))
+                foreach (XElement element in doc.Element("DeployedItems").Elements("PostDeployAction").OrderBy(e => { int order; return int.TryParse((string)e.Attribute("Order"), out order) ? order : 999; }))
                 {
                     string typeName = element.Attribute("TypeName").Value;
                     string parameter = null;
