@@ -96,6 +96,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2012
            {
                Trace.WriteLine("Custom Action::Install:: Found Key.");
                String devenvPath = tdsRegKey.GetValue("EnvironmentPath") as String;
+               tdsRegKey.Close();
 
                if (!String.IsNullOrEmpty(devenvPath))
                {
