@@ -64,7 +64,7 @@ namespace SollaRo.SitecoreCommon.Data
 						throw new ApplicationException("Invalid role file found in source");
 					}
 
-					role.Members.Add(line.Substring(10));
+					role.Members.Add(line.Substring("Member:".Length).TrimStart());
 
 					sr.ReadLine();
 
