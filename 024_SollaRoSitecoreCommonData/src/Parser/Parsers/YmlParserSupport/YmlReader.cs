@@ -70,7 +70,8 @@ namespace SollaRo.SitecoreCommon.Data.Parser.Parsers.YmlParserSupport
 				_currentLine = retVal;
 				_lineIndent = 0;
 
-				// keep going until we hit a non blank valued row or end of text
+				// keep going until we hit a non blank valued row (any row in multiline mode) or end of text
+				if (isMultiLine && retVal.Length == 0) break;
 				if (!string.IsNullOrEmpty(retVal))
 				{
 					_lineIndent = GetLineIndent(retVal);
@@ -160,11 +161,19 @@ namespace SollaRo.SitecoreCommon.Data.Parser.Parsers.YmlParserSupport
 		{
 			var result = new StringBuilder();
 			var first = true;
+			var blankLines = 0;
 			while (true)
 			{
 				var nextLine = PeekLine(true);
 				if (nextLine == null) return result.ToString();
+				if (nextLine.Length == 0)
+				{
+					ReadLine(true);
+					blankLines++;
+					continue;
+				}
 				if (LineIndent < indent) return result.ToString();
+				for (; blankLines > 0; blankLines--) result.AppendLine();
 				if (!first) result.AppendLine();
 				first = false;
 				result.Append(ReadLine(true).Substring(indent));
