@@ -260,7 +260,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                 }
                 else
                 {
-                    _propertyPage.IncludeItemsChangedAfter = IncludeItemsChangedAfterDays.Value.ToString();
+                    _propertyPage.IncludeItemsChangedAfter = ITEMS_CHANGED_AFTER_DAYS_PREFIX + IncludeItemsChangedAfterDays.Value.ToString() + ITEMS_CHANGED_AFTER_DAYS_SUFFIX;
                 }
 
                 DeployItemChangedAfterPanel.Enabled = true;
