@@ -141,6 +141,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
       ProjectItemGroupElement itemGroupElement = null;
       var replacementItems = ((SitecoreReplacements)control).GetReplacementItems().ToList();
+      var addedElements = new List<KeyValuePair<ReplacementItem, ProjectItemElement>>();
 
       // each configuration this property page currently supports
       foreach (var config in GetProjectConfigurations())
@@ -162,8 +163,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         {
           if (replacementItem.CurrentElement != null)
           {
-            if (replacementItem.CurrentElement.Parent.Children.Contains(replacementItem.CurrentElement))
+            if (replacementItem.CurrentElement.Parent != null && replacementItem.CurrentElement.Parent.Children.Contains(replacementItem.CurrentElement))
             {
+              RemoveFromOtherConfigurations(replacementItem.CurrentElement, itemGroupElement);
               ProjectElementContainer itemGroup = replacementItem.CurrentElement.Parent;
               itemGroup.RemoveChild(replacementItem.CurrentElement);
 
@@ -191,7 +193,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         {
           var replacementNode = ProjectMgr.BuildProject.Xml.CreateItemElement("Replacement", replacementItem.Source);
           itemGroupElement.AppendChild(replacementNode);
-          replacementItem.CurrentElement = replacementNode;
+          addedElements.Add(new KeyValuePair<ReplacementItem, ProjectItemElement>(replacementItem, replacementNode));
           replacementNode.AddMetadata("TargetPath", replacementItem.Target);
           replacementNode.AddMetadata("IsFolder", replacementItem.IsFolder.ToString());
           if (replacementItem.Source.StartsWith("."))
@@ -203,6 +205,11 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         itemGroupElement = null;
       }
 
+      foreach (var pair in addedElements)
+      {
+        pair.Key.CurrentElement = pair.Value;
+      }
+
       // the replacements directory may now be malformed
       CleanBuildFolders();
 
@@ -212,6 +219,27 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
       return VSConstants.S_OK;
     }
 
+
+    private void RemoveFromOtherConfigurations(ProjectItemElement element, ProjectItemGroupElement keepGroup)
+    {
+      var original = GetReplacementItemsForConfig((ProjectItemGroupElement)element.Parent).First(i => i.CurrentElement == element);
+      var comparer = new ReplacementItem.Compare();
+      foreach (var config in GetProjectConfigurations())
+      {
+        string config_filter = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", config.ConfigName);
+        foreach (var group in ProjectMgr.BuildProject.Xml.ItemGroups.Where(g => g.Condition == config_filter).ToList())
+        {
+          foreach (var other in GetReplacementItemsForConfig(group).Where(i => i.CurrentElement != element && comparer.Equals(i, original)))
+          {
+            group.RemoveChild(other.CurrentElement);
+            if (group != keepGroup && group.Count == 0)
+            {
+              group.Parent.RemoveChild(group);
+            }
+          }
+        }
+      }
+    }
 
     protected virtual void CleanBuildFolders()
     {
@@ -295,6 +323,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
       if (replacementItem.CurrentElement != null)
       {
+        RemoveFromOtherConfigurations(replacementItem.CurrentElement, null);
         replacementItem.CurrentElement.Parent.RemoveChild(replacementItem.CurrentElement);
       }
     }
