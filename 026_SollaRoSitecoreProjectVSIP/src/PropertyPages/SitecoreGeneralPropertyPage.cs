@@ -229,7 +229,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 .ToList<string>();
 
         // If GenerateMappedClasses has never been set, default it to false.
-        if (this.ProjectMgr.BuildProject.GetPropertyValue("EnableCodeGeneration") == null)
+        if (this.ProjectMgr.BuildProject.GetProperty("EnableCodeGeneration") == null)
         {
             this.ProjectMgr.BuildProject.SetProperty("EnableCodeGeneration", "false");
             this.IsDirty = true;
