@@ -163,8 +163,8 @@ namespace SollaRo.SitecoreProject.VSIP
 
                 if (context.Instance is SitecoreItemNodeProperties)
                     project = ((SitecoreItemNode) ((SitecoreItemNodeProperties) context.Instance).Node).ProjectMgr as SitecoreProjectNode;
-                else if (context.Instance is SitecoreItemNode[])
-                    project = ((SitecoreItemNode) ((SitecoreItemNodeProperties[]) context.Instance)[0].Node).ProjectMgr as SitecoreProjectNode;
+                else if (context.Instance is object[])
+                    project = ((SitecoreItemNode) ((SitecoreItemNodeProperties) ((object[]) context.Instance)[0]).Node).ProjectMgr as SitecoreProjectNode;
 
                 if (project == null)
                     return value;
@@ -204,8 +204,8 @@ namespace SollaRo.SitecoreProject.VSIP
             {
                 if (context.Instance is SitecoreItemNodeProperties)
                     project = ((SitecoreItemNode)((SitecoreItemNodeProperties)context.Instance).Node).ProjectMgr as SitecoreProjectNode;
-                else if (context.Instance is SitecoreItemNode[])
-                    project = ((SitecoreItemNode)((SitecoreItemNodeProperties[])context.Instance)[0].Node).ProjectMgr as SitecoreProjectNode;
+                else if (context.Instance is object[])
+                    project = ((SitecoreItemNode)((SitecoreItemNodeProperties)((object[])context.Instance)[0]).Node).ProjectMgr as SitecoreProjectNode;
 
                 if (project == null)
                     return value;
@@ -270,13 +270,13 @@ namespace SollaRo.SitecoreProject.VSIP
 
                 if (context.Instance is SitecoreItemNodeProperties)
                     project = ((SitecoreItemNode) ((SitecoreItemNodeProperties) context.Instance).Node).ProjectMgr as SitecoreProjectNode;
-                else if (context.Instance is SitecoreItemNode[])
-                    project = ((SitecoreItemNode) ((SitecoreItemNodeProperties[]) context.Instance)[0].Node).ProjectMgr as SitecoreProjectNode;
+                else if (context.Instance is object[])
+                    project = ((SitecoreItemNode) ((SitecoreItemNodeProperties) ((object[]) context.Instance)[0]).Node).ProjectMgr as SitecoreProjectNode;
 
                 if (project == null)
                     return value;
 
-                Dialogs.EditFieldLevelDeployment dlg = new Dialogs.EditFieldLevelDeployment(project, (SitecoreItemNode) ((SitecoreItemNodeProperties) context.Instance).Node);
+                Dialogs.EditFieldLevelDeployment dlg = new Dialogs.EditFieldLevelDeployment(project, (SitecoreItemNode) (context.Instance is object[] ? ((SitecoreItemNodeProperties) ((object[]) context.Instance)[0]).Node : ((SitecoreItemNodeProperties) context.Instance).Node));
                 if (dlg.ShowDialog() == DialogResult.OK)
                     return dlg.CheckedFields;
             }
