@@ -105,7 +105,7 @@ internal static class Support
         if (checkVersion)
         {
             _connectorNotFound = false;
-            string urlKey = sitecoreWebUrl + sitecoreWebUrl;
+            string urlKey = sitecoreWebUrl + sitecoreAccessGuid;
             if (!_correctVersionUrl.Contains(urlKey))
             {
                 try
@@ -1471,7 +1471,9 @@ internal static class Support
 
     internal static bool IsUnderDirectory(string folder, string possibleChildFolder)
     {
-        return possibleChildFolder.ToLower().StartsWith(folder.ToLower());
+        string parent = folder.ToLower().TrimEnd('\\', '/');
+        string child = possibleChildFolder.ToLower();
+        return child == parent || child.StartsWith(parent + "\\") || child.StartsWith(parent + "/");
     }
 
     internal static void ProcessEvents()
