@@ -15,17 +15,25 @@ namespace SollaRo.Razl.Service
             // Flags that the current request is a RAZL request.
             Context.Items.Add("IsRazlRequest", true);
             
-            // Disable item proxies where supported.
-            _proxyDisabler = new ProxyDisablerFallback();
+            try
+            {
+                // Disable item proxies where supported.
+                _proxyDisabler = new ProxyDisablerFallback();
 
-            // Allow all actions to be performed.
-            _securityDisabler = new SecurityDisabler();
+                // Allow all actions to be performed.
+                _securityDisabler = new SecurityDisabler();
 
-            // Allow reading of sorting values from unpublished items.
-            _filteringDisabler = new FilteringDisabler(); 
+                // Allow reading of sorting values from unpublished items.
+                _filteringDisabler = new FilteringDisabler(); 
 
-            // Disable language fallback where supported.
-            _languageFallbackDisabler = new LanguageFallbackDisabler();
+                // Disable language fallback where supported.
+                _languageFallbackDisabler = new LanguageFallbackDisabler();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         
