@@ -67,6 +67,11 @@ namespace SollaRo.Razl.Service
         /// Indicates whether to use the User History table or the alternate method
         /// </summary>
         private static readonly bool userHistoryTable = UseHistoryEngine();
+
+        /// <summary>
+        /// The extension assembly, loaded once from the embedded resource
+        /// </summary>
+        private static Assembly extensionsAssembly;
         #endregion
 
         #region Web Methods
@@ -583,8 +588,15 @@ namespace SollaRo.Razl.Service
                         {
                             ItemProperties properties = MapItemProperties(item);
                             details.Properties = properties;
-                            // This method reads the template fields without first checking that
-                            // the item has a template.
+                            // An item with no template is returned with empty field sets.
+                            if (item.Template == null)
+                            {
+                                details.SharedFields = new FieldInfo[0];
+                                details.Unversioned = new FieldLanguageInfo[0];
+                                details.VersionedFields = new FieldInfoVersioned[0];
+                                detailsList.Add(details);
+                                continue;
+                            }
                             TemplateFieldItem[] templateFields = item.Template.Fields;
 
                             List<FieldInfo> sharedFields = new List<FieldInfo>();
@@ -1345,6 +1357,7 @@ namespace SollaRo.Razl.Service
                         {
                             var fieldData = new FieldData();
 
+                            fieldData.FieldID = field.ID.Guid;
                             fieldData.Blob = field.HasBlobStream || (field.Definition != null && field.Definition.IsBlob);
                             fieldData.IsShared = field.Shared;
                             fieldData.IsUnversioned = field.Unversioned;
@@ -1426,7 +1439,7 @@ namespace SollaRo.Razl.Service
                 {
                     //load dynamic extensions
                     docString = null;
-                    Assembly assembly = GetAssemblyFromEmbeddedResource(ExtensionsAssemblyName);
+                    Assembly assembly = extensionsAssembly ?? (extensionsAssembly = GetAssemblyFromEmbeddedResource(ExtensionsAssemblyName));
                     if (assembly != null)
                     {
                         Type type = assembly.GetType(HistoryEngineExtensionsTypeName);
@@ -1580,8 +1593,8 @@ namespace SollaRo.Razl.Service
 
         #region Private Methods
         /// <summary>
-        /// When an item is given, its "database:path" text is added as the last format argument,
-        /// after any other arguments; for example "Processing Version {1} for {0}" with version 2
+        /// When an item is given, its "database:path" text is added as the first format argument,
+        /// before any other arguments; for example "Processing Version {1} for {0}" with version 2
         /// puts the version in {1}, e.g. "master:/sitecore/content/home".
         /// </summary>
         private void LogMessage(string formatString, Item item, params object[] args)
@@ -1591,7 +1604,7 @@ namespace SollaRo.Razl.Service
                 IEnumerable<object> newArgs = new[] { string.Format("{0}:{1}", item.Database.Name, item.Paths.FullPath) };
                 if (args.Any())
                 {
-                    newArgs = args.Concat(newArgs);
+                    newArgs = newArgs.Concat(args);
                 }
                 Sitecore.Diagnostics.Log.Audit("Razl: " + string.Format(formatString, newArgs.ToArray()), this);
             }
@@ -1755,9 +1768,17 @@ namespace SollaRo.Razl.Service
                     if (blobStream != null)
                     {
                         byte[] ba = new byte[blobStream.Length];
-                        // A single Read call fills the buffer with as many bytes as the stream
-                        // returns at once.
-                        blobStream.Read(ba, 0, ba.Length);
+                        // Reads are repeated until the buffer is full or the stream ends.
+                        int total = 0;
+                        while (total < ba.Length)
+                        {
+                            int read = blobStream.Read(ba, total, ba.Length - total);
+                            if (read <= 0)
+                            {
+                                break;
+                            }
+                            total += read;
+                        }
                         byte[] checkSum = new MD5CryptoServiceProvider().ComputeHash(ba);
                         fInfo.ValueBytes = checkSum;
                     }
