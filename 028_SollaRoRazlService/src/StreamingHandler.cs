@@ -117,6 +117,7 @@ namespace SollaRo.Razl.Service
                 {
                     Sitecore.Diagnostics.Log.Error("Error saving blob", ex, this);
                     item.Editing.CancelEdit();
+                    throw;
                 }
             }
 
@@ -126,26 +127,33 @@ namespace SollaRo.Razl.Service
             Database database, ID itemId, ID fieldId, Version version, Sitecore.Globalization.Language language)
         {
             var item = database.GetItem(itemId, language, version);
-            var blob = item.Fields[fieldId].GetBlobStream();
-
-            // Content-Length is set to the blob's size, or "0" when the field has no blob.
-            response.BufferOutput = false;  // to prevent buffering since the content might be too large
-            response.AddHeader("Content-Length", blob == null ? "0" : blob.Length.ToString());
-            response.ContentType = "application/octet-stream";
-            // Clears any compression header so the client receives the raw bytes whose size was
-            // announced.
-            response.Headers.Remove("Content-Encoding");
-            response.AddHeader("Content-Encoding", string.Empty);
-            // Sends the headers before the body so large content streams out chunk by chunk.
-            response.Flush();
-
-            try
+            var field = item?.Fields[fieldId];
+            if (field == null)
             {
-                CopyStream(blob, response.OutputStream, response);
+                response.StatusCode = 404;
+                return;
             }
-            catch (HttpException httpEx)
+            using (var blob = field.GetBlobStream())
             {
-                Sitecore.Diagnostics.Log.Error("Razl", httpEx);
+                // Content-Length is set to the blob's size, or "0" when the field has no blob.
+                response.BufferOutput = false;  // to prevent buffering since the content might be too large
+                response.AddHeader("Content-Length", blob == null ? "0" : blob.Length.ToString());
+                response.ContentType = "application/octet-stream";
+                // Clears any compression header so the client receives the raw bytes whose size was
+                // announced.
+                response.Headers.Remove("Content-Encoding");
+                response.AddHeader("Content-Encoding", string.Empty);
+                // Sends the headers before the body so large content streams out chunk by chunk.
+                response.Flush();
+
+                try
+                {
+                    CopyStream(blob, response.OutputStream, response);
+                }
+                catch (HttpException httpEx)
+                {
+                    Sitecore.Diagnostics.Log.Error("Razl", httpEx);
+                }
             }
         }
 
