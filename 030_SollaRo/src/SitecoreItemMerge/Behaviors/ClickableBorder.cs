@@ -79,7 +79,7 @@ namespace SollaRo.SitecoreItemMerge.Behaviors
 								btn.IsChecked = true;
 							}
 
-							if (!btn.Command.CanExecute(btn.CommandParameter))
+							if (btn.Command == null || !btn.Command.CanExecute(btn.CommandParameter))
 							{
 								break;
 							}
