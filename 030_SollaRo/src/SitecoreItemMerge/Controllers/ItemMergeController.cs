@@ -588,7 +588,7 @@ namespace SollaRo.SitecoreItemMerge.Controllers
 		private void UpdateResolvedStatus()
 		{
 			int countResolved = this.FindAllComparableItems(this.FindAllItems(_model.ComparedFields)).Where(i => i.CompareState != FieldCompareState.Same && ((ISplittableTreeItem)i).ResolvedTreeItem.MergeState == MergeState.Resolved).Count();
-			int countResolvedConflicts = this.FindAllComparableItems(this.FindAllItems(_model.ComparedFields)).Where(i => !this.IsSourceAutomergable(i.CompareState) && !this.IsTargetAutomergable(i.CompareState) && ((ISplittableTreeItem)i).ResolvedTreeItem.MergeState == MergeState.Resolved).Count();
+			int countResolvedConflicts = this.FindAllComparableItems(this.FindAllItems(_model.ComparedFields)).Where(i => i.CompareState != FieldCompareState.Same && !this.IsSourceAutomergable(i.CompareState) && !this.IsTargetAutomergable(i.CompareState) && ((ISplittableTreeItem)i).ResolvedTreeItem.MergeState == MergeState.Resolved).Count();
 			_model.ResolvedStatus = string.Format(Strings.ResolvedStatus, countResolved, countResolvedConflicts);
 		}
 
