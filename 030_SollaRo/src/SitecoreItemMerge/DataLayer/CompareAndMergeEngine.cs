@@ -608,6 +608,15 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
             rv.Field = ru.Field;
             if (rv.Field != null)
             {
+                if (currentf != rv.Field)
+                {
+                    //put the original field back in base
+                    if (currentf != null)
+                    {
+                        _baseItem.Fields.Remove(currentf);
+                    }
+                    _baseItem.Fields.Add(rv.Field);
+                }
                 rv.Field.Value = ru.Value;
                 rv.Field.Name = ru.Name;
             }
