@@ -53,7 +53,7 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
                     output.WriteLine("----version----");
                     output.WriteLine("language: {0}", languageVersion.Language);
                     output.WriteLine("version: {0}", languageVersion.Version.Value);
-                    output.WriteLine("revision: {0}", revisions[languageVersion]);
+                    output.WriteLine("revision: {0}", revisions.ContainsKey(languageVersion) ? revisions[languageVersion] : string.Empty);
                     output.WriteLine();
                 }
                 WriteFields(item, languageVersion.Language, languageVersion.Version, output);
