@@ -255,6 +255,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2017
 			var vsLauncher = Registry.ClassesRoot.OpenSubKey("VisualStudio.Launcher.Vsix\\Shell\\Open\\Command");
 			if (vsLauncher == null) return null;
 			var vsCommand = vsLauncher.GetValue("") as string;
+			vsLauncher.Close();
 			if (string.IsNullOrEmpty(vsCommand)) return null;
 			// Strips the " \"%1\"" file placeholder, so only the launcher path from the registered
 			// open command is kept.

@@ -336,6 +336,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
 			}
 
 			string installedPath = vsixLauncher.GetValue("") as string;
+			vsixLauncher.Close();
 
 			if (String.IsNullOrEmpty(installedPath))
 			{

@@ -355,6 +355,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2019
                 return null;
 
             var val = examplesPackage.GetValue("") as string;
+            examplesPackage.Close();
             if (string.IsNullOrEmpty(val))
                 return null;
 

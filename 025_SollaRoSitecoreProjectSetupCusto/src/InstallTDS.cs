@@ -163,6 +163,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2012
             {
                 Trace.WriteLine("Custom Action::Install:: Found Key.");
                 string exePath = key.GetValue("EnvironmentPath") as string;
+                key.Close();
                 if (!string.IsNullOrEmpty(exePath))
                 {
                     // Process.Start can return null when no new process is started; that case is
