@@ -10,12 +10,20 @@ namespace SollaRo.Razl.Service
 
         public DisableWrappers(bool proxy=true, bool security=true, bool filter=true)
         {
-            if (proxy)
-                _proxyDisabler = new Sitecore.Data.Proxies.ProxyDisabler();
-            if (security)
-                _securityDisabler = new Sitecore.SecurityModel.SecurityDisabler();
-            if (filter)
-                _filteringDisabler = new FilteringDisabler();
+            try
+            {
+                if (proxy)
+                    _proxyDisabler = new Sitecore.Data.Proxies.ProxyDisabler();
+                if (security)
+                    _securityDisabler = new Sitecore.SecurityModel.SecurityDisabler();
+                if (filter)
+                    _filteringDisabler = new FilteringDisabler();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
         public void Dispose()
         {
