@@ -129,6 +129,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 		{
 			ProjectItemGroupElement elementGroup = null;
 			var rItems = ((SitecoreReplacements)this.ld).GetReplacementItems().ToList();
+			var newElements = new List<KeyValuePair<ReplacementItem, ProjectItemElement>>();
 
 			foreach (ProjectConfig config in this.GetProjectConfigurations())
 			{
@@ -149,8 +150,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 				{
 					// RemoveChild will throw an exception if the object doesn't exist -- check 
 					// to see if we need to remove it.
-					if (item.CurrentElement != null && item.CurrentElement.Parent.Children.Contains(item.CurrentElement))
+					if (item.CurrentElement != null && item.CurrentElement.Parent != null && item.CurrentElement.Parent.Children.Contains(item.CurrentElement))
 					{
+						RemoveFromOtherConfigurations(item.CurrentElement, elementGroup);
 						var parent = item.CurrentElement.Parent;
 						parent.RemoveChild(item.CurrentElement);
 
@@ -174,7 +176,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 				{
 					var newReplacementItem = ProjectMgr.BuildProject.Xml.CreateItemElement("Replacement", item.Source);
 					elementGroup.AppendChild(newReplacementItem);
-					item.CurrentElement = newReplacementItem;
+					newElements.Add(new KeyValuePair<ReplacementItem, ProjectItemElement>(item, newReplacementItem));
 					newReplacementItem.AddMetadata("TargetPath", item.Target);
 					newReplacementItem.AddMetadata("IsFolder", item.IsFolder.ToString());
 					if (item.Source.StartsWith("."))
@@ -186,6 +188,11 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 				elementGroup = null;
 			}
 
+			foreach (var pair in newElements)
+			{
+				pair.Key.CurrentElement = pair.Value;
+			}
+
 			// call the function to remove the build folders
 			this.CleanBuildFolders();
 
@@ -193,6 +200,28 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 			this.IsDirty = false;
 			return VSConstants.S_OK;
 
+		}
+
+		// Removes the element's equals from the groups of each configuration of the page, the element itself excepted
+		private void RemoveFromOtherConfigurations(ProjectItemElement element, ProjectItemGroupElement keepGroup)
+		{
+			var original = GetReplacementItemsForConfig((ProjectItemGroupElement)element.Parent).First(i => i.CurrentElement == element);
+			var comparer = new ReplacementItem.Compare();
+			foreach (ProjectConfig config in this.GetProjectConfigurations())
+			{
+				var configuration = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", config.ConfigName);
+				foreach (ProjectItemGroupElement group in ProjectMgr.BuildProject.Xml.ItemGroups.Where(g => g.Condition == configuration).ToList())
+				{
+					foreach (var other in GetReplacementItemsForConfig(group).Where(i => i.CurrentElement != element && comparer.Equals(i, original)))
+					{
+						group.RemoveChild(other.CurrentElement);
+						if (group != keepGroup && group.Count == 0)
+						{
+							group.Parent.RemoveChild(group);
+						}
+					}
+				}
+			}
 		}
 
 		// Deletes the build output folders to ensure that no artifacts are left 
@@ -260,7 +289,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 				_replacementItems.Remove(replacementItem);
 
 			if (replacementItem.CurrentElement != null)
+			{
+				RemoveFromOtherConfigurations(replacementItem.CurrentElement, null);
 				replacementItem.CurrentElement.Parent.RemoveChild(replacementItem.CurrentElement);
+			}
 
 		}
 
