@@ -229,9 +229,9 @@ namespace SollaRo.SitecoreProject.VSIP
                 {
                     project = (context.Instance as SitecoreItemNodeProperties).Node.ProjectMgr as SitecoreProjectNode;
                 }
-                else if (context.Instance is SitecoreItemNode[])
+                else if (context.Instance is object[])
                 {
-                    project = ((SitecoreItemNode[])context.Instance)[0].ProjectMgr as SitecoreProjectNode;
+                    project = ((SitecoreItemNodeProperties)((object[])context.Instance)[0]).Node.ProjectMgr as SitecoreProjectNode;
                 }
 
                 if (project == null)
@@ -276,9 +276,9 @@ namespace SollaRo.SitecoreProject.VSIP
                 {
                     project = (context.Instance as SitecoreItemNodeProperties).Node.ProjectMgr as SitecoreProjectNode;
                 }
-                else if (context.Instance is SitecoreItemNode[])
+                else if (context.Instance is object[])
                 {
-                    project = ((SitecoreItemNode[])context.Instance)[0].ProjectMgr as SitecoreProjectNode;
+                    project = ((SitecoreItemNodeProperties)((object[])context.Instance)[0]).Node.ProjectMgr as SitecoreProjectNode;
                 }
 
                 if (project == null)
@@ -356,9 +356,9 @@ namespace SollaRo.SitecoreProject.VSIP
                     node = (SitecoreItemNode)(context.Instance as SitecoreItemNodeProperties).Node;
                     project = (context.Instance as SitecoreItemNodeProperties).Node.ProjectMgr as SitecoreProjectNode;
                 }
-                else if (context.Instance is SitecoreItemNode[])
+                else if (context.Instance is object[])
                 {
-                    node = ((SitecoreItemNode[])context.Instance)[0];
+                    node = (SitecoreItemNode)((SitecoreItemNodeProperties)((object[])context.Instance)[0]).Node;
                     project = node.ProjectMgr as SitecoreProjectNode;
                 }
 
