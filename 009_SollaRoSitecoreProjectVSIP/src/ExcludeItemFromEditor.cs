@@ -60,8 +60,8 @@ namespace SollaRo.SitecoreProject.VSIP
                 // Docs suggest that value should be null if not a single object
                 if (context.Instance is SitecoreItemNodeProperties)
                     project = ((context.Instance as SitecoreItemNodeProperties).Node as SitecoreItemNode).ProjectMgr as SitecoreProjectNode;
-                else if (context.Instance is SitecoreItemNode[])
-                    project = (context.Instance as SitecoreItemNode[])[0].ProjectMgr as SitecoreProjectNode;
+                else if (context.Instance is object[])
+                    project = (((context.Instance as object[])[0] as SitecoreItemNodeProperties).Node as SitecoreItemNode).ProjectMgr as SitecoreProjectNode;
 
                 // Without an owning project there are no configuration names to offer, so the
                 // property keeps its current value.
