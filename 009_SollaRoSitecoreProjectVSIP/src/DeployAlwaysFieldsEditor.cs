@@ -63,8 +63,8 @@ namespace SollaRo.SitecoreProject.VSIP
                 // Docs suggest that value should be null if not a single object
                 if (context.Instance is SitecoreItemNodeProperties)
                     node = (context.Instance as SitecoreItemNodeProperties).Node as SitecoreItemNode;
-                else if (context.Instance is SitecoreItemNode[])
-                    node = (context.Instance as SitecoreItemNode[])[0];
+                else if (context.Instance is object[])
+                    node = ((context.Instance as object[])[0] as SitecoreItemNodeProperties).Node as SitecoreItemNode;
                 if (node != null)
                     project = node.ProjectMgr as SitecoreProjectNode;
 
