@@ -125,6 +125,27 @@ namespace SollaRo.Razl.Service.Tests
         }
 
         [Fact]
+        public void GetMultipleItemDetailsGoesOnPastAnItemWithoutTemplate()
+        {
+            Guid template = CreateItem("Gone Template");
+            Guid orphan = Guid.NewGuid();
+            _client.SetItemDetails(_key, "master", orphan, Details("Orphan", Archive, template));
+            _client.RemoveItem(_key, "master", template, false);
+
+            ItemDetailsEx[] stored = _client.GetMultipleItemDetails(_key, "master", new[] { orphan, About });
+            Assert.Empty(stored[0].SharedFields);
+            Assert.NotEmpty(stored[1].VersionedFields);
+        }
+
+        [Fact]
+        public void GetFieldsCarryTheFieldIds()
+        {
+            Guid id = CreateItem("Named Fields");
+            FieldData title = _client.GetFields(_key, "master", id, "en", 1).Single(f => f.FieldID == Title);
+            Assert.Equal("Named Fields", Encoding.UTF8.GetString(title.ValueBytes));
+        }
+
+        [Fact]
         public void SetAndGetFields()
         {
             Guid id = CreateItem("Fields");
@@ -197,6 +218,17 @@ namespace SollaRo.Razl.Service.Tests
             FieldInfo field = _client.GetItemDetails(_key, "master", id).VersionedFields.Single().Languages.Single().Fields.Single(f => f.Id == Attachment);
             Assert.True(field.Blob);
             Assert.Equal(MD5.Create().ComputeHash(content), field.ValueBytes);
+        }
+
+        [Fact]
+        public void StreamingHandlerAnswersNotFoundForAMissingItem()
+        {
+            string query = string.Format("RazlStreaming.ashx?accessGuid={0}&database=master&itemId={1}&fieldId={2}&versionNumber=-1&language=en", _key, Guid.NewGuid(), Attachment);
+            using (WebClient web = new WebClient())
+            {
+                WebException error = Assert.Throws<WebException>(() => web.DownloadData(_server.BaseUrl + query));
+                Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)error.Response).StatusCode);
+            }
         }
 
         [Fact]

@@ -85,9 +85,34 @@ namespace SollaRo.SitecoreCommon.Data.Tests
       Assert.Equal(new DateTime(2019, 5, 6, 7, 8, 9), item.Statistics.Updated);
     }
 
+    [Fact]
+    public void YmlBlockValueKeepsAnEmptyLine()
+    {
+      var text = string.Join("\n",
+        "---",
+        "ID: \"5b1c5b0e-56b7-4c4b-9a8f-3f1b5b1a2c01\"",
+        "Parent: \"b29ee504-861c-492f-95a3-0d890b6fca09\"",
+        "Template: \"76036f5e-cbce-46d1-af0a-4143f9b557aa\"",
+        "Path: /sitecore/content/Home",
+        "DB: master",
+        "SharedFields:",
+        "- ID: \"a4f985d9-98b3-4b52-aaaf-4344f6e747c6\"",
+        "  Hint: Text",
+        "  Value: |",
+        "    first",
+        "",
+        "    second",
+        "");
+
+      var item = Factory.GetItem(text);
+
+      Assert.Equal("first" + Environment.NewLine + Environment.NewLine + "second", item.Fields["Text"]);
+    }
+
     [Theory]
     [InlineData("----role----\r\nname: sitecore\\Developer\r\n\r\n----role-in-role----\r\nrolename: sitecore\\Author\r\n\r\n----role-in-role----\r\nrolename: sitecore\\Designer\r\n\r\n")]
     [InlineData("---\r\nRole: sitecore\\Developer\r\nMemberOf:\r\n- Role: sitecore\\Author\r\n- Role: sitecore\\Designer\r\n")]
+    [InlineData("#ROLE BEGIN\r\nRole: sitecore\\Developer\r\n#ROLE END\r\n#Member BEGIN\r\nMember: sitecore\\Author\r\n#Member END\r\n#Member BEGIN\r\nMember: sitecore\\Designer\r\n#Member END\r\n")]
     public void RoleFileGivesNameAndMembers(string text)
     {
       var role = Factory.GetRole(text);

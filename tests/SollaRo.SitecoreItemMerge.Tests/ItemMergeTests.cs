@@ -45,14 +45,15 @@ namespace SollaRo.SitecoreItemMerge.Tests
             return $"----field----\nfield: {id}\nname: {name}\nkey: {name.ToLower()}\ncontent-length: {value.Length}\n\n{value}\n";
         }
 
-        string WriteItem(string fileName, string title, string text, string sortorder)
+        string WriteItem(string fileName, string title, string text, string sortorder, string revision = "1")
         {
             var content = "----item----\nversion: 1\nid: {110D559F-DEA5-42EA-9C1C-8A5DF7E70EF9}\ndatabase: master\npath: /sitecore/content/Home\n"
                 + "parent: {0DE95AE4-41AB-4D01-9EB0-67441B7C2450}\nname: Home\nmaster: {00000000-0000-0000-0000-000000000000}\n"
                 + "template: {76036F5E-CBCE-46D1-AF0A-4143F9B557AA}\ntemplatekey: Sample Item\n\n"
                 + (sortorder != null ? Field(SortorderId, "__Sortorder", sortorder) : "")
                 + "----version----\nlanguage: en\nversion: 1\nrevision: 1\n\n"
-                + Field(TitleId, "Title", title) + Field(TextId, "Text", text) + Field(RevisionId, "__Revision", "1");
+                + Field(TitleId, "Title", title) + (text != null ? Field(TextId, "Text", text) : "")
+                + (revision != null ? Field(RevisionId, "__Revision", revision) : "");
             var path = Path.Combine(_folder, fileName);
             File.WriteAllText(path, content);
             return path;
@@ -138,6 +139,39 @@ namespace SollaRo.SitecoreItemMerge.Tests
             resolved = engine.UnselectFieldValue(Guid.Parse(title.Id), title.Language, title.Version);
             Assert.Equal(MergeState.UnResolved, resolved.MergeState);
             Assert.Equal("Home", Factory.GetItem(File.ReadAllText(Save(baseItem))).Fields["Title"]);
+        }
+
+        [Fact]
+        public void FieldRemovedByTheChosenSideComesBackWhenUndone()
+        {
+            SollaRo.SitecoreCommon.Data.Items.IItem baseItem;
+            var engine = Load(WriteItem("base.item", "Home", "Welcome", null),
+                WriteItem("source.item", "Home", null, null),
+                WriteItem("target.item", "Home", "Welcome", null), out baseItem);
+
+            var text = Flatten<CompareFieldView>(engine.GetCompareResult()).Single(f => f.TargetName == "Text");
+            Assert.Equal(FieldCompareState.SourceRemove, text.CompareState);
+
+            Select(engine, text, true);
+            Assert.Null(Factory.GetItem(File.ReadAllText(Save(baseItem))).Fields["Text"]);
+
+            engine.UnselectFieldValue(Guid.Parse(text.Id), text.Language, text.Version);
+            Assert.Equal("Welcome", Factory.GetItem(File.ReadAllText(Save(baseItem))).Fields["Text"]);
+        }
+
+        [Fact]
+        public void VersionWithoutRevisionFieldIsSaved()
+        {
+            SollaRo.SitecoreCommon.Data.Items.IItem baseItem;
+            var engine = Load(WriteItem("base.item", "Home", "Welcome", null, null),
+                WriteItem("source.item", "Home page", "Welcome", null, null),
+                WriteItem("target.item", "Home", "Welcome", null, null), out baseItem);
+
+            Select(engine, Flatten<CompareFieldView>(engine.GetCompareResult()).Single(f => f.SourceName == "Title"), true);
+
+            var merged = File.ReadAllText(Save(baseItem));
+            Assert.Contains("revision: \n", merged.Replace("\r\n", "\n"));
+            Assert.Equal("Home page", Factory.GetItem(merged).Fields["Title"]);
         }
 
         [Fact]

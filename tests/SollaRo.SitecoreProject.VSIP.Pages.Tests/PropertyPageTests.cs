@@ -60,6 +60,26 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
                 Assert.Empty(driver.Shown);
             }
         }
+
+        /// <summary>
+        /// General page: the deploy-items-changed-after option switched on with the relative-days choice selected
+        /// writes the date that many days back, as MSBuild evaluates it.
+        /// </summary>
+        [Fact]
+        public void GeneralPageWritesRelativeDaysAsADate()
+        {
+            using (var host = new ScprojHost())
+            using (var driver = new PageDriver(new SitecoreGeneralPropertyPage(), host))
+            {
+                driver.Find<RadioButton>("ItemsChangedAfterRelativeDate").Checked = true;
+                driver.Find<NumericUpDown>("IncludeItemsChangedAfterDays").Value = 7;
+                driver.Find<CheckBox>("EnableDeployItemsChangedAfter").Checked = true;
+                Assert.Equal(0, driver.Apply());
+                host.Node.Save(null, 1, 0);
+
+                Assert.Equal(DateTime.Now.AddDays(-7).ToString("yyyy-MM-dd"), Evaluate(host.FileName, "IncludeItemsChangedAfter"));
+            }
+        }
     
         /// <summary>
         /// A page left and opened again (the frame deactivates it and activates the same page object): it shows
@@ -438,6 +458,43 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
                     Assert.Equal("True", replacement.GetMetadataValue("IsFolder"));
                     Assert.Equal("True", replacement.GetMetadataValue("IsRelative"));
                     Assert.Empty(collection.LoadProject(host.FileName, new Dictionary<string, string> { { "Configuration", "Release" } }, null).GetItems("Replacement"));
+                }
+            }
+        }
+
+        /// <summary>
+        /// File Replacement page for Debug and Release together, each holding the same Replacement item: a changed
+        /// target, applied, leaves each configuration that one item with the new target.
+        /// </summary>
+        [Fact]
+        public void ReplacementPageAppliesToEachOfTwoConfigurations()
+        {
+            using (var host = new ScprojHost())
+            {
+                foreach (var config in new[] { "Debug", "Release" })
+                {
+                    var group = host.Node.BuildProject.Xml.AddItemGroup();
+                    group.Condition = " '$(Configuration)' == '" + config + "' ";
+                    var item = group.AddItem("Replacement", @".\Files\App_Config\");
+                    item.AddMetadata("TargetPath", @"App_Config\");
+                    item.AddMetadata("IsFolder", "True");
+                }
+                using (var driver = new PageDriver(new SitecoreConfigurationReplacementPropertyPage(), host, "Debug", "Release"))
+                {
+                    var grid = driver.Find<DataGridView>("Items");
+                    grid.Rows[0].Cells[2].Value = @"Config\";
+                    Assert.Equal(0, driver.Apply());
+                    host.Node.Save(null, 1, 0);
+                }
+
+                using (var collection = new ProjectCollection())
+                {
+                    foreach (var config in new[] { "Debug", "Release" })
+                    {
+                        var project = collection.LoadProject(host.FileName, new Dictionary<string, string> { { "Configuration", config } }, null);
+                        Assert.Equal(@"Config\", Assert.Single(project.GetItems("Replacement")).GetMetadataValue("TargetPath"));
+                        collection.UnloadProject(project);
+                    }
                 }
             }
         }

@@ -55,5 +55,21 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             string expected = unreachable ? string.Format(Resources.ConnectorNotFound, url + "/_DEV/TdsService.asmx") : Resources.WarningInvalidAccessGuid;
             Assert.Contains(expected, Assert.Single(shown));
         }
+
+        /// <summary>
+        /// A URL that passed the check with the right access guid, asked again with a wrong guid: the wrong guid is
+        /// still shown.
+        /// </summary>
+        [Fact]
+        public void WrongAccessGuidIsShownAfterTheRightOneForTheSameUrl()
+        {
+            SitecoreProjectNode right = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
+            Assert.Empty(Host.Run(() => right.GetTdsServiceSoapClient()));
+            SitecoreProjectNode wrong = Host.OpenProject(_site.SiteUrl, Guid.NewGuid().ToString());
+
+            var shown = Host.Run(() => Assert.Throws<AbortConnectionException>(() => wrong.GetTdsServiceSoapClient()), answer: DialogResult.Cancel);
+
+            Assert.Contains(Resources.WarningInvalidAccessGuid, Assert.Single(shown));
+        }
     }
 }
