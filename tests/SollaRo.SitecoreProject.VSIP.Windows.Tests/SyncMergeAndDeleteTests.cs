@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -37,25 +36,9 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             TdsServiceSoapClient client = project.GetTdsServiceSoapClient();
             Assert.True(client.LoadItemField("", "master", _site.AccessGuid, "/sitecore/content/Home", "en", null, "Keywords", "changed on the site"));
 
-            SyncWithSitecoreToolWindow window = new SyncWithSitecoreToolWindow();
-            window.SetPackage(Host.Package);
-            window.IsVisible = true;
-            SyncWithSitecore control = (SyncWithSitecore)window.Window;
             List<string> merged = null;
-            using (Form form = new Form { Text = "Sync with Sitecore", Size = new Size(1000, 640) })
+            SyncWithSitecoreTests.SyncInWindow(project, (control, nodes) =>
             {
-                control.Dock = DockStyle.Fill;
-                form.Controls.Add(control);
-                form.Show();
-
-                var shown = Host.Run(() =>
-                {
-                    window.SyncItemsWithSitecore(project, null, true);
-                    Host.WaitFor(() => !control.IsSyncing);
-                });
-                Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
-
-                Dictionary<string, SitecoreSyncTreeNode> nodes = SyncWithSitecoreTests.AllNodes(Host.Find<TreeView>(control, "SyncItemTree").Nodes).ToDictionary(n => n.Text);
                 foreach (SitecoreSyncTreeNode node in nodes.Values)
                 {
                     node.Checked = node.Text == "Home";
@@ -75,7 +58,7 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 Assert.Equal(SitecoreSyncTreeNode.SyncActions.RemoveFromSitecore, nodes["News"].SyncAction);
                 Assert.Equal(SitecoreSyncTreeNode.SyncActions.RemoveFromProject, nodes["Contact"].SyncAction);
 
-                shown = Host.Run(() => control.RunSync(), dialog =>
+                var shown = Host.Run(() => control.RunSync(), dialog =>
                 {
                     if (!(dialog is MergeItemFields))
                     {
@@ -90,7 +73,7 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                     return true;
                 });
                 Assert.True(shown.All(s => !s.Contains("rror")), string.Join("\n", shown) + Host.Output);
-            }
+            });
 
             Assert.Contains("Title", merged);
             Assert.Contains("Keywords", merged);

@@ -30,18 +30,9 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             return nodes.Cast<SitecoreSyncTreeNode>().SelectMany(n => new[] { n }.Concat(AllNodes(n.Nodes))).ToList();
         }
 
-        /// <summary>
-        /// The window shows Home (its title changed in the project) and About (its text changed in the project) as
-        /// different, Contact (only in the project; the connector answers "Item '...' not found.") as missing in Sitecore
-        /// and News (only in Sitecore) as missing in the project; pushing Home and Contact and pulling About and News brings both sides together.
-        /// </summary>
-        [Fact]
-        public void ShowsDifferencesThenPushesAndPulls()
+        /// <summary>Shows the tool window's control in a form, syncs the project with Sitecore and hands on the control and its tree's nodes by name.</summary>
+        internal static void SyncInWindow(SitecoreProjectNode project, Action<SyncWithSitecore, Dictionary<string, SitecoreSyncTreeNode>> steps)
         {
-            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
-            string about = Path.Combine(project.ProjectFolder, "sitecore", "content", "Home", "About.item");
-            File.WriteAllText(about, File.ReadAllText(about).Replace("<p>About us</p>", "<p>About me</p>"));
-
             SyncWithSitecoreToolWindow window = new SyncWithSitecoreToolWindow();
             window.SetPackage(Host.Package);
             window.IsVisible = true;
@@ -58,9 +49,25 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                     Host.WaitFor(() => !control.IsSyncing);
                 });
                 Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
+                steps(control, AllNodes(Host.Find<TreeView>(control, "SyncItemTree").Nodes).ToDictionary(n => n.Text));
+            }
+        }
 
+        /// <summary>
+        /// The window shows Home (its title changed in the project) and About (its text changed in the project) as
+        /// different, Contact (only in the project; the connector answers "Item '...' not found.") as missing in Sitecore
+        /// and News (only in Sitecore) as missing in the project; pushing Home and Contact and pulling About and News brings both sides together.
+        /// </summary>
+        [Fact]
+        public void ShowsDifferencesThenPushesAndPulls()
+        {
+            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
+            string about = Path.Combine(project.ProjectFolder, "sitecore", "content", "Home", "About.item");
+            File.WriteAllText(about, File.ReadAllText(about).Replace("<p>About us</p>", "<p>About me</p>"));
+
+            SyncInWindow(project, (control, nodes) =>
+            {
                 TreeView tree = Host.Find<TreeView>(control, "SyncItemTree");
-                Dictionary<string, SitecoreSyncTreeNode> nodes = AllNodes(tree.Nodes).ToDictionary(n => n.Text);
                 Assert.Equal(SitecoreSyncTreeNode.SyncStatuses.Same, nodes["content"].SyncStatus);
                 Assert.Equal(SitecoreSyncTreeNode.SyncStatuses.Different, nodes["Home"].SyncStatus);
                 Assert.Equal(SitecoreSyncTreeNode.SyncStatuses.Different, nodes["About"].SyncStatus);
@@ -98,9 +105,9 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 Assert.Equal(SitecoreSyncTreeNode.SyncActions.UpdateProject, nodes["About"].SyncAction);
                 Assert.Equal(SitecoreSyncTreeNode.SyncActions.AddToProject, nodes["News"].SyncAction);
 
-                shown = Host.Run(() => control.RunSync());
+                var shown = Host.Run(() => control.RunSync());
                 Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
-            }
+            });
 
             TdsServiceSoapClient client = project.GetTdsServiceSoapClient();
             Assert.Contains("Home v3", Encoding.UTF8.GetString(client.GetItem("", "master", _site.AccessGuid, "/sitecore/content/Home")));
@@ -123,25 +130,7 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
                 "Contact.item\">\n      <ItemDeployment>AlwaysUpdate</ItemDeployment>\n      <ChildItemSynchronization>KeepAllChildrenSynchronized"));
             Assert.Equal(ChildItemSynchronizationOptions.KeepAllChildrenSynchronized, Host.FindItem(project, "/sitecore/content/Home/Contact").ChildItemSynchronization);
 
-            SyncWithSitecoreToolWindow window = new SyncWithSitecoreToolWindow();
-            window.SetPackage(Host.Package);
-            window.IsVisible = true;
-            SyncWithSitecore control = (SyncWithSitecore)window.Window;
-            using (Form form = new Form { Text = "Sync with Sitecore", Size = new Size(1000, 640) })
-            {
-                control.Dock = DockStyle.Fill;
-                form.Controls.Add(control);
-                form.Show();
-
-                var shown = Host.Run(() =>
-                {
-                    window.SyncItemsWithSitecore(project, null, true);
-                    Host.WaitFor(() => !control.IsSyncing);
-                });
-                Assert.True(shown.Count == 0, string.Join("\n", shown) + Host.Output);
-                Dictionary<string, SitecoreSyncTreeNode> nodes = AllNodes(Host.Find<TreeView>(control, "SyncItemTree").Nodes).ToDictionary(n => n.Text);
-                Assert.Equal(SitecoreSyncTreeNode.SyncStatuses.MissingInSitecore, nodes["Contact"].SyncStatus);
-            }
+            SyncInWindow(project, (control, nodes) => Assert.Equal(SitecoreSyncTreeNode.SyncStatuses.MissingInSitecore, nodes["Contact"].SyncStatus));
         }
 
         /// <summary>With VSIP_SCREENSHOT set, saves the X display (the sync window) to that file.</summary>
