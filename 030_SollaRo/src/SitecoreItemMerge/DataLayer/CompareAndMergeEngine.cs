@@ -201,11 +201,11 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
             ResolvedFolderView resolvedLanguageFolder = null;
             foreach (var k in languageVersionKeys)
             {
-                var baseField = baseFields.ContainsKey(k) ? baseFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
-                var sourceField = sourceFields.ContainsKey(k) ? sourceFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
-                var targetField = targetFields.ContainsKey(k) ? targetFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
+                var baseFieldsById = baseFields.ContainsKey(k) ? baseFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
+                var sourceFieldsById = sourceFields.ContainsKey(k) ? sourceFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
+                var targetFieldsById = targetFields.ContainsKey(k) ? targetFields[k].ToDictionary(f => f.ID) : new Dictionary<Guid, SollaRo.SitecoreCommon.Data.Fields.Field>();
                 //now union the field ids and see what we get.
-                var fieldIDs = baseField.Keys.Union(sourceField.Keys).Union(targetField.Keys).Select(id => id).Distinct();
+                var fieldIDs = baseFieldsById.Keys.Union(sourceFieldsById.Keys).Union(targetFieldsById.Keys).Select(id => id).Distinct();
                 
 
                 //loop for create view items
@@ -214,71 +214,71 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
 
                 foreach (var f in fieldIDs)
                 {
-                    var sjf = sourceField.ContainsKey(f) ? sourceField[f] : null;
-                    var tjf = targetField.ContainsKey(f) ? targetField[f] : null;
-                    var bjf = baseField.ContainsKey(f) ? baseField[f] : null;
+                    var sourceField = sourceFieldsById.ContainsKey(f) ? sourceFieldsById[f] : null;
+                    var targetField = targetFieldsById.ContainsKey(f) ? targetFieldsById[f] : null;
+                    var baseField = baseFieldsById.ContainsKey(f) ? baseFieldsById[f] : null;
 
-                    var bjv = baseField.ContainsKey(f) ? baseField[f].Value : null;
-                    var sjv = sjf != null ? sjf.Value : null;
-                    var tjv = tjf != null ? tjf.Value : null;
+                    var baseValue = baseFieldsById.ContainsKey(f) ? baseFieldsById[f].Value : null;
+                    var sourceValue = sourceField != null ? sourceField.Value : null;
+                    var targetValue = targetField != null ? targetField.Value : null;
 
                     CompareFieldView fieldView = new CompareFieldView();
-                    fieldView.CompareState = CompareStrings(bjv, sjv, tjv);
+                    fieldView.CompareState = CompareStrings(baseValue, sourceValue, targetValue);
                     fieldView.Id = f.ToString("B");
-                    fieldView.SourceName = sjf != null ? sjf.Name : GetFieldName(sjf, tjf, bjf);
-                    fieldView.SourceValue = sjv;
-                    fieldView.TargetName = tjf != null ? tjf.Name : GetFieldName(sjf, tjf, bjf);
-                    fieldView.TargetValue = tjv;
+                    fieldView.SourceName = sourceField != null ? sourceField.Name : GetFieldName(sourceField, targetField, baseField);
+                    fieldView.SourceValue = sourceValue;
+                    fieldView.TargetName = targetField != null ? targetField.Name : GetFieldName(sourceField, targetField, baseField);
+                    fieldView.TargetValue = targetValue;
                     fieldView.Language = k.Language;
                     fieldView.Version = k.Version;
-                    fieldView.BaseValue = bjv;
+                    fieldView.BaseValue = baseValue;
 
                     compareFieldViews.Add(fieldView);
 
                     string fieldName;
                     string fieldValue = null;
-                    if (bjf == null)
+                    if (baseField == null)
                     {
-                        if (sjf == null)
+                        if (sourceField == null)
                         {
-                            fieldName = tjf.Name;
+                            fieldName = targetField.Name;
                         }
                         else
                         {
-                            fieldName = sjf.Name;
+                            fieldName = sourceField.Name;
                         }
                     }
                     else
                     {
-                        fieldName = bjf.Name;
-                        fieldValue = bjf.Value;
+                        fieldName = baseField.Name;
+                        fieldValue = baseField.Value;
                     }
 
                     //now add the resolved item
-                    FieldKey kf = new FieldKey();
-                    kf.Id = f;
-                    kf.Language = k.Language;
-                    kf.Version = k.Version;
+                    FieldKey fieldKey = new FieldKey();
+                    fieldKey.Id = f;
+                    fieldKey.Language = k.Language;
+                    fieldKey.Version = k.Version;
 
-                    if (_fieldXref.ContainsKey(kf))
+                    if (_fieldXref.ContainsKey(fieldKey))
                     {
                         throw new InvalidOperationException(
-                            string.Format(SG.DuplicateKey, kf.Id, kf.Language, kf.Version, baseItem.Path)
+                            string.Format(SG.DuplicateKey, fieldKey.Id, fieldKey.Language, fieldKey.Version, baseItem.Path)
                             );
                     }
 
-                    var rf = new ResolvedValueView();
-                    rf.Id = f.ToString("B");
-                    rf.MergeState = fieldView.CompareState == FieldCompareState.Same ? MergeState.Same : (bjf == null ? MergeState.ResolvedMissing : MergeState.UnResolved);
-                    rf.Name = fieldName;
-                    rf.Value = fieldValue;
-                    rf.Field = bjf;
+                    var resolvedValue = new ResolvedValueView();
+                    resolvedValue.Id = f.ToString("B");
+                    resolvedValue.MergeState = fieldView.CompareState == FieldCompareState.Same ? MergeState.Same : (baseField == null ? MergeState.ResolvedMissing : MergeState.UnResolved);
+                    resolvedValue.Name = fieldName;
+                    resolvedValue.Value = fieldValue;
+                    resolvedValue.Field = baseField;
 
-                    fieldView.ResolvedTreeItem = rf;
+                    fieldView.ResolvedTreeItem = resolvedValue;
 
-                    _fieldXref.Add(kf, rf);
+                    _fieldXref.Add(fieldKey, resolvedValue);
 
-                    resolvedValueViews.Add(rf);
+                    resolvedValueViews.Add(resolvedValue);
                 }
 
                 CreateFoldersForItems(ref comparedLanguageFolder, ref resolvedLanguageFolder, k.Language, k.Version, compareFieldViews, resolvedValueViews);
