@@ -440,18 +440,18 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
                 throw new Exception("Unknown property name");
             }
 
-            var rpv = _propertyXref[propertyName];
+            var resolvedProperty = _propertyXref[propertyName];
             //save the undo information
             if (!_propertyUndo.ContainsKey(propertyName))
             {
-                _propertyUndo.Add(propertyName, new ResolvedPropertyView() { MergeState = rpv.MergeState, Name = rpv.Name, Value = rpv.Value });
+                _propertyUndo.Add(propertyName, new ResolvedPropertyView() { MergeState = resolvedProperty.MergeState, Name = resolvedProperty.Name, Value = resolvedProperty.Value });
             }
 
-            rpv.Value = newValue;
-            rpv.MergeState = MergeState.Resolved;
+            resolvedProperty.Value = newValue;
+            resolvedProperty.MergeState = MergeState.Resolved;
 
             //set the value in the base item
-            _baseItem.Properties[rpv.Name] = newValue;
+            _baseItem.Properties[resolvedProperty.Name] = newValue;
         }
 
         public void UnselectPropertyValue(string propertyName)
@@ -465,15 +465,15 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
                 throw new Exception("No undo information found");
             }
 
-            var rpv = _propertyXref[propertyName];
+            var resolvedProperty = _propertyXref[propertyName];
             //get the undo information
-            var rpv_Undo = _propertyUndo[propertyName];
+            var undoProperty = _propertyUndo[propertyName];
 
-            rpv.MergeState = rpv_Undo.MergeState;
-            rpv.Value = rpv_Undo.Value;
+            resolvedProperty.MergeState = undoProperty.MergeState;
+            resolvedProperty.Value = undoProperty.Value;
 
             //set the base item value
-            _baseItem.Properties[rpv.Name] = rpv_Undo.Value;
+            _baseItem.Properties[resolvedProperty.Name] = undoProperty.Value;
         }
 
         private class FieldKey : IEquatable<FieldKey>
@@ -531,40 +531,40 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
                 throw new Exception("Field not found in engine");
             }
 
-            var rv = _fieldXref[key];
+            var resolvedValue = _fieldXref[key];
 
             if (!_fieldUndo.ContainsKey(key))
             {
                 //save the undo
                 _fieldUndo.Add(key, new ResolvedValueView()
                 {
-                    Id = rv.Id,
-                    MergeState = rv.MergeState,
-                    Name = rv.Name,
-                    Value = rv.Value,
-                    Field = rv.Field
+                    Id = resolvedValue.Id,
+                    MergeState = resolvedValue.MergeState,
+                    Name = resolvedValue.Name,
+                    Value = resolvedValue.Value,
+                    Field = resolvedValue.Field
                 });
             }
 
-            rv.Value = newValue;
-            rv.Name = fieldName;
+            resolvedValue.Value = newValue;
+            resolvedValue.Name = fieldName;
             if (newValue == null)
             {
                 //remove the field
-                _baseItem.Fields.Remove(rv.Field);
-                rv.Field = null;
-                rv.MergeState = MergeState.ResolvedMissing;
+                _baseItem.Fields.Remove(resolvedValue.Field);
+                resolvedValue.Field = null;
+                resolvedValue.MergeState = MergeState.ResolvedMissing;
             }
             else
             {
                 //set it to resolved
-                rv.MergeState = MergeState.Resolved;
+                resolvedValue.MergeState = MergeState.Resolved;
 
                 //does the base item contain this field
-                if (rv.Field != null)
+                if (resolvedValue.Field != null)
                 {
-                    rv.Field.Value = newValue;
-                    rv.Field.Name = fieldName;
+                    resolvedValue.Field.Value = newValue;
+                    resolvedValue.Field.Name = fieldName;
                 }
                 else
                 {
@@ -574,12 +574,12 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
                         Name = fieldName, Language = language, Version = version, ID = id, Value = newValue
                     };
 
-                    rv.Field = baseField;
+                    resolvedValue.Field = baseField;
                     _baseItem.Fields.Add(baseField);
                 }
             }
 
-            return rv;
+            return resolvedValue;
         }
 
         public ResolvedValueView UnselectFieldValue(Guid id, string language, int? version)
@@ -598,35 +598,35 @@ namespace SollaRo.SitecoreItemMerge.DataLayer
                 throw new Exception("Undo info not found");
             }
 
-            var rv = _fieldXref[key];
-            var ru = _fieldUndo[key];
-            rv.Value = ru.Value;
-            rv.Name = ru.Name;
-            rv.MergeState = ru.MergeState;
+            var resolvedValue = _fieldXref[key];
+            var undoValue = _fieldUndo[key];
+            resolvedValue.Value = undoValue.Value;
+            resolvedValue.Name = undoValue.Name;
+            resolvedValue.MergeState = undoValue.MergeState;
 
-            var currentf = rv.Field;
-            rv.Field = ru.Field;
-            if (rv.Field != null)
+            var currentField = resolvedValue.Field;
+            resolvedValue.Field = undoValue.Field;
+            if (resolvedValue.Field != null)
             {
-                if (currentf != rv.Field)
+                if (currentField != resolvedValue.Field)
                 {
                     //put the original field back in base
-                    if (currentf != null)
+                    if (currentField != null)
                     {
-                        _baseItem.Fields.Remove(currentf);
+                        _baseItem.Fields.Remove(currentField);
                     }
-                    _baseItem.Fields.Add(rv.Field);
+                    _baseItem.Fields.Add(resolvedValue.Field);
                 }
-                rv.Field.Value = ru.Value;
-                rv.Field.Name = ru.Name;
+                resolvedValue.Field.Value = undoValue.Value;
+                resolvedValue.Field.Name = undoValue.Name;
             }
             else
             {
                 //remove the item in base
-                _baseItem.Fields.Remove(currentf);
+                _baseItem.Fields.Remove(currentField);
             }
 
-            return rv;
+            return resolvedValue;
         }
 
         private List<ISplittableTreeItem> _comparedItems;
