@@ -189,8 +189,8 @@ namespace SollaRo.SitecoreItemMerge.Controllers
 		{
 			return this.FindNextDifference(
 				FindAllComparableItems( itemList ).Where(
-					i2 => !this.IsSourceAutomergable( i2.CompareState ) && !this.IsTargetAutomergable( i2.CompareState ) ).Select(
-						i2 => i2 as ISplittableTreeItem ), selectFirst );
+					comparableItem => !this.IsSourceAutomergable( comparableItem.CompareState ) && !this.IsTargetAutomergable( comparableItem.CompareState ) ).Select(
+						comparableItem => comparableItem as ISplittableTreeItem ), selectFirst );
 		}
 
 		private ISplittableTreeItem FindNextDifference( IEnumerable<ISplittableTreeItem> itemList, bool selectFirst )
@@ -251,9 +251,9 @@ namespace SollaRo.SitecoreItemMerge.Controllers
 		{
 			if (item is CompareFolderView)
 			{
-				foreach (ISplittableTreeItem item2 in (item as CompareFolderView).Items)
+				foreach (ISplittableTreeItem childItem in (item as CompareFolderView).Items)
 				{
-					this.AutoMergeItem(item2);
+					this.AutoMergeItem(childItem);
 				}
 			}
 			else if (item is CompareFieldView)
