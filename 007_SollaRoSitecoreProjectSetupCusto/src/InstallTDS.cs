@@ -349,17 +349,17 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2019
         /// </summary>
         private string GetLauncherCommand()
         {
-            var examplesPackage = Registry.ClassesRoot
+            var launcherCommandKey = Registry.ClassesRoot
                 .OpenSubKey("VisualStudio.Launcher.Vsix\\Shell\\Open\\Command");
-            if (examplesPackage == null)
+            if (launcherCommandKey == null)
                 return null;
 
-            var val = examplesPackage.GetValue("") as string;
-            examplesPackage.Close();
-            if (string.IsNullOrEmpty(val))
+            var launcherCommand = launcherCommandKey.GetValue("") as string;
+            launcherCommandKey.Close();
+            if (string.IsNullOrEmpty(launcherCommand))
                 return null;
 
-            return val.Replace(" \"%1\"", "");
+            return launcherCommand.Replace(" \"%1\"", "");
         }
 
         /// <summary>
