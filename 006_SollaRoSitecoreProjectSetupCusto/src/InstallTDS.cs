@@ -232,11 +232,11 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
                             // quotes, cuts at the comma to "C:\VS\Common7\IDE\devenv.exe", and
                             // returns "C:\VS\Common7\IDE".
                             applicationPath = applicationPath.Replace("@", "").Replace("\"", "");
-                            var sepChar = applicationPath.IndexOf(",");
+                            var commaIndex = applicationPath.IndexOf(",");
 
-                            if (sepChar != -1)
+                            if (commaIndex != -1)
                             {
-                                applicationPath = applicationPath.Substring(0, sepChar);
+                                applicationPath = applicationPath.Substring(0, commaIndex);
                             }
 
                             machineKey.Dispose();
@@ -269,17 +269,17 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
         private void InstallTDSVSIX()
         {
 			// see if we can get the vslauncher path and then use it to install the VSIX
-            var vsixen = GetLauncherCommand();
-			if (!String.IsNullOrEmpty(vsixen))
+            var launcherCommand = GetLauncherCommand();
+			if (!String.IsNullOrEmpty(launcherCommand))
 			{
-				Trace.WriteLine("CustomAction::Install:: Found VSLauncher " + vsixen);
+				Trace.WriteLine("CustomAction::Install:: Found VSLauncher " + launcherCommand);
                 Process process = null;
                 try
                 {
                     process = Process.Start(new ProcessStartInfo
                     {
                         Arguments = "SollaRo.SitecoreProject.VSIP.vsix",
-                        FileName = vsixen,
+                        FileName = launcherCommand,
                         WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
                     });
                 }
