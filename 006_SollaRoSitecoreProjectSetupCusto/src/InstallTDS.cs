@@ -345,9 +345,7 @@ namespace SollaRo.SitecoreProject.SetupCustomActions_64bit
 
 			// A value such as C:\Tools\VSLauncher.exe "%1" becomes C:\Tools\VSLauncher.exe,
 			// leaving only the program to start.
-			installedPath = installedPath.Replace(" \"%1\"", "");
-
-            return installedPath;
+			return installedPath.Replace(" \"%1\"", "");
         }
 
         protected override void Dispose( bool disposing )
