@@ -156,21 +156,21 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2017
 			RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft");
 			// Keys under Wow6432Node are searched first, and SOFTWARE\Microsoft is searched only
 			// when none start with "VisualStudio_".
-			var eps = (rk == null ? new string[0] : rk.GetSubKeyNames()).Where(rkName => rkName.StartsWith("VisualStudio_")).ToList();
-			if (!eps.Any())
+			var visualStudioKeys = (rk == null ? new string[0] : rk.GetSubKeyNames()).Where(rkName => rkName.StartsWith("VisualStudio_")).ToList();
+			if (!visualStudioKeys.Any())
 			{
 				// look for a 32-bit installation
 				if (rk != null) rk.Close();
 				rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft");
-				eps = rk.GetSubKeyNames().Where(rkName => rkName.StartsWith("VisualStudio_")).ToList();
+				visualStudioKeys = rk.GetSubKeyNames().Where(rkName => rkName.StartsWith("VisualStudio_")).ToList();
 			}
 			using (rk)
-			if (eps.Any())
+			if (visualStudioKeys.Any())
 			{
-				foreach (var ep in eps)
+				foreach (var subKey in visualStudioKeys)
 				{
-					Trace.WriteLine("Custom Action::Install:: Found Key " + ep);
-					using (var cap = rk.OpenSubKey(ep + "\\Capabilities"))
+					Trace.WriteLine("Custom Action::Install:: Found Key " + subKey);
+					using (var cap = rk.OpenSubKey(subKey + "\\Capabilities"))
 					{
 					if (cap == null) continue;
 					// Only the first key whose Capabilities report this exact application name is
