@@ -98,9 +98,9 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2017
 		{
 			try
 			{
-				var installDir = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MSBuild"), @"SollaRo\SitecoreProject\v9.0"), "SollaRo.SitecoreProject.PackageBuilder.exe");
-				if (File.Exists(installDir))
-					File.Delete(installDir);
+				var packageBuilderPath = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MSBuild"), @"SollaRo\SitecoreProject\v9.0"), "SollaRo.SitecoreProject.PackageBuilder.exe");
+				if (File.Exists(packageBuilderPath))
+					File.Delete(packageBuilderPath);
 			}
 			catch (Exception)
 			{
@@ -111,13 +111,13 @@ namespace SollaRo.SitecoreProject.SetupCustomActionsVS2017
 		{
 			try
 			{
-				var installDir = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MSBuild"), @"SollaRo\SitecoreProject\v9.0"), "SollaRo.SitecoreProject.PackageBuilder.exe");
+				var packageBuilderPath = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "MSBuild"), @"SollaRo\SitecoreProject\v9.0"), "SollaRo.SitecoreProject.PackageBuilder.exe");
 				// An existing copy is removed before the embedded resource is written in its
 				// place.
-				if (File.Exists(installDir))
-					File.Delete(installDir);
+				if (File.Exists(packageBuilderPath))
+					File.Delete(packageBuilderPath);
 				using (Stream asm = Assembly.GetExecutingAssembly().GetManifestResourceStream("SollaRo.SitecoreProject.SetupCustomActionsVS2017.Resources.SollaRo.SitecoreProject.PackageBuilder.exe"))
-				using (var fl = File.Create(installDir))
+				using (var fl = File.Create(packageBuilderPath))
 					asm.CopyTo(fl);
 			}
 			catch(Exception x)
