@@ -34,10 +34,10 @@ namespace SollaRo.SitecoreRocks.TdsConnector.NotificationHandlers
         {
             string itemUriString = fieldUri.ItemVersionUri.ItemUri.ToString();
 
-            DateTime addedSeconds = DateTime.Now;
-            addedSeconds = addedSeconds.AddSeconds(-10);
+            DateTime tenSecondsAgo = DateTime.Now;
+            tenSecondsAgo = tenSecondsAgo.AddSeconds(-10);
 
-            if (addedSeconds.CompareTo(_lastItemSavedTime) < 0 && _lastItemSaved == itemUriString)
+            if (tenSecondsAgo.CompareTo(_lastItemSavedTime) < 0 && _lastItemSaved == itemUriString)
             {
                 return;
             }
