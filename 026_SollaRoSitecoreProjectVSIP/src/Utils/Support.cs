@@ -368,9 +368,9 @@ internal static class Support
                                 projectPath = string.Format("{0}\\", projectPath);
                             }
 
-                            Uri p1 = new Uri(string.Format("file://{0}", solutionFolder));
-                            Uri p2 = new Uri(string.Format("file://{0}", projectPath));
-                            Uri relativePath = p1.MakeRelativeUri(p2);
+                            Uri solutionFolderUri = new Uri(string.Format("file://{0}", solutionFolder));
+                            Uri projectPathUri = new Uri(string.Format("file://{0}", projectPath));
+                            Uri relativePath = solutionFolderUri.MakeRelativeUri(projectPathUri);
 
                             result.PhysicalPath = relativePath.OriginalString.Replace("/", "\\");
                             if (result.PhysicalPath.EndsWith("\\"))
@@ -420,22 +420,22 @@ internal static class Support
 
                         object project = null;
                         rgelt[0].GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out project);
-                        EnvDTE.Project project1 = project as EnvDTE.Project;
-                        if (project1 != null)
+                        EnvDTE.Project dteProject = project as EnvDTE.Project;
+                        if (dteProject != null)
                         {
-                            string key = project1.UniqueName;
-                            string caption = project1.Name;
-                            if (string.IsNullOrEmpty(kindFilter) || project1.Kind.ToUpper() == kindFilter.ToUpper())
+                            string key = dteProject.UniqueName;
+                            string caption = dteProject.Name;
+                            if (string.IsNullOrEmpty(kindFilter) || dteProject.Kind.ToUpper() == kindFilter.ToUpper())
                             {
                                 Guid type;
-                                Guid.TryParse(project1.Kind, out type);
+                                Guid.TryParse(dteProject.Kind, out type);
 
                                 if (result.ContainsKey(caption))
                                 {
                                     caption = key;
                                 }
 
-                                result.Add(caption, new ProjectInfo() { UniqueName = key, ProjectId = projectId, Project = project1, Type = type });
+                                result.Add(caption, new ProjectInfo() { UniqueName = key, ProjectId = projectId, Project = dteProject, Type = type });
                             }
                         }
                     }
@@ -1272,8 +1272,8 @@ internal static class Support
         Solution2 sol = env.Solution as Solution2;
         if (sol != null && !string.IsNullOrEmpty(sol.FullName))
         {
-            string sd = Path.GetDirectoryName(sol.FullName);
-            return Path.Combine(sd, userFile ? "TdsGlobal.config.user" : "TdsGlobal.config");
+            string solutionFolder = Path.GetDirectoryName(sol.FullName);
+            return Path.Combine(solutionFolder, userFile ? "TdsGlobal.config.user" : "TdsGlobal.config");
         }
 
         return null;
@@ -1299,8 +1299,8 @@ internal static class Support
         Solution2 sol = env.Solution as Solution2;
         if (sol != null && !string.IsNullOrEmpty(sol.FullName))
         {
-            string sd = Path.GetDirectoryName(sol.FullName);
-            return Path.Combine(sd, "TdsGlobal.config.user");
+            string solutionFolder = Path.GetDirectoryName(sol.FullName);
+            return Path.Combine(solutionFolder, "TdsGlobal.config.user");
         }
 
         return null;
@@ -1404,19 +1404,19 @@ internal static class Support
 
     internal static string GetSitecoreRoleDomainPath(string fqRoleName)
     {
-        int index1 = fqRoleName.IndexOf("\\");
-        if (index1 == -1)
+        int firstSeparator = fqRoleName.IndexOf("\\");
+        if (firstSeparator == -1)
         {
             return null;
         }
 
-        int index2 = fqRoleName.IndexOf("\\", index1 + 1);
-        if (index2 == -1)
+        int secondSeparator = fqRoleName.IndexOf("\\", firstSeparator + 1);
+        if (secondSeparator == -1)
         {
             return null;
         }
 
-        return fqRoleName.Substring(0, index2);
+        return fqRoleName.Substring(0, secondSeparator);
     }
 
     internal static string GetSitecoreRoleDomainName(string roleName)
@@ -1523,19 +1523,19 @@ internal static class Support
     internal static Guid GetProjectKind(IVsBuildDependency projectDependency)
     {
         Guid projectKind = Guid.Empty;
-        object v = null;
-        projectDependency.get_ReferredProject(out v);
-        if (v is not IVsHierarchy hierarchy)
+        object referredProject = null;
+        projectDependency.get_ReferredProject(out referredProject);
+        if (referredProject is not IVsHierarchy hierarchy)
         {
             return projectKind;
         }
 
-        object p;
-        hierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out p);
-        EnvDTE.Project project1 = p as EnvDTE.Project;
-        if (project1 != null && project1.Kind != null)
+        object extObject;
+        hierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject);
+        EnvDTE.Project dteProject = extObject as EnvDTE.Project;
+        if (dteProject != null && dteProject.Kind != null)
         {
-            Guid.TryParse(project1.Kind, out projectKind);
+            Guid.TryParse(dteProject.Kind, out projectKind);
         }
 
         return projectKind;
@@ -1561,9 +1561,9 @@ internal static class Support
             thisProjectFolder += "\\";
         }
 
-        Uri p1 = new Uri(string.Format("file://{0}", thisProjectFolder));
-        Uri p2 = new Uri(string.Format("file://{0}", absolutePath));
-        Uri relativePath = p1.MakeRelativeUri(p2);
+        Uri projectFolderUri = new Uri(string.Format("file://{0}", thisProjectFolder));
+        Uri absolutePathUri = new Uri(string.Format("file://{0}", absolutePath));
+        Uri relativePath = projectFolderUri.MakeRelativeUri(absolutePathUri);
         string physicalPath = relativePath.OriginalString.Replace("/", "\\");
         if (physicalPath.EndsWith("\\"))
         {
