@@ -172,15 +172,15 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         {
             var pathUri = new Uri(path);
 
-            Uri base1 = new Uri(_parent.ProjectMgr.ProjectFolder + "\\" + _parent.ProjectMgr.ProjectFile);
+            Uri projectFileUri = new Uri(_parent.ProjectMgr.ProjectFolder + "\\" + _parent.ProjectMgr.ProjectFile);
 
             // create relative path if on same drive letter
-            if (pathUri.Segments.Length > 3 && base1.Segments.Length > 3 &&
-                pathUri.Segments[0] == base1.Segments[0] &&
-                pathUri.Segments[1] == base1.Segments[1] &&
-                pathUri.Segments[2] == base1.Segments[2])
+            if (pathUri.Segments.Length > 3 && projectFileUri.Segments.Length > 3 &&
+                pathUri.Segments[0] == projectFileUri.Segments[0] &&
+                pathUri.Segments[1] == projectFileUri.Segments[1] &&
+                pathUri.Segments[2] == projectFileUri.Segments[2])
             {
-                string relative = Uri.UnescapeDataString(base1.MakeRelativeUri(pathUri).OriginalString);
+                string relative = Uri.UnescapeDataString(projectFileUri.MakeRelativeUri(pathUri).OriginalString);
                 relative = relative.Replace("/", "\\");
                 
                 if(!relative.StartsWith("."))

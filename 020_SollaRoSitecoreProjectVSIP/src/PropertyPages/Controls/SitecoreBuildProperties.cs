@@ -172,9 +172,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         {
             if ( EditUserFile.Checked )
             {
-                var pResult = 0;
-                _propertyPage.ProjectMgr.IsDirty( out pResult );
-                if ( pResult == 1 )
+                var isDirty = 0;
+                _propertyPage.ProjectMgr.IsDirty( out isDirty );
+                if ( isDirty == 1 )
                 {
                     Support.ShowMessage( Resources.PleaseSaveForPerUserEdit, MessageBoxButtons.OK, MessageBoxIcon.Hand );
                     EditUserFile.Checked = false;

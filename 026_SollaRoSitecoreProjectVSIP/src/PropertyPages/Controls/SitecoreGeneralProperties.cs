@@ -293,11 +293,11 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
         {
             if (EnableDeployItemsChangedAfter.Checked)
             {
-                string d = ITEMS_CHANGED_AFTER_DAYS_PREFIX + IncludeItemsChangedAfterDays.Value.ToString() + ITEMS_CHANGED_AFTER_DAYS_SUFFIX;
-                if (_propertyPage.IncludeItemsChangedAfter != d)
+                string includeItemsChangedAfter = ITEMS_CHANGED_AFTER_DAYS_PREFIX + IncludeItemsChangedAfterDays.Value.ToString() + ITEMS_CHANGED_AFTER_DAYS_SUFFIX;
+                if (_propertyPage.IncludeItemsChangedAfter != includeItemsChangedAfter)
                 {
                     _suppressChanges = true;
-                    _propertyPage.IncludeItemsChangedAfter = d;
+                    _propertyPage.IncludeItemsChangedAfter = includeItemsChangedAfter;
                     _suppressChanges = false;
                 }
             }
