@@ -66,7 +66,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
                     using (Bitmap b = new Bitmap(16, 16))
                     {
                         // pull an icon from the master image and place into the small icon
-                        using (System.Drawing.Graphics g = (System.Drawing.Graphics)System.Drawing.Graphics.FromImage(b))
+                        using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b))
                         {
                             System.Drawing.Rectangle destRect = new Rectangle(0, 0, 16, 16);
                             System.Drawing.Rectangle srcRect = new Rectangle((int)icon * 16, 0, 16, 16);
