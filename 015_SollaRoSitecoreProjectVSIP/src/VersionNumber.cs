@@ -81,23 +81,23 @@ namespace SollaRo.SitecoreProject.VSIP
                 return false;
             }
 
-            VersionNumber p = obj as VersionNumber;
-            if ((object)p == null)
+            VersionNumber other = obj as VersionNumber;
+            if ((object)other == null)
             {
                 return false;
             }
 
-            return (this.Major == p.Major) && (this.Minor == p.Minor);
+            return (this.Major == other.Major) && (this.Minor == other.Minor);
         }
 
-        public bool Equals(VersionNumber p)
+        public bool Equals(VersionNumber other)
         {
-            if ((object)p == null)
+            if ((object)other == null)
             {
                 return false;
             }
 
-            return (this.Major == p.Major) && (this.Minor == p.Minor);
+            return (this.Major == other.Major) && (this.Minor == other.Minor);
         }
 
         public override int GetHashCode()
@@ -111,15 +111,15 @@ namespace SollaRo.SitecoreProject.VSIP
         /// </summary>
         public static VersionNumber Parse(string number)
         {
-            VersionNumber num = null;
+            VersionNumber version = null;
             try
             {
-                num = new VersionNumber(number);
+                version = new VersionNumber(number);
             }
             catch
             { }
 
-            return num;
+            return version;
         }
     }
 }
