@@ -105,7 +105,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 					rItem.Source = item.Include;
 					rItem.Target = GetMetadataValue(item, "TargetPath");
 					bool.TryParse(GetMetadataValue(item, "IsFolder"), out rItem.IsFolder);
-					// Always false for SCVSIP-378
+					// Always false
 					rItem.IsPerUser = false;
 					rItem.CurrentElement = item;
 					replacements.Add(rItem);

@@ -238,7 +238,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls.Services
             var parentPath = Support.GetParentPath(parsedItems.SitecorePath);
             if (parsedItems.Project.Cache.SitecoreCache.GetItemNode(parentPath) == null)
               {
-              //Case 34319, rename or move, but missing parent path.
+              //Rename or move, but missing parent path.
               return
                 ShowMessage(string.Format(Resources.SyncUsingHistoryRenameWithoutParent, parentPath, item.SitecorePath),
                             MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK &&
