@@ -17,40 +17,40 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
     {
         public static IEnumerable<object> GetTdsProjects(string url, string database, Guid itemId)
         {
-            var list = new List<ProjectItemInfo>();
+            var projectItems = new List<ProjectItemInfo>();
             try
             {
-                var ps = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory.ToString("b"));
+                var projects = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory.ToString("b"));
                 if (string.IsNullOrEmpty(url) || string.IsNullOrEmpty(database))
-                    return list;
+                    return projectItems;
 
                 url = url.ToLower();
                 database = database.ToLower();
 
-                foreach (var p in ps)
+                foreach (var proj in projects)
                 {
-                    var project = p.Value.Project.Object as SitecoreProjectNode;
+                    var project = proj.Value.Project.Object as SitecoreProjectNode;
                     if (project != null)
                     {
-                        var u = project.SitecoreWebUrl;
-                        var d = project.SitecoreDatabase;
-                        if (!string.IsNullOrEmpty(u) && !string.IsNullOrEmpty(d))
+                        var projectUrl = project.SitecoreWebUrl;
+                        var projectDb = project.SitecoreDatabase;
+                        if (!string.IsNullOrEmpty(projectUrl) && !string.IsNullOrEmpty(projectDb))
                         {
-                            if (string.Equals(d, database, StringComparison.InvariantCultureIgnoreCase))
+                            if (string.Equals(projectDb, database, StringComparison.InvariantCultureIgnoreCase))
                             {
-                                if (u.StartsWith(url, StringComparison.InvariantCultureIgnoreCase) ||
-                                    u.StartsWith("http://" + url, StringComparison.InvariantCultureIgnoreCase) ||
-                                    u.StartsWith("https://" + url, StringComparison.InvariantCultureIgnoreCase))
+                                if (projectUrl.StartsWith(url, StringComparison.InvariantCultureIgnoreCase) ||
+                                    projectUrl.StartsWith("http://" + url, StringComparison.InvariantCultureIgnoreCase) ||
+                                    projectUrl.StartsWith("https://" + url, StringComparison.InvariantCultureIgnoreCase))
                                 {
-                                    var pi = new ProjectItemInfo();
+                                    var projectItem = new ProjectItemInfo();
                                     if (itemId != Guid.Empty)
                                     {
-                                        pi.ContainsItem = project.FindSitecoreItem(itemId) != null;
+                                        projectItem.ContainsItem = project.FindSitecoreItem(itemId) != null;
                                     }
-                                    pi.ItemId = itemId;
-                                    pi.ProjectName = p.Key;
-                                    pi.ProjectId = p.Value.ProjectId;
-                                    list.Add(pi);
+                                    projectItem.ItemId = itemId;
+                                    projectItem.ProjectName = proj.Key;
+                                    projectItem.ProjectId = proj.Value.ProjectId;
+                                    projectItems.Add(projectItem);
                                 }
                             }
                         }
@@ -61,23 +61,23 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
             {
                 ex.WriteExceptionToOutputWindow();
             }
-            return list;
+            return projectItems;
         }
 
         public static void FindInProject(Guid projectId, Guid itemId)
         {
             try
             {
-                var ps = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory.ToString("b"));
-                if (ps.Any(x => x.Value.ProjectId == projectId))
+                var projects = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory.ToString("b"));
+                if (projects.Any(x => x.Value.ProjectId == projectId))
                 {
-                    var p = ps.First(x => x.Value.ProjectId == projectId);
-                    var project = p.Value.Project.Object as SitecoreProjectNode;
+                    var projectRef = projects.First(x => x.Value.ProjectId == projectId);
+                    var project = projectRef.Value.Project.Object as SitecoreProjectNode;
                     if (project != null)
                     {
-                        var f = project.FindSitecoreItem(itemId);
-                        var s = project.Package;
-                        var o = f.Object;
+                        var sitecoreItem = project.FindSitecoreItem(itemId);
+                        var package = project.Package;
+                        var unused = sitecoreItem.Object;
                     }
                 }
             }
@@ -91,21 +91,21 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
         {
             try
             {
-                var ps = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory.ToString("b"));
-                if (ps.Any(x => x.Value.ProjectId == projectId))
+                var projects = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory.ToString("b"));
+                if (projects.Any(x => x.Value.ProjectId == projectId))
                 {
-                    var p = ps.First(x => x.Value.ProjectId == projectId);
-                    var project = p.Value.Project.Object as SitecoreProjectNode;
+                    var projectRef = projects.First(x => x.Value.ProjectId == projectId);
+                    var project = projectRef.Value.Project.Object as SitecoreProjectNode;
                     if (project != null)
                     {
-                        var f = project.FindSitecoreItem(itemId);
-                        var s = project.Package as SitecoreProjectPackage;
-                        var h = project.FindUIHierarchy();
-                        if (h != null)
+                        var sitecoreItem = project.FindSitecoreItem(itemId);
+                        var package = project.Package as SitecoreProjectPackage;
+                        var hierItem = project.FindUIHierarchy();
+                        if (hierItem != null)
                         {
-                            h.Select(vsUISelectionType.vsUISelectionTypeSelect);
+                            hierItem.Select(vsUISelectionType.vsUISelectionTypeSelect);
                         }
-                        s.ShowSitecoreSyncWindow(new[] { project }, f, withChildren);
+                        package.ShowSitecoreSyncWindow(new[] { project }, sitecoreItem, withChildren);
                     }
                 }
             }
@@ -119,16 +119,16 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
         {
             try
             {
-                var ps = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory.ToString("b"));
-                if (ps.Any(x => x.Value.ProjectId == projectId))
+                var projects = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory.ToString("b"));
+                if (projects.Any(x => x.Value.ProjectId == projectId))
                 {
-                    var p = ps.First(x => x.Value.ProjectId == projectId);
-                    var project = p.Value.Project.Object as SitecoreProjectNode;
+                    var projectRef = projects.First(x => x.Value.ProjectId == projectId);
+                    var project = projectRef.Value.Project.Object as SitecoreProjectNode;
                     if (project != null)
                     {
-                        var f = project.FindSitecoreItem(itemId);
-                        var s = project.Package as SitecoreProjectPackage;
-                        s.GetNewSitecoreItems(project, f, startPath, true);
+                        var sitecoreItem = project.FindSitecoreItem(itemId);
+                        var package = project.Package as SitecoreProjectPackage;
+                        package.GetNewSitecoreItems(project, sitecoreItem, startPath, true);
                     }
                 }
             }
