@@ -715,11 +715,11 @@ public class SitecoreItemNode : HierarchyNode
                     }
                     var childChanged = false;
                     var childSet = GetHashSetFromPipeString(child.ExcludeItemFrom);
-                    foreach (var value1 in parentExcludeSet)
+                    foreach (var newEntry in parentExcludeSet)
                     {
-                        if (!childSet.Contains(value1))
+                        if (!childSet.Contains(newEntry))
                         {
-                            childSet.Add(value1);
+                            childSet.Add(newEntry);
                             childChanged = true;
                         }
                     }
@@ -744,11 +744,11 @@ public class SitecoreItemNode : HierarchyNode
                     var parentChanged = false;
                     var parentSet = GetHashSetFromPipeString(parent.ExcludeItemFrom);
                     var origParentSet = GetHashSetFromPipeString(parent.ExcludeItemFrom);
-                    foreach (var value1 in parentSet)
+                    foreach (var parentEntry in parentSet)
                     {
-                        if (!parentExcludeSet.Contains(value1))
+                        if (!parentExcludeSet.Contains(parentEntry))
                         {
-                            origParentSet.Remove(value1);
+                            origParentSet.Remove(parentEntry);
                             parentChanged = true;
                         }
                     }
