@@ -295,12 +295,12 @@ namespace SollaRo.SitecoreProject.VSIP
                     }
 
                     // parse item and add it to the cache
-                    bool ret = Cache.AddItemToCaches(itemNode);
-                    if (!ret)
+                    bool itemSuccess = Cache.AddItemToCaches(itemNode);
+                    if (!itemSuccess)
                     {
                         ExtensibilitySupport.WriteMessageToOutputWindow(Resources.ErrorLoadingFile, itemNode.Url);
                     }
-                    success &= ret;
+                    success &= itemSuccess;
                 }
 
                 ExtensibilitySupport.WriteMessageToOutputWindow(Resources.CompletedParsingFiles, ctr, this.Caption, DateTime.Now);
