@@ -122,7 +122,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
 			return _sitecoreProject.BuildProject.GetItems("CodeGenAdditionalProperties")
 														 .GroupBy(i => i.EvaluatedInclude)
 														 .Select(uniqueItems => uniqueItems.FirstOrDefault())
-														 .Select(i1 => { return new { PropName = i1.EvaluatedInclude, PropValue = i1.GetMetadataValue("Value") }; })
+														 .Select(firstItem => { return new { PropName = firstItem.EvaluatedInclude, PropValue = firstItem.GetMetadataValue("Value") }; })
 														 .ToDictionary(k => k.PropName, v => v.PropValue);
 		}
 	}

@@ -236,10 +236,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             _additionalCodeGenProperties = ProjectMgr.BuildProject.GetItems("CodeGenAdditionalProperties")
                 .GroupBy(i =>i.EvaluatedInclude)
                 .Select(uniqueItems => uniqueItems.FirstOrDefault())
-                .Select(i1 => new
+                .Select(firstItem => new
                 {
-                    PropName = i1.EvaluatedInclude,
-                    PropValue = i1.GetMetadataValue("Value")
+                    PropName = firstItem.EvaluatedInclude,
+                    PropValue = firstItem.GetMetadataValue("Value")
                 })
                 .ToDictionary(k => k.PropName, v => v.PropValue);
         }
