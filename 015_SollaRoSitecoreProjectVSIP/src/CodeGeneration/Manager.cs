@@ -342,8 +342,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
             }
             
             globalSettings.TargetProjectPath = targetProject.FileName;
-            ICodeGenerationService codeGenService = (ICodeGenerationService)new SingleFileCodeGenService(logger, globalSettings, new VisualStudioCodeGenStatus(), resourceProvider);
-            return codeGenService;
+            return new SingleFileCodeGenService(logger, globalSettings, new VisualStudioCodeGenStatus(), resourceProvider);
         }
 
         /// <summary>
