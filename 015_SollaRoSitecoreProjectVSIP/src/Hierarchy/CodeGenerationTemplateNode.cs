@@ -47,8 +47,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
 
         protected override NodeProperties CreatePropertiesObject()
         {
-            var p = new CodeGenerationTemplateProperties(this);
-            return p;
+            return new CodeGenerationTemplateProperties(this);
         }
 
         public override object GetIconHandle(bool open)
