@@ -164,8 +164,7 @@ public class SitecoreItemNode : HierarchyNode
     /// </summary>
     protected override NodeProperties CreatePropertiesObject()
     {
-        SitecoreItemNodeProperties nodeProps = new SitecoreItemNodeProperties(this);
-        return nodeProps;
+        return new SitecoreItemNodeProperties(this);
     }
 
     public virtual void PreRemove()
