@@ -1061,8 +1061,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 							}
 							catch (PathTooLongException exc)
 							{
-								var exc2 = new PathException(string.Format(Resources.ExceptionPathToLong, syncNode.SitecorePath), exc);
-								throw exc2;
+								throw new PathException(string.Format(Resources.ExceptionPathToLong, syncNode.SitecorePath), exc);
 							}
 							catch (Exception exc)
 							{
@@ -1211,8 +1210,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			}
 			catch (PathTooLongException exc)
 			{
-				var exc2 = new PathException(string.Format(Resources.ExceptionPathToLong, node.SitecorePath), exc);
-				throw exc2;
+				throw new PathException(string.Format(Resources.ExceptionPathToLong, node.SitecorePath), exc);
 			}
 			catch (Exception exc)
 			{
