@@ -53,13 +53,13 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 
       foreach (var kvp in projects.OrderBy(kvp => kvp.Key))
       {
-        var d = new WebProjectDetails();
+        var project = new WebProjectDetails();
 
-        d.DisplayName = kvp.Key;
-        d.PropertyValue = string.Format("{0}|{1}", kvp.Value.ProjectId.ToString("B"), kvp.Value.UniqueName);
+        project.DisplayName = kvp.Key;
+        project.PropertyValue = string.Format("{0}|{1}", kvp.Value.ProjectId.ToString("B"), kvp.Value.UniqueName);
 
-        this._projects.Add(d);
-        this.Items.Add(d);
+        this._projects.Add(project);
+        this.Items.Add(project);
       }
 
       this.DropDownHeight = this.ItemHeight * this.Items.Count;
