@@ -107,13 +107,13 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                 string desc = postStepInfo.ClassName;
                 try
                 {
-                    var t = Type.GetType(postStepInfo.ClassName);
-                    if (t != null)
+                    var type = Type.GetType(postStepInfo.ClassName);
+                    if (type != null)
                     {
                         // A type without DescriptionAttribute makes FirstOrDefault null, and the
                         // exception from .Description is caught below, so desc keeps the class
                         // name.
-                        desc = t.GetCustomAttributes(typeof(DescriptionAttribute), true).Cast<DescriptionAttribute>().FirstOrDefault().Description;
+                        desc = type.GetCustomAttributes(typeof(DescriptionAttribute), true).Cast<DescriptionAttribute>().FirstOrDefault().Description;
                     }
                 }
                 catch (Exception exc)
@@ -155,10 +155,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages.Controls
                 string desc = postStep.ClassName;
                 try
                 {
-                    var t = Type.GetType(postStep.ClassName);
-                    if (t != null)
+                    var type = Type.GetType(postStep.ClassName);
+                    if (type != null)
                     {
-                        desc = t.GetCustomAttributes(typeof(DescriptionAttribute), true).Cast<DescriptionAttribute>().FirstOrDefault().Description;
+                        desc = type.GetCustomAttributes(typeof(DescriptionAttribute), true).Cast<DescriptionAttribute>().FirstOrDefault().Description;
                     }
                 }
                 catch (Exception exc)
