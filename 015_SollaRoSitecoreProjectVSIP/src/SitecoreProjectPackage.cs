@@ -1121,8 +1121,8 @@ namespace SollaRo.SitecoreProject.VSIP
             object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(SyreVanProductAttribute), false);
             SyreVanProductAttribute devProduct = attributes[0] as SyreVanProductAttribute;
             Assembly execAssem = Assembly.GetExecutingAssembly();
-            FileVersionInfo fv = FileVersionInfo.GetVersionInfo(execAssem.Location);
-            var assemblyVersion = new VersionNumber(fv.ProductMajorPart, fv.ProductMinorPart);
+            FileVersionInfo fileInfo = FileVersionInfo.GetVersionInfo(execAssem.Location);
+            var assemblyVersion = new VersionNumber(fileInfo.ProductMajorPart, fileInfo.ProductMinorPart);
 
             if (devProduct != null)
             {
@@ -1532,8 +1532,8 @@ namespace SollaRo.SitecoreProject.VSIP
 
         public int ProductID(out string pbstrPID)
         {
-            FileVersionInfo fi = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-            pbstrPID = fi.FileVersion;
+            FileVersionInfo fileInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+            pbstrPID = fileInfo.FileVersion;
             return VSConstants.S_OK;
         }
 

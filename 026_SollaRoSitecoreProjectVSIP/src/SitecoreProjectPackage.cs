@@ -756,9 +756,9 @@ namespace SollaRo.SitecoreProject.VSIP
 
             var thisAssembly = Assembly.GetExecutingAssembly();
 
-            var vi = System.Diagnostics.FileVersionInfo.GetVersionInfo(thisAssembly.Location);
+            var fileInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(thisAssembly.Location);
 
-            var currVersion = new VersionNumber(vi.ProductMajorPart, vi.ProductMinorPart);
+            var currVersion = new VersionNumber(fileInfo.ProductMajorPart, fileInfo.ProductMinorPart);
 
             if (productAttrib != null)
             {
@@ -782,8 +782,8 @@ namespace SollaRo.SitecoreProject.VSIP
 
                                 splashScreen.Closing += (sender, args) =>
                                 {
-                                    var s = sender as VersionSplashScreen;
-                                    showNextTime = s.ShowNextTime;
+                                    var closingScreen = sender as VersionSplashScreen;
+                                    showNextTime = closingScreen.ShowNextTime;
                                 };
 
                                 splashScreen.ShowDialog();
