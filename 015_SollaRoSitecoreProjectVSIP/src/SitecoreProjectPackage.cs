@@ -1040,7 +1040,7 @@ namespace SollaRo.SitecoreProject.VSIP
         {
             var tdsProjects = new List<SitecoreProjectNode>();
             var projectCollection = Support.GetAllProjects(GuidList.guidSitecoreProjectFactory);
-            var vs = GetGlobalService(typeof(SVsSolution)) as IVsSolution;
+            var solution = GetGlobalService(typeof(SVsSolution)) as IVsSolution;
             foreach (var p in projectCollection)
             {
                 var project = p.Value.Project.Object as SitecoreProjectNode;
@@ -1058,7 +1058,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             if (result == System.Windows.Forms.DialogResult.Yes)
                             {
                                 // Save the project file
-                                ExtensibilitySupport.SaveProject(p.Value.UniqueName, vs);
+                                ExtensibilitySupport.SaveProject(p.Value.UniqueName, solution);
                             }
                         }
                         tdsProjects.Add(project);
@@ -1073,9 +1073,9 @@ namespace SollaRo.SitecoreProject.VSIP
 
             if (tdsProjects.Any())
             {
-                var globalProject1 = tdsProjects.First();
-                var globalConfigProject = globalProject1.BuildProject.Imports.Where(i => i.ImportedProject.FullPath.ToLower().EndsWith("TdsGlobal.config".ToLower())).Select(i => i.ImportedProject).FirstOrDefault();
-                var globalConfigUserProject = globalProject1.BuildProject.Imports.Where(i => i.ImportedProject.FullPath.ToLower().EndsWith("TdsGlobal.config.user".ToLower())).Select(i => i.ImportedProject).FirstOrDefault();
+                var firstProject = tdsProjects.First();
+                var globalConfigProject = firstProject.BuildProject.Imports.Where(i => i.ImportedProject.FullPath.ToLower().EndsWith("TdsGlobal.config".ToLower())).Select(i => i.ImportedProject).FirstOrDefault();
+                var globalConfigUserProject = firstProject.BuildProject.Imports.Where(i => i.ImportedProject.FullPath.ToLower().EndsWith("TdsGlobal.config.user".ToLower())).Select(i => i.ImportedProject).FirstOrDefault();
 
                 foreach (var project in tdsProjects)
                 {
@@ -1084,11 +1084,11 @@ namespace SollaRo.SitecoreProject.VSIP
                 }
                 if (globalConfigProject != null)
                 {
-                    globalProject1.BuildProject.ProjectCollection.UnloadProject(globalConfigProject);
+                    firstProject.BuildProject.ProjectCollection.UnloadProject(globalConfigProject);
                 }
                 if (globalConfigUserProject != null)
                 {
-                    globalProject1.BuildProject.ProjectCollection.UnloadProject(globalConfigUserProject);
+                    firstProject.BuildProject.ProjectCollection.UnloadProject(globalConfigUserProject);
                 }
             }
 
@@ -1099,9 +1099,9 @@ namespace SollaRo.SitecoreProject.VSIP
                 if (project != null)
                 {
                     // Unload the project
-                    ExtensibilitySupport.UnloadProject(p.Value.UniqueName, vs);
+                    ExtensibilitySupport.UnloadProject(p.Value.UniqueName, solution);
                     // Reload the project with its global files again
-                    ExtensibilitySupport.ReloadProject(p.Value.ProjectId, vs as IVsSolution4);
+                    ExtensibilitySupport.ReloadProject(p.Value.ProjectId, solution as IVsSolution4);
                 }
             }
         }
