@@ -51,32 +51,32 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
                                     if (projectNode != null)
                                     {
-                                        foreach (ProjectItem pi in projectNode.BuildProject.GetItems("BundledProject").ToList())
+                                        foreach (ProjectItem bundle in projectNode.BuildProject.GetItems("BundledProject").ToList())
                                         {
-                                            ProjectMetadata projectId = pi.GetMetadata("ProjectId");
+                                            ProjectMetadata projectId = bundle.GetMetadata("ProjectId");
 
                                             if ((projectId != null) && (projectId.EvaluatedValue == projectGuid.ToString("B")))
                                             {
                                                 ExtensibilitySupport.WriteMessageToOutputWindow(Resources.UpdatingBundledProjectReference, projectObject.Name, pInfo.Project.Name);
 
-                                                string include = pi.EvaluatedInclude;
-                                                projectNode.BuildProject.RemoveItem(pi);
+                                                string include = bundle.EvaluatedInclude;
+                                                projectNode.BuildProject.RemoveItem(bundle);
 
-                                                foreach (ProjectItem pi2 in projectNode.BuildProject.GetItems(ProjectFileConstants.ProjectReference))
+                                                foreach (ProjectItem projRef in projectNode.BuildProject.GetItems(ProjectFileConstants.ProjectReference))
                                                 {
-                                                    if (pi2.EvaluatedInclude == include)
+                                                    if (projRef.EvaluatedInclude == include)
                                                     {
-                                                        projectNode.BuildProject.RemoveItem(pi2);
+                                                        projectNode.BuildProject.RemoveItem(projRef);
                                                         break;
                                                     }
                                                 }
                                             }
 
-                                            foreach (ProjectItem pi2 in projectNode.BuildProject.GetItems("CodeGenReferenceFile").ToList())
+                                            foreach (ProjectItem bundleFile in projectNode.BuildProject.GetItems("CodeGenReferenceFile").ToList())
                                             {
-                                                if (pi2.EvaluatedInclude == projectGuid.ToString("B"))
+                                                if (bundleFile.EvaluatedInclude == projectGuid.ToString("B"))
                                                 {
-                                                    projectNode.BuildProject.RemoveItem(pi2);
+                                                    projectNode.BuildProject.RemoveItem(bundleFile);
                                                     break;
                                                 }
                                             }
@@ -119,22 +119,22 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
                                 if (projectNode != null)
                                 {
-                                    foreach (ProjectItem pi in projectNode.BuildProject.GetItems("BundledProject"))
+                                    foreach (ProjectItem bundle in projectNode.BuildProject.GetItems("BundledProject"))
                                     {
-                                        ProjectMetadata projectId = pi.GetMetadata("ProjectId");
+                                        ProjectMetadata projectId = bundle.GetMetadata("ProjectId");
 
                                         if ((projectId != null) && (projectId.EvaluatedValue == projectGuid.ToString("B")))
                                         {
                                             ExtensibilitySupport.WriteMessageToOutputWindow(Resources.UpdatingBundledProjectReference, projectObject.Name, pInfo.Project.Name);
 
-                                            string include = pi.EvaluatedInclude;
-                                            pi.UnevaluatedInclude = Uri.UnescapeDataString(Support.MakeRelativePath(projectNode, solutionRoot, projectObject.UniqueName));
+                                            string include = bundle.EvaluatedInclude;
+                                            bundle.UnevaluatedInclude = Uri.UnescapeDataString(Support.MakeRelativePath(projectNode, solutionRoot, projectObject.UniqueName));
 
-                                            foreach (ProjectItem pi2 in projectNode.BuildProject.GetItems(ProjectFileConstants.ProjectReference))
+                                            foreach (ProjectItem projRef in projectNode.BuildProject.GetItems(ProjectFileConstants.ProjectReference))
                                             {
-                                                if (pi2.EvaluatedInclude == include)
+                                                if (projRef.EvaluatedInclude == include)
                                                 {
-                                                    pi2.UnevaluatedInclude = pi.UnevaluatedInclude;
+                                                    projRef.UnevaluatedInclude = bundle.UnevaluatedInclude;
                                                     break;
                                                 }
                                             }
