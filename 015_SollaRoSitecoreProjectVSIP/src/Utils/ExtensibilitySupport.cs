@@ -58,10 +58,10 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
         public static SitecoreProjectNode GetSelectedUiHierarchy()
         {
             //Get access to the service
-            EnvDTE.UIHierarchyItems items2 = GetDTE2().ToolWindows.SolutionExplorer.UIHierarchyItems;
+            EnvDTE.UIHierarchyItems items = GetDTE2().ToolWindows.SolutionExplorer.UIHierarchyItems;
 
             //Get the Pointer to the UIHierarchy
-            EnvDTE.UIHierarchyItem item = GetSelectedUiHierarchy(items2);
+            EnvDTE.UIHierarchyItem item = GetSelectedUiHierarchy(items);
             if (item != null)
             {
                 return GetSitecoreProjectNode(item);
