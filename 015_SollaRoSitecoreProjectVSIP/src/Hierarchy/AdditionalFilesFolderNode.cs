@@ -39,7 +39,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
 
         public override int MenuCommandId
         {
-            get { return 1073; }
+            get { return VsMenus.IDM_VS_CTXT_FOLDERNODE; }
         }
 
         protected override NodeProperties CreatePropertiesObject()

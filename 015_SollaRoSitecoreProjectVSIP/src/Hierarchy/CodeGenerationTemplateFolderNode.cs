@@ -65,7 +65,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
         {
             get
             {
-                return 1073;
+                return VsMenus.IDM_VS_CTXT_FOLDERNODE;
             }
         }
         #endregion

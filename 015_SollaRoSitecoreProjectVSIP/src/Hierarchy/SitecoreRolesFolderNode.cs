@@ -45,7 +45,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
 
         public override int MenuCommandId
         {
-            get { return 1073; }
+            get { return VsMenus.IDM_VS_CTXT_FOLDERNODE; }
         }
 
         public override string GetEditLabel()
