@@ -8,12 +8,12 @@ using System;
 namespace SollaRo.SitecoreProject.Service.Packaging {
     [Serializable]
     public partial class PackageInfo {
-        private string xu;
-        private string xv;
-        private string xw;
-        private string xx;
-        private string xy;
-        private string xz;
+        private string packageName;
+        private string packagePublisher;
+        private string packageAuthor;
+        private string packageId;
+        private string packageVersion;
+        private string packageRevision;
 
         /// <summary>
         /// All six values start as null until set, so callers must allow for missing metadata.
@@ -22,33 +22,33 @@ namespace SollaRo.SitecoreProject.Service.Packaging {
         }
 
         public string PackageName {
-            get { return xu; }
-            set { xu = value; }
+            get { return packageName; }
+            set { packageName = value; }
         }
 
         public string PackagePublisher {
-            get { return xv; }
-            set { xv = value; }
+            get { return packagePublisher; }
+            set { packagePublisher = value; }
         }
 
         public string PackageAuthor {
-            get { return xw; }
-            set { xw = value; }
+            get { return packageAuthor; }
+            set { packageAuthor = value; }
         }
 
         public string PackageId {
-            get { return xx; }
-            set { xx = value; }
+            get { return packageId; }
+            set { packageId = value; }
         }
 
         public string PackageVersion {
-            get { return xy; }
-            set { xy = value; }
+            get { return packageVersion; }
+            set { packageVersion = value; }
         }
 
         public string PackageRevision {
-            get { return xz; }
-            set { xz = value; }
+            get { return packageRevision; }
+            set { packageRevision = value; }
         }
 
     }
