@@ -122,7 +122,7 @@ namespace SollaRo.SitecoreProject.Service.Services
             return assembly.GetType("Sitecore.Abstractions.Serialization.BaseSecuritySerializationManager`1").MakeGenericType(iRoleDataType);
         }
 
-        private object GetService(Type iSerializationServiceType)
+        private object GetService(Type serviceType)
         {
             Type type = typeof(Item).Assembly.GetType("Sitecore.DependencyInjection.ServiceLocator");
             if (type == null)
@@ -134,17 +134,17 @@ namespace SollaRo.SitecoreProject.Service.Services
             {
                 throw new Exception("TDS cant locate GetRequiredResetableService on ServiceLocator");
             }
-            object obj = method.MakeGenericMethod(iSerializationServiceType).Invoke(null, null);
-            if (obj == null)
+            object resettableService = method.MakeGenericMethod(serviceType).Invoke(null, null);
+            if (resettableService == null)
             {
                 throw new Exception("TDS Can't locate the ISerializationService");
             }
-            PropertyInfo proprety = obj.GetType().GetProperty("Value");
-            if (proprety == null)
+            PropertyInfo valueProperty = resettableService.GetType().GetProperty("Value");
+            if (valueProperty == null)
             {
                 throw new Exception("Can't locate the Value property on the ResettableService provider");
             }
-            return proprety.GetGetMethod().Invoke(obj, null);
+            return valueProperty.GetGetMethod().Invoke(resettableService, null);
         }
 
         private object GetSerializationFormat(string serializationFormat)
