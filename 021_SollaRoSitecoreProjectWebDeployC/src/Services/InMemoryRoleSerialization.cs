@@ -43,25 +43,22 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Services
             var ass = typeof(Item).Assembly;
             var iroleDataType = ass.GetType("Sitecore.Abstractions.Serialization.IRoleData");
 
-            var roleSerializerType = ass.GetType("Sitecore.Abstractions.Serialization.BaseSerializer`1")
+            return ass.GetType("Sitecore.Abstractions.Serialization.BaseSerializer`1")
                 .MakeGenericType(iroleDataType);
-            return roleSerializerType;
         }
 
         private Type GetRoleReferenceType()
         {
             var ass = typeof(Item).Assembly;
-            var roleReferenceType = ass.GetType("Sitecore.Security.Serialization.RoleReference");
-            return roleReferenceType;
+            return ass.GetType("Sitecore.Security.Serialization.RoleReference");
         }
 
         private Type GetBaseSecuritySerializationManager()
         {
             var ass = typeof(Item).Assembly;
             var iroleDataType = ass.GetType("Sitecore.Abstractions.Serialization.IRoleData");
-            var roleSerializerType = ass.GetType("Sitecore.Abstractions.Serialization.BaseSecuritySerializationManager`1")
+            return ass.GetType("Sitecore.Abstractions.Serialization.BaseSecuritySerializationManager`1")
                 .MakeGenericType(iroleDataType);
-            return roleSerializerType;
         }
 
 
