@@ -62,7 +62,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Services
         }
 
 
-        private object GetService(Type iSerializationServiceType)
+        private object GetService(Type serviceType)
         {
             var serviceLocatorType = typeof(Item).Assembly.GetType("Sitecore.DependencyInjection.ServiceLocator");
 
@@ -79,7 +79,7 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Services
             }
             var resettableService =
                     getRequiredService
-                        .MakeGenericMethod(iSerializationServiceType)
+                        .MakeGenericMethod(serviceType)
                         .Invoke(null, null);
 
             if (resettableService == null)
