@@ -7,10 +7,10 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Contracts
 {
   internal interface ISitecoreConnection
   {
-    IItemCrc[] GetItemCrcList(string databaseName, List<Guid> list);
+    IItemCrc[] GetItemCrcList(string databaseName, List<Guid> itemIDs);
     ChildItem[] GetChildItems(string databaseName, string itemPath);
     void DeleteItem(string databaseName, Guid itemID, RecursiveDeployActions recursiveDeployAction);
     void LoadRole(string roleText);
-    void ExecutePostDeployActions(string v);
+    void ExecutePostDeployActions(string deployActionsXml);
   }
 }
