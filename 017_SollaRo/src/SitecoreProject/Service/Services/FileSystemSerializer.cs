@@ -36,7 +36,7 @@ namespace SollaRo.SitecoreProject.Service.Services
             var loadOptions = new LoadOptions(database) { ForceUpdate = true };
             try
             {
-                rootItem = (Item)Sitecore.Data.Serialization.Manager.LoadItem(serializedItemPath, loadOptions);
+                rootItem = Sitecore.Data.Serialization.Manager.LoadItem(serializedItemPath, loadOptions);
                 if(existingItem != null)
                     existingItem.Delete();
 
@@ -64,7 +64,7 @@ namespace SollaRo.SitecoreProject.Service.Services
                 else
                 {
                     CacheManager.ClearAllCaches();
-                    rootItem = (Item)Sitecore.Data.Serialization.Manager.LoadItem(serializedItemPath, loadOptions);
+                    rootItem = Sitecore.Data.Serialization.Manager.LoadItem(serializedItemPath, loadOptions);
                 }
             }
 
