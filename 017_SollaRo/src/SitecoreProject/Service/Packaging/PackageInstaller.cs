@@ -150,8 +150,8 @@ namespace SollaRo.SitecoreProject.Service.Packaging
                     using (new ProxyDisabler())
                     using (new SecurityDisabler())
                     {
-                        var result = new Installer();
-                        result.InstallPackage(localFilename, new TDSInstallContext());
+                        var installer = new Installer();
+                        installer.InstallPackage(localFilename, new TDSInstallContext());
                     }
 
                     InstallMessage = "Installation Complete";
