@@ -44,20 +44,20 @@ namespace Sitecore.Rocks.Server.Requests
         templateNode.Attributes.Append(doc.CreateAttribute("name")).Value = template.Name;
         templateNode.Attributes.Append(doc.CreateAttribute("fullname")).Value = template.FullName;
         templateNode.Attributes.Append(doc.CreateAttribute("icon")).Value = template.Icon;
-        StringBuilder stringBuilder = new StringBuilder();
+        StringBuilder baseIds = new StringBuilder();
         foreach (ID baseId in template.BaseIDs)
         {
-          if (stringBuilder.Length > 0)
+          if (baseIds.Length > 0)
           {
-            stringBuilder.Append("|");
+            baseIds.Append("|");
           }
-          stringBuilder.Append(baseId);
+          baseIds.Append(baseId);
         }
-        if (stringBuilder.Length == 0)
+        if (baseIds.Length == 0)
         {
-          stringBuilder.Append(ID.Null);
+          baseIds.Append(ID.Null);
         }
-        templateNode.Attributes.Append(doc.CreateAttribute("baseids")).Value = stringBuilder.ToString();
+        templateNode.Attributes.Append(doc.CreateAttribute("baseids")).Value = baseIds.ToString();
 
         serializedTemplatesNode.AppendChild(templateNode);
 
