@@ -869,13 +869,13 @@ namespace SollaRo.Razl.Service
                     // Languages that exist on the item but have no versioned data in the payload
                     // lose all their versions; when the payload carries no versioned languages at
                     // all, no language is removed.
-                    IEnumerable<FieldLanguageInfo> l1 = itemDetails.VersionedFields.SelectMany(x => x.Languages);
+                    IEnumerable<FieldLanguageInfo> versionedLanguages = itemDetails.VersionedFields.SelectMany(x => x.Languages);
 
-                    if (l1.Any())
+                    if (versionedLanguages.Any())
                     {
                         foreach (Language language in item.Languages)
                         {
-                            if (l1.All(x => x.Name != language.Name))
+                            if (versionedLanguages.All(x => x.Name != language.Name))
                             {
                                 item.Database.GetItem(item.ID, language).Versions.RemoveAll(false);
                             }
@@ -997,13 +997,13 @@ namespace SollaRo.Razl.Service
                             LogMessage("Processing Unversioned Languages {0}", item);
                             ProcessLanguage(item, itemDetails.Unversioned, null);
 
-                            IEnumerable<FieldLanguageInfo> l1 = itemDetails.VersionedFields.SelectMany(x => x.Languages);
+                            IEnumerable<FieldLanguageInfo> versionedLanguages = itemDetails.VersionedFields.SelectMany(x => x.Languages);
 
-                            if (l1.Any())
+                            if (versionedLanguages.Any())
                             {
                                 foreach (Language language in item.Languages)
                                 {
-                                    if (l1.All(x => x.Name != language.Name))
+                                    if (versionedLanguages.All(x => x.Name != language.Name))
                                     {
                                         item.Database.GetItem(item.ID, language).Versions.RemoveAll(false);
                                     }
