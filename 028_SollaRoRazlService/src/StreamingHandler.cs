@@ -38,9 +38,9 @@ namespace SollaRo.Razl.Service
                     database != null)
                 {
                     // version number
-                    var v = context.Request.QueryString["versionNumber"];
+                    var versionNumber = context.Request.QueryString["versionNumber"];
                     // "-1" asks for the newest version; any other value goes to Version.Parse.
-                    var version = v == "-1" ? Version.Latest : Version.Parse(v);
+                    var version = versionNumber == "-1" ? Version.Latest : Version.Parse(versionNumber);
                     // language
                     var language = LanguageManager.GetLanguage(context.Request.QueryString["language"]);
                     // Only the presence of the key counts, so "?upload" with no value still
