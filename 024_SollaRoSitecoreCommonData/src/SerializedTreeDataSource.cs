@@ -44,7 +44,7 @@ namespace SollaRo.SitecoreCommon.Data
         {
             get
             {
-                return Items.SelectRecursive(parseDirectory).OfType<TemplateItem>();
+                return Items.SelectRecursive(getChildren).OfType<TemplateItem>();
             }
         }
 
@@ -98,7 +98,7 @@ namespace SollaRo.SitecoreCommon.Data
             }
         }
 
-        private static IEnumerable<IItem> parseDirectory(IItem i)
+        private static IEnumerable<IItem> getChildren(IItem i)
         {
             return i.Children;
         }
