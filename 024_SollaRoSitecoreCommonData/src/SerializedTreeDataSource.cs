@@ -50,7 +50,7 @@ namespace SollaRo.SitecoreCommon.Data
 
         public override IItem GetItem(System.Guid itemID)
         {
-            return this.Items.FindRecursive((Func<IItem, IEnumerable<IItem>>) (i => i.Children), (item => item.ID == itemID) );
+            return this.Items.FindRecursive((i => i.Children), (item => item.ID == itemID) );
         }
 
         #region Private Methods
