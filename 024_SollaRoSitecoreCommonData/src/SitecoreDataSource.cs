@@ -20,9 +20,9 @@ namespace SollaRo.SitecoreCommon.Data
             }
         }
 
-        public virtual IItem GetItem(Guid g)
+        public virtual IItem GetItem(Guid itemID)
         {
-            return this.Items.FindRecursive(i => i.Children, i => i.ID == g);
+            return this.Items.FindRecursive(i => i.Children, i => i.ID == itemID);
         }
     }
 }

@@ -9,6 +9,6 @@ namespace SollaRo.SitecoreCommon.Data
         string Description { get; }
         IList<IItem> Items { get; }
         IEnumerable<TemplateItem> Templates { get; }
-        IItem GetItem(Guid g);
+        IItem GetItem(Guid itemID);
     }
 }

@@ -32,9 +32,9 @@ namespace SollaRo.SitecoreRocks.Diagrammer
             }
         }
 
-        public override IItem GetItem(Guid g)
+        public override IItem GetItem(Guid itemID)
         {
-            return this.Items.FindRecursive(i => i.Children, i => i.ID == g);
+            return this.Items.FindRecursive(i => i.Children, i => i.ID == itemID);
         }
 
         private void LoadData(XmlDocument doc)
