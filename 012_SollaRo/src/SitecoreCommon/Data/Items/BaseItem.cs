@@ -87,8 +87,7 @@ namespace SollaRo.SitecoreCommon.Data.Items
         {
             get
             {
-                string name = this.Properties["name"] ?? "";
-                return name;
+                return this.Properties["name"] ?? "";
             }
         }
         public Guid ID
