@@ -41,9 +41,9 @@ namespace SollaRo.SitecoreRocks.Diagrammer
         {
             this.Items = new List<IItem>();
             XmlNodeList templateNodes = doc.SelectNodes("/templates/template");
-            foreach (XmlNode n in templateNodes)
+            foreach (XmlNode templateNode in templateNodes)
             {
-                var item = Factory.GetTemplate(this, n);
+                var item = Factory.GetTemplate(this, templateNode);
                 this.Items.Add(item);
             }
         }
@@ -75,8 +75,8 @@ namespace SollaRo.SitecoreRocks.Diagrammer
                         sectionItem.Properties.Add(sectionAtt.Name, sectionAtt.Value);
                     }
 
-                    XmlNodeList FieldNodes = sectionNode.SelectNodes("./field");
-                    foreach (XmlNode fieldNode in FieldNodes)
+                    XmlNodeList fieldNodes = sectionNode.SelectNodes("./field");
+                    foreach (XmlNode fieldNode in fieldNodes)
                     {
                         var fieldItem = new TemplateFieldItem(datasource);
                         foreach (XmlAttribute fieldAtt in fieldNode.Attributes)
@@ -93,9 +93,9 @@ namespace SollaRo.SitecoreRocks.Diagrammer
                 XmlAttribute baseIdAttr = node.Attributes["baseids"];
                 string baseIdText = baseIdAttr != null ? baseIdAttr.Value : string.Empty;
                 string[] baseIds = baseIdText.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (var b in baseIds)
+                foreach (var baseId in baseIds)
                 {
-                    template.BaseTemplateIds.Add(new Guid(b));
+                    template.BaseTemplateIds.Add(new Guid(baseId));
                 }
 
                 return template;
