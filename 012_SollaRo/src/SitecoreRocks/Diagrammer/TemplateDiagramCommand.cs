@@ -184,12 +184,11 @@ namespace SollaRo.SitecoreRocks.Diagrammer
             Statusbar.SetText(string.Empty);
         }
 
-        private ISitecoreDataSource GetSitecoreDataSource(string rocksName, string rocksDB, string tempatesXml)
+        private ISitecoreDataSource GetSitecoreDataSource(string rocksName, string rocksDB, string templatesXml)
         {
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(tempatesXml);
-            ISitecoreDataSource source = new DataSource(rocksName, rocksDB, doc);
-            return source;
+            doc.LoadXml(templatesXml);
+            return new DataSource(rocksName, rocksDB, doc);
         }
 
         private void designer_ShapeDoubleClicked(object sender, ShapeEventArgs e)
