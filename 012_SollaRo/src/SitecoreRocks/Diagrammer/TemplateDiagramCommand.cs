@@ -219,10 +219,9 @@ namespace SollaRo.SitecoreRocks.Diagrammer
             }
         }
 
-        private string GetWindowName(string WINDOW_NAME, string connectionName, string dbName, string filter)
+        private string GetWindowName(string format, string connectionName, string dbName, string filter)
         {
-            string title = string.Format(WINDOW_NAME, connectionName, dbName, filter);
-            return title;
+            return string.Format(format, connectionName, dbName, filter);
         }
 
         #endregion
