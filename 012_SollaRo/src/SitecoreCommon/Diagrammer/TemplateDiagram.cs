@@ -503,8 +503,8 @@ namespace SollaRo.SitecoreCommon.Diagrammer
       // The map links graph parts back to the diagram shapes they came from.
       builder.BuildGraph(shape, out graphMap);
 
-      var highlightable = new NNodeList();
-      var selectable = new NNodeList();
+      var bases = new NNodeList();
+      var derived = new NNodeList();
 
       switch (shape.ShapeType)
         {
@@ -514,25 +514,25 @@ namespace SollaRo.SitecoreCommon.Diagrammer
 
               if (vertex != null)
               {
-                highlightable.AddRangeNoDuplicates(GetShapesList(vertex.SuccessorVertices, graphMap));
+                bases.AddRangeNoDuplicates(GetShapesList(vertex.SuccessorVertices, graphMap));
 
                 foreach (var subVertex in vertex.SuccessorVertices)
                 {
-                  highlightable.AddRangeNoDuplicates(GetShapesList(subVertex.OutgoingEdges, graphMap));
+                  bases.AddRangeNoDuplicates(GetShapesList(subVertex.OutgoingEdges, graphMap));
                 }
 
-                highlightable.AddRangeNoDuplicates(GetShapesList(vertex.OutgoingEdges, graphMap));
+                bases.AddRangeNoDuplicates(GetShapesList(vertex.OutgoingEdges, graphMap));
 
 
 
-                selectable.AddRangeNoDuplicates(GetShapesList(vertex.PredecessorVertices, graphMap));
+                derived.AddRangeNoDuplicates(GetShapesList(vertex.PredecessorVertices, graphMap));
 
                 foreach (var subVertex in vertex.PredecessorVertices)
                 {
-                  selectable.AddRangeNoDuplicates(GetShapesList(subVertex.IncomingEdges, graphMap));
+                  derived.AddRangeNoDuplicates(GetShapesList(subVertex.IncomingEdges, graphMap));
                 }
 
-                selectable.AddRangeNoDuplicates(GetShapesList(vertex.IncomingEdges, graphMap));
+                derived.AddRangeNoDuplicates(GetShapesList(vertex.IncomingEdges, graphMap));
               }
             }
             break;
@@ -543,10 +543,10 @@ namespace SollaRo.SitecoreCommon.Diagrammer
 
               if (edge != null)
               {
-                highlightable.AddNoDuplicates(
+                bases.AddNoDuplicates(
                   (NShape)graphMap.GetObjectFromPart(edge.ToVertex));
 
-                selectable.AddNoDuplicates(
+                derived.AddNoDuplicates(
                   (NShape)graphMap.GetObjectFromPart(edge.FromVertex));
               }
             }
@@ -563,15 +563,15 @@ namespace SollaRo.SitecoreCommon.Diagrammer
 
       ((ShapeTag)shape.Tag).State = ShapeSelectedState.Selected;
 
-      foreach (NShape highlightItem in highlightable)
+      foreach (NShape baseShape in bases)
       {
-        ((ShapeTag)highlightItem.Tag).State = ShapeSelectedState.Base;
+        ((ShapeTag)baseShape.Tag).State = ShapeSelectedState.Base;
       }
 
       // Derived is applied last, so a shape in both lists ends up Derived.
-      foreach (NShape selectItem in selectable)
+      foreach (NShape derivedShape in derived)
       {
-        ((ShapeTag)selectItem.Tag).State = ShapeSelectedState.Derived;
+        ((ShapeTag)derivedShape.Tag).State = ShapeSelectedState.Derived;
       }
 
       // Restyles the document that owns the clicked shape.
