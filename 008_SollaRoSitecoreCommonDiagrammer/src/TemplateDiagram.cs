@@ -378,17 +378,17 @@ namespace SollaRo.SitecoreCommon.Diagrammer
             // Starting from all abilities and removing some leaves the shape selectable and
             // movable but not editable, draggable, droppable, reparentable, rotatable by 90
             // degrees or mirrorable, and without the tool context menu.
-            var meh = new NAbilities(AbilitiesMask.AllAbilities);
-            meh.Difference(AbilitiesMask.MoveReparent);
-            meh.Difference(AbilitiesMask.Edit);
-            meh.Difference(AbilitiesMask.Drag);
-            meh.Difference(AbilitiesMask.Drop);
-            meh.Difference(AbilitiesMask.ToolContextMenu);
-            meh.Difference(AbilitiesMask.TransformRotate90);
-            meh.Difference(AbilitiesMask.TransformMirrorVertical);
-            meh.Difference(AbilitiesMask.TransformMirrorHorizontal);
+            var protection = new NAbilities(AbilitiesMask.AllAbilities);
+            protection.Difference(AbilitiesMask.MoveReparent);
+            protection.Difference(AbilitiesMask.Edit);
+            protection.Difference(AbilitiesMask.Drag);
+            protection.Difference(AbilitiesMask.Drop);
+            protection.Difference(AbilitiesMask.ToolContextMenu);
+            protection.Difference(AbilitiesMask.TransformRotate90);
+            protection.Difference(AbilitiesMask.TransformMirrorVertical);
+            protection.Difference(AbilitiesMask.TransformMirrorHorizontal);
 
-            shape.Protection = meh;
+            shape.Protection = protection;
 
             // FocusOnShape, StyleShapes, LinkShapes and the double-click handler all cast Tag to
             // ShapeTag, so every shape on the layer must carry one.
