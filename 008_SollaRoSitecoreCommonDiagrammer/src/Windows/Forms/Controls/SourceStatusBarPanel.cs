@@ -11,14 +11,14 @@ namespace SollaRo.SitecoreCommon.Diagrammer.Windows.Forms.Controls
         internal ISitecoreDataSource Source{ get; private set; }
 
         /// <summary>
-        /// docTag is the data source itself and must be non-null, because its Description is read
+        /// dataSource must be non-null, because its Description is read
         /// immediately; later changes to the description aren't shown.
         /// </summary>
-        public SourceStatusBarPanel(ISitecoreDataSource docTag)
+        public SourceStatusBarPanel(ISitecoreDataSource dataSource)
         {
             this.Name = NAME;
 
-            this.Source = docTag;
+            this.Source = dataSource;
             this.AutoSize = StatusBarPanelAutoSize.Contents;
             this.Text = Source.Description;
         }
