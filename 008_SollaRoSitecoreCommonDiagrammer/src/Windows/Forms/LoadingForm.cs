@@ -26,15 +26,15 @@ namespace SollaRo.SitecoreCommon.Diagrammer.Windows.Forms
             UpdatePosition(string.Empty);
         }
 
-        internal void UpdatePosition(string p)
+        internal void UpdatePosition(string message)
         {
             // A null or empty name hides the label rather than showing blank text.
-            if (string.IsNullOrEmpty(p))
+            if (string.IsNullOrEmpty(message))
                 this.CurrentTemplateName.Visible = false;
             else
             {
                 CurrentTemplateName.Visible = true;
-                CurrentTemplateName.Text = p;
+                CurrentTemplateName.Text = message;
             }
 
             // When more steps arrive than were counted, the maximum grows by 25 so Value never
