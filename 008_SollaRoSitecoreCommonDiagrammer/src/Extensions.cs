@@ -73,17 +73,17 @@ namespace SollaRo.SitecoreCommon.Diagrammer
         /// </summary>
         internal static bool ConnectsToTemplate(this NRoutableConnector connector, TemplateItem template)
         {
-            var t1 = ((ShapeTag)connector.ToShape.Tag).DataSource;
-            var t2 = ((ShapeTag)connector.FromShape.Tag).DataSource;
-            return t1 == template || t2 == template;
+            var toTemplate = ((ShapeTag)connector.ToShape.Tag).DataSource;
+            var fromTemplate = ((ShapeTag)connector.FromShape.Tag).DataSource;
+            return toTemplate == template || fromTemplate == template;
         }
 
         internal static bool ConnectsToTemplates(this NRoutableConnector connector, IEnumerable<TemplateItem> templates)
         {
-            var t1 = ((ShapeTag)connector.ToShape.Tag).DataSource;
-            var t2 = ((ShapeTag)connector.FromShape.Tag).DataSource;
+            var toTemplate = ((ShapeTag)connector.ToShape.Tag).DataSource;
+            var fromTemplate = ((ShapeTag)connector.FromShape.Tag).DataSource;
 
-            return templates.Contains(t1) || templates.Contains(t2);
+            return templates.Contains(toTemplate) || templates.Contains(fromTemplate);
         }
 
         internal static IEnumerable<Guid> GetBaseTemplatesWithoutStandardTemplate(this IEnumerable<Guid> datasource)
