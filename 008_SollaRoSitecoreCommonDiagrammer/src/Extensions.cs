@@ -86,12 +86,12 @@ namespace SollaRo.SitecoreCommon.Diagrammer
             return templates.Contains(toTemplate) || templates.Contains(fromTemplate);
         }
 
-        internal static IEnumerable<Guid> GetBaseTemplatesWithoutStandardTemplate(this IEnumerable<Guid> datasource)
+        internal static IEnumerable<Guid> GetBaseTemplatesWithoutStandardTemplate(this IEnumerable<Guid> baseTemplateIds)
         {
             var standardTemplateID = new Guid("{1930BBEB-7805-471A-A3BE-4858AC7CF696}");
             HashSet<Guid> ids = new HashSet<Guid>();
 
-            foreach (var id in datasource)
+            foreach (var id in baseTemplateIds)
             {
                 // Keeps first-occurrence order: for A, S, A, B, where S is the excluded ID, the
                 // result is A, B.
