@@ -42,8 +42,7 @@ namespace SollaRo.SitecoreCommon.Diagrammer {
 		#region ICloneable Members
 
 		public object Clone() {
-			DrawingDocumentTag clone = new DrawingDocumentTag(this.Templates, this.IsFullVersion);
-			return clone;
+			return new DrawingDocumentTag(this.Templates, this.IsFullVersion);
 		}
 
 		#endregion
