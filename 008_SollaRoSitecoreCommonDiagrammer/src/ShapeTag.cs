@@ -29,9 +29,9 @@ namespace SollaRo.SitecoreCommon.Diagrammer
         /// </summary>
         public object Clone()
         {
-            ShapeTag shape = new ShapeTag();
-            shape.DataSource = this.DataSource;
-            return shape;
+            ShapeTag clone = new ShapeTag();
+            clone.DataSource = this.DataSource;
+            return clone;
         }
     }
 }
