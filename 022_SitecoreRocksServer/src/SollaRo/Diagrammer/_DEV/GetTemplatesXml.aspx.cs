@@ -8,8 +8,8 @@ namespace Sitecore.Rocks.Server.SollaRo.Diagrammer._DEV
   {
     protected void Page_Load(object sender, EventArgs e)
     {
-      Requests.GetTemplatesXml d = new Requests.GetTemplatesXml();
-      File.WriteAllText(Server.MapPath("/_DEV/") + "templates.xml", d.Execute("master"));
+      Requests.GetTemplatesXml request = new Requests.GetTemplatesXml();
+      File.WriteAllText(Server.MapPath("/_DEV/") + "templates.xml", request.Execute("master"));
 
       Response.Write(File.ReadAllText(Server.MapPath("/_DEV/") + "templates.xml"));
     }
