@@ -1497,8 +1497,8 @@ namespace SollaRo.Razl.Service
                         IEnumerable<string> parts = path.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
                         while (item == null && parts.Any())
                         {
-                            string p = parts.Aggregate((string x, string y) => x + "/" + y);
-                            item = db.GetItem("/" + p);
+                            string partialPath = parts.Aggregate((string x, string y) => x + "/" + y);
+                            item = db.GetItem("/" + partialPath);
                             parts = parts.Take(parts.Count() - 1);
                         }
                     }
