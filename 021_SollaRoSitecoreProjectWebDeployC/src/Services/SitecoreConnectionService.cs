@@ -179,9 +179,9 @@ namespace SollaRo.SitecoreProject.WebDeployClient.Services
                             throw new InvalidOperationException(string.Format("Type {0} does not implement IPostDeployAction interface", typeName));
                         }
 
-                        MethodInfo m = iPostDeployActionType.GetMethod("RunPostDeployAction");
+                        MethodInfo runPostDeployAction = iPostDeployActionType.GetMethod("RunPostDeployAction");
                         object instance = Activator.CreateInstance(actionType);
-                        m.Invoke(instance, new object[] { doc, virtualPostDeployActionHost, parameter });
+                        runPostDeployAction.Invoke(instance, new object[] { doc, virtualPostDeployActionHost, parameter });
                         _deploymentStatusService.LogInfo("Post deploy action '{0}' complete", typeName);
                     }
                 }
