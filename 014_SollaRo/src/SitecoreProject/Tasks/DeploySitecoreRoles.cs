@@ -1,7 +1,7 @@
 /*
  * Reads each role file named in RoleItems and parses it into a Role to get its name. It then sends
  * the raw XML as UTF-8 bytes to the connector's LoadRole through one client built from SitecoreUrl
- * and ConnectorTimeoutSeconds. InvokeWithLogging supplies the database argument for each call.
+ * and ConnectorTimeoutSeconds. InvokeWithLogging supplies the key argument for each call.
  */
 using System;
 using System.IO;
@@ -61,9 +61,9 @@ namespace SollaRo.SitecoreProject.Tasks
 					{
 						String xml = File.ReadAllText(item.ItemSpec);
 						SitecoreCommon.Data.Roles.Role currentRole = SitecoreCommon.Data.Factory.GetRole(xml);
-						TdsClientFactory.InvokeWithLogging(client, (string database) =>
+						TdsClientFactory.InvokeWithLogging(client, (string key) =>
 						{
-							client.LoadRole(database, SitecoreConnectorAccessGuid, currentRole.RoleName, ASCIIEncoding.UTF8.GetBytes(xml));
+							client.LoadRole(key, SitecoreConnectorAccessGuid, currentRole.RoleName, ASCIIEncoding.UTF8.GetBytes(xml));
 						});
 						Log.LogMessage("Role [[{0}]] deployed.", currentRole.RoleName);
 					}

@@ -93,7 +93,7 @@ namespace SollaRo.SitecoreProject.Tasks
                         DeleteActions deleteAction = (DeleteActions)Enum.Parse(typeof(DeleteActions), DeleteAction);
                         string itemDescription = string.Format("{0}/{1}", sItem.SitecoreItemPath, child.Name);
                         try {
-                            TdsClientFactory.InvokeWithLogging(svc, version => svc.DeleteItem(version, SitecoreDatabase, SitecoreConnectorAccessGuid, child.ID.ToString(), deleteAction));
+                            TdsClientFactory.InvokeWithLogging(svc, key => svc.DeleteItem(key, SitecoreDatabase, SitecoreConnectorAccessGuid, child.ID.ToString(), deleteAction));
                             Log.LogMessage(MessageImportance.Normal, "Permanently deleting [{0}]: [{1}]", itemDescription, DeleteAction);
                             deletedItems.Add(child.ID);
                         } catch(Exception ex) {

@@ -101,14 +101,14 @@ namespace SollaRo.SitecoreProject.Tasks
 		void Install(SitecoreConnector.TdsServiceSoapClient proxy, string file)
 		{
 			// The whole file is read into one byte array and sent in a single call;
-			// TdsClientFactory.InvokeWithLogging supplies the role name the service call needs.
-			TdsClientFactory.InvokeWithLogging(proxy, delegate (string roleName)
+			// TdsClientFactory.InvokeWithLogging supplies the key the service call needs.
+			TdsClientFactory.InvokeWithLogging(proxy, delegate (string key)
 			{
 				using (var fs = System.IO.File.OpenRead(file))
 				{
 					var pkg = new byte[fs.Length];
 					fs.Read(pkg, 0, pkg.Length);
-					proxy.StartPackageInstall(roleName, connectorAccessGuid, System.IO.Path.GetFileName(file), pkg);
+					proxy.StartPackageInstall(key, connectorAccessGuid, System.IO.Path.GetFileName(file), pkg);
 				}
 			});
 			Log.LogMessage(MessageImportance.High, "Document '{0}' installation started...", file);
@@ -123,9 +123,9 @@ namespace SollaRo.SitecoreProject.Tasks
 			while (!installStatus.Complete)
 			{
 				
-				TdsClientFactory.InvokeWithLogging(proxy, delegate (string roleName)
+				TdsClientFactory.InvokeWithLogging(proxy, delegate (string key)
 				{
-					installStatus = proxy.GetPackageInstallStatus(roleName, connectorAccessGuid);
+					installStatus = proxy.GetPackageInstallStatus(key, connectorAccessGuid);
 				});
 
 				// This test is true on every seventh poll, so with the 5 second sleep the wait
@@ -146,9 +146,9 @@ namespace SollaRo.SitecoreProject.Tasks
 
 		bool IsInstalled(SitecoreConnector.TdsServiceSoapClient proxy, SitecoreConnector.PackageInfo info)
 		{
-			return TdsClientFactory.InvokeWithRetry<bool>(proxy, delegate (string roleName)
+			return TdsClientFactory.InvokeWithRetry<bool>(proxy, delegate (string key)
 			{
-				return proxy.CheckIfInstalled(roleName, connectorAccessGuid, info);
+				return proxy.CheckIfInstalled(key, connectorAccessGuid, info);
 			});
 		}
 

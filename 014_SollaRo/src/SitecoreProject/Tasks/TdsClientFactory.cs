@@ -157,11 +157,11 @@ namespace SollaRo.SitecoreProject.Tasks
         }
 
 
-        internal static void InvokeWithLogging(TdsServiceSoapClient serviceClient, Action<string> success)
+        internal static void InvokeWithLogging(TdsServiceSoapClient serviceClient, Action<string> operation)
         {
-            InvokeWithRetry<string>(serviceClient, (server) =>
+            InvokeWithRetry<string>(serviceClient, (key) =>
             {
-                success(server);
+                operation(key);
 
                 return null;
             });
