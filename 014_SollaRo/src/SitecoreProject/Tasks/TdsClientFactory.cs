@@ -203,7 +203,7 @@ namespace SollaRo.SitecoreProject.Tasks
         }
 
 
-        internal static Type InvokeWithRetry<Type>(TdsServiceSoapClient serviceClient, Func<string, Type> operation)
+        internal static T InvokeWithRetry<T>(TdsServiceSoapClient serviceClient, Func<string, T> operation)
         {
             try
             {
@@ -248,12 +248,12 @@ namespace SollaRo.SitecoreProject.Tasks
                             var rest = dateTime.Substring(16);
                             if (rest.Length > 0)
                             {
-                                return new DateTime(Calculate_Long(rest));
+                                return new DateTime(ParseLong(rest));
                             }
                         }
                     }
 
-                    var dateArray = Calculate_DateOnly(dateTime);
+                    var dateArray = GetDateParts(dateTime);
                     if (dateArray == null)
                         return defaultDateTime;
                     else if (dateArray.Length >= 6)
@@ -283,26 +283,26 @@ namespace SollaRo.SitecoreProject.Tasks
             return defaultDateTime;
         }
 
-        private static int[] Calculate_DateOnly(string src)
+        private static int[] GetDateParts(string src)
         {
             if (src.Length != 8 && src.Length != 15)
             {
                 return null;
             }
-            int[] array = new int[6];
-            array[0] = Calculate_Integer(src.Substring(0, 4));
-            array[1] = Calculate_Integer(src.Substring(4, 2));
-            array[2] = Calculate_Integer(src.Substring(6, 2));
+            int[] parts = new int[6];
+            parts[0] = ParseInteger(src.Substring(0, 4));
+            parts[1] = ParseInteger(src.Substring(4, 2));
+            parts[2] = ParseInteger(src.Substring(6, 2));
             if (src.Length > 8 && src[8] == 'T')
             {
-                array[3] = Calculate_Integer(src.Substring(9, 2));
-                array[4] = Calculate_Integer(src.Substring(11, 2));
-                array[5] = Calculate_Integer(src.Substring(13, 2));
+                parts[3] = ParseInteger(src.Substring(9, 2));
+                parts[4] = ParseInteger(src.Substring(11, 2));
+                parts[5] = ParseInteger(src.Substring(13, 2));
             }
-            return array;
+            return parts;
         }
 
-        private static int Calculate_Integer(string src)
+        private static int ParseInteger(string src)
         {
             int result;
             if (int.TryParse(src, out result))
@@ -310,7 +310,7 @@ namespace SollaRo.SitecoreProject.Tasks
             return 0;
         }
 
-        private static long Calculate_Long(object src)
+        private static long ParseLong(object src)
         {
             if (src != null)
             {
