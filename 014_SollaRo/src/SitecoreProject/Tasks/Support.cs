@@ -17,9 +17,9 @@ namespace SollaRo.SitecoreProject.Tasks
 
 		internal static TdsServiceSoapClient GetTdsServiceSoapClient(string sitecoreUrl, string connectorTimeoutSecondsString, TaskLoggingHelper log, SerializationFormats? serializationFormat)
 		{
-            var binding = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            var assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
 			var ccfSoapChannel = new CustomConfigChannelFactory<TdsServiceSoapChannel>(
-                 string.Format("{0}.config", binding),
+                 string.Format("{0}.config", assemblyPath),
 				new Uri(string.Format("{0}/_DEV/TdsService.asmx", sitecoreUrl)));
 
 			if (sitecoreUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
@@ -285,17 +285,17 @@ namespace SollaRo.SitecoreProject.Tasks
 
 		private static int GetInt(String value, int defaultValue)
 		{
-			int num;
-			return int.TryParse(value, out num) ? num : defaultValue;
+			int result;
+			return int.TryParse(value, out result) ? result : defaultValue;
 		}
 
-		private static long GetLong(object obj, long defaultValue)
+		private static long GetLong(object value, long defaultValue)
 		{
-			if (obj != null)
+			if (value != null)
 			{
 				try
 				{
-					return Convert.ToInt64(obj);
+					return Convert.ToInt64(value);
 				}
 				catch
 				{
