@@ -32,8 +32,8 @@ namespace SollaRo.SitecoreProject.Tasks
             int endPosition = clrVersionString.IndexOf("V");
             if (endPosition < 1) endPosition = clrVersionString.Length;
             frameworkVersion = clrVersionString.Substring(1, endPosition-1);
-            FileVersionInfo TDSVersion = TdsClientFactory.GetExecutingVersionInfo();
-            tdsVersion = string.Format("{0}.{1}.{2}.{3}",TDSVersion.FileMajorPart, TDSVersion.FileMinorPart, TDSVersion.FileBuildPart, TDSVersion.FilePrivatePart); 
+            FileVersionInfo tdsVersionInfo = TdsClientFactory.GetExecutingVersionInfo();
+            tdsVersion = string.Format("{0}.{1}.{2}.{3}",tdsVersionInfo.FileMajorPart, tdsVersionInfo.FileMinorPart, tdsVersionInfo.FileBuildPart, tdsVersionInfo.FilePrivatePart); 
 
             return true;
         }
