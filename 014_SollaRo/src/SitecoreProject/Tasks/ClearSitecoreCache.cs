@@ -37,8 +37,8 @@ namespace SollaRo.SitecoreProject.Tasks
             {
                 // The timeout is passed through as the raw string property, and it may be null
                 // when not set.
-                var request = TdsClientFactory.CreateClient(SitecoreUrl, ConnectorTimeoutSeconds, this.Log, null);
-                request.ClearCache(SitecoreConnectorAccessGuid);
+                var client = TdsClientFactory.CreateClient(SitecoreUrl, ConnectorTimeoutSeconds, this.Log, null);
+                client.ClearCache(SitecoreConnectorAccessGuid);
 
                 success = true;
             }
