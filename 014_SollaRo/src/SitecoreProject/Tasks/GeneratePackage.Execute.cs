@@ -20,7 +20,7 @@ namespace SollaRo.SitecoreProject.Tasks
         /// </summary>
         public override bool Execute()
         {
-            XDocument spec = XDocument.Load(GetWorkFlowPath());
+            XDocument spec = XDocument.Load(GetPackageSpecPath());
             AddOrUpdateElement(spec, ProjectFilePath, "ProjectFilePath");
             AddOrUpdateElement(spec, PackageOutputDirectory, "PackageOutputDirectory");
             AddOrUpdateElement(spec, ConfigurationToBuild, "ConfigurationToBuild");

@@ -26,7 +26,7 @@ namespace SollaRo.SitecoreProject.Tasks
     public partial class GeneratePackage : Task
     {
         /// <summary>
-        /// The file name GetWorkFlowPath looks for next to the task assembly.
+        /// The file name GetPackageSpecPath looks for next to the task assembly.
         /// </summary>
         internal const String PackageSpecFileName = "GeneratePackage.upspec";
 
@@ -97,26 +97,26 @@ namespace SollaRo.SitecoreProject.Tasks
             }
         }
 
-        private string GetWorkFlowPath()
+        private string GetPackageSpecPath()
         {
             // Tries the directory of the loaded assembly's Location first.
-            string assemblyPath = Path.Combine(
+            string specPath = Path.Combine(
                 Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), GeneratePackage.PackageSpecFileName);
-            if (!File.Exists(assemblyPath))
+            if (!File.Exists(specPath))
             {
                 // Falls back to the directory of CodeBase, which is a URI. The "file:\" prefix is
                 // cut off so the rest reads as a local path. This fallback path is returned
                 // without checking that it exists.
-                assemblyPath = Path.Combine(
+                specPath = Path.Combine(
                     Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase), GeneratePackage.PackageSpecFileName);
                 const string prefix = "file:\\";
-                if (assemblyPath.StartsWith(prefix))
+                if (specPath.StartsWith(prefix))
                 {
-                    assemblyPath = assemblyPath.Substring(prefix.Length);
+                    specPath = specPath.Substring(prefix.Length);
                 }
             }
 
-            return assemblyPath;
+            return specPath;
         }
     }
 }
