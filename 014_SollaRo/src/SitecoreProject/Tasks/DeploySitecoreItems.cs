@@ -146,8 +146,8 @@ namespace SollaRo.SitecoreProject.Tasks
             bool result = true;
             
             // Holds the parsed ID of item, later compared with each child's __Parent ID.
-            Guid unused;
-            if (!Guid.TryParse(item.ItemId.ToString().ToLower(), out unused))
+            Guid itemId;
+            if (!Guid.TryParse(item.ItemId.ToString().ToLower(), out itemId))
             {
                 Log.LogError("DeploySitecoreRoles",
                     "SITECORE3",
@@ -194,7 +194,7 @@ namespace SollaRo.SitecoreProject.Tasks
 
 			        // Example: if item's ID is A, a child whose __Parent ID names B fails here
 			        // even though it sits under A in the tree.
-			        if (childParentId != unused)
+			        if (childParentId != itemId)
 			        {
 			            Log.LogError("DeploySitecoreRoles",
 			                "SITECORE1",
@@ -242,17 +242,17 @@ namespace SollaRo.SitecoreProject.Tasks
 		/// </summary>
 		private void AddWithDependencies(List<SitecoreItem> items, Dictionary<System.Guid, SitecoreDeployInfo> deployed, SitecoreDeployInfo i, Stack<DeployFrame> dependencies)
 		{
-			bool special = true;
+			bool resolveDependencies = true;
 			// Items under these two system paths skip the template, base template and parent
 			// steps; lowercasing the path makes the match ignore case.
 			if (i.Item.SitecoreItemPath.ToLower().StartsWith(@"/sitecore/templates/system/templates") ||
 				i.Item.SitecoreItemPath.ToLower().StartsWith(@"/sitecore/templates/system/main section"))
 			{
-				special = false; // resolving dependencies of these items would cause infinite recursion
+				resolveDependencies = false; // resolving dependencies of these items would cause infinite recursion
 			}
 
 			// Make sure the template deploys first
-			if (((IDictionary<string, string>)i.ParsedItem.Properties).ContainsKey("template") && special)
+			if (((IDictionary<string, string>)i.ParsedItem.Properties).ContainsKey("template") && resolveDependencies)
 			{
 				Guid template = new Guid(i.ParsedItem.Properties["template"]);
 				if (deployed.ContainsKey(template))
@@ -264,7 +264,7 @@ namespace SollaRo.SitecoreProject.Tasks
 			}
 
 			// Make sure any base templates deploy first
-			if (!String.IsNullOrEmpty(i.ParsedItem.Fields["__Base template"]) && special)
+			if (!String.IsNullOrEmpty(i.ParsedItem.Fields["__Base template"]) && resolveDependencies)
 			{
 				// Example: a value of '{A}|{B}' yields two IDs handled in that order; a piece that
 				// is not a Guid makes the Guid constructor throw.
@@ -288,7 +288,7 @@ namespace SollaRo.SitecoreProject.Tasks
 			SitecoreItem parent = i.Item.Parent;
 			// Walks up the ancestors, stopping at the first one no longer in deployed, whether
 			// already placed or never pending.
-			while (parent != null && special)
+			while (parent != null && resolveDependencies)
 			{
 				if (!deployed.ContainsKey(parent.ItemId))
 					break;
