@@ -252,7 +252,7 @@ namespace SollaRo.SitecoreProject.Tasks
 			}
 
 			// Make sure the template deploys first
-			if (((IDictionary<string, string>)i.ParsedItem.Properties).ContainsKey("template") && resolveDependencies)
+			if (i.ParsedItem.Properties.ContainsKey("template") && resolveDependencies)
 			{
 				Guid template = new Guid(i.ParsedItem.Properties["template"]);
 				if (deployed.ContainsKey(template))
