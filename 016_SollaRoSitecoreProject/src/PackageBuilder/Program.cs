@@ -237,7 +237,7 @@ namespace SollaRo.SitecoreProject.PackageBuilder
         private static List<string> FindAssemblies(string assemblyRootFolder, List<string> requiredAssemblyList)
         {
             Console.WriteLine(string.Format("Looking for Sitecore assemblies in {0}",
-                (object)assemblyRootFolder));
+                assemblyRootFolder));
 
             if (!Directory.Exists(assemblyRootFolder))
                 return requiredAssemblyList;
