@@ -935,9 +935,9 @@ namespace SollaRo.SitecoreProject.PackageBuilder
 
 		private static HashSet<string> GetExcludeItemFrom(string excludeItemFromString)
 		{
-			var str = excludeItemFromString.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+			var configurations = excludeItemFromString.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
-			return new HashSet<string>(str);
+			return new HashSet<string>(configurations);
 		}
 
 		private static object ParseEnum(Type enumType, string value)
