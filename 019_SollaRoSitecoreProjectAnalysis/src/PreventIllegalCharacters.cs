@@ -14,17 +14,17 @@ namespace SollaRo.SitecoreProject.Analysis
 		public override IEnumerable<Problem> Validate(Dictionary<Guid, SitecoreDeployInfo> projectItems, XDocument scprojDocument)
 		{
 			// pull the array of chars out of the usersetting
-			var ignoredChars = new List<char>();
+			var disallowedChars = new List<char>();
 			foreach (var prop in this.Settings.Properties)
 			{
 				// hex reps of chars
 				if (prop.StartsWith("0x"))
 				{
-					byte bireppedVals = 0;
+					byte charCode = 0;
 					bool errorConverting = false;
 					try
 					{
-						bireppedVals = Convert.ToByte(prop, 16);
+						charCode = Convert.ToByte(prop, 16);
 					}
 					catch (Exception)
 					{
@@ -40,14 +40,14 @@ namespace SollaRo.SitecoreProject.Analysis
 						continue;
 					}
 
-					ignoredChars.Add((char)bireppedVals);
+					disallowedChars.Add((char)charCode);
 				}
 				// normal reps of numbers
 				else
 				{
-					byte bireppedVals = 0;
+					byte charCode = 0;
 
-					if (!byte.TryParse(prop, out bireppedVals))
+					if (!byte.TryParse(prop, out charCode))
 					{
 						yield return new Problem(this, string.Empty)
 						{
@@ -56,7 +56,7 @@ namespace SollaRo.SitecoreProject.Analysis
 						continue;
 					}
 
-					ignoredChars.Add((char)bireppedVals);
+					disallowedChars.Add((char)charCode);
 				}
 			}
 
@@ -67,7 +67,7 @@ namespace SollaRo.SitecoreProject.Analysis
 
 				foreach (var field in parsedItem.Fields)
 				{
-					foreach (var disallowedChar in ignoredChars)
+					foreach (var disallowedChar in disallowedChars)
 					{
 						if (field.Value.Contains(disallowedChar))
 						{
