@@ -10,7 +10,7 @@ namespace SollaRo.SitecoreProject.Analysis
     [LocalizedValidatorAttribute("TDSA011", Status.Warning)]
 	public class BlankItemCodeGenTemplate : LocalizedUserConfigurableValidator
 	{
-        private List<string> DeployOnceItems
+        private List<string> CheckedItemPaths
         {
             get
             {
@@ -21,11 +21,11 @@ namespace SollaRo.SitecoreProject.Analysis
 		// validate all items, looking for items under the configured paths that have a code generation template set
 		public override IEnumerable<Problem> Validate(Dictionary<Guid, SitecoreDeployInfo> projectItems, XDocument scprojDocument)
 		{
-            var deployOnceHash = new HashSet<string>(this.DeployOnceItems);
+            var checkedPaths = new HashSet<string>(this.CheckedItemPaths);
 
             foreach (var item in projectItems)
             {
-                if (deployOnceHash.Any(x => item.Value.Item.SitecoreItemPath.StartsWith(x, System.StringComparison.InvariantCultureIgnoreCase)) && (!string.IsNullOrWhiteSpace(item.Value.Item.CodeGenTemplate)))
+                if (checkedPaths.Any(x => item.Value.Item.SitecoreItemPath.StartsWith(x, System.StringComparison.InvariantCultureIgnoreCase)) && (!string.IsNullOrWhiteSpace(item.Value.Item.CodeGenTemplate)))
                 {
                     ProblemLocation location = GetItemPosition(scprojDocument, item.Value.Item);
                     Problem p = new Problem(this, location);
