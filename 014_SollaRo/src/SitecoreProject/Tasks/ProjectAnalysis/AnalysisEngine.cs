@@ -112,27 +112,27 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
     {
         public Validator GetValidator(Rule rule)
         {
-            Validator v = null;
+            Validator validator = null;
 
             if (rule.Validator != null)
             {
                 // CreateInstance needs a public parameterless constructor. A type that isn't a
                 // Validator gives null, and GetReport then skips the rule.
-                v = Activator.CreateInstance(rule.Validator) as Validator;
+                validator = Activator.CreateInstance(rule.Validator) as Validator;
 
-                if (v != null)
+                if (validator != null)
                 {
-                    v.Severity = rule.Severity;
+                    validator.Severity = rule.Severity;
                     // Only UserConfigurableValidator instances receive the rule's settings; other
                     // validators get only the severity.
-                    if (v is UserConfigurableValidator)
+                    if (validator is UserConfigurableValidator)
                     {
-                        (v as UserConfigurableValidator).Settings = rule.Settings;
+                        (validator as UserConfigurableValidator).Settings = rule.Settings;
                     }
                 }
             }
 
-            return v;
+            return validator;
         }
     }
 }
