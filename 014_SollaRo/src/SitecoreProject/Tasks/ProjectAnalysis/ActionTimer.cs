@@ -6,13 +6,13 @@ namespace SollaRo.SitecoreProject.Tasks.ProjectAnalysis
     internal static class ActionTimer
     {
         public static TimeSpan Measure(Action action) {
-            Stopwatch w = Stopwatch.StartNew();
+            Stopwatch stopwatch = Stopwatch.StartNew();
             
             action();
             
-            w.Stop();
+            stopwatch.Stop();
             
-            return w.Elapsed;
+            return stopwatch.Elapsed;
         }
     }
 }
