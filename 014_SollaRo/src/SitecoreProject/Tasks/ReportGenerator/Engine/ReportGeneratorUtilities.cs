@@ -52,8 +52,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Engine
 
                     ReportGeneratorUtilities.DownloadIconFile(support, large, outputFilePath, iconUrl);
 
-                    string ss = string.Format(@"file:///{0}", outFileName);
-                    return ss;
+                    return string.Format(@"file:///{0}", outFileName);
                 }
                 catch (Exception)
                 {
