@@ -305,13 +305,13 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.Markdown
                 if (!string.IsNullOrEmpty(field.Value))
                 {
                     writer.WriteLine(@"{1}> **{0}:**", fieldLabel, outputPrefix);
-                    foreach (var x in field.Value.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+                    foreach (var pair in field.Value.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
                     {
-                        var y = x.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                        var parts = pair.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
                         Guid id;
-                        if (y.Length == 2 && Guid.TryParse(y[1].Replace("%7B", "").Replace("%7D", ""), out id))
+                        if (parts.Length == 2 && Guid.TryParse(parts[1].Replace("%7B", "").Replace("%7D", ""), out id))
                         {
-                            writer.WriteLine("{2}> - **{0}:** {1}", y[0], ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), outputPrefix);
+                            writer.WriteLine("{2}> - **{0}:** {1}", parts[0], ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], id), outputPrefix);
                         }
                     }
                     writer.WriteLine(outputPrefix);
