@@ -196,22 +196,22 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 			writer.WriteLine(@"</fields>", sectionTitle);
 		}
 
-		internal static Dictionary<Guid, string> ItemPathCache = new Dictionary<Guid, string>();
+		internal static Dictionary<Guid, string> FieldTypeCache = new Dictionary<Guid, string>();
 		private string GetFieldType(IReportGeneratorSupport support, Field field, string databaseName)
 		{
 			string returnValue;
-			if (ItemPathCache.TryGetValue(field.ID, out returnValue))
+			if (FieldTypeCache.TryGetValue(field.ID, out returnValue))
 			{
 				return returnValue;
 			}
-			IItem templateFieldUdf = ReportGeneratorUtilities.GetParsedItem(support, 
+			IItem templateFieldItem = ReportGeneratorUtilities.GetParsedItem(support, 
 				field.ID, databaseName);
-			if (templateFieldUdf == null)
+			if (templateFieldItem == null)
 			{
 				return null;
 			}
-			returnValue = templateFieldUdf.Fields["Type"];
-			ItemPathCache[field.ID] = returnValue;
+			returnValue = templateFieldItem.Fields["Type"];
+			FieldTypeCache[field.ID] = returnValue;
 			return returnValue;
 		}
 
