@@ -443,9 +443,9 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 			RenderGenericItemIdField(support, parsedItem, field, fieldLabel, fieldType, writer);
 		}
 
-		protected string XmlSafeValue(string str)
+		protected string XmlSafeValue(string value)
 		{
-			return SecurityElement.Escape(str);
+			return SecurityElement.Escape(value);
 		}
 	}
 
