@@ -22,9 +22,9 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
         {
             Action<VersionInfo, FileVersionInfo> action = (remote, local) =>
               {
-                  string str1 = string.Format("{0}.{1}.{2}.{3}", local.FileMajorPart, local.FileMinorPart, local.FileBuildPart, local.FilePrivatePart);
-                  string str2 = string.Format("{0}.{1}.{2}.{3}", remote.MajorVersion, remote.MinorVersion, remote.FileBuild, remote.FileRevision);
-                  ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestVerifyAccessGuidMessageVersion, str1, str2));
+                  string localVersion = string.Format("{0}.{1}.{2}.{3}", local.FileMajorPart, local.FileMinorPart, local.FileBuildPart, local.FilePrivatePart);
+                  string remoteVersion = string.Format("{0}.{1}.{2}.{3}", remote.MajorVersion, remote.MinorVersion, remote.FileBuild, remote.FileRevision);
+                  ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestVerifyAccessGuidMessageVersion, localVersion, remoteVersion));
               };
 
             TdsServiceSoapClient client = this.CreateTdsServiceClient(false);

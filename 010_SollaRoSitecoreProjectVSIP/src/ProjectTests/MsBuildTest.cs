@@ -25,9 +25,9 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
         {
             Action<FileVersionInfo, FileVersionInfo> action = (msbuild, local) =>
               {
-                  string str1 = string.Format("{0}.{1}.{2}.{3}", local.FileMajorPart, local.FileMinorPart, local.FileBuildPart, local.FilePrivatePart);
-                  string str2 = string.Format("{0}.{1}.{2}.{3}", msbuild.FileMajorPart, msbuild.FileMinorPart, msbuild.FileBuildPart, msbuild.FilePrivatePart);
-                  ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestMsBuildMessageVersion, str1, str2));
+                  string localVersionText = string.Format("{0}.{1}.{2}.{3}", local.FileMajorPart, local.FileMinorPart, local.FileBuildPart, local.FilePrivatePart);
+                  string msbuildVersionText = string.Format("{0}.{1}.{2}.{3}", msbuild.FileMajorPart, msbuild.FileMinorPart, msbuild.FileBuildPart, msbuild.FilePrivatePart);
+                  ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestMsBuildMessageVersion, localVersionText, msbuildVersionText));
               };
 
             var projectRootElement = this.ProjectContext.Project.BuildProject.Imports.Where(i => i.ImportingElement.Project.ToLower().EndsWith("sollaro.sitecoreproject.targets") || i.ImportingElement.Project.ToLower().EndsWith("sollaro.tds.targets")).Select(i => i.ImportedProject).FirstOrDefault();
