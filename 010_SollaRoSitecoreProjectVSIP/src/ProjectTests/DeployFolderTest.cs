@@ -21,38 +21,38 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
         public override bool Execute()
         {
             string sitecoreWebUrl = this.ProjectContext.SitecoreWebUrl;
-            string str1 = this.ProjectContext.SitecoreDeployFolder;
-            if (str1.StartsWith("."))
-                str1 = Path.Combine(this.ProjectContext.Project.ProjectFolder, str1);
+            string deployFolder = this.ProjectContext.SitecoreDeployFolder;
+            if (deployFolder.StartsWith("."))
+                deployFolder = Path.Combine(this.ProjectContext.Project.ProjectFolder, deployFolder);
             if (string.IsNullOrEmpty(sitecoreWebUrl))
             {
                 ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestDeployFolderFailureUrlFieldEmpty);
                 return false;
             }
 
-            if (string.IsNullOrEmpty(str1))
+            if (string.IsNullOrEmpty(deployFolder))
             {
                 ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestDeployFolderFailureFolderFieldEmpty);
                 return false;
             }
 
-            if (!Directory.Exists(str1))
+            if (!Directory.Exists(deployFolder))
             {
-                ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestDeployFolderFailureFolderDoesntExist, str1));
+                ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestDeployFolderFailureFolderDoesntExist, deployFolder));
                 return false;
             }
 
             DateTime now = DateTime.Now;
-            string str2 = now.ToString("yyyyMMddhhmmss") + "-TdsTest.html";
-            string str3 = Path.Combine(str1, str2);
-            string str4 = string.Format(Resources.HtmlTdsTestPage, now.ToString("yyyy-MM-dd hh:mm:ss"));
-            string str5 = sitecoreWebUrl.EndsWith("/") ? sitecoreWebUrl + str2 : sitecoreWebUrl + "/" + str2;
+            string testFileName = now.ToString("yyyyMMddhhmmss") + "-TdsTest.html";
+            string testFilePath = Path.Combine(deployFolder, testFileName);
+            string testPage = string.Format(Resources.HtmlTdsTestPage, now.ToString("yyyy-MM-dd hh:mm:ss"));
+            string testPageUrl = sitecoreWebUrl.EndsWith("/") ? sitecoreWebUrl + testFileName : sitecoreWebUrl + "/" + testFileName;
             try
             {
-                File.WriteAllText(str3, str4);
-                using (var local = new WebClient())
+                File.WriteAllText(testFilePath, testPage);
+                using (var webClient = new WebClient())
                 {
-                    if (local.DownloadString(str5) == str4)
+                    if (webClient.DownloadString(testPageUrl) == testPage)
                     {
                         ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestDeployFolderPass);
                         return true;
@@ -77,12 +77,12 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
             {
                 try
                 {
-                    if (File.Exists(str3))
-                        File.Delete(str3);
+                    if (File.Exists(testFilePath))
+                        File.Delete(testFilePath);
                 }
                 catch (Exception ex)
                 {
-                    ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Failed to delete test file {0}", str3));
+                    ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Failed to delete test file {0}", testFilePath));
                     ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
                 }
             }

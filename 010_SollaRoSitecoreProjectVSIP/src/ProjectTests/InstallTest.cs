@@ -19,31 +19,31 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
         public override bool Execute()
         {
             string sitecoreDeployFolder = this.ProjectContext.SitecoreDeployFolder;
-            string str1 = sitecoreDeployFolder.EndsWith("\\") ? string.Empty : "\\";
-            string str2 = sitecoreDeployFolder + str1 + TDSConstants.DEPLOYFOLDER_TDS_SERVICE_PATH;
-            string str3 = sitecoreDeployFolder + str1 + TDSConstants.DEPLOYFOLDER_TDS_WEB_CONFIG_PATH;
-            string str5 = sitecoreDeployFolder + str1 + TDSConstants.DEPLOYFOLDER_TDS_ASSEMBLYPATH;
-            if (!File.Exists(str2) || !File.Exists(str3) || !File.Exists(str5))
+            string separator = sitecoreDeployFolder.EndsWith("\\") ? string.Empty : "\\";
+            string servicePath = sitecoreDeployFolder + separator + TDSConstants.DEPLOYFOLDER_TDS_SERVICE_PATH;
+            string webConfigPath = sitecoreDeployFolder + separator + TDSConstants.DEPLOYFOLDER_TDS_WEB_CONFIG_PATH;
+            string assemblyPath = sitecoreDeployFolder + separator + TDSConstants.DEPLOYFOLDER_TDS_ASSEMBLYPATH;
+            if (!File.Exists(servicePath) || !File.Exists(webConfigPath) || !File.Exists(assemblyPath))
             {
                 ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestInstallMessageInstallingConnector);
-                bool flag = false;
+                bool installed = false;
                 try
                 {
-                    flag = Support.InstallSitecoreConnector(this.ProjectContext.Project, false, this.ProjectContext.Config);
+                    installed = Support.InstallSitecoreConnector(this.ProjectContext.Project, false, this.ProjectContext.Config);
                 }
                 catch (global::System.Exception ex)
                 {
                     ExtensibilitySupport.WriteMessageToOutputWindow(ex.Message);
                 }
 
-                if (!flag)
+                if (!installed)
                 {
-                    if (!File.Exists(str2))
-                        ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestInstallFailureFile, str2));
-                    if (!File.Exists(str3))
-                        ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestInstallFailureFile, str3));
-                    if (!File.Exists(str5))
-                        ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestInstallFailureFile, str5));
+                    if (!File.Exists(servicePath))
+                        ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestInstallFailureFile, servicePath));
+                    if (!File.Exists(webConfigPath))
+                        ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestInstallFailureFile, webConfigPath));
+                    if (!File.Exists(assemblyPath))
+                        ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestInstallFailureFile, assemblyPath));
                     return false;
                 }
             }

@@ -21,17 +21,17 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
             if (sitecoreDeployFolder.StartsWith("."))
                 sitecoreDeployFolder = Path.Combine(this.ProjectContext.Project.ProjectFolder, sitecoreDeployFolder);
 
-            string str1 = Path.Combine(sitecoreDeployFolder, TDSConstants.DEPLOYFOLDER_SITECORE_KERNAL_PATH);
-            string str2 = Path.Combine(sitecoreDeployFolder, TDSConstants.DEPLOYFOLDER_WEB_CONFIG_PATH);
-            if (!File.Exists(str1))
+            string kernelPath = Path.Combine(sitecoreDeployFolder, TDSConstants.DEPLOYFOLDER_SITECORE_KERNAL_PATH);
+            string webConfigPath = Path.Combine(sitecoreDeployFolder, TDSConstants.DEPLOYFOLDER_WEB_CONFIG_PATH);
+            if (!File.Exists(kernelPath))
             {
-                ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestSitecoreKernelFailureKernel, str1));
+                ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestSitecoreKernelFailureKernel, kernelPath));
                 return false;
             }
 
-            if (!File.Exists(str2))
+            if (!File.Exists(webConfigPath))
             {
-                ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestSitecoreKernelFailureWebConfig, str2));
+                ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestSitecoreKernelFailureWebConfig, webConfigPath));
                 return false;
             }
 

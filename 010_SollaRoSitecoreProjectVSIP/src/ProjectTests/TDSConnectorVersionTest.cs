@@ -23,17 +23,17 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
             string targetPath = this.ProjectContext.Project.BuildProject.Targets.Where(t => t.Key == "InstallConnector").Select(t => t.Value.FullPath).FirstOrDefault();
             ExtensibilitySupport.WriteMessageToOutputWindow(Resources.BuildTestTDSConnectorVersionTargetLocation, targetPath);
 
-            string path1 = Path.Combine(Path.GetDirectoryName(targetPath), "bin", "SollaRo.SitecoreProject.Service.dll");
-            string path2 = Path.Combine(Path.GetDirectoryName(targetPath), "SollaRo.SitecoreProject.Tasks.dll");
+            string connectorPath = Path.Combine(Path.GetDirectoryName(targetPath), "bin", "SollaRo.SitecoreProject.Service.dll");
+            string tasksPath = Path.Combine(Path.GetDirectoryName(targetPath), "SollaRo.SitecoreProject.Tasks.dll");
 
-            FileVersionInfo connectorVersion = FileVersionInfo.GetVersionInfo(path1);
-            FileVersionInfo tasksFileVersionInfo = FileVersionInfo.GetVersionInfo(path2);
+            FileVersionInfo connectorVersion = FileVersionInfo.GetVersionInfo(connectorPath);
+            FileVersionInfo tasksFileVersionInfo = FileVersionInfo.GetVersionInfo(tasksPath);
             FileVersionInfo tdsVersion = Support.GetFileVersionInfo();
 
-            ExtensibilitySupport.WriteMessageToOutputWindow("Connector assembly location: {0}", path1);
+            ExtensibilitySupport.WriteMessageToOutputWindow("Connector assembly location: {0}", connectorPath);
             ExtensibilitySupport.WriteMessageToOutputWindow("Connector version info: {0}.{1}.{2}.{3}", connectorVersion.FileMajorPart, connectorVersion.FileMinorPart, connectorVersion.FileBuildPart, connectorVersion.FilePrivatePart);
 
-            ExtensibilitySupport.WriteMessageToOutputWindow("Tasks assembly location: {0}", path2);
+            ExtensibilitySupport.WriteMessageToOutputWindow("Tasks assembly location: {0}", tasksPath);
             ExtensibilitySupport.WriteMessageToOutputWindow("Tasks version info: {0}.{1}.{2}.{3}", tasksFileVersionInfo.FileMajorPart, tasksFileVersionInfo.FileMinorPart, tasksFileVersionInfo.FileBuildPart, tasksFileVersionInfo.FilePrivatePart);
 
             ExtensibilitySupport.WriteMessageToOutputWindow("Tasks assembly location: {0}", Assembly.GetExecutingAssembly().Location);

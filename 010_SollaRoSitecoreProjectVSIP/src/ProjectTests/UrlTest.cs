@@ -28,19 +28,19 @@ namespace SollaRo.SitecoreProject.VSIP.ProjectTests
             string address = string.Format("{0}/sitecore", sitecoreWebUrl);
             try
             {
-                using (var local = new WebClient())
+                using (var webClient = new WebClient())
                 {
-                    local.DownloadString(address);
+                    webClient.DownloadString(address);
                     ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestUrlPass, address));
                 }
             }
             catch (global::System.Threading.ThreadAbortException)
             {
             }
-            catch (global::System.Exception ex2)
+            catch (global::System.Exception ex)
             {
                 ExtensibilitySupport.WriteMessageToOutputWindow(string.Format(Resources.BuildTestUrlFailureError, address));
-                ExtensibilitySupport.WriteExceptionToOutputWindow(ex2);
+                ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
                 return false;
             }
             return true;
