@@ -206,13 +206,13 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
                 }
 
                 var duplicateItemDictionary = new Dictionary<string, GetSitecoreItemsTreeNode>();
-                foreach (GetSitecoreItemsTreeNode node2 in nodes) {
-                    var key = node2.Text.ToLower(CultureInfo.InvariantCulture);
+                foreach (GetSitecoreItemsTreeNode itemNode in nodes) {
+                    var key = itemNode.Text.ToLower(CultureInfo.InvariantCulture);
                     if (duplicateItemDictionary.ContainsKey(key)) {
-                        node2.IsDuplicate = true;
+                        itemNode.IsDuplicate = true;
                         duplicateItemDictionary[key].IsDuplicate = true;
                     } else {
-                        duplicateItemDictionary.Add(key, node2);
+                        duplicateItemDictionary.Add(key, itemNode);
                     }
                 }
             } catch (FaultException exception) {
@@ -319,12 +319,12 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs {
                 if (currentNode.IsDuplicate) {
                     SizeF size = e.Graphics.MeasureString(currentNode.Text, tree.Font);
                     var lineY = textRect.Top + (size.Height / 2) - 1;
-                    var p1 = new PointF(textRect.Left, lineY);
-                    var p2 = new PointF(textRect.Left + size.Width, lineY);
+                    var lineStart = new PointF(textRect.Left, lineY);
+                    var lineEnd = new PointF(textRect.Left + size.Width, lineY);
 
                     e.Graphics.DrawString($"{currentNode.Text}    {Resources.GetItemDuplicate}", tree.Font, foreBrush, textRect);
                     using (var pen = new Pen(foreBrush)) {
-                        e.Graphics.DrawLine(pen, p1, p2);
+                        e.Graphics.DrawLine(pen, lineStart, lineEnd);
                     }
                 } else {
                     e.Graphics.DrawString(currentNode.Text, tree.Font, foreBrush, textRect);
