@@ -85,9 +85,9 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 					syncableFields.Add(item.Key, item.Value);
 				}
 				SyncWithSitecore.FilterSameAndIgnoredFields(parsedItem.Project, syncableFields);
-				var item1 = parsedItem.LocalItem;
+				var localItem = parsedItem.LocalItem;
 
-				var result = dialog.OpenDialog(parsedItem.Project, parsedItem.ItemId, ownerWindow, syncableFields, differentFields, item1);
+				var result = dialog.OpenDialog(parsedItem.Project, parsedItem.ItemId, ownerWindow, syncableFields, differentFields, localItem);
 				if (result == MergeItemFields.MergeResults.SkipMerge) return false;
 				else if (result == MergeItemFields.MergeResults.CancelSync)
 				{

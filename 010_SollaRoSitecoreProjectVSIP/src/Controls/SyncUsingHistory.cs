@@ -191,7 +191,7 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 			}
 			if (this._projects.Select(p => p.SitecoreWebUrl.NormalizeSitecoreWebUrl()).Distinct().Count() != 1)
 			{
-				var missingProjects = string.Join("\r\n", this._projects.GroupBy(p => p.SitecoreWebUrl.NormalizeSitecoreWebUrl()).Select(g => string.Join(", ", g.Select(p1 => p1.Caption)) + "-> " + g.Key));
+				var missingProjects = string.Join("\r\n", this._projects.GroupBy(p => p.SitecoreWebUrl.NormalizeSitecoreWebUrl()).Select(g => string.Join(", ", g.Select(project => project.Caption)) + "-> " + g.Key));
 				Support.ShowWarningMessage(string.Format(Resources.WarningAllProjectMustPointAtTheSameSitecore, missingProjects), MessageBoxButtons.OK);
 				return;
 			}
