@@ -216,7 +216,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 ProjectMgr.BuildProject.GetItems("CodeGenAdditionalProperties")
                   .GroupBy(i => i.EvaluatedInclude)
                   .Select(uniqueItems => uniqueItems.FirstOrDefault())
-                  .Select(i1 => new { PropName = i1.EvaluatedInclude, PropValue = i1.GetMetadataValue("Value") })
+                  .Select(item => new { PropName = item.EvaluatedInclude, PropValue = item.GetMetadataValue("Value") })
                   .ToDictionary(k => k.PropName, v => v.PropValue);
         }
 
