@@ -224,7 +224,7 @@ namespace SollaRo.SitecoreProject.VSIP.ToolWindows
 
         protected override bool PreProcessMessage(ref Message m)
         {
-            if (m.Msg == 0x0100 && m.WParam.ToInt32() == (int)Keys.F1)
+            if (m.Msg == Win32.WM_KEYDOWN && m.WParam.ToInt32() == (int)Keys.F1)
             {
                 Support.SetHelpContext(@"the-sync-window", "");
                 Support.ShowHelp();
