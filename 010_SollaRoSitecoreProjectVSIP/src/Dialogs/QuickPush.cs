@@ -350,7 +350,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                                 {
                                     Support.DispatchToUIThread(delegate()
                                     {
-                                        this.CurrentProgress.Value = (int)itemPushCount;
+                                        this.CurrentProgress.Value = itemPushCount;
                                     });
                                     lastStatusUpdate = DateTime.Now;
                                 }
