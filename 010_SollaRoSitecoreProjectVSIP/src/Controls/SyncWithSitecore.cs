@@ -2085,19 +2085,19 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
             {
                 diff.Item.ReloadLocalItem();
                 diff.Item.ReloadSitecoreItem(client);
-                Field field = null;
-                Field field2 = null;
+                Field localField = null;
+                Field sitecoreField = null;
                 if (diff.Item != null && diff.Item.LocalItem != null)
                 {
-                    field = diff.Item.LocalItem.Fields.FirstOrDefault(x => x.Name == diff.Label && x.Language == diff.Language && x.Version == diff.Version);
+                    localField = diff.Item.LocalItem.Fields.FirstOrDefault(x => x.Name == diff.Label && x.Language == diff.Language && x.Version == diff.Version);
                 }
 
                 if (diff.Item != null && diff.Item.SitecoreItem != null)
                 {
-                    field2 = diff.Item.SitecoreItem.Fields.FirstOrDefault(x => x.Name == diff.Label && x.Language == diff.Language && x.Version == diff.Version);
+                    sitecoreField = diff.Item.SitecoreItem.Fields.FirstOrDefault(x => x.Name == diff.Label && x.Language == diff.Language && x.Version == diff.Version);
                 }
 
-                using (var mergeDetails = new MergeFieldsDetail(diff.Item.SitecorePath, diff.Label, field == null ? string.Empty : field.Value, field2 == null ? string.Empty : field2.Value))
+                using (var mergeDetails = new MergeFieldsDetail(diff.Item.SitecorePath, diff.Label, localField == null ? string.Empty : localField.Value, sitecoreField == null ? string.Empty : sitecoreField.Value))
                 {
                     mergeDetails.ShowDialog();
                 }
