@@ -17,8 +17,8 @@ namespace SollaRo.SitecoreProject.VSIP.Controls.Services
 
         public string GetGuidPath(Guid guid)
         {
-            var n = _project.Cache.SitecoreCache.GetItemNode(guid);
-            if (n != null) return n.SitecorePath;
+            var itemNode = _project.Cache.SitecoreCache.GetItemNode(guid);
+            if (itemNode != null) return itemNode.SitecorePath;
 
             if (_project.InstallSitecoreConnector)
             {
