@@ -418,12 +418,12 @@ namespace SollaRo.SitecoreProject.VSIP.Controls
 																							item.Tag = pair;
 																							item.SubItems.Add(new ListViewItem.ListViewSubItem(item, pair.HistoryDate.ToString("yyyy-MM-dd hh:mm:ss tt")));
 																							item.SubItems.Add(new ListViewItem.ListViewSubItem(item, pair.SitecorePath));
-																							var ss = new ListViewItem.ListViewSubItem(item, SitecoreSyncTreeNode.GetSyncStatusText(pair.SyncStatus));
-																							ss.Tag = pair.SyncStatus;
-																							item.SubItems.Add(ss);
-																							var sa = new ListViewItem.ListViewSubItem(item, SitecoreSyncTreeNode.GetSyncActionText(SitecoreSyncTreeNode.SyncActions.NoAction));
-																							sa.Tag = SitecoreSyncTreeNode.SyncActions.NoAction;
-																							item.SubItems.Add(sa);
+																							var statusSubItem = new ListViewItem.ListViewSubItem(item, SitecoreSyncTreeNode.GetSyncStatusText(pair.SyncStatus));
+																							statusSubItem.Tag = pair.SyncStatus;
+																							item.SubItems.Add(statusSubItem);
+																							var actionSubItem = new ListViewItem.ListViewSubItem(item, SitecoreSyncTreeNode.GetSyncActionText(SitecoreSyncTreeNode.SyncActions.NoAction));
+																							actionSubItem.Tag = SitecoreSyncTreeNode.SyncActions.NoAction;
+																							item.SubItems.Add(actionSubItem);
 																							this.SyncHistory.Items.Add(item);
 																							if (clientWidth != this.SyncHistory.ClientSize.Width)
 																								this.Splitter_Resize(null, null);
