@@ -268,10 +268,10 @@ namespace SollaRo.SitecoreProject.VSIP
             {
                 Support.DisplayProtocolException(pex);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ExtensibilitySupport.WriteExceptionToOutputWindow(ex2);
-                Support.ShowMessage(string.Format("Exception {0}({1})", ex2.Message, ex2.GetType().Name),
+                ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+                Support.ShowMessage(string.Format("Exception {0}({1})", ex.Message, ex.GetType().Name),
                     MessageBoxButtons.OK, MessageBoxIcon.None, null);
             }
         }
@@ -1445,10 +1445,10 @@ namespace SollaRo.SitecoreProject.VSIP
             {
                 Support.DisplayProtocolException(pex);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ExtensibilitySupport.WriteExceptionToOutputWindow(ex2);
-                Support.ShowMessage(string.Format("Exception {0}({1})", ex2.Message, ex2.GetType().Name),
+                ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+                Support.ShowMessage(string.Format("Exception {0}({1})", ex.Message, ex.GetType().Name),
                                     MessageBoxButtons.OK, MessageBoxIcon.None, null);
             }
         }
@@ -1465,9 +1465,9 @@ namespace SollaRo.SitecoreProject.VSIP
                     this.OpenItemEditor(project, selectedItem);
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Support.ShowMessage(string.Format("Exception {0}({1})", ex2.Message, ex2.GetType().Name),
+                Support.ShowMessage(string.Format("Exception {0}({1})", ex.Message, ex.GetType().Name),
                                     MessageBoxButtons.OK, MessageBoxIcon.None, null);
             }
         }
@@ -1486,9 +1486,9 @@ namespace SollaRo.SitecoreProject.VSIP
 
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Support.ShowMessage(string.Format("Exception {0}({1})", ex2.Message, ex2.GetType().Name),
+                Support.ShowMessage(string.Format("Exception {0}({1})", ex.Message, ex.GetType().Name),
                                     MessageBoxButtons.OK, MessageBoxIcon.None, null);
             }
         }
@@ -1988,9 +1988,9 @@ namespace SollaRo.SitecoreProject.VSIP
                     }
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                Support.ShowMessage(string.Format("Exception {0}({1})", ex2.Message, ex2.GetType().Name),
+                Support.ShowMessage(string.Format("Exception {0}({1})", ex.Message, ex.GetType().Name),
                                     MessageBoxButtons.OK, MessageBoxIcon.None, null);
             }
         }
