@@ -83,16 +83,16 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
     private void _loadUnloadListener_ProjectLoaded(object sender, EventArgs e)
     {
-      var dte2 = sender as Project;
+      var project = sender as Project;
 
-      if (dte2 != null && dte2.FullName == _projectPath && _watchedProjectInfo == null)
+      if (project != null && project.FullName == _projectPath && _watchedProjectInfo == null)
       {
         _watchedProjectInfo = new ProjectInfo
         {
-          Project = dte2,
+          Project = project,
           ProjectId = _projectId,
-          Type = Guid.Parse(dte2.Kind),
-          UniqueName = dte2.UniqueName
+          Type = Guid.Parse(project.Kind),
+          UniqueName = project.UniqueName
         };
       }
     }
@@ -100,9 +100,9 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
     private void LoadUnloadListener_ProjectUnloading(object sender, EventArgs e)
     {
-      var dte2 = sender as Project;
+      var project = sender as Project;
 
-      if (dte2 != null && dte2.FullName == _projectPath)
+      if (project != null && project.FullName == _projectPath)
       {
         _watchedProjectInfo = null;
       }
@@ -702,9 +702,9 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
       {
         object extObject = null;
         ErrorHandler.ThrowOnFailure(realHierarchy.GetProperty(unchecked((uint)VSConstants.VSITEMID.Root), (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject));
-        var dte2 = extObject as Project;
-        if (dte2 != null)
-          ProjectLoaded?.Invoke(dte2, new EventArgs());
+        var project = extObject as Project;
+        if (project != null)
+          ProjectLoaded?.Invoke(project, new EventArgs());
 
         return 0;
       }
@@ -715,9 +715,9 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
       {
         object extObject = null;
         ErrorHandler.ThrowOnFailure(realHierarchy.GetProperty(unchecked((uint)VSConstants.VSITEMID.Root), (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject));
-        var dte2 = extObject as Project;
-        if (dte2 != null)
-          ProjectUnloading?.Invoke(dte2, new EventArgs());
+        var project = extObject as Project;
+        if (project != null)
+          ProjectUnloading?.Invoke(project, new EventArgs());
         return 0;
       }
     }
