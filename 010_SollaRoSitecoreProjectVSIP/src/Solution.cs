@@ -35,7 +35,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 do
                 {
                     resultHierarchy = ppenum.Next(1, pp, out fetched);
-                    if(resultHierarchy == 0 && fetched == 1)
+                    if(resultHierarchy == VSConstants.S_OK && fetched == 1)
                     {
                         try
                         {
@@ -63,7 +63,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Exception {0}({1}) getting project list.", e.Message, e.GetType().Name));
                         }
                     }
-                } while (resultHierarchy == 0 && fetched == 1);
+                } while (resultHierarchy == VSConstants.S_OK && fetched == 1);
             }
             return null;
         }
@@ -89,7 +89,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 do
                 {
                     resultHierarchy = ppenum.Next(1, pp, out fetched);
-                    if (resultHierarchy == 0 && fetched == 1)
+                    if (resultHierarchy == VSConstants.S_OK && fetched == 1)
                     {
                         try
                         {
@@ -112,7 +112,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Exception {0}({1}) checking if all projects are loaded.", e.Message, e.GetType().Name));
                         }
                     }
-                } while (resultHierarchy == 0 && fetched == 1);
+                } while (resultHierarchy == VSConstants.S_OK && fetched == 1);
             }
 
             return true;
@@ -140,7 +140,7 @@ namespace SollaRo.SitecoreProject.VSIP
                 do
                 {
                     resultHierarchy = ppenum.Next(1, pp, out fetched);
-                    if (resultHierarchy == 0 && fetched == 1)
+                    if (resultHierarchy == VSConstants.S_OK && fetched == 1)
                     {
                         try
                         {
@@ -163,7 +163,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Exception {0}({1}) checking if dependent projects loaded.", e.Message, e.GetType().Name));
                         }
                     }
-                } while (resultHierarchy == 0 && fetched == 1);
+                } while (resultHierarchy == VSConstants.S_OK && fetched == 1);
             }
 
             return !dependentProjectList.Where(depId => !loadedProjects.Contains(depId)).Any();

@@ -706,7 +706,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
         if (project != null)
           ProjectLoaded?.Invoke(project, new EventArgs());
 
-        return 0;
+        return VSConstants.S_OK;
       }
 
       public override int OnBeforeUnloadProject(
@@ -718,7 +718,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
         var project = extObject as Project;
         if (project != null)
           ProjectUnloading?.Invoke(project, new EventArgs());
-        return 0;
+        return VSConstants.S_OK;
       }
     }
 

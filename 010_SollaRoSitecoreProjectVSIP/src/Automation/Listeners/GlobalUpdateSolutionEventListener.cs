@@ -1,3 +1,4 @@
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Project;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -18,7 +19,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
         public override int OnActiveProjectCfgChange(IVsHierarchy hierarchy)
         {
             this.RaiseActiveConfigurationChanged(hierarchy);
-            return 0;
+            return VSConstants.S_OK;
         }
 
         private void RaiseActiveConfigurationChanged(IVsHierarchy hierarchy)
