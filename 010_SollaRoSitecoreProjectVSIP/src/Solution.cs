@@ -31,11 +31,11 @@ namespace SollaRo.SitecoreProject.VSIP
                 IVsHierarchy[] pp = new IVsHierarchy[1];
                 uint fetched;
 
-                int resultHierarchy = 0;
+                int hr = 0;
                 do
                 {
-                    resultHierarchy = ppenum.Next(1, pp, out fetched);
-                    if(resultHierarchy == VSConstants.S_OK && fetched == 1)
+                    hr = ppenum.Next(1, pp, out fetched);
+                    if(hr == VSConstants.S_OK && fetched == 1)
                     {
                         try
                         {
@@ -63,7 +63,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Exception {0}({1}) getting project list.", e.Message, e.GetType().Name));
                         }
                     }
-                } while (resultHierarchy == VSConstants.S_OK && fetched == 1);
+                } while (hr == VSConstants.S_OK && fetched == 1);
             }
             return null;
         }
@@ -85,11 +85,11 @@ namespace SollaRo.SitecoreProject.VSIP
                 IVsHierarchy[] pp = new IVsHierarchy[1];
                 uint fetched;
 
-                int resultHierarchy = 0;
+                int hr = 0;
                 do
                 {
-                    resultHierarchy = ppenum.Next(1, pp, out fetched);
-                    if (resultHierarchy == VSConstants.S_OK && fetched == 1)
+                    hr = ppenum.Next(1, pp, out fetched);
+                    if (hr == VSConstants.S_OK && fetched == 1)
                     {
                         try
                         {
@@ -112,7 +112,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Exception {0}({1}) checking if all projects are loaded.", e.Message, e.GetType().Name));
                         }
                     }
-                } while (resultHierarchy == VSConstants.S_OK && fetched == 1);
+                } while (hr == VSConstants.S_OK && fetched == 1);
             }
 
             return true;
@@ -136,11 +136,11 @@ namespace SollaRo.SitecoreProject.VSIP
                 IVsHierarchy[] pp = new IVsHierarchy[1];
                 uint fetched;
 
-                int resultHierarchy = 0;
+                int hr = 0;
                 do
                 {
-                    resultHierarchy = ppenum.Next(1, pp, out fetched);
-                    if (resultHierarchy == VSConstants.S_OK && fetched == 1)
+                    hr = ppenum.Next(1, pp, out fetched);
+                    if (hr == VSConstants.S_OK && fetched == 1)
                     {
                         try
                         {
@@ -163,7 +163,7 @@ namespace SollaRo.SitecoreProject.VSIP
                             ExtensibilitySupport.WriteMessageToOutputWindow(string.Format("Exception {0}({1}) checking if dependent projects loaded.", e.Message, e.GetType().Name));
                         }
                     }
-                } while (resultHierarchy == VSConstants.S_OK && fetched == 1);
+                } while (hr == VSConstants.S_OK && fetched == 1);
             }
 
             return !dependentProjectList.Where(depId => !loadedProjects.Contains(depId)).Any();
