@@ -154,7 +154,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                         if (lineIndex >= lines.Length)
                             lineIndex = lines.Length - 1;
 
-                        for (int i = (int)Math.Max(0, lineIndex - 4); i < lineIndex; i++)
+                        for (int i = Math.Max(0, lineIndex - 4); i < lineIndex; i++)
                         {
                             sb.Append(lines[i]);
                             sb.Append("\r\n");
@@ -168,7 +168,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                         sb.Append("\r\n");
 
                         // Print the following lines
-                        var nextLines = (int)Math.Min(lineIndex + 5, lines.Length);
+                        var nextLines = Math.Min(lineIndex + 5, lines.Length);
                         for (int i = lineIndex + 1; i < nextLines; i++)
                         {
                             sb.Append(lines[i]);

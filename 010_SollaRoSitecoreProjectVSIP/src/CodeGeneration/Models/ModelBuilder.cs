@@ -70,7 +70,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
       template.TemplateId = templateId;
       template.TemplateName = templateItem.TemplateName;
 
-      foreach( var section in (List<TemplateSectionItem>)templateItem.Sections )
+      foreach( var section in templateItem.Sections )
       {
         foreach( TemplateFieldItem field in section.OwnFields )
         {
