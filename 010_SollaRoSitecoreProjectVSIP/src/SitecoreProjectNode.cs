@@ -906,7 +906,7 @@ namespace SollaRo.SitecoreProject.VSIP
             {
                 ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
             }
-            return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
+            return OleConstants.OLECMDERR_E_NOTSUPPORTED;
         }
         #endregion
         #region Public Methods

@@ -79,7 +79,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
         {
             if (ItemNode.Item == null)
             {
-                return (int)VSConstants.S_OK;
+                return VSConstants.S_OK;
             }
             return base.ExcludeFromProject();
         }

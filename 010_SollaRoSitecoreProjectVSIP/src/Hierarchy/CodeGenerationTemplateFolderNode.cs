@@ -111,7 +111,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
                     // NewFolder returns not-supported without touching result, so the base handler
                     // never enables it and no subfolders can be created here.
                     case VsCommands.NewFolder:
-                        return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
+                        return OleConstants.OLECMDERR_E_NOTSUPPORTED;
                     // Clipboard commands and Rename are marked supported but invisible, which
                     // hides them on this node.
                     case VsCommands.Copy:
@@ -221,7 +221,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
             // Passing this node's ID as the location puts the chosen items under this folder. A
             // failing HRESULT throws, but the OK/Cancel value in dlgResult is ignored, so S_OK is
             // returned either way.
-            ErrorHandler.ThrowOnFailure(addItemDialog.AddProjectItemDlg((uint)this.ID, ref projectGuid, (IVsProject)this.ProjectMgr, flags, null, null, ref initialDirectory, ref strFilter, out dlgResult));
+            ErrorHandler.ThrowOnFailure(addItemDialog.AddProjectItemDlg(this.ID, ref projectGuid, this.ProjectMgr, flags, null, null, ref initialDirectory, ref strFilter, out dlgResult));
             return VSConstants.S_OK;
         }
 

@@ -107,7 +107,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
         {
             if (ItemNode.Item == null)
             {
-                return (int)VSConstants.S_OK;
+                return VSConstants.S_OK;
             }
             return base.ExcludeFromProject();
         }
@@ -166,7 +166,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
                         return VSConstants.S_OK;
 
                     case VSConstants.VSStd97CmdID.NewFolder:
-                        return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
+                        return OleConstants.OLECMDERR_E_NOTSUPPORTED;
                 }
             }
             else if (cmdGroup == GuidList.guidSitecoreProjectSitecoreRoles)
