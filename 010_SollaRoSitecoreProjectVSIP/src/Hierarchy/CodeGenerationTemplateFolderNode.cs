@@ -232,8 +232,8 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
             // The tracker is asked first with a one-element list, and if any listener vetoes, the
             // method returns with nothing changed.
             string[] items = new string[] { url };
-            VSQUERYREMOVEFILEFLAGS[] removeFileFlags = this.GetQueryRemoveFileFlags(items);
-            if (!this.ProjectMgr.Tracker.CanRemoveItems(items, removeFileFlags))
+            VSQUERYREMOVEFILEFLAGS[] queryRemoveFlags = this.GetQueryRemoveFileFlags(items);
+            if (!this.ProjectMgr.Tracker.CanRemoveItems(items, queryRemoveFlags))
             {
                 return;
             }
@@ -285,9 +285,9 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
             }
 
             this.CloseDocumentWindow(this);
-            VSREMOVEFILEFLAGS[] removeFileFlags2 = this.GetRemoveFileFlags(items); // tracker does not support per item flags
+            VSREMOVEFILEFLAGS[] removeFlags = this.GetRemoveFileFlags(items); // tracker does not support per item flags
             // Only the first flag is used because items holds just this folder's path.
-            this.ProjectMgr.Tracker.OnItemRemoved(url, removeFileFlags2[0]);
+            this.ProjectMgr.Tracker.OnItemRemoved(url, removeFlags[0]);
 
             // Dispose runs last, after every step that still reads this node's path and its former
             // parent.
