@@ -184,11 +184,11 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 
                         map.ItemIconMap[path] = iconPath;
 
-                        var map1 = new XElement(ITEM_ICON_CACHE_ELEMENT);
-                        map1.Add(new XAttribute(ITEM_ICON_CACHE_ITEMPATH, path));
-                        map1.Add(new XAttribute(ITEM_ICON_CACHE_ITEMICON, iconPath));
+                        var itemElement = new XElement(ITEM_ICON_CACHE_ELEMENT);
+                        itemElement.Add(new XAttribute(ITEM_ICON_CACHE_ITEMPATH, path));
+                        itemElement.Add(new XAttribute(ITEM_ICON_CACHE_ITEMICON, iconPath));
 
-                        map.PersistentItemIconMap.Element(ITEM_ICON_CACHE_ROOT).Add(map1);
+                        map.PersistentItemIconMap.Element(ITEM_ICON_CACHE_ROOT).Add(itemElement);
 
                         try
                         {
