@@ -140,7 +140,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
             return _sitecoreProject.BuildProject.GetItems("CodeGenAdditionalProperties")
                 .GroupBy(i => i.EvaluatedInclude)
                 .Select(uniqueItems => uniqueItems.FirstOrDefault())
-                .Select(i1 => new { PropName = i1.EvaluatedInclude, PropValue = i1.GetMetadataValue("Value") })
+                .Select(item => new { PropName = item.EvaluatedInclude, PropValue = item.GetMetadataValue("Value") })
                 .ToDictionary(k => k.PropName, v => v.PropValue);
         }
     }

@@ -314,7 +314,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 		public static void CheckSyncStatus(IEnumerable<SitecoreProjectNode> projects, Dictionary<string, QuickCheckListItem> quickSyncCrcList, TdsServiceSoapClient client)
 		{
 			foreach (var projectByDatabase in
-				projects.GroupBy(p => p.SitecoreDatabase.ToLower()).Select(p1 => new { DatabaseName = p1.Key, Project = p1.First() }))
+				projects.GroupBy(p => p.SitecoreDatabase.ToLower()).Select(databaseGroup => new { DatabaseName = databaseGroup.Key, Project = databaseGroup.First() }))
 			{
 				var itemCrcList =
 					 Support.CallServiceWrapper(client, projectByDatabase.Project,
