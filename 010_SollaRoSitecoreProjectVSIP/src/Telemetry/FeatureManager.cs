@@ -49,10 +49,10 @@ namespace SollaRo.SitecoreProject.VSIP.Telemetry
             foreach (var property in project.AllEvaluatedProperties)
             {
                 EventIDs eventID;
-                bool flag;
-                if (_propertyEventMap.TryGetValue(property.Name, out eventID) && Boolean.TryParse(property.EvaluatedValue, out flag))
+                bool isEnabled;
+                if (_propertyEventMap.TryGetValue(property.Name, out eventID) && Boolean.TryParse(property.EvaluatedValue, out isEnabled))
                 {
-                    if (flag)
+                    if (isEnabled)
                     {
                         EventManager.AddEvent(new Event() { EventID = eventID });
                     }

@@ -44,20 +44,20 @@ namespace SollaRo.SitecoreProject.VSIP.Telemetry
             EventIDs eventID;
             if (_propertyEventMap.TryGetValue(propertyName, out eventID))
             {
-                object val = UserSettings.Default[propertyName];
+                object value = UserSettings.Default[propertyName];
 
-                object ocurrVal = null;
-                _currentPropertyValues.TryGetValue(propertyName, out ocurrVal);
-                _currentPropertyValues[propertyName] = val;
+                object previousValue = null;
+                _currentPropertyValues.TryGetValue(propertyName, out previousValue);
+                _currentPropertyValues[propertyName] = value;
 
-                if (val is Boolean)
+                if (value is Boolean)
                 {
-                    if ((Boolean)val == true && (ocurrVal == null || (Boolean)ocurrVal != (Boolean)val))
+                    if ((Boolean)value == true && (previousValue == null || (Boolean)previousValue != (Boolean)value))
                     {
                         EventManager.AddEvent(new Event() { EventID = eventID });
                     }
                 }
-                else if (val != ocurrVal)
+                else if (value != previousValue)
                 {
                     EventManager.AddEvent(new Event() { EventID = eventID });
                 }
