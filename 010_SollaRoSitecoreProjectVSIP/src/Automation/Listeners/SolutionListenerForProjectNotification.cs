@@ -47,7 +47,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
             // passes 0 and skips all cleanup.
             if (removed == 1)
             {
-                object obj;
+                object extObject;
                 Guid projectGuid = Guid.Empty;
                 var solution = Package.GetGlobalService(typeof(SVsSolution)) as IVsSolution;
                 var solutionFile = Path.GetDirectoryName(ExtensibilitySupport.GetDTE2().Solution.FullName);
@@ -56,10 +56,10 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                 // query, and if either fails the method returns S_OK without changing anything.
                 if (solution != null 
                     && ErrorHandler.Succeeded(solution.GetGuidOfProject(hierarchy, out projectGuid))
-                    && ErrorHandler.Succeeded(hierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out obj)))
+                    && ErrorHandler.Succeeded(hierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject)))
                 {
                     // See if the project is a TDS Project and if we should clean up bundle references
-                    var prj = obj as EnvDTE.Project;
+                    var prj = extObject as EnvDTE.Project;
                     // Cleanup runs only when the closing project is itself one of the package's
                     // project nodes and is flagged DeletingProject; other removed projects leave
                     // references untouched.
@@ -137,7 +137,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
         /// <returns></returns>
         public override int OnAfterRenameProject(IVsHierarchy hierarchy)
         {
-            object obj;
+            object extObject;
             Guid projectGuid = Guid.Empty;
             var solution = Package.GetGlobalService(typeof(SVsSolution)) as IVsSolution;
             // Holds the directory that contains the solution file, which serves below as the base
@@ -146,10 +146,10 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
 
             if (solution != null 
                 && ErrorHandler.Succeeded(solution.GetGuidOfProject(hierarchy, out projectGuid))
-                && ErrorHandler.Succeeded(hierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out obj)))
+                && ErrorHandler.Succeeded(hierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject)))
             {
                 // See if the project is a TDS Project and if we should clean up bundle references
-                var prj = obj as EnvDTE.Project;
+                var prj = extObject as EnvDTE.Project;
                 // Unlike removal, any renamed project qualifies, not only the package's own
                 // project nodes.
                 if (prj != null)
