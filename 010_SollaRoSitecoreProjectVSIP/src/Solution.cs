@@ -44,16 +44,16 @@ namespace SollaRo.SitecoreProject.VSIP
                             Guid guidProjectId;
                             solution.GetGuidOfProject(pp[0], out guidProjectId);
 
-                            object val = null;
-                            pp[0].GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out val);
+                            object extObject = null;
+                            pp[0].GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject);
 
-                            Project p = val as Project;
-                            if (p != null)
+                            Project project = extObject as Project;
+                            if (project != null)
                             {
-                                string projFile = p.UniqueName;
-                                if (p.Name == name || projFile == name)
+                                string projFile = project.UniqueName;
+                                if (project.Name == name || projFile == name)
                                 {
-                                    return p;
+                                    return project;
                                 }
                             }
 
@@ -98,10 +98,10 @@ namespace SollaRo.SitecoreProject.VSIP
                             Guid guidProjectId;
                             solution.GetGuidOfProject(pp[0], out guidProjectId);
 
-                            object val = null;
-                            pp[0].GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out val);
+                            object extObject = null;
+                            pp[0].GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject);
 
-                            if (val == null)
+                            if (extObject == null)
                             {
                                 return false;
                             }
@@ -149,10 +149,10 @@ namespace SollaRo.SitecoreProject.VSIP
                             Guid guidProjectId;
                             solution.GetGuidOfProject(pp[0], out guidProjectId);
 
-                            object val = null;
-                            pp[0].GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out val);
+                            object extObject = null;
+                            pp[0].GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject);
 
-                            if (val != null)
+                            if (extObject != null)
                             {
                                 loadedProjects.Add(guidProjectId);
                             }
