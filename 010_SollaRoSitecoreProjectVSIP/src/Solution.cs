@@ -175,10 +175,10 @@ namespace SollaRo.SitecoreProject.VSIP
         /// <returns></returns>
         public static string GetSolutionFilename()
         {
-            string sPropName;
+            string solutionDirectory;
             string fileName;
-            string sPropValue;
-            (Package.GetGlobalService(typeof(SVsSolution)) as IVsSolution).GetSolutionInfo(out sPropName, out fileName, out sPropValue);
+            string userOptionsFile;
+            (Package.GetGlobalService(typeof(SVsSolution)) as IVsSolution).GetSolutionInfo(out solutionDirectory, out fileName, out userOptionsFile);
             return fileName;
         }
 
