@@ -19,18 +19,18 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 		{
 			var ProjectFileFolder = Path.GetDirectoryName(projectFilePath);
 
-			string d = ProjectFileFolder;
+			string folder = ProjectFileFolder;
 			// Climbs parent folders until one holds a .git directory, or a .git file as in a
 			// worktree or submodule: for C:\src\app\web.csproj it
 			// checks C:\src\app, then C:\src, then C:\, and GetDirectoryName of the drive root
 			// returns null, ending the loop.
-			while (!string.IsNullOrEmpty(d))
+			while (!string.IsNullOrEmpty(folder))
 			{
-				if (Directory.Exists(Path.Combine(d, ".git")) || File.Exists(Path.Combine(d, ".git")))
+				if (Directory.Exists(Path.Combine(folder, ".git")) || File.Exists(Path.Combine(folder, ".git")))
 				{
-					return d;
+					return folder;
 				}
-				d = Path.GetDirectoryName(d);
+				folder = Path.GetDirectoryName(folder);
 			}
 
 			return "";
@@ -41,10 +41,10 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 			string GitRoot = GetGitRoot(projectFilePath);
 			if (File.Exists(Path.Combine(GitRoot, ".gitattributes")))
 			{
-				string[] dx = File.ReadAllLines(Path.Combine(GitRoot, ".gitattributes"));
+				string[] lines = File.ReadAllLines(Path.Combine(GitRoot, ".gitattributes"));
 				// Matches any line starting with "*.item -text", ignoring case, so "*.item -text
 				// eol=lf" also counts, but an indented line does not.
-				return dx.Where(x => x.ToLower().StartsWith("*.item -text")).Any();
+				return lines.Where(x => x.ToLower().StartsWith("*.item -text")).Any();
 			}
 			return false;
 		}
