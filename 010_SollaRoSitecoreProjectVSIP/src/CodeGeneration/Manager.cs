@@ -115,9 +115,8 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                     {
                         if (!dependentTemplates.ContainsKey(childCache.Id))
                         {
-                            var cc = childCache;
-                            children.AddRange(tree.GetTemplateItemNodes().Where(t => t.GetBaseTemplateIds().Contains(cc.Id)));
-                            dependentTemplates.Add(cc.Id, child);
+                            children.AddRange(tree.GetTemplateItemNodes().Where(t => t.GetBaseTemplateIds().Contains(childCache.Id)));
+                            dependentTemplates.Add(childCache.Id, child);
                         }
                     }
                 }
