@@ -2222,8 +2222,7 @@ namespace SollaRo.SitecoreProject.VSIP
         private static string GetSourceWebProjectPath(string[] splitSourceWebProject)
         {
             var solDir = Path.GetDirectoryName(Utils.ExtensibilitySupport.GetDTE2().Solution.FullName);
-            var sourceWebProjectPath = Path.Combine(solDir, splitSourceWebProject[1]);
-            return sourceWebProjectPath;
+            return Path.Combine(solDir, splitSourceWebProject[1]);
         }
 
         internal void UpdateAutocopyWebProject()

@@ -467,8 +467,7 @@ namespace SollaRo.SitecoreProject.VSIP.Utils
 
         private static string GetIconCacheFolder(ProjectNode project)
         {
-            var cacheLocation = Path.Combine(project.ProjectFolder, @"obj\IconCache");
-            return cacheLocation;
+            return Path.Combine(project.ProjectFolder, @"obj\IconCache");
         }
         /// <summary>
         /// Deletes the cached icons.
