@@ -591,16 +591,16 @@ namespace SollaRo.SitecoreProject.VSIP
 				if ((id != VSConstants.VSITEMID_NIL) && (hierPtr != IntPtr.Zero))
 				{
 					IVsHierarchy hier = Marshal.GetObjectForIUnknown(hierPtr) as IVsHierarchy;
-					object obj2 = null;
-					ErrorHandler.ThrowOnFailure(hier.GetProperty(id, (int)__VSHPROPID.VSHPROPID_ExtObject, out obj2));
+					object extObject = null;
+					ErrorHandler.ThrowOnFailure(hier.GetProperty(id, (int)__VSHPROPID.VSHPROPID_ExtObject, out extObject));
 
-					OAProjectItem<HierarchyNode> hierId = obj2 as OAProjectItem<HierarchyNode>;
-					if (hierId == null)
+					OAProjectItem<HierarchyNode> projectItem = extObject as OAProjectItem<HierarchyNode>;
+					if (projectItem == null)
 					{
 						return null;
 					}
 
-					return hierId.Object as SitecoreItemNode;
+					return projectItem.Object as SitecoreItemNode;
 				}
 
 				return null;
