@@ -298,10 +298,10 @@ namespace SollaRo.SitecoreProject.VSIP
 
 		private void CreateMenuCommand(OleMenuCommandService mcs, Guid menuGroup, int commandId, EventHandler handler)
 		{
-			var search315 = new CommandID(menuGroup, (int) commandId);
-			var toolwndCommand315 = new MenuCommand(handler, search315);
-			toolwndCommand315.Visible = false;
-			mcs.AddCommand(toolwndCommand315);
+			var menuCommandID = new CommandID(menuGroup, commandId);
+			var menuCommand = new MenuCommand(handler, menuCommandID);
+			menuCommand.Visible = false;
+			mcs.AddCommand(menuCommand);
 		}
 
 		private void ShowSplashScreen(SyreVanLicense lic)
