@@ -160,7 +160,7 @@ namespace SollaRo.SitecoreProject.VSIP
             MSBuildResult result = MSBuildResult.Failed;
             // The result starts as Failed so that, if Build throws, the finally block still
             // reports 0 to listeners.
-            int flag = 0;
+            int fSuccess = 0;
 
             try
             {
@@ -178,14 +178,14 @@ namespace SollaRo.SitecoreProject.VSIP
             {
                 // Runs whether the build succeeded, failed or threw. Listeners get BuildEnd(1)
                 // only for a Successful result; for example, a Failed result gives BuildEnd(0).
-                flag = (result == MSBuildResult.Successful ? 1 : 0);
+                fSuccess = (result == MSBuildResult.Successful ? 1 : 0);
 
                 // Our script build had finished
                 foreach (IVsBuildStatusCallback cb in callbacks)
                 {
                     try
                     {
-                        ErrorHandler.ThrowOnFailure(cb.BuildEnd(flag));
+                        ErrorHandler.ThrowOnFailure(cb.BuildEnd(fSuccess));
                     }
                     catch (Exception) {}
                 }
