@@ -57,7 +57,7 @@ namespace Microsoft.VisualStudio.Project
         {
             if (this.ProjectMgr == null)
             {
-                return (int)Microsoft.VisualStudio.VSConstants.E_INVALIDARG;
+                return Microsoft.VisualStudio.VSConstants.E_INVALIDARG;
             }
 
             this.SetConfigProperty(BuildPropertyPageTag.OutputPath.ToString(), this.outputPath);
