@@ -16,7 +16,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
         {
             foreach (Project project in DTE.Solution.Projects)
             {
-                if (project.Kind == "{66A26720-8FB5-11D2-AA7E-00C04F688DDE}")
+                if (project.Kind == ProjectKinds.vsProjectKindSolutionFolder)
                 {
                     Project childProject = GetProject(DTE, project.ProjectItems, name);
                     if (childProject == null)
@@ -40,7 +40,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
         {
             foreach (ProjectItem item in items)
             {
-                if (item.Kind == "{66A26722-8FB5-11D2-AA7E-00C04F688DDE}")
+                if (item.Kind == EnvDTE.Constants.vsProjectItemKindSolutionItems)
                 {
                     Project project = item.Object as Project;
                     if (project == null || string.Compare(project.Name, name, true) != 0)
@@ -51,7 +51,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                     return project;
                 }
 
-                if (item.Kind == "{6BB5F8F0-4483-11D3-8BCF-00C04F8EC28C}")
+                if (item.Kind == EnvDTE.Constants.vsProjectItemKindVirtualFolder)
                 {
                     Project childProject = GetProject(DTE, item.ProjectItems, name);
                     if (childProject != null)
