@@ -58,7 +58,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                 {           
                  
                     string fieldWithLanguage;
-                    ListViewItem item1;
+                    ListViewItem listViewItem;
 
         // Build the field name including its language
         if (field.Language != null)
@@ -86,31 +86,31 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
             if (listItem.Version > field.Version)
                 continue;
 
-            item1 = listItem.Item;
+            listViewItem = listItem.Item;
             listItem.Version = field.Version;
-            item1.SubItems.RemoveAt(1);
+            listViewItem.SubItems.RemoveAt(1);
         }
         else
         {
-            item1 =
+            listViewItem =
                 new ListViewItem(fieldWithLanguage);
 
             var fieldVersionedListItem = new FieldVersionListItem
             {
-                Item = item1,
+                Item = listViewItem,
                 Version = field.Version
             };
 
             fieldVersions.Add(fieldWithLanguage,
                               fieldVersionedListItem);
 
-            TemplateFields.Items.Add(item1);
+            TemplateFields.Items.Add(listViewItem);
         }
-                        item1.ToolTipText = field.ID.ToString();
+                        listViewItem.ToolTipText = field.ID.ToString();
                         
-                        item1.Checked = deployAlwaysFields.Contains(fieldWithLanguage);
+                        listViewItem.Checked = deployAlwaysFields.Contains(fieldWithLanguage);
                                             
-                        item1.SubItems.Add(field.Value);
+                        listViewItem.SubItems.Add(field.Value);
                 }
             }
             
