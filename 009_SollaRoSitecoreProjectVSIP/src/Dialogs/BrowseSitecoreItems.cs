@@ -104,7 +104,7 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
                     SitecoreItems.Items.Add(item);
 
                     // measure the longest item name
-                    var nameXPos = (int)1 + (int)graphics.MeasureString(child.Name, _boldFont).Width + 21;
+                    var nameXPos = 1 + (int)graphics.MeasureString(child.Name, _boldFont).Width + 21;
                     if (nameXPos > _largestItemNameWidth)
                     {
                         _largestItemNameWidth = nameXPos;
