@@ -85,8 +85,7 @@ namespace SollaRo.SitecoreProject.VSIP
         {
             // The properties object adds nothing to NodeProperties, so the Properties window shows
             // only the base node properties.
-            var item = new CodeGenerationTemplateProperties(this);
-            return item;
+            return new CodeGenerationTemplateProperties(this);
         }
 
         public override object GetIconHandle(bool open)

@@ -80,8 +80,7 @@ namespace SollaRo.SitecoreProject.VSIP
 
         protected override NodeProperties CreatePropertiesObject()
         {
-            SitecoreItemNodeProperties itemNodeProperties = new SitecoreItemNodeProperties(this);
-            return itemNodeProperties;
+            return new SitecoreItemNodeProperties(this);
         }
 
         public override void Remove(bool removeFromStorage)
