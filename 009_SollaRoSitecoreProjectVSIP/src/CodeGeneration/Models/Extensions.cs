@@ -35,8 +35,7 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration.Models
                 stringsToJoin.AddRange(splittedStrings);
             }
 
-            var result = string.Join(".", stringsToJoin.ToArray());
-            return result;
+            return string.Join(".", stringsToJoin.ToArray());
         }
     }
 }
