@@ -182,8 +182,7 @@ namespace SollaRo.SitecoreProject.VSIP
                     return null;
                 }
 
-                Microsoft.VisualStudio.Shell.Interop.IVsHierarchy hierarchy = Marshal.GetObjectForIUnknown(unknown) as Microsoft.VisualStudio.Shell.Interop.IVsHierarchy;
-                return hierarchy;
+                return Marshal.GetObjectForIUnknown(unknown) as Microsoft.VisualStudio.Shell.Interop.IVsHierarchy;
 
             }
         }
