@@ -145,7 +145,7 @@ namespace SollaRo.SitecoreProject.VSIP.ToolWindows
 
         protected override Boolean PreProcessMessage(ref Message m)
         {
-            if ((m.Msg == 0x100) && (m.WParam.ToInt32() == 0x70))
+            if ((m.Msg == 0x100) && (m.WParam.ToInt32() == (int)Keys.F1))
             {
                 Support.SetHelpContext("SyncWindow", "");
                 Support.ShowHelp();
