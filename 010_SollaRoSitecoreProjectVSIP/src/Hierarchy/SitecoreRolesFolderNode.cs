@@ -56,7 +56,7 @@ namespace SollaRo.SitecoreProject.VSIP.Hierarchy
         public override int MenuCommandId
         {
             //This ID tells which context menu should be displayed for folder node when item is selected in solution explorer.
-            get { return 1073; }
+            get { return VsMenus.IDM_VS_CTXT_FOLDERNODE; }
         }
 
         #endregion
