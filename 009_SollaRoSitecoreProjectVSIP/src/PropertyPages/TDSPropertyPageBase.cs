@@ -44,7 +44,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         /// Set by the subclass constructor before Activate, which adds it to the holder panel;
         /// Activate, Move and the resize handler assume it is not null.
         /// </summary>
-        protected Control ld = null;
+        protected Control pageControl = null;
 
         public override void Activate(IntPtr parent, RECT[] pRect, int bModal)
         {
@@ -55,7 +55,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             _controlHolder.Size = new System.Drawing.Size(pRect[0].right - pRect[0].left, pRect[0].bottom - pRect[0].top);
             _controlHolder.CreateControl();
             _controlHolder.AutoScroll = true;
-            _controlHolder.Controls.Add(ld);
+            _controlHolder.Controls.Add(pageControl);
             // Re-parents the panel's native window into the host's window so the managed control
             // appears inside the IDE's dialog.
             NativeMethods.SetParent(_controlHolder.Handle, parent);
@@ -69,7 +69,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         private void ControlHolder_Resize(object sender, EventArgs e)
         {
-            ld.Refresh();
+            pageControl.Refresh();
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         public override void Move(RECT[] pRect)
         {
             _controlHolder.Size = new System.Drawing.Size(pRect[0].right - pRect[0].left, pRect[0].bottom - pRect[0].top);
-            ld.Refresh();
+            pageControl.Refresh();
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             _active = false;
             if (_controlHolder != null)
             {
-                _controlHolder.Controls.Remove(ld);
+                _controlHolder.Controls.Remove(pageControl);
                 _controlHolder.Dispose();
                 _controlHolder = null;
             }

@@ -27,9 +27,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         public AzureDeployPropertyPage()
         {
-            // ld is set to an AzureDeployProperties tied to this page; BindProperties later casts
-            // ld back to that type, so assigning a different type here would make that cast throw.
-            ld = new AzureDeployProperties(this);
+            // pageControl is set to an AzureDeployProperties tied to this page; BindProperties later casts
+            // pageControl back to that type, so assigning a different type here would make that cast throw.
+            pageControl = new AzureDeployProperties(this);
             Name = "WebDeploy Package";
         }
 
@@ -103,7 +103,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
                 _webDeployPackageName = GetConfigProperty("WebDeployPackageName");
                 _webDeployAppendDateTimeToPackageName = GetBoolean(GetConfigProperty("WebDeployAppendDateAndTimeToPackageName"), false);
-                ((AzureDeployProperties)ld).ReloadProperties();
+                ((AzureDeployProperties)pageControl).ReloadProperties();
             }
             catch (SystemException)
             {

@@ -106,7 +106,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         public CodeGenPropertyPage()
         {
-            ld = new CodeGenProperties(this);
+            pageControl = new CodeGenProperties(this);
             Name = @"Code Generation";
         }
 
@@ -135,7 +135,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                         "Title,Blob,Shared,Unversioned,Default value,Validation,ValidationText,__Long description,__Short description,__Display name,__Hidden,__Read Only,__Sortorder";
 
                 LoadAdditionalProperties();
-                ((CodeGenProperties)ld).ReloadProperties();
+                ((CodeGenProperties)pageControl).ReloadProperties();
             }
             catch (SystemException)
             {

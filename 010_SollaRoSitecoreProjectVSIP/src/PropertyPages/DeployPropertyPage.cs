@@ -38,7 +38,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         public DeployPropertyPage()
         {
-            ld = new DeployProperties(this);
+            pageControl = new DeployProperties(this);
             Name = "Deploy";
         }
 
@@ -57,7 +57,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             {
                 _postDeployActions = LoadPostDeployActions();
 
-                ((DeployProperties)ld).ReloadProperties();
+                ((DeployProperties)pageControl).ReloadProperties();
             }
             catch (SystemException)
             {

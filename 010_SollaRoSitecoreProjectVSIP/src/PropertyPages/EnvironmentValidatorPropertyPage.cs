@@ -24,7 +24,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         public EnvironmentValidatorPropertyPage()
         {
-            ld = new EnvironmentValidatorProperties(this);
+            pageControl = new EnvironmentValidatorProperties(this);
             Name = @"Environment Validation";
         }
 
@@ -82,7 +82,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 else
                     _enablePackageValidation = GetBoolean(enablePackageValidationProperty, false);
 
-                ((EnvironmentValidatorProperties)ld).ReloadProperties();
+                ((EnvironmentValidatorProperties)pageControl).ReloadProperties();
             }
             catch (SystemException)
             {

@@ -46,7 +46,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         public ObservableCollection<string> CodeGenReferenceFiles { get; private set; }
         public MultiProjectPropertyPage()
         {
-            ld = new MultiProjectProperties(this);
+            pageControl = new MultiProjectProperties(this);
             CodeGenReferenceFiles = new ObservableCollection<string>();
             CodeGenReferenceFiles.CollectionChanged += ExternalCodeGenReferenceFile_CollectionChanged;
             Name = "Multi-project Properties";
@@ -94,7 +94,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 _referencedProjects = LoadReferencedProjects();
                 LoadCodeGenReferenceFiles();
                 ProjectId = ProjectMgr.ProjectIDGuid;
-                ((MultiProjectProperties)ld).ReloadProperties();
+                ((MultiProjectProperties)pageControl).ReloadProperties();
             }
             catch (SystemException)
             {

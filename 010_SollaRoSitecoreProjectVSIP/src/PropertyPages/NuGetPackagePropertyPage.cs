@@ -22,9 +22,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         public NuGetPackagePropertyPage()
         {
-            // ld gets a NuGetPackageProperties tied to this page, the type BindProperties casts it
+            // pageControl gets a NuGetPackageProperties tied to this page, the type BindProperties casts it
             // to before calling ReloadProperties.
-            ld = new NuGetPackageProperties(this);
+            pageControl = new NuGetPackageProperties(this);
             Name = "NuGet Package";
         }
 
@@ -401,7 +401,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 _language = GetConfigProperty("NuGetLanguage");
                 _requireLicenseAcceptance = GetBoolean(GetConfigProperty("NuGetRequireLicenseAcceptance"), false);
                 _dependencies = GetConfigProperty("NuGetDependencies");
-                ((NuGetPackageProperties)ld).ReloadProperties();
+                ((NuGetPackageProperties)pageControl).ReloadProperties();
             }
             catch (SystemException)
             {

@@ -43,7 +43,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         public ProjectReportPropertyPage()
         {
-            ld = new ProjectReportControl(this);
+            pageControl = new ProjectReportControl(this);
             Name = @"Project Report";
         }
 
@@ -67,7 +67,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
             _reportName = GetConfigProperty("ProjectReportReportName");
 
-            ((ProjectReportControl)ld).ReloadProperties();
+            ((ProjectReportControl)pageControl).ReloadProperties();
         }
 
         protected override int ApplyChanges()

@@ -42,7 +42,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages {
 
         #region Constructor
         public SitecoreGeneralPropertyPage() {
-            this.ld = new SitecoreGeneralProperties(this);
+            this.pageControl = new SitecoreGeneralProperties(this);
             _sourceWebProjects.CollectionChanged += _sourceWebProjects_CollectionChanged;
             this.Name = "General";
         }
@@ -260,7 +260,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages {
                     _includeItemsChangedAfter = null;
                 }
 
-                ((SitecoreGeneralProperties)this.ld).ReloadProperties();
+                ((SitecoreGeneralProperties)this.pageControl).ReloadProperties();
             } catch (SystemException) {
                 throw new ApplicationException("There was an error getting the properties for the project. Please verify that the current configuration exists in the project file.");
             }
@@ -314,7 +314,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages {
                         var result = Support.ShowQuestionMessage(Resources.UpgradeToYamlQuestion, MessageBoxButtons.YesNoCancel);
                         if (result == DialogResult.Cancel) {
                             _serializationFormat = SerializationFormats.Item;
-                            ((SitecoreGeneralProperties)this.ld).ReloadSerializationProperty();
+                            ((SitecoreGeneralProperties)this.pageControl).ReloadSerializationProperty();
                         } else if (result == DialogResult.Yes) {
                             this.ProjectMgr.SetProjectProperty("SerializationFormat", _serializationFormat.ToString());
                             Support.UpgradeProjectToYaml((SitecoreProjectNode)this.ProjectMgr);
@@ -329,7 +329,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages {
                     if (ProjectMgr.BuildProject.GetItems("SitecoreItem").Where(pi => pi.EvaluatedInclude.EndsWith(".yml", StringComparison.InvariantCultureIgnoreCase)).Any()) {
                         if (Support.ShowQuestionMessage(Resources.ChangeSerilizationToItem, MessageBoxButtons.YesNo) == DialogResult.No) {
                             _serializationFormat = SerializationFormats.YML;
-                            ((SitecoreGeneralProperties)this.ld).ReloadSerializationProperty();
+                            ((SitecoreGeneralProperties)this.pageControl).ReloadSerializationProperty();
                         }
                     }
                     this.ProjectMgr.SetProjectProperty("SerializationFormat", _serializationFormat.ToString());

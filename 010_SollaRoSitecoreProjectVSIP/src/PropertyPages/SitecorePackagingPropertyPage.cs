@@ -93,7 +93,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         public SitecorePackagingPropertyPage()
         {
-            ld = new SitecorePackagingProperties(this);
+            pageControl = new SitecorePackagingProperties(this);
             Name = @"Update Package";
         }
 
@@ -116,7 +116,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 if (string.IsNullOrEmpty(_packageName))
                     _packageName = ProjectMgr.Caption;
 
-                ((SitecorePackagingProperties)ld).ReloadProperties();
+                ((SitecorePackagingProperties)pageControl).ReloadProperties();
             }
             catch (SystemException)
             {

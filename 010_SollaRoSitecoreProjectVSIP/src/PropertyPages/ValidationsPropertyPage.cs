@@ -15,7 +15,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         public ValidationsPropertyPage()
         {
-            ld = new ValidationsProperties(this);
+            pageControl = new ValidationsProperties(this);
             Name = @"Validations";
         }
 
@@ -67,7 +67,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 _enableValidations = GetBoolean(GetConfigProperty("EnableValidations"), false);
                 _validationSettingsFilePath = GetConfigProperty("ValidationSettingsFilePath");
 
-                ((ValidationsProperties) ld).ReloadProperties();
+                ((ValidationsProperties) pageControl).ReloadProperties();
             }
             catch (SystemException)
             {
@@ -77,7 +77,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 
         protected override int ApplyChanges()
         {
-            ((ValidationsProperties)ld).SaveValidationSettings();
+            ((ValidationsProperties)pageControl).SaveValidationSettings();
 
             SetConfigProperty("EnableValidations", _enableValidations.ToString());
             SetConfigProperty("ValidationSettingsFilePath", _validationSettingsFilePath);

@@ -24,7 +24,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 		public SitecoreConfigurationReplacementPropertyPage()
 			: base()
 		{
-			this.ld = new SitecoreReplacements(this);
+			this.pageControl = new SitecoreReplacements(this);
 			this.Name = "File Replacement";
 		}
 
@@ -90,7 +90,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 				_replacementItems.AddRange(items);
 			}
 
-			((SitecoreReplacements)this.ld).LoadReplacementItems(this._replacementItems);
+			((SitecoreReplacements)this.pageControl).LoadReplacementItems(this._replacementItems);
 		}
 
 		private static List<ReplacementItem> GetReplacementItemsForConfig(ProjectItemGroupElement items)
@@ -128,7 +128,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
 		protected override int ApplyChanges()
 		{
 			ProjectItemGroupElement elementGroup = null;
-			var rItems = ((SitecoreReplacements)this.ld).GetReplacementItems().ToList();
+			var rItems = ((SitecoreReplacements)this.pageControl).GetReplacementItems().ToList();
 			var newElements = new List<KeyValuePair<ReplacementItem, ProjectItemElement>>();
 
 			foreach (ProjectConfig config in this.GetProjectConfigurations())
