@@ -206,16 +206,22 @@ namespace SollaRo.SitecoreProject.VSIP.CodeGeneration
                             return _internalTypeCache[typeName];
 
                         var type = Type.GetType(typeName);
-                        _internalTypeCache[typeName] = type;
-                        return type;
+                        if (type != null && type.Assembly.FullName.Contains("SollaRo.SitecoreProject"))
+                        {
+                            _internalTypeCache[typeName] = type;
+                            return type;
+                        }
                     }
                 }
                 catch (Exception ex)
                 {
                     ExtensibilitySupport.WriteMessageToOutputWindow("Warning: Code Generaion can't bind type {0}. Reason is {1}", typeName, ex.Message);
-                    return null;
+                    throw new SerializationException(string.Format("Type {0} from assembly {1} can't be bound.", typeName, assemblyName), ex);
                 }
-                return null;
+                // The models also hold the runtime's own types (Guid, string, int?), which bind as they always did.
+                if (assemblyName.StartsWith("mscorlib,", StringComparison.Ordinal))
+                    return null;
+                throw new SerializationException(string.Format("Type {0} from assembly {1} is not allowed.", typeName, assemblyName));
             }
         }
 
