@@ -1,6 +1,7 @@
 /*
  * A dictionary with one added method, which inserts a key only if it is absent. It checks again
  * under a lock, so two threads racing on the same key add it once and the first value is kept.
+ * ContainsKey and the indexer read under the same lock, so a read never meets an add half done.
  */
 using System.Collections.Generic;
 
@@ -20,6 +21,25 @@ namespace SollaRo.Controls.Support
                     {
                         this.Add(key, value);
                     }
+                }
+            }
+        }
+
+        public new bool ContainsKey(TKey key)
+        {
+            lock (this.lockObject)
+            {
+                return base.ContainsKey(key);
+            }
+        }
+
+        public new TValue this[TKey key]
+        {
+            get
+            {
+                lock (this.lockObject)
+                {
+                    return base[key];
                 }
             }
         }

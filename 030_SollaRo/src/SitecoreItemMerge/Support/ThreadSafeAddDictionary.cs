@@ -23,5 +23,24 @@ namespace SollaRo.SitecoreItemMerge.Support
                 }
             }
         }
+
+        public new bool ContainsKey(TKey key)
+        {
+            lock (lockObject)
+            {
+                return base.ContainsKey(key);
+            }
+        }
+
+        public new TValue this[TKey key]
+        {
+            get
+            {
+                lock (lockObject)
+                {
+                    return base[key];
+                }
+            }
+        }
     }
 }
