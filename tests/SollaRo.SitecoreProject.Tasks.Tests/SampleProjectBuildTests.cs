@@ -54,6 +54,23 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
         }
 
         [Fact]
+        public void Build_ItemAlsoInABundledProject_IsListedInTheWebDeployManifestOnce()
+        {
+            Directory.CreateDirectory(Path.Combine(projectDir, "Bundle"));
+            File.WriteAllText(Path.Combine(projectDir, "Bundle", "Bundle.scproj"), "<Project><ItemGroup><Content Include=\"../sitecore/content/Home/About.item\" /></ItemGroup></Project>");
+            string scproj = Path.Combine(projectDir, "Sample.scproj");
+            File.WriteAllText(scproj, File.ReadAllText(scproj).Replace("<SitecoreAssembly ", "<BundledProject Include=\"Bundle/Bundle.scproj\" ProjectGUID=\"{11111111-2222-3333-4444-555555555555}\" /><SitecoreAssembly "));
+
+            var result = Build("-p:EnableProjectReport=false", "-p:GenerateItemResourceFile=false", "-p:NuGetGenerateNuGetPackage=false",
+                "\"-p:CurrentSolutionConfigurationContents=<Solutions><Solution guid='{11111111-2222-3333-4444-555555555555}' path='Bundle/Bundle.scproj'>Debug|AnyCPU</Solution></Solutions>\"");
+
+            Assert.True(result.ExitCode == 0, result.Log);
+            var manifest = XDocument.Load(Path.Combine(Directory.GetDirectories(Path.Combine(Output, "LinkContent")).Single(), "package.xml"));
+            Assert.Single(manifest.Root.Elements("item"), i => (string)i.Attribute("itemPath") == "/sitecore/content/Home/About");
+            Assert.Contains("has not been copied because an item with the same id and path is already present", result.Log);
+        }
+
+        [Fact]
         public void Build_WritesProtobufItemResourceFilePerDatabase()
         {
             var result = Build("-p:EnableProjectReport=false");
