@@ -209,6 +209,8 @@ namespace SollaRo.SitecoreProject.Tasks.Tests
             Assert.True(result.ExitCode == 0, result.Log);
             Assert.Equal(excluded, result.Log.Contains("is configured for exclusion under this build configuration."));
             Assert.Equal(excluded, result.Log.Contains("ItemPath /sitecore/content/home/news is configured for exclusion under this build configuration."));
+            var manifest = XDocument.Load(Path.Combine(Directory.GetDirectories(Path.Combine(Output, "LinkContent")).Single(), "package.xml"));
+            Assert.Equal(excluded, !manifest.Root.Elements("item").Any(i => (string)i.Attribute("itemPath") == "/sitecore/content/Home/News"));
         }
 
         [Fact]

@@ -405,7 +405,7 @@ namespace SollaRo.SitecoreProject.Tasks
             }
 
             string databaseDeployMarker = string.Format("[{0}]", this.Configuration);
-            string deployedDatabases = string.Format("[{0}]", deployAction);
+            string deployedDatabases = string.Format("[{0}]", deployAction.Replace("|", "]["));
             bool addItemToPackage;
             Dictionary<NameAndLanguage, string> extraFiles = new Dictionary<NameAndLanguage, string>();
             CollectSitecoreItems.ApplyAlwaysFields(extraFiles, item, options);
