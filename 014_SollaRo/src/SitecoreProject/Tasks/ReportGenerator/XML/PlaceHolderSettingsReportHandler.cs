@@ -36,7 +36,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 
 		public override void RenderReportEntry(IReportGeneratorSupport support, SitecoreDeployInfo parsedItem, TextWriter writer)
 		{
-			RenderItemTag(support, parsedItem, SitecoreFieldIds.Item.PlaceHolderSettings.LayoutFieldId, writer);
+			RenderItemTag(support, parsedItem, "PlaceholderSettings", writer);
 
 			RenderItemCommon(support, parsedItem, writer);
 
@@ -55,7 +55,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				writer.WriteLine("</div>");
 			}
 
-			writer.WriteLine(@"</section>");
+			writer.WriteLine(@"</PlaceholderSettings>");
 		}
 	}
 }
