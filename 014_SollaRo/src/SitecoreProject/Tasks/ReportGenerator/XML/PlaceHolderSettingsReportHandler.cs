@@ -50,7 +50,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				writer.WriteLine("<div>");
 				foreach (var next in excludedRenderings)
 				{
-					writer.WriteLine(@"<div class=""field""><div class=""field-val-name"">ExcludedRenderingIDs</div> <div class=""field-val-value"">{0} <div class=""field-val-attrib"">{1}</div></div></div>", ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["language"], next), next);
+					writer.WriteLine(@"<div class=""field""><div class=""field-val-name"">ExcludedRenderingIDs</div> <div class=""field-val-value"">{0} <div class=""field-val-attrib"">{1}</div></div></div>", ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], next), next);
 				}
 				writer.WriteLine("</div>");
 			}
