@@ -272,10 +272,10 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
 				foreach (var rendering in compatibleRenderings)
 				{
 					// Each referenced ID is turned into a path through the support object, using
-					// the item's language property. The id attribute uses Guid's default format,
+					// the item's database property. The id attribute uses Guid's default format,
 					// which is lower-case and hyphenated with no braces, unlike the braced
 					// template IDs above.
-					writer.WriteLine("                <Item path=\"{0}\" id=\"{1}\" />", ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties[TemplateFieldNames.ITEMLANGUAGE], rendering), rendering);
+					writer.WriteLine("                <Item path=\"{0}\" id=\"{1}\" />", ReportGeneratorUtilities.GetItemPath(support, parsedItem.ParsedItem.Properties["database"], rendering), rendering);
 				}
 				writer.WriteLine("            </CompatibleRenderings>");
 			}
