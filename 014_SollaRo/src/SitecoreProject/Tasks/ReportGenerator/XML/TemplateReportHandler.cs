@@ -82,7 +82,7 @@ namespace SollaRo.SitecoreProject.Tasks.ReportGenerator.XML
             RenderTemplateProperties(support, parsedItem, writer);
             RenderSectionsAndFields(support, parsedItem, writer);
             RenderStandardValues(support, parsedItem, writer);
-            writer.WriteLine("</Item>");
+            writer.WriteLine("</Template>");
         }
 
         protected void RenderInheritedTemplates(IReportGeneratorSupport support, SitecoreDeployInfo parsedItem, TextWriter writer)
