@@ -1212,6 +1212,8 @@ namespace SollaRo.SitecoreProject.VSIP
             }
             else
             {
+                if (this.ProjectMgr.FindChild(newPath) != null)
+                    throw new InvalidOperationException(String.Format(CultureInfo.CurrentCulture, SR.GetString(SR.FileOrFolderAlreadyExists, CultureInfo.CurrentUICulture), label));
                 ((SitecoreProjectNode)this.ProjectMgr).Cache.DeleteItemFromCaches(this);
                 ((SitecoreProjectNode)this.ProjectMgr).Listener.UnObserveFileChange(this);
                 _scProjectNode.Listener.FilesChangedEvent -= new ItemFileChangeListener.FileChangeHandler(Listener_FilesChangedEvent);

@@ -1342,6 +1342,11 @@ public class SitecoreItemNode : HierarchyNode
         }
         else
         {
+            if (this.ProjectMgr.FindChild(newPath) != null)
+            {
+                throw new InvalidOperationException(String.Format(CultureInfo.CurrentCulture, SR.GetString(SR.FileOrFolderAlreadyExists, CultureInfo.CurrentUICulture), label));
+            }
+
             // We are renaming, so go ahead and cleanup any 
             // potential caches and remove us as an observable node.
             ((SitecoreProjectNode)this.ProjectMgr).Cache.DeleteItemFromCaches(this);

@@ -55,22 +55,32 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         }
 
         /// <summary>
-        /// Renaming an item node to the name of a sibling item is refused, and the sibling's file stays.
+        /// Renaming an item node to the name of a sibling item, or to the file name of an aliased sibling (its caption
+        /// is its Sitecore name), is refused: the sibling's file stays and the node stays watched.
         /// </summary>
         [Fact]
         public void RenamingAnItemToTheNameOfASiblingIsRefused()
         {
             using (var host = new ScprojHost(ScprojHost.DefaultProperties,
-                "    <SitecoreItem Include=\"sitecore\\content.item\" />\n    <SitecoreItem Include=\"sitecore\\content\\Home.item\" />\n    <SitecoreItem Include=\"sitecore\\content\\About.item\" />\n",
+                "    <SitecoreItem Include=\"sitecore\\content.item\" />\n    <SitecoreItem Include=\"sitecore\\content\\Home.item\" />\n    <SitecoreItem Include=\"sitecore\\content\\About.item\" />\n" +
+                "    <SitecoreItem Include=\"sitecore\\content\\News.item\">\n      <SitecoreName>Latest News</SitecoreName>\n    </SitecoreItem>\n",
                 @"sitecore\content.item", ScprojHost.ItemFile(ContentId, "/sitecore/content", "11111111-1111-1111-1111-111111111111", "Content"),
                 @"sitecore\content\Home.item", ScprojHost.ItemFile("110D559F-DEA5-42EA-9C1C-8A5DF7E70EF9", "/sitecore/content/Home", ContentId, "Home"),
-                @"sitecore\content\About.item", ScprojHost.ItemFile("3C1F9D2A-6B4E-4F8A-9D0C-2E7B5A1F4C63", "/sitecore/content/About", ContentId, "About")))
+                @"sitecore\content\About.item", ScprojHost.ItemFile("3C1F9D2A-6B4E-4F8A-9D0C-2E7B5A1F4C63", "/sitecore/content/About", ContentId, "About"),
+                @"sitecore\content\News.item", ScprojHost.ItemFile("8E2D4B6A-1C3F-4A5B-9E7D-0F1A2B3C4D5E", "/sitecore/content/Latest News", ContentId, "News")))
             {
                 var about = Path.Combine(host.Folder, "sitecore", "content", "About.item");
-                var home = (SitecoreItemNode)host.Node.FindChild(Path.Combine(host.Folder, "sitecore", "content", "Home.item"));
+                var news = Path.Combine(host.Folder, "sitecore", "content", "News.item");
+                var homePath = Path.Combine(host.Folder, "sitecore", "content", "Home.item");
+                var home = (SitecoreItemNode)host.Node.FindChild(homePath);
 
                 Assert.Throws<InvalidOperationException>(() => home.SetEditLabel("About"));
                 Assert.Contains("/sitecore/content/About", File.ReadAllText(about));
+
+                Assert.Equal("Latest News", ((SitecoreItemNode)host.Node.FindChild(news)).Caption);
+                Assert.Throws<InvalidOperationException>(() => home.SetEditLabel("News"));
+                Assert.Contains("/sitecore/content/Latest News", File.ReadAllText(news));
+                Assert.Contains(homePath.ToLower(), ScprojHost.FileChanges.Advised.Values.Select(a => a.Key));
             }
         }
 
