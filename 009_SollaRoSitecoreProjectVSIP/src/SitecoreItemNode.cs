@@ -1021,6 +1021,7 @@ namespace SollaRo.SitecoreProject.VSIP
         protected internal override int SetEditLabel(string label, string relativePath)
         {
             int returnValue = VSConstants.S_OK;
+            bool removedFromCaches = false;
 
             // Build the full paths for the current file and the new file.
             uint cookie = this.ID;
@@ -1046,6 +1047,7 @@ namespace SollaRo.SitecoreProject.VSIP
             else
             {
                 ((SitecoreProjectNode)ProjectMgr).Cache.DeleteItemFromCaches(this);
+                removedFromCaches = true;
 
                 //Do a one off check on the file system to verify that the new path doesn't exist.
                 if (this.IsFileOnDisk(newPath))
@@ -1070,6 +1072,8 @@ namespace SollaRo.SitecoreProject.VSIP
                 {
                     this.ItemNode.Rename(oldRelName);
                     this.ItemNode.RefreshProperties();
+                    if (removedFromCaches)
+                        ((SitecoreProjectNode)ProjectMgr).Cache.AddItemToCaches(this);
                 }
                 foreach (var removedFolder in removedFolders.OrderByDescending(f => f.OriginalName.Length))
                 {

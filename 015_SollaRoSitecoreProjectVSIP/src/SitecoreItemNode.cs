@@ -1319,6 +1319,7 @@ public class SitecoreItemNode : HierarchyNode
 
         int returnValue = 0;
         uint oldid;
+        bool stoppedObserving = false;
 
         oldid = this.ID;
 
@@ -1352,6 +1353,7 @@ public class SitecoreItemNode : HierarchyNode
             ((SitecoreProjectNode)this.ProjectMgr).Cache.DeleteItemFromCaches(this);
             ((SitecoreProjectNode)this.ProjectMgr).Listener.UnObserveFileChange(this);
             this._scProjectNode.Listener.FilesChangedEvent -= new Automation.Listeners.ItemFileChangeListener.FileChangeHandler(Listener_FilesChangedEvent);
+            stoppedObserving = true;
 
             if (IsFileOnDisk(newPath))
             {
@@ -1380,6 +1382,12 @@ public class SitecoreItemNode : HierarchyNode
                 // Set it back so we don't leave it in a bad state.
                 ItemNode.Rename(oldIncludeValue);
                 ItemNode.RefreshProperties();
+                if (stoppedObserving)
+                {
+                    ((SitecoreProjectNode)this.ProjectMgr).Cache.AddItemToCaches(this);
+                    ((SitecoreProjectNode)this.ProjectMgr).Listener.ObserveFileChange(this);
+                    this._scProjectNode.Listener.FilesChangedEvent += new Automation.Listeners.ItemFileChangeListener.FileChangeHandler(Listener_FilesChangedEvent);
+                }
             }
 
             // Clean up any folders that were renamed
