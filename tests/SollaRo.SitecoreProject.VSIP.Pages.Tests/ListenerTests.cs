@@ -322,6 +322,127 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
             }
         }
     
+        private static EnvDTE.ProjectItem ContentItem(string path)
+        {
+            var item = new DteHost(typeof(EnvDTE.ProjectItem), ScprojHost.Dte.Calls);
+            item.Handlers["Name"] = args => Path.GetFileName(path);
+            item.Handlers["FileNames"] = args => path;
+            item.Child("ProjectItems").Handlers["GetEnumerator"] = args => new EnvDTE.ProjectItem[0].GetEnumerator();
+            var itemType = new DteHost(typeof(EnvDTE.Property), ScprojHost.Dte.Calls);
+            itemType.Handlers["Name"] = args => "ItemType";
+            itemType.Handlers["Value"] = args => "Content";
+            item.Child("Properties").Handlers["GetEnumerator"] = args => new[] { itemType.As<EnvDTE.Property>() }.GetEnumerator();
+            return item.As<EnvDTE.ProjectItem>();
+        }
+
+        /// <summary>
+        /// AutoCopyChangedContentFileListener: its web project (web\web.csproj, content files in the given
+        /// folders) as the shell hands it over when it loads.
+        /// </summary>
+        private static EnvDTE.Project LoadedWebProject(string web, params string[] files)
+        {
+            var project = new DteHost(typeof(EnvDTE.Project), ScprojHost.Dte.Calls);
+            project.Handlers["FullName"] = args => Path.Combine(web, "web.csproj");
+            project.Handlers["FileName"] = args => Path.Combine(web, "web.csproj");
+            project.Handlers["Kind"] = args => "{349C5851-65DF-11DA-9384-00065B846F21}";
+            project.Handlers["UniqueName"] = args => @"web\web.csproj";
+            var items = files.Select(f => ContentItem(Path.Combine(web, f))).ToArray();
+            project.Child("ProjectItems").Handlers["GetEnumerator"] = args => items.GetEnumerator();
+            return project.As<EnvDTE.Project>();
+        }
+
+        private static object Field(AutoCopyChangedContentFileListener listener, string name)
+        {
+            return typeof(AutoCopyChangedContentFileListener).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listener);
+        }
+
+        /// <summary>Queues a change for the listener's worker, as its file watcher does.</summary>
+        private static void Queue(AutoCopyChangedContentFileListener listener, WatcherChangeTypes change, string path, string oldPath = null)
+        {
+            var changeEvent = Activator.CreateInstance(typeof(AutoCopyChangedContentFileListener).GetNestedType("FileChangeEvent", BindingFlags.NonPublic));
+            changeEvent.GetType().GetProperty("ChangeType").SetValue(changeEvent, change);
+            changeEvent.GetType().GetProperty("FilePath").SetValue(changeEvent, path);
+            changeEvent.GetType().GetProperty("OldFilePath").SetValue(changeEvent, oldPath);
+            var changedFiles = Field(listener, "_changedFiles");
+            lock (Field(listener, "_changedFilesLock"))
+                changedFiles.GetType().GetMethod("Add").Invoke(changedFiles, new object[] { changeEvent });
+            ((System.Threading.AutoResetEvent)Field(listener, "_newChangedFilesEvent")).Set();
+        }
+
+        private static int QueuedCount(AutoCopyChangedContentFileListener listener)
+        {
+            lock (Field(listener, "_changedFilesLock"))
+                return ((System.Collections.IEnumerable)Field(listener, "_changedFiles")).Cast<object>().Count();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++)
+                System.Threading.Thread.Sleep(100);
+        }
+
+        /// <summary>
+        /// AutoCopyChangedContentFileListener, started for a web project the solution has not loaded yet: it waits
+        /// for the project to load, then copies its changed content files into SitecoreDeployFolder and deletes
+        /// the deployed copy of a deleted one. A deleted or renamed folder takes along the deployed files of that
+        /// folder only, not those of a sibling whose name begins with the folder's name. Changes still queued when
+        /// the project unloads are dropped, and the copying goes on when it loads again; the listener stops when
+        /// shut down.
+        /// </summary>
+        [Fact]
+        public void ContentFilesOfALoadedWebProjectAreMirroredIntoTheDeployFolder()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties + "    <SitecoreDeployFolder>.\\deploy</SitecoreDeployFolder>\n", "",
+                @"web\web.csproj", "<Project />",
+                @"web\foo\a.cshtml", "a", @"web\foobar\b.cshtml", "b", @"web\foobarbaz\c.cshtml", "c",
+                @"web\old\d.cshtml", "d", @"deploy\old\d.cshtml", "d"))
+            {
+                var web = Path.Combine(host.Folder, "web");
+                var deploy = Path.Combine(host.Folder, "deploy");
+                var fields = BindingFlags.Instance | BindingFlags.NonPublic;
+                var type = typeof(AutoCopyChangedContentFileListener);
+                AutoCopyChangedContentFileListener.InitSolutionListener(host.Package);
+                var listener = new AutoCopyChangedContentFileListener(Guid.NewGuid(), Path.Combine(web, "web.csproj"), host.Node);
+                try
+                {
+                    var project = LoadedWebProject(web, Path.Combine("foo", "a.cshtml"), Path.Combine("foobar", "b.cshtml"), Path.Combine("foobarbaz", "c.cshtml"), Path.Combine("old", "d.cshtml"));
+                    type.GetMethod("_loadUnloadListener_ProjectLoaded", fields).Invoke(listener, new object[] { project, EventArgs.Empty });
+                    Queue(listener, WatcherChangeTypes.Deleted, Path.Combine(web, "old", "d.cshtml"));
+                    WaitFor(() => !File.Exists(Path.Combine(deploy, "old", "d.cshtml")));
+                    Assert.False(File.Exists(Path.Combine(deploy, "old", "d.cshtml")));
+                    foreach (var file in new[] { "foo", "foobar", "foobarbaz" }.Zip(new[] { "a", "b", "c" }, (d, f) => Path.Combine(d, f + ".cshtml")))
+                        Queue(listener, WatcherChangeTypes.Changed, Path.Combine(web, file));
+                    WaitFor(() => File.Exists(Path.Combine(deploy, "foobarbaz", "c.cshtml")));
+                    Assert.Equal("a", File.ReadAllText(Path.Combine(deploy, "foo", "a.cshtml")));
+                    Assert.Equal("b", File.ReadAllText(Path.Combine(deploy, "foobar", "b.cshtml")));
+                    Assert.Equal("c", File.ReadAllText(Path.Combine(deploy, "foobarbaz", "c.cshtml")));
+
+                    Queue(listener, WatcherChangeTypes.Renamed, Path.Combine(web, "qux"), Path.Combine(web, "foo"));
+                    WaitFor(() => File.Exists(Path.Combine(deploy, "qux", "a.cshtml")));
+                    Assert.True(File.Exists(Path.Combine(deploy, "qux", "a.cshtml")));
+                    Assert.True(File.Exists(Path.Combine(deploy, "foobar", "b.cshtml")));
+                    Queue(listener, WatcherChangeTypes.Deleted, Path.Combine(web, "foobar"));
+                    WaitFor(() => !File.Exists(Path.Combine(deploy, "foobar", "b.cshtml")));
+                    Assert.False(File.Exists(Path.Combine(deploy, "foobar", "b.cshtml")));
+                    Assert.Equal("c", File.ReadAllText(Path.Combine(deploy, "foobarbaz", "c.cshtml")));
+
+                    type.GetMethod("LoadUnloadListener_ProjectUnloading", fields).Invoke(listener, new object[] { project, EventArgs.Empty });
+                    Queue(listener, WatcherChangeTypes.Changed, Path.Combine(web, "foobarbaz", "c.cshtml"));
+                    WaitFor(() => QueuedCount(listener) == 0);
+                    Assert.Equal(0, QueuedCount(listener));
+                    File.WriteAllText(Path.Combine(web, "foobarbaz", "c.cshtml"), "c2");
+                    type.GetMethod("_loadUnloadListener_ProjectLoaded", fields).Invoke(listener, new object[] { project, EventArgs.Empty });
+                    Queue(listener, WatcherChangeTypes.Changed, Path.Combine(web, "foobarbaz", "c.cshtml"));
+                    WaitFor(() => File.ReadAllText(Path.Combine(deploy, "foobarbaz", "c.cshtml")) == "c2");
+                    Assert.Equal("c2", File.ReadAllText(Path.Combine(deploy, "foobarbaz", "c.cshtml")));
+                }
+                finally
+                {
+                    Assert.True(System.Threading.Tasks.Task.Run(() => listener.Shutdown()).Wait(5000));
+                }
+            }
+        }
+
         /// <summary>
         /// SolutionListenerForProjectNotification, for a project that another TDS project of the solution bundles:
         /// renaming it rewrites the BundledProject and its ProjectReference to the project's new path; deleting it
