@@ -66,6 +66,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
                                                   Type = Guid.Parse(project.Kind),
                                                   UniqueName = project.UniqueName,
                                               };
+                    CollectKnownItemsInProject();
                 }
             }
         }
@@ -129,7 +130,10 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
         private void CollectKnownItemsInProject()
         {
             _knownContentFiles.Clear();
-            CollectKnownItemsInProject(_watchedProjectInfo.Project.ProjectItems, _watchedProjectInfo.Project.FileName);
+            if (_watchedProjectInfo != null)
+            {
+                CollectKnownItemsInProject(_watchedProjectInfo.Project.ProjectItems, _watchedProjectInfo.Project.FileName);
+            }
         }
 
         private void CollectKnownItemsInProject(ProjectItems projectItems, string projectPath)
