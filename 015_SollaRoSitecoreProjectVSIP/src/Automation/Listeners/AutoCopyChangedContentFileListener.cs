@@ -450,7 +450,7 @@ namespace SollaRo.SitecoreProject.VSIP.Automation.Listeners
             var folderPath = Path.GetDirectoryName(changedFile).ToLower();
             if (!_knownFolders.Contains(folderPath))
             {
-                _knownFolders.Add(folderPath);
+                AddDirectoryPaths(Path.GetDirectoryName(_watchedProjectInfo.Project.FileName).ToLower(), folderPath);
             }
         }
 
