@@ -69,9 +69,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 {
                     _eligibleConfigurations.Add(configName);
 
-                    // Any non-empty value counts as checked here, but saving treats only the exact
-                    // value "true" as already set.
-                    if (!string.IsNullOrEmpty(ProjectMgr.GetProjectProperty("InstallPackageIfMissing", false)))
+                    // Only a value that reads as true counts as checked; "false" or an empty value
+                    // leaves the configuration unchecked.
+                    if (GetBoolean(ProjectMgr.GetProjectProperty("InstallPackageIfMissing", false), false))
                     {
                         _installPackageConfigurations.Add(configName);
                     }
