@@ -82,9 +82,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         private void LoadPackagesToValidate()
         {
             _packagesToValidate.Clear();
-            // EvaluatedInclude stores paths with properties expanded, so a path written with
-            // $(...) comes back expanded when saved.
-            this._packagesToValidate.AddRange(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i.EvaluatedInclude));
+            // UnevaluatedInclude keeps each path as written in the project file, so a path written
+            // with $(...) is saved back unchanged; an element that gives several items is listed once.
+            this._packagesToValidate.AddRange(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i.UnevaluatedInclude).Distinct());
         }
 
         protected override int ApplyChanges()
