@@ -110,8 +110,14 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 this.ProjectMgr.SetConfiguration(configuration);
 
                 // GetProperty returns the value seen for the current configuration, which may come
-                // from a group with no condition that other configurations share.
+                // from a group with no condition that other configurations share, or from an import.
                 var property = ProjectMgr.BuildProject.GetProperty("InstallPackageIfMissing");
+                // The condition has to match the spacing exactly as written, with the spaces inside
+                // the quotes, or an existing group is not found and a new one is added.
+                var condition = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", configuration);
+                // A property defined anywhere but this configuration's own group is shared: it is
+                // not changed, but overridden in this configuration's group.
+                var shared = property != null && (property.IsImported || property.Xml.Parent.Condition != condition);
 
                 if (this.InstallPackageConfigurations.Contains(configuration))
                 {
@@ -122,19 +128,15 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                         {
                             op = () =>
                             {
-                                // When a property already exists it is set in place, wherever it
-                                // is defined, and no new conditioned group is added.
-                                if (property != null)
+                                // A property in this configuration's own group is set in place,
+                                // and no new conditioned group is added.
+                                if (property != null && !shared)
                                 {
                                     property.UnevaluatedValue = "true";
                                     return;
                                 }
 
                                 var xml = ProjectMgr.BuildProject.Xml;
-                                // The condition has to match the spacing exactly as written, with
-                                // the spaces inside the quotes, or an existing group is not found
-                                // and a new one is added.
-                                var condition = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", configuration);
                                 ProjectPropertyGroupElement propGroup = null;
 
                                 // PropertyGroupsReversed searches from the end of the file, so the
@@ -155,7 +157,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                                     xml.AppendChild(propGroup);
                                 }
 
-                                propGroup.AddProperty("InstallPackageIfMissing", "true");
+                                propGroup.SetProperty("InstallPackageIfMissing", "true");
                             };
                         }
 
