@@ -116,13 +116,15 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 // the quotes, or an existing group is not found and a new one is added.
                 var condition = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", configuration);
                 // A property defined anywhere but this configuration's own group is shared: it is
-                // not changed, but overridden in this configuration's group.
+                // never changed or removed, but overridden in this configuration's group.
                 var shared = property != null && (property.IsImported || property.Xml.Parent.Condition != condition);
+                var value = this.InstallPackageConfigurations.Contains(configuration) ? "true" : "false";
 
-                if (this.InstallPackageConfigurations.Contains(configuration))
+                if (value == "true" || (shared && GetBoolean(property.EvaluatedValue, false)))
                 {
-                    // make sure the property exists and is set to true
-                    if (property == null || property.EvaluatedValue != "true")
+                    // make sure this configuration sees the property set to true, or a shared true
+                    // overridden with false
+                    if (property == null || property.EvaluatedValue != value)
                     {
                         if (op == null)
                         {
@@ -157,7 +159,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                                     xml.AppendChild(propGroup);
                                 }
 
-                                propGroup.SetProperty("InstallPackageIfMissing", "true");
+                                propGroup.SetProperty("InstallPackageIfMissing", value);
                             };
                         }
 
@@ -166,15 +168,15 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 }
                 else
                 {
-                    // make sure the property doesn't exist
-                    if (property != null)
+                    // make sure the property doesn't exist in this configuration's own group
+                    if (property != null && !shared)
                     {
                         if (undo == null)
                         {
                             undo = () =>
                             {
-                                // Removing the property deletes its element, which may also remove
-                                // the setting from every configuration that shares it.
+                                // Removing the property deletes its element, which only this
+                                // configuration's group holds.
                                 ProjectMgr.BuildProject.RemoveProperty(property);
                             };
                         }
