@@ -57,6 +57,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             _eligibleConfigurations.Clear();
             _installPackageConfigurations.Clear();
 
+            var currentConfig = ProjectMgr.GetProjectProperty("Configuration");
             foreach (string configName in ((SitecoreProjectNode)this.ProjectMgr).GetProjectConfigNames())
             {
                 // SetConfiguration changes which configuration GetProjectProperty reads, so every
@@ -77,6 +78,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                     }
                 }
             }
+            // The project reads its properties for the active configuration again.
+            ProjectMgr.SetConfiguration(currentConfig);
         }
 
         private void LoadPackagesToValidate()
@@ -102,6 +105,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         /// </summary>
         private void ReplaceOnlyValidatePackageProperties()
         {
+            var currentConfig = ProjectMgr.GetProjectProperty("Configuration");
+            try
+            {
             foreach (string configuration in this.EligibleConfigurations)
             {
                 Action op = null;
@@ -184,6 +190,12 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                         UpdateProjectFile(undo);
                     }
                 }
+            }
+            }
+            finally
+            {
+                // The project reads its properties for the active configuration again.
+                ProjectMgr.SetConfiguration(currentConfig);
             }
         }
 
