@@ -88,5 +88,42 @@ namespace SollaRo.SitecoreProject.VSIP.Windows.Tests
             Assert.False(File.Exists(Path.Combine(project.ProjectFolder, "sitecore", "content", "Home", "Contact.item")));
             Assert.Null(Host.FindItem(project, "/sitecore/content/Home/Contact"));
         }
+
+        /// <summary>
+        /// Home merged with the project's Sitecore URL cleared before OK: the dialog cannot reach Sitecore, shows the
+        /// error and cancels the sync, so the site keeps its keywords.
+        /// </summary>
+        [Fact]
+        public void MergeThatCannotReachSitecoreCancelsTheSync()
+        {
+            SitecoreProjectNode project = Host.OpenProject(_site.SiteUrl, _site.AccessGuid);
+            TdsServiceSoapClient client = project.GetTdsServiceSoapClient();
+            Assert.True(client.LoadItemField("", "master", _site.AccessGuid, "/sitecore/content/Home", "en", null, "Keywords", "changed on the site"));
+
+            List<string> shown = null;
+            SyncWithSitecoreTests.SyncInWindow(project, (control, nodes) =>
+            {
+                foreach (SitecoreSyncTreeNode node in nodes.Values)
+                {
+                    node.Checked = node.Text == "Home";
+                }
+                control.SetMerge();
+
+                shown = Host.Run(() => control.RunSync(), dialog =>
+                {
+                    if (!(dialog is MergeItemFields))
+                    {
+                        return false;
+                    }
+                    project.SetProjectProperty("SitecoreWebUrl", "");
+                    // clicked after this tick, so the timer answers the error message the click shows
+                    dialog.BeginInvoke((Action)(() => Host.Find<Button>(dialog, "Ok").PerformClick()));
+                    return true;
+                });
+            });
+
+            Assert.Contains("changed on the site", Encoding.UTF8.GetString(client.GetItem("", "master", _site.AccessGuid, "/sitecore/content/Home")));
+            Assert.True(shown.Count == 1 && shown[0].Contains("Please set the sitecore url"), string.Join("\n", shown) + Host.Output);
+        }
     }
 }

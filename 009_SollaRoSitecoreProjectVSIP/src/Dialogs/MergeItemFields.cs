@@ -263,6 +263,9 @@ namespace SollaRo.SitecoreProject.VSIP.Dialogs
             {
                 Support.ShowMessage(String.Format(Resources.ExceptionSyncWithSitecoreDetails, ex.Message, ex.GetType().Name, ex.StackTrace), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 ExtensibilitySupport.WriteExceptionToOutputWindow(ex);
+                _mergeResults = MergeResults.CancelSync;
+                Close();
+                return;
             }
 
             _mergeResults = MergeResults.Merge;
