@@ -136,6 +136,27 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         }
 
         /// <summary>
+        /// Environment Validation page: a package added to a list whose package path is written with a property
+        /// reference, and the project saved: the path is kept as written, next to the added one.
+        /// </summary>
+        [Fact]
+        public void EnvironmentValidatorPageKeepsAPropertyReferenceInAPackagePath()
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties + "    <PackageFolder>Packages</PackageFolder>\n",
+                "    <SitecorePackage Include=\"$(PackageFolder)\\Site.zip\" />\n"))
+            using (var driver = new PageDriver(new EnvironmentValidatorPropertyPage(), host))
+            {
+                driver.Find<TextBoxBase>("PackagePath").Text = @"Packages\Other.zip";
+                driver.Find<Button>("AddToList").PerformClick();
+                Assert.Equal(0, driver.Apply());
+                host.Node.Save(null, 1, 0);
+
+                Assert.Equal(new[] { @"$(PackageFolder)\Site.zip", @"Packages\Other.zip" },
+                    XDocument.Load(host.FileName).Descendants().Where(e => e.Name.LocalName == "SitecorePackage").Select(e => (string)e.Attribute("Include")));
+            }
+        }
+
+        /// <summary>
         /// Build page with "Edit user specific configuration" ticked: the values go to the Debug PropertyGroup of
         /// the project's .scproj.user (made from the package's default per-user file), not to the .scproj; the
         /// project is reloaded with it.

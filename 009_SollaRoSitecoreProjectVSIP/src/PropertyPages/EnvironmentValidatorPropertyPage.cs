@@ -246,10 +246,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         private void LoadPackagesToValidate()
         {
             _packagesToValidate.Clear();
-            // Clearing first keeps repeated binds from duplicating entries. EvaluatedInclude is
-            // used, so property references in an item's include appear already expanded in the
-            // list.
-            _packagesToValidate.AddRange(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i.EvaluatedInclude));
+            // Clearing first keeps repeated binds from duplicating entries. UnevaluatedInclude is
+            // used, so property references in an item's include are kept as written; an element
+            // that gives several items is listed once.
+            _packagesToValidate.AddRange(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i.UnevaluatedInclude).Distinct());
         }
 
         /// <summary>

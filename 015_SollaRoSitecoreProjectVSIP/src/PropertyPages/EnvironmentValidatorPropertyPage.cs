@@ -177,7 +177,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         private void LoadPackagesToValidate()
         {
             _packagesToValidate.Clear();
-            _packagesToValidate.AddRange(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i.EvaluatedInclude));
+            _packagesToValidate.AddRange(ProjectMgr.BuildProject.GetItems("SitecorePackage").Select(i => i.UnevaluatedInclude).Distinct());
         }
 
         protected override int ApplyChanges()
