@@ -136,6 +136,30 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
         }
 
         /// <summary>
+        /// Environment Validation page: InstallPackageIfMissing set in the group with no condition, Debug checked and
+        /// Release not (Release without a deploy folder is not listed), saved: Debug reads true, Release false.
+        /// </summary>
+        [Theory]
+        [InlineData("false", " Condition=\" '$(Configuration)' == 'Debug' \"")]
+        public void EnvironmentValidatorPageSetsInstallPackageIfMissingForTheCheckedConfigurationOnly(string shared, string deployFolderCondition)
+        {
+            using (var host = new ScprojHost(ScprojHost.DefaultProperties + "    <SitecoreDeployFolder" + deployFolderCondition + ">.\\deploy</SitecoreDeployFolder>\n" +
+                "    <SitecoreWebUrl>http://127.0.0.1:8080</SitecoreWebUrl>\n    <InstallPackageIfMissing>" + shared + "</InstallPackageIfMissing>\n"))
+            using (var driver = new PageDriver(new EnvironmentValidatorPropertyPage(), host))
+            {
+                driver.Find<CheckBox>("EnablePackageValidation").Checked = true;
+                var configurations = driver.Find<CheckedListBox>("InstallPackageConfigurations");
+                for (int i = 0; i < configurations.Items.Count; i++)
+                    configurations.SetItemChecked(i, (string)configurations.Items[i] == "Debug");
+                Assert.Equal(0, driver.Apply());
+                host.Node.Save(null, 1, 0);
+
+                Assert.Equal("true", Evaluate(host.FileName, "InstallPackageIfMissing"));
+                Assert.Equal("false", Evaluate(host.FileName, "InstallPackageIfMissing", "Release"));
+            }
+        }
+
+        /// <summary>
         /// Environment Validation page: a package added to a list whose package path is written with a property
         /// reference, and the project saved: the path is kept as written, next to the added one.
         /// </summary>

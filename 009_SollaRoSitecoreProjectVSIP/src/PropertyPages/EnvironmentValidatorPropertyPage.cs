@@ -291,6 +291,13 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 // Read through the build project so that the property's element, if there is one,
                 // can be edited or removed directly.
                 var validateOnlyProperty = ProjectMgr.BuildProject.GetProperty("InstallPackageIfMissing");
+                // The condition text must match character for character, including one space
+                // before and after. For a configuration named Release, a group conditioned on
+                // configuration and platform together does not match.
+                var matchCondition = string.Format(CultureInfo.InvariantCulture, @" '$(Configuration)' == '{0}' ", configuration);
+                // A property defined anywhere but this configuration's own group (a shared group or
+                // an import) is not changed, but overridden in this configuration's group.
+                var shared = validateOnlyProperty != null && (validateOnlyProperty.IsImported || validateOnlyProperty.Xml.Parent.Condition != matchCondition);
                 if (InstallPackageConfigurations.Contains(configuration))
                 {
                     // The check is a case-sensitive text match, so a value of True with a capital
@@ -299,20 +306,15 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                     {
                         UpdateProjectFile(() =>
                         {
-                            // An existing property is updated in place, which keeps it in the
-                            // group where it was declared.
-                            if (validateOnlyProperty != null)
+                            // A property in this configuration's own group is updated in place,
+                            // and no new conditioned group is added.
+                            if (validateOnlyProperty != null && !shared)
                             {
                                 validateOnlyProperty.UnevaluatedValue = "true";
                                 return;
                             }
 
                             var projectXml = ProjectMgr.BuildProject.Xml;
-
-                            // The condition text must match character for character, including one
-                            // space before and after. For a configuration named Release, a group
-                            // conditioned on configuration and platform together does not match.
-                            var matchCondition = string.Format(CultureInfo.InvariantCulture, @" '$(Configuration)' == '{0}' ", configuration);
 
                             ProjectPropertyGroupElement targetConfiguration = null;
 
@@ -336,7 +338,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                                 projectXml.AppendChild(targetConfiguration);
                             }
 
-                            targetConfiguration.AddProperty("InstallPackageIfMissing", "true");
+                            targetConfiguration.SetProperty("InstallPackageIfMissing", "true");
                         });
                     }
                 }

@@ -142,19 +142,21 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             {
                 ProjectMgr.SetConfiguration(configuration);
                 var onlyValidateProperty = ProjectMgr.BuildProject.GetProperty("InstallPackageIfMissing");
+                var conditionString = string.Format(System.Globalization.CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", configuration);
+                // defined anywhere but this configuration's own group (shared or imported): not changed, but overridden there
+                var shared = onlyValidateProperty != null && (onlyValidateProperty.IsImported || onlyValidateProperty.Xml.Parent.Condition != conditionString);
                 if (InstallPackageConfigurations.Contains(configuration))
                 {
                     if (onlyValidateProperty == null || onlyValidateProperty.EvaluatedValue != "true")
                         UpdateProjectFile(() =>
                         {
-                            if (onlyValidateProperty != null)
+                            if (onlyValidateProperty != null && !shared)
                             {
                                 onlyValidateProperty.UnevaluatedValue = "true";
                                 return;
                             }
 
                             var xml = ProjectMgr.BuildProject.Xml;
-                            var conditionString = string.Format(System.Globalization.CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", configuration);
 
                             ProjectPropertyGroupElement propertyGroup = null;
                             foreach (var group in xml.PropertyGroupsReversed)
@@ -173,7 +175,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                                 xml.AppendChild(propertyGroup);
                             }
 
-                            propertyGroup.AddProperty("InstallPackageIfMissing", "true");
+                            propertyGroup.SetProperty("InstallPackageIfMissing", "true");
                         });
                 }
                 else if (onlyValidateProperty != null)

@@ -207,19 +207,22 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
             {
                 ProjectMgr.SetConfiguration(config);
                 var currentValue = ProjectMgr.BuildProject.GetProperty("InstallPackageIfMissing");
+                var condition = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", config);
+                // A value defined anywhere but this configuration's own group (shared or imported) is
+                // not changed, but overridden in this configuration's group
+                var shared = currentValue != null && (currentValue.IsImported || currentValue.Xml.Parent.Condition != condition);
                 if (InstallPackageConfigurations.Contains(config))
                 {
                     if (currentValue == null || currentValue.EvaluatedValue != "true")
                     {
                         UpdateProjectFile(() =>
                         {
-                            if (currentValue != null)
+                            if (currentValue != null && !shared)
                             {
                                 currentValue.UnevaluatedValue = "true";
                                 return;
                             }
                             var projectXml = ProjectMgr.BuildProject.Xml;
-                            var condition = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", config);
 
                             ProjectPropertyGroupElement targetPropertyGroup = null;
 
@@ -238,7 +241,7 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                                 targetPropertyGroup.Condition = condition;
                                 projectXml.AppendChild(targetPropertyGroup);
                             }
-                            targetPropertyGroup.AddProperty("InstallPackageIfMissing", "true");
+                            targetPropertyGroup.SetProperty("InstallPackageIfMissing", "true");
                         });
                     }
                 }
