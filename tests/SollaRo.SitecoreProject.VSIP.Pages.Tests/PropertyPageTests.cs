@@ -137,10 +137,11 @@ namespace SollaRo.SitecoreProject.VSIP.Pages.Tests
 
         /// <summary>
         /// Environment Validation page: InstallPackageIfMissing set in the group with no condition, Debug checked and
-        /// Release not (Release without a deploy folder is not listed), saved: Debug reads true, Release false.
+        /// Release not (or, without a deploy folder, not listed), saved: Debug reads true, Release false.
         /// </summary>
         [Theory]
         [InlineData("false", " Condition=\" '$(Configuration)' == 'Debug' \"")]
+        [InlineData("true", "")]
         public void EnvironmentValidatorPageSetsInstallPackageIfMissingForTheCheckedConfigurationOnly(string shared, string deployFolderCondition)
         {
             using (var host = new ScprojHost(ScprojHost.DefaultProperties + "    <SitecoreDeployFolder" + deployFolderCondition + ">.\\deploy</SitecoreDeployFolder>\n" +

@@ -296,13 +296,15 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 // configuration and platform together does not match.
                 var matchCondition = string.Format(CultureInfo.InvariantCulture, @" '$(Configuration)' == '{0}' ", configuration);
                 // A property defined anywhere but this configuration's own group (a shared group or
-                // an import) is not changed, but overridden in this configuration's group.
+                // an import) is never changed or removed, but overridden in this configuration's group.
                 var shared = validateOnlyProperty != null && (validateOnlyProperty.IsImported || validateOnlyProperty.Xml.Parent.Condition != matchCondition);
-                if (InstallPackageConfigurations.Contains(configuration))
+                var value = InstallPackageConfigurations.Contains(configuration) ? "true" : "false";
+                // An unchecked configuration that sees a shared true overrides it with false.
+                if (value == "true" || (shared && GetBoolean(validateOnlyProperty.EvaluatedValue, false)))
                 {
                     // The check is a case-sensitive text match, so a value of True with a capital
                     // letter is also rewritten as true.
-                    if (validateOnlyProperty == null || validateOnlyProperty.EvaluatedValue != "true")
+                    if (validateOnlyProperty == null || validateOnlyProperty.EvaluatedValue != value)
                     {
                         UpdateProjectFile(() =>
                         {
@@ -338,15 +340,15 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                                 projectXml.AppendChild(targetConfiguration);
                             }
 
-                            targetConfiguration.SetProperty("InstallPackageIfMissing", "true");
+                            targetConfiguration.SetProperty("InstallPackageIfMissing", value);
                         });
                     }
                 }
                 else
                 {
                     // A configuration not in the install list loses any InstallPackageIfMissing
-                    // property that evaluated under it.
-                    if (validateOnlyProperty != null)
+                    // property in its own group.
+                    if (validateOnlyProperty != null && !shared)
                     {
                         UpdateProjectFile(() => { ProjectMgr.BuildProject.RemoveProperty(validateOnlyProperty); });
                     }

@@ -143,11 +143,12 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 ProjectMgr.SetConfiguration(configuration);
                 var onlyValidateProperty = ProjectMgr.BuildProject.GetProperty("InstallPackageIfMissing");
                 var conditionString = string.Format(System.Globalization.CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", configuration);
-                // defined anywhere but this configuration's own group (shared or imported): not changed, but overridden there
+                // defined anywhere but this configuration's own group (shared or imported): never changed or removed, but overridden there
                 var shared = onlyValidateProperty != null && (onlyValidateProperty.IsImported || onlyValidateProperty.Xml.Parent.Condition != conditionString);
-                if (InstallPackageConfigurations.Contains(configuration))
+                var value = InstallPackageConfigurations.Contains(configuration) ? "true" : "false";
+                if (value == "true" || (shared && GetBoolean(onlyValidateProperty.EvaluatedValue, false)))
                 {
-                    if (onlyValidateProperty == null || onlyValidateProperty.EvaluatedValue != "true")
+                    if (onlyValidateProperty == null || onlyValidateProperty.EvaluatedValue != value)
                         UpdateProjectFile(() =>
                         {
                             if (onlyValidateProperty != null && !shared)
@@ -175,10 +176,10 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                                 xml.AppendChild(propertyGroup);
                             }
 
-                            propertyGroup.SetProperty("InstallPackageIfMissing", "true");
+                            propertyGroup.SetProperty("InstallPackageIfMissing", value);
                         });
                 }
-                else if (onlyValidateProperty != null)
+                else if (onlyValidateProperty != null && !shared)
                 {
                     UpdateProjectFile(() => ProjectMgr.BuildProject.RemoveProperty(onlyValidateProperty));
                 }

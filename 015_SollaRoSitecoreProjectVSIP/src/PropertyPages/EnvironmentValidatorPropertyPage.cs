@@ -209,11 +209,12 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                 var currentValue = ProjectMgr.BuildProject.GetProperty("InstallPackageIfMissing");
                 var condition = string.Format(CultureInfo.InvariantCulture, " '$(Configuration)' == '{0}' ", config);
                 // A value defined anywhere but this configuration's own group (shared or imported) is
-                // not changed, but overridden in this configuration's group
+                // never changed or removed, but overridden in this configuration's group
                 var shared = currentValue != null && (currentValue.IsImported || currentValue.Xml.Parent.Condition != condition);
-                if (InstallPackageConfigurations.Contains(config))
+                var value = InstallPackageConfigurations.Contains(config) ? "true" : "false";
+                if (value == "true" || (shared && GetBoolean(currentValue.EvaluatedValue, false)))
                 {
-                    if (currentValue == null || currentValue.EvaluatedValue != "true")
+                    if (currentValue == null || currentValue.EvaluatedValue != value)
                     {
                         UpdateProjectFile(() =>
                         {
@@ -241,11 +242,11 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                                 targetPropertyGroup.Condition = condition;
                                 projectXml.AppendChild(targetPropertyGroup);
                             }
-                            targetPropertyGroup.SetProperty("InstallPackageIfMissing", "true");
+                            targetPropertyGroup.SetProperty("InstallPackageIfMissing", value);
                         });
                     }
                 }
-                else if (currentValue != null)
+                else if (currentValue != null && !shared)
                 {
                     UpdateProjectFile(() => ProjectMgr.BuildProject.RemoveProperty(currentValue));
                 }
