@@ -225,9 +225,9 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                     _eligibleConfigurations.Add(config);
 
                     var withInstall = ProjectMgr.GetProjectProperty("InstallPackageIfMissing", false);
-                    // Only emptiness is tested, so any non-empty value places the configuration in
-                    // the install list.
-                    if (!string.IsNullOrEmpty(withInstall))
+                    // Only a value that reads as true places the configuration in the install list;
+                    // "false" or an empty value leaves it out.
+                    if (GetBoolean(withInstall, false))
                     {
                         _installPackageConfigurations.Add(config);
                     }
