@@ -203,6 +203,8 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
         {
             var configuration = ProjectMgr.GetProjectProperty("Configuration");
 
+            try
+            {
             foreach (var config in EligibleConfigurations)
             {
                 ProjectMgr.SetConfiguration(config);
@@ -251,7 +253,11 @@ namespace SollaRo.SitecoreProject.VSIP.PropertyPages
                     UpdateProjectFile(() => ProjectMgr.BuildProject.RemoveProperty(currentValue));
                 }
             }
-            ProjectMgr.SetConfiguration(configuration);
+            }
+            finally
+            {
+                ProjectMgr.SetConfiguration(configuration);
+            }
         }
 
 
